@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class ColosseumWaveData
+{
+    public int waveNumber;
+	public string scriptName;
+	public int enemyLevel;
+	public float enemyStatsMod;
+	public int page;
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class IngameReviveCostSata
+{
+    public int numRaiders;
+    public int cost;
+
+    public IngameReviveCostSata()
+    { }
+}

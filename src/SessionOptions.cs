@@ -1,0 +1,9 @@
+using ExtensionMethods;
+
+public class SessionOptions
+{
+	/// <summary>
+	/// Defaults to on for each new instance.
+	/// </summary>
+	public bool EffectsActive = true;
+}
