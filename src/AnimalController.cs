@@ -223,17 +223,17 @@ public class AnimalController : BaseCharacterController
         // left from facing west is undone.
         if (isAnimationSpecial)
         {            
-            if( m_sprite.isHFlipped && currentDir == (int)OscarCardinal.EAST )
+            if( m_sprite.isHFlipped && currentDir == (int)OscarCardinal.E )
                 m_sprite.HFlip();
             PlaySpriteAni(m_spriteAnim, clipName, randomiseStartFrame);
         }
-        else if (currentDir == (int)OscarCardinal.WEST)
+        else if (currentDir == (int)OscarCardinal.W)
         {
             if (!m_sprite.isHFlipped)
                 m_sprite.HFlip();
 
-            string flippedClipName = this.animationBaseName + "_" + "Generic" + "_" + animation + "_" + CombatSkeletonDB.s_directionStrings[(int)OscarCardinal.EAST];
-            string flippedIdleClipName = this.animationBaseName + "_" + "Generic" + "_" + idleAnim + "_" + CombatSkeletonDB.s_directionStrings[(int)OscarCardinal.EAST];
+            string flippedClipName = this.animationBaseName + "_" + "Generic" + "_" + animation + "_" + CombatSkeletonDB.s_directionStrings[(int)OscarCardinal.E];
+            string flippedIdleClipName = this.animationBaseName + "_" + "Generic" + "_" + idleAnim + "_" + CombatSkeletonDB.s_directionStrings[(int)OscarCardinal.E];
   
 
             bool isFlippedAnimationSpecial = m_refSpriteAnimation.GetAnimation(flippedClipName) != null;

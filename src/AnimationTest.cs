@@ -72,7 +72,7 @@ public class AnimationTest : MonoBehaviour
 
         
         CharacterCustomisationInstance customisations = null;
-        if (characterData.entityType == EntityType.Villager)
+        if (characterData.entityType == CombatEntityType.Character)
         {
             customisations = new CharacterCustomisationInstance(MonoSingleton<App>.Instance.GameDB.QueryCharacterCustomisation(characterData.charId, 1));
         }

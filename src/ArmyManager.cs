@@ -72,7 +72,7 @@ public class ArmyManager : MonoBehaviour {
         return unused;
     }
 
-    public List<Character> AutoFillSquad(int squadIdx, int maxMembers) {
+    public List<Character> AutoFillSquad(int squadIdx, int maxMembers = -1) {
         List<Character> unused = GetUnusedFollowersOfType(m_army.GetHero(squadIdx).GetCharacterClassType());
         unused.Sort(SortChars);
 

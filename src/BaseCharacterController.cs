@@ -650,7 +650,7 @@ public abstract class BaseCharacterController : MonoBehaviour
     /// Checks E and W first, so the arcs that overlap go to them. Wide mode uses narrow 45-degree E
     /// and W sectors; the other mode uses 90-degree ones.
     /// </summary>
-    protected OscarCardinal GetCardinalDirection(bool wideAngle)
+    protected OscarCardinal GetCardinalDirection(bool wideAngle = false)
     {
         if (wideAngle)
         {
@@ -692,7 +692,7 @@ public abstract class BaseCharacterController : MonoBehaviour
         }
     }
 
-    public virtual void FadeOut(float fadeLevel, bool fadeShadow)
+    public virtual void FadeOut(float fadeLevel, bool fadeShadow = true)
     {
 		if(fadeShadow && shadowSprite != null)
 		{
@@ -851,7 +851,7 @@ public abstract class BaseCharacterController : MonoBehaviour
 	float mDelay;
 	float mDelayStartTime;
 	
-	void ShowHealthBar(bool show, float time)
+	public void ShowHealthBar(bool show, float time = 0)
 	{
 		if (healthPanel == null)
         {

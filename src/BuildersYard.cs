@@ -87,7 +87,7 @@ public class BuildersYard : Building
 		m_constructableBuildings = 0;
 
 		//check for waiting villagers and empty houses
-		List<RosterCharacterData> waitingVillagers = MonoSingleton<App>.Instance.CharacterManager.ListVillagersInCamp();
+		List<Character> waitingVillagers = MonoSingleton<App>.Instance.CharacterManager.ListVillagersInCamp();
 		// A flat villager house is suggested only when villagers wait in camp and no house is
 		// empty; a buildable blueprint further on overrides it.
 		if(waitingVillagers.Count > 0 && MonoSingleton<TreeManager>.Instance.BuildingGraph.HasEmptyHouses() == false)

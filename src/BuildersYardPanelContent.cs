@@ -189,7 +189,7 @@ public class BuildersYardPanelContent : GridPanelContent
 		// Warnings only apply to items whose blueprint is available. Only the first matching flag
 		// shows, in this order: max constructions, fame, wood. Other fail flags leave the action
 		// enabled, so OnBuildingPurchase handles them.
-		bool EnableAction							= (itemController.BlueprintAvailable && failType != Building.BuildingFailType.None);
+		bool EnableAction							= (itemController.BlueprintAvailable && failType != Building.BuildingFailType.NoProblem);
 		
 		if(EnableAction)
 		{
@@ -285,7 +285,7 @@ public class BuildersYardPanelContent : GridPanelContent
 		
 		toBeBuilt = null;
 		
-		if(buildType == Building.BuildingFailType.None)
+		if(buildType == Building.BuildingFailType.NoProblem)
 		{
 			PerformBuildingPurchase(desc);
 		}

@@ -651,6 +651,79 @@ public abstract class Building : ISavable
 		return m_Paths;
 	}
 
+	// Paths and locale, answered by the building's paths. A building without paths has no
+	// locations, so the random picks give None.
+	public PathDefinition GetPath(PathLocation loc)
+	{
+		return GetPathImplementation().GetNumPaths() > 0 ? GetPathImplementation().GetPath(loc) : null;
+	}
+
+	public List<PathStep> TraceRoute(PathLocation locfrom, PathLocation locto)
+	{
+		return GetPathImplementation().TraceRoute(locfrom, locto);
+	}
+
+	public bool GetLocationPosition(PathLocation loc, ref Vector3 pos)
+	{
+		PathDefinition path = GetPath(loc);
+		if (path != null)
+		{
+			pos = path.GetEndPosition();
+			return true;
+		}
+		if (loc == PathLocation.CentreHub && GetPathImplementation().GetNumHubs() > 0)
+		{
+			pos = GetPathsOrigin();
+			return true;
+		}
+		return false;
+	}
+
+	public Vector3 GetPathsOrigin()
+	{
+		return GetPathImplementation().GetPathsOrigin();
+	}
+
+	public void SetLocale(PathLocale locale)
+	{
+		GetPathImplementation().SetLocale(locale);
+	}
+
+	public PathLocale GetLocale()
+	{
+		return GetPathImplementation().GetLocale();
+	}
+
+	public bool ContainsLocation(PathLocation loc)
+	{
+		return GetPath(loc) != null || (loc == PathLocation.CentreHub && GetPathImplementation().GetNumHubs() > 0);
+	}
+
+	public bool ConnectsToTrunk()
+	{
+		return GetPath(PathLocation.Trunk) != null;
+	}
+
+	public PathLocation GetRandomDirectlyConnectedHub(PathLocation loc)
+	{
+		return ContainsLocation(loc) ? GetPathImplementation().GetRandomDirectlyConnectedHub(loc) : PathLocation.None;
+	}
+
+	public PathLocation GetRandomOtherLocationOnSameHub(PathLocation loc)
+	{
+		return ContainsLocation(loc) ? GetPathImplementation().GetRandomLocationOnSameHub(loc, PathFlags.ExcludeReferencePoint) : PathLocation.None;
+	}
+
+	public PathLocation GetRandomOtherNonTrunkLocation(PathLocation loc)
+	{
+		return ContainsLocation(loc) ? GetPathImplementation().GetRandomLocation(loc, PathFlags.ExcludeReferencePoint | PathFlags.Trunk) : PathLocation.None;
+	}
+
+	public PathLocation GetRandomOtherNonTrunkLocationOnSameHub(PathLocation loc)
+	{
+		return ContainsLocation(loc) ? GetPathImplementation().GetRandomLocationOnSameHub(loc, PathFlags.ExcludeReferencePoint | PathFlags.Trunk) : PathLocation.None;
+	}
+
 	private void AttachIconToGrid(GameObject iconobj)
 	{
 		float dimensionPerSlotX = TreeManager.Instance.BuildingGraph.SlotSize.x;

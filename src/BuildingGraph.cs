@@ -613,7 +613,7 @@ public class BuildingGraph : MonoBehaviour, ISavable
     {
         for (int i = 0; i < m_Buildings.Count; ++i)
         {
-            if (m_Buildings[i].Desc.Type == Building.eBuildingType.eHouse && (m_Buildings[i] as House).IsOccupied == false)
+            if (m_Buildings[i].Desc.Type == Building.eBuildingType.eDwelling && (m_Buildings[i] as House).IsOccupied == false)
             {
                 return true;
             }
@@ -1114,12 +1114,12 @@ public class BuildingGraph : MonoBehaviour, ISavable
 
     public int GetOccupiedVillagerHousesCount()
     {
-        return CountHouses( b => b.Desc.Type == Building.eBuildingType.eHouse && ( b as House ).IsOccupied == true);
+        return CountHouses( b => b.Desc.Type == Building.eBuildingType.eDwelling && ( b as House ).IsOccupied == true);
     }
 
     public int GetUnoccupiedVillagerHousesCount()
     {
-        return CountHouses(b => b.Desc.Type == Building.eBuildingType.eHouse && (b as House).IsOccupied == false);
+        return CountHouses(b => b.Desc.Type == Building.eBuildingType.eDwelling && (b as House).IsOccupied == false);
     }
 
     public int GetOccupiedHousesCount()
@@ -1574,7 +1574,7 @@ public class BuildingGraph : MonoBehaviour, ISavable
             m_lastBuildingMovePosID = BuildingGraph.kPositionIDInvalid;
         }
 
-        Draggable.Instance.SetState( reset ? Draggable.ePlacementState.Invalid : Draggable.ePlacementState.Valid );
+        Draggable.Instance.SetState( reset ? Draggable.ePlacementState.Canceled : Draggable.ePlacementState.Confirmed );
 
         if (BuildingGraph.OnBuildingPlaced != null)
         {

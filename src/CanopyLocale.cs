@@ -248,17 +248,17 @@ public class CanopyLocale : PathLocale
 		//D
 		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_E0] = new BranchAndElement(BranchCode.D, 	0);
 		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_E1] = new BranchAndElement(BranchCode.D, 	1);
-		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_E2] = new BranchAndElement(BranchCode.D, 	2);
+		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_D2] = new BranchAndElement(BranchCode.D, 	2);
 		//E
 		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_F0] = new BranchAndElement(BranchCode.E, 	0);
 		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_F1] = new BranchAndElement(BranchCode.E, 	1);
 		//F
-		s_aBranchElements[(int)BuildingGraph.SpecialLocation.GirlHouse_E2] = new BranchAndElement(BranchCode.F, 	0);
+		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_A0] = new BranchAndElement(BranchCode.F, 	0);
 		// Spot 14 is set by raw index because it has no named entry here; keep it in step with the
 		// enum order.
 		s_aBranchElements[14] = new BranchAndElement(BranchCode.F, 	1);
 		//G
-		s_aBranchElements[(int)BuildingGraph.SpecialLocation.GirlHouse_E1] = new BranchAndElement(BranchCode.G, 	0);
+		s_aBranchElements[(int)BuildingGraph.SpecialLocation.HeroHouse_G0] = new BranchAndElement(BranchCode.G, 	0);
 
 
 		// The player's house links straight to the square without a bridge.
@@ -274,9 +274,9 @@ public class CanopyLocale : PathLocale
 		//E
 		s_aConnectionsFromVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_F0] 	= PathLocation.RoofBottomLeft;
 		//F
-		s_aConnectionsFromVillageSquare[(int)BuildingGraph.SpecialLocation.GirlHouse_E2] 	= PathLocation.Left;
+		s_aConnectionsFromVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_A0] 	= PathLocation.Left;
 		//G
-		s_aConnectionsFromVillageSquare[(int)BuildingGraph.SpecialLocation.GirlHouse_E1] 	= PathLocation.RoofTopLeft;
+		s_aConnectionsFromVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_G0] 	= PathLocation.RoofTopLeft;
 
 
 		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.BoyHouse] 	= PathLocation.BalconyBottomRight;
@@ -291,9 +291,9 @@ public class CanopyLocale : PathLocale
 		//E
 		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_F0] 	= PathLocation.Right;
 		//F
-		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.GirlHouse_E2] 	= PathLocation.Right;
+		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_A0] 	= PathLocation.Right;
 		//G
-		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.GirlHouse_E1] 	= PathLocation.Right;
+		s_aConnectionsToVillageSquare[(int)BuildingGraph.SpecialLocation.HeroHouse_G0] 	= PathLocation.Right;
 		
 		
 		//B
@@ -302,7 +302,7 @@ public class CanopyLocale : PathLocale
 		s_aConnectionsFromBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_D1] = PathLocation.CentreHub;
 		//D
 		s_aConnectionsFromBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_E1] = PathLocation.CentreHub;
-		s_aConnectionsFromBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsFromBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_D2] = PathLocation.CentreHub;
 		//E
 		s_aConnectionsFromBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_F1] = PathLocation.CentreHub;
 		//F
@@ -314,7 +314,7 @@ public class CanopyLocale : PathLocale
 		s_aConnectionsToBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_D1] = PathLocation.CentreHub;
 		//D
 		s_aConnectionsToBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_E1] = PathLocation.CentreHub;
-		s_aConnectionsToBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsToBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_D2] = PathLocation.CentreHub;
 		//E
 		s_aConnectionsToBranchOrigin[(int)BuildingGraph.SpecialLocation.HeroHouse_F1] = PathLocation.CentreHub;
 		//F
@@ -331,15 +331,15 @@ public class CanopyLocale : PathLocale
 		//D
 		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E1] = PathLocation.CentreHub;
-		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_D2] = PathLocation.CentreHub;
 		//E
 		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_F0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_F1] = PathLocation.CentreHub;
 		//F
-		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.GirlHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_A0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeInwards[14] = PathLocation.CentreHub;
 		//G
-		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.GirlHouse_E1] = PathLocation.CentreHub;
+		s_aConnectionsBridgeInwards[(int)BuildingGraph.SpecialLocation.HeroHouse_G0] = PathLocation.CentreHub;
 
 		//A
 		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_B0] = PathLocation.Right;
@@ -352,15 +352,15 @@ public class CanopyLocale : PathLocale
 		//D
 		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E1] = PathLocation.CentreHub;
-		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_D2] = PathLocation.CentreHub;
 		//E
 		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_F0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_F1] = PathLocation.CentreHub;
 		//F
-		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.GirlHouse_E2] = PathLocation.CentreHub;
+		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_A0] = PathLocation.CentreHub;
 		s_aConnectionsBridgeOutwards[14] = PathLocation.CentreHub;
 		//G
-		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.GirlHouse_E1] = PathLocation.CentreHub;
+		s_aConnectionsBridgeOutwards[(int)BuildingGraph.SpecialLocation.HeroHouse_G0] = PathLocation.CentreHub;
 	}
 	
 	private GameObject m_Canopy = null;

@@ -176,7 +176,7 @@ public class Character : ISavable, IComparable<Character>
 
     public static System.Action<Character> OnCharacterMovedInToHouse = null;
   public Character() { }//param
-  public Character(string id, string firstName, string lastName, CharacterData data, int level, CharacterCustomisationInstance customisation)
+  public Character(string id, string firstName, string lastName, CharacterData data, int level = 1, CharacterCustomisationInstance customisation = null)
     : this()
   {
     m_classLeveldata = new CharacterCurrentData(id, firstName, lastName, data, customisation, level, 1.0f);

@@ -555,9 +555,9 @@ public class CharacterCurrentData
 		{
 			// Non-default gear with a real category is returned to the inventory before switching
 			// class, so it is not lost.
-			if(m_primaryEquipment.id != m_classData.defaultPrimaryWeaponId && m_primaryEquipment.equipmentItemCategory != EItemCategory.None)
+			if(m_primaryEquipment.id != m_classData.defaultPrimaryWeaponId && m_primaryEquipment.equipmentItemCategory != EEquipmentItemCategory.None)
 				MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(m_primaryEquipment.id, false);
-			if(m_secondaryEquipment.id != m_classData.defaultSecondaryWeaponId && m_secondaryEquipment.equipmentItemCategory != EItemCategory.None)
+			if(m_secondaryEquipment.id != m_classData.defaultSecondaryWeaponId && m_secondaryEquipment.equipmentItemCategory != EEquipmentItemCategory.None)
 				MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(m_secondaryEquipment.id, false);
 				
 			// The equipment is cleared before m_classData changes, so comparisons use the old
@@ -727,7 +727,7 @@ public class CharacterCurrentData
 		CurrentHealth = (int)Mathf.Round(GetStat( StatType.Health ) * ratio);
 	}
 
-    public string GetAttackAnimation( float distToTarget, bool noMelee )
+    public string GetAttackAnimation( float distToTarget, bool noMelee = false )
     {
         if ( GetClass() == ECharacterClass.Guardian )
         {

@@ -25,7 +25,7 @@ public class CharacterData
 	public CombatBehaviour defaultBehaviour;
 
 	public int avoidancePriority;
-	public Gender gender = Gender.Undefined;
+	public Gender gender = Gender.None;
 	public NamePolicy namePolicy = NamePolicy.GreekGeneral;
 
 

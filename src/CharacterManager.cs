@@ -188,13 +188,13 @@ public class CharacterManager : MonoBehaviour, ISavable
         }
     }
 
-    public Character GenerateVillager(string regionID, int level, bool random, Gender gender)
+    public Character GenerateVillager(string regionID, int level, bool random, Gender gender = Gender.None)
     {
         MapRegionData RegionData = MonoSingleton<App>.Instance.GameDB.GetMapRegion(regionID);
         string characterDataID = string.Empty;
 
         // If the data doesn't specify what gender to generate us, use our class generator settings
-        if (gender == Gender.Unspecified)
+        if (gender == Gender.None)
         {
             gender = (FGRandom.GetRandomBool() == true ? Gender.Female : Gender.Male);
         }
@@ -345,7 +345,7 @@ public class CharacterManager : MonoBehaviour, ISavable
     /// <summary>
     /// Lists all characters in the tree (player controlled characters that are not in the camp). 
     /// </summary>
-    public List<Character> GetAllTreeInhabitants(bool includeCaptured)
+    public List<Character> GetAllTreeInhabitants(bool includeCaptured = false)
     {
         List<Character> characters = new List<Character>();
 
@@ -368,7 +368,7 @@ public class CharacterManager : MonoBehaviour, ISavable
         return characters;
     }
 
-    public List<Character> GetHighestLevelCharacterOfEachClass(bool includeCaptured)
+    public List<Character> GetHighestLevelCharacterOfEachClass(bool includeCaptured = false)
     {
         List<Character> highestLevelCharactersOfEachClass = new List<Character>();
         Array enumArray = Enum.GetValues(typeof(ECharacterClass));
@@ -946,7 +946,7 @@ public class CharacterManager : MonoBehaviour, ISavable
                 MonoSingleton<App>.Instance.LRPlayer.Currencies.SpendCurrency(Currencies.Type.Amber,
                    ambercost,
                    MonoSingleton<App>.Instance.IsInState("Map") ?
-                   Currencies.ExpenditureContext.ComaMapHealHurry : Currencies.ExpenditureContext.ComaTreeHealHurry,
+                   Currencies.ExpenditureContext.TimeSkipHealTroopPanel : Currencies.ExpenditureContext.TimeSkipHealTree,
                    character.CharacterData.Data.SwrveID, character.CharacterData.Level, character.ComaRecoveryTime);
             }
 

@@ -5,7 +5,7 @@ public class CharacterStateRoamingIdleRoaming : CharacterState
         base.OnEnter(previousState, args);
 
         // Weighted pick: 45% roam pathable, 45% roam locale, 10% roam around the tree.
-        float rand = JalriLor.GetRandomFloat();
+        float rand = FGRandom.GetRandomFloat();
         if (rand < 0.45f)
         {
             Char.SetDestination(Destination.eRoamingInPathable);

@@ -9,7 +9,7 @@ public class CharacterStateTraining : CharacterState
         // handle char position
         TrainingBuilding building = args[0] as TrainingBuilding;
 
-        CharacterClass.Type characterClass = building.CurrentTraining.characterClass;
+        ECharacterClass characterClass = building.CurrentTraining.characterClass;
         CharacterClassData classData = MonoSingleton<App>.Instance.GameDB.QueryCharacterClass(characterClass);
 
         PathLocation targetPath = classData.academyTrainingPosition;

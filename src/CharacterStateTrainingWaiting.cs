@@ -11,7 +11,7 @@ public class CharacterStateTrainingWaiting : CharacterState
         // Placement is skipped when already at the building, so visitors are not counted twice.
         if (!Char.IsAtPathable(building))
         {
-            CharacterClass.Type characterClass = building.CurrentTraining.characterClass;
+            ECharacterClass characterClass = building.CurrentTraining.characterClass;
             CharacterClassData classData = MonoSingleton<App>.Instance.GameDB.QueryCharacterClass(characterClass);
 
             PathLocation targetPath = classData.academyTrainingPosition;

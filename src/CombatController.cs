@@ -914,7 +914,7 @@ public class CombatController : MonoBehaviour
 		effectsManager.AddRegionEffectPrefabs(effects);
 	}
 
-	public CombatEffect CreateEffect(string name, Vector3 pos, GameObject attachTo, bool behind, float scale)
+	public CombatEffect CreateEffect(string name, Vector3 pos, GameObject attachTo = null, bool behind = false, float scale = 1f)
 	{
 		return effectsManager.AddEffect(name, pos, attachTo, behind, scale);
 	}
@@ -3280,11 +3280,30 @@ public class CombatController : MonoBehaviour
 		}
 	}
 
+	private OutroCameraController m_outro;
+
+	/// <summary>
+	/// Starts an outro; it is played from Update and, if it asks to, completes the mission at its end.
+	/// </summary>
+	public void SetOutro(OutroCameraController outro)
+	{
+		m_outro = outro;
+	}
+
 	void Update()
 	{
 		UICamera.fallThrough = gameObject;
 
 		UpdateStage();
+
+		if (m_outro != null && m_outro.Update(MonoSingleton<App>.Instance.GameTimer.GetDeltaTime()))
+		{
+			if (m_outro.CompletesMission && !IsGameOver())
+			{
+				TriggerMissionComplete();
+			}
+			m_outro = null;
+		}
 
 		lootManager.Update();
 		ProcessInput();
@@ -3457,7 +3476,7 @@ public class CombatController : MonoBehaviour
 	}
 
 
-	public CombatEntity DeployEnemy(CharacterData desc, CombatPath path, int enemyLevel, bool reversed, CombatState defaultState)
+	public CombatEntity DeployEnemy(CharacterData desc, CombatPath path, int enemyLevel, bool reversed, CombatState defaultState = CombatState.Invalid)
 	{
 		CombatGroup newlyCreatedGroup = new CombatGroup(null, enemyLevel, cInvalidSpawnerID);
 		CombatEntity newEnt = DeployUnit(desc.charId, desc, path, reversed, enemyLevel, path.GetFirstNode(reversed).pos, cInvalidSpawnerID, defaultState);
@@ -3481,7 +3500,7 @@ public class CombatController : MonoBehaviour
 			OnEnemyGroupDeployed(grp.GetSpawnerID(), grp);
 	}
 
-	public void AddIndicator(CombatGroup cgroup, ObjectiveType type, GameObject obj)
+	public void AddIndicator(CombatGroup cgroup, ObjectiveType type, GameObject obj = null)
 	{
 		if (MonoSingleton<App>.Instance.GameSessionOptions.EffectsActive)
 		{
@@ -3511,7 +3530,7 @@ public class CombatController : MonoBehaviour
 		return false;
 	}
 
-	public void TriggerRadiusDamage(int damage, float radius, int coneFOV, Vector3 pos, CombatAlliance attackerAlliance, CombatEntity attacker, string attachParticle, bool pushback, int damageLayerMask)
+	public void TriggerRadiusDamage(int damage, float radius, int coneFOV, Vector3 pos, CombatAlliance attackerAlliance, CombatEntity attacker, string attachParticle, bool pushback, int damageLayerMask = (int)SurfaceLayer.Ground)
 	{
 		TriggerRadiusDamage(damage, radius, coneFOV, pos, attackerAlliance, attacker, attachParticle, pushback, damageLayerMask, null, CombatState.Invalid, null);
 	}
@@ -3621,7 +3640,7 @@ public class CombatController : MonoBehaviour
 	/// Unlike radius damage, the push here is always maxRepulseDistance, whatever the distance.
 	/// Missiles are pushed twice as hard and are measured from the attacker, not from center.
 	/// </summary>
-	public void RepulseAndDazeEntities(CombatAlliance attackerAlliance, CombatEntity attacker, float radius, Vector3 center, float maxRepulseDistance, bool includeBombs, CombatState nextState, CombatStateParams nextStateParams, int surfaceLayerMask)
+	public void RepulseAndDazeEntities(CombatAlliance attackerAlliance, CombatEntity attacker, float radius, Vector3 center, float maxRepulseDistance, bool includeBombs, CombatState nextState, CombatStateParams nextStateParams, int surfaceLayerMask = (int)SurfaceLayer.Ground)
 	{
 		List<CombatEntity> enemies = GetActiveEnemies(attackerAlliance);
 		foreach (CombatEntity enemy in enemies)

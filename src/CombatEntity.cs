@@ -1046,7 +1046,7 @@ public class CombatEntity : StateMachine
         }
     }
 
-    public bool IsDamageable(int surfaceLayer)
+    public bool IsDamageable(int surfaceLayer = (int)SurfaceLayer.Ground)
     {
         return m_entityType != CombatEntityType.Hideout && m_entityType != CombatEntityType.UseableObject
             && ( m_movementController == null || m_movementController.ContainsSurfaceLayer(surfaceLayer) )
@@ -2388,6 +2388,29 @@ public class CombatEntity : StateMachine
         return speed;
     }
 
+    // The speed the movement controller goes at now; CombatHelper works it out for scripts.
+    public float CurrentMovementSpeed
+    {
+        get { return m_movementController.MaxSpeed; }
+        set { m_movementController.MaxSpeed = value; }
+    }
+
+    // Whether the current state moves the unit at its running pace.
+    public bool GetStateMovementSpeedType()
+    {
+        return m_running;
+    }
+
+    public float GetStat(StatType stat)
+    {
+        return m_currentData.GetStat(stat);
+    }
+
+    public CombatAlliance GetAlliance()
+    {
+        return m_alliance;
+    }
+
     public float GetDistanceExcludingMyRadius(Vector3 pt)
     {
         return GetDistanceBetween(pt, m_transform.position) - NavMeshRadius;
@@ -2520,7 +2543,7 @@ public class CombatEntity : StateMachine
         }
     }
 
-    public void GoAndFollowPath(CombatPath path, bool reversed, bool forced)
+    public void GoAndFollowPath(CombatPath path, bool reversed = false, bool forced = false)
     {
         m_path = path;
 
@@ -2788,7 +2811,7 @@ public class CombatEntity : StateMachine
         m_targetLocked = false;
     }
 
-    public void ChangeTarget(CombatEntity newTarget, bool forceNewTarget)
+    public void ChangeTarget(CombatEntity newTarget, bool forceNewTarget = true)
     {
         ChangeTarget(newTarget, forceNewTarget, false);
     }
@@ -3742,7 +3765,7 @@ public class CombatEntity : StateMachine
     
     public CombatEffect CreateParticleOnCharacterAttach(string name)
     {
-        return CreateParticleOnCharacterAttach(name, BodyPart.Max);
+        return CreateParticleOnCharacterAttach(name, BodyPart.END);
     }
 
     public CombatEffect CreateParticleOnCharacterAttach(string name, BodyPart bodypart)

@@ -204,11 +204,11 @@ public class CombatStateAttacking : CombatStateBase {
 					CombatEntity	target	= CombatController.GetInstance().FindRandomEnemy(m_logic, m_logic.ActivePower.Data.minRangeActivation, m_logic.ActivePower.Data.rangeActivation);
 					if (target != null) {
 						m_logic.ChangeTarget(target, true);
-						m_logic.Push(CombatState.UseSpecial, null);
+						m_logic.Push(CombatState.UseSpecial, (CombatStateParams)null);
 						return;
 					}
 				} else if (m_logic.ActivePower != null && m_logic.ActivePower.IsActivable) {
-					m_logic.Push(CombatState.UseSpecial, null);
+					m_logic.Push(CombatState.UseSpecial, (CombatStateParams)null);
 					return;
 				} else {
 					// Passive/doesnt have attack

@@ -5,7 +5,7 @@ public class CombatStateCapturedParams : CombatStateParams
 	private CombatEntity	m_obstacle;
 	private BodyPart[]		m_hideBodyParts;
 	
-	public CombatStateCapturedParams(CombatEntity obstacle, BodyPart[] hideBodyParts) {
+	public CombatStateCapturedParams(CombatEntity obstacle, params BodyPart[] hideBodyParts) {
 		m_obstacle		= obstacle;
 		m_hideBodyParts	= hideBodyParts;
 	}

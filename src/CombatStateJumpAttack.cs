@@ -83,7 +83,7 @@ public class CombatStateJumpAttack : CombatStateBase
 		this.m_outwards = true;
 		// Direction of circling is picked once per leap, so consecutive leaps may orbit opposite
 		// ways.
-		this.m_clockwise = JalriLor.GetRandomBool();
+		this.m_clockwise = FGRandom.GetRandomBool();
 	}
 
 	public override void OnExit(OBROFENState nextState)
@@ -155,7 +155,7 @@ public class CombatStateJumpAttack : CombatStateBase
 				this.m_jumpState = CombatStateJumpAttack.JumpState.Attacking;
 				this.m_timer = 0f;
 				// Here the next drop delay would be a random value rather than the fixed 0.8 s.
-				this.m_subtimer = JalriLor.GetRandomFloat();
+				this.m_subtimer = FGRandom.GetRandomFloat();
 			}
 			break;
 		case CombatStateJumpAttack.JumpState.Attacking:

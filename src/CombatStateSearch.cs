@@ -94,7 +94,7 @@ public class CombatStateSearch : CombatStateBase
 				// This adds odd offsets 2, 4 and 6 to the current facing modulo 8, giving the
 				// three other directions at quarter turns; facing 1 yields 3, 5 and 7.
 				int num = ((int)direction + i * 2) % 8;
-				if (JalriLor.GetRandomBool())
+				if (FGRandom.GetRandomBool())
 				{
 					this.m_searchDirectionsLeftToLook.Insert(0, (OscarDirection)num);
 				}
@@ -127,7 +127,7 @@ public class CombatStateSearch : CombatStateBase
 		for (int i = 0; i < 4; i++)
 		{
 			int num = i;
-			if (JalriLor.GetRandomBool())
+			if (FGRandom.GetRandomBool())
 			{
 				this.m_searchDirectionsLeftToLook.Insert(0, (OscarDirection)num);
 			}

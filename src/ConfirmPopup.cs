@@ -143,16 +143,16 @@ public class ConfirmPopup : MonoBehaviour {
 		sActivePopup = popup;
 	}
 	#endregion
-    public static ConfirmPopup ShowDefaultPopup(String buttonText, String title, String text, Action<ConfirmPopup> onOk,
-                                                Action<ConfirmPopup> onCancel, bool pauseOnOpen,
-                                                bool grayoutBackground, bool useUnityScale) {
+    public static ConfirmPopup ShowDefaultPopup(String buttonText, String title, String text, Action<ConfirmPopup> onOk = null,
+                                                Action<ConfirmPopup> onCancel = null, bool pauseOnOpen = true,
+                                                bool grayoutBackground = true, bool useUnityScale = false) {
         return ShowDefaultPopup(GUIMenuDatabase.Instance.PanelConfirmTwoButtonPopupPrefab, buttonText, title, text,
                                 onOk, onCancel, pauseOnOpen, grayoutBackground, useUnityScale);
     }
 
     public static ConfirmPopup ShowDefaultOneButtonPopup(String buttonText, String title, String text,
-                                                         Action<ConfirmPopup> onOk, Action<ConfirmPopup> onCancel,
-                                                         bool pauseOnOpen, bool grayoutBackground, bool useUnityScale) {
+                                                         Action<ConfirmPopup> onOk = null, Action<ConfirmPopup> onCancel = null,
+                                                         bool pauseOnOpen = true, bool grayoutBackground = true, bool useUnityScale = false) {
         return ShowDefaultPopup(GUIMenuDatabase.Instance.PanelConfirmOneButtonPopupPrefab, buttonText, title, text, onOk,
                                 onCancel, pauseOnOpen, grayoutBackground, useUnityScale);
     }

@@ -155,7 +155,7 @@ public abstract class CraftBuilding : Building {
 			ContinueItemProduction();
 		}
 		
-		if (State != eState.eStateUpgrading && State != eState.eStateConstructing)
+		if (State != eState.eStateUpgrading && State != eState.eStateUnderConstruction)
 		{
 			EnableBuildingAnim(m_craftQueue.Count > 0);
 		}
@@ -191,7 +191,7 @@ public abstract class CraftBuilding : Building {
 	{
 		base.SetUnityObject(obj);
 		
-		if (State != eState.eStateUpgrading && State != eState.eStateConstructing)
+		if (State != eState.eStateUpgrading && State != eState.eStateUnderConstruction)
 		{
 			EnableBuildingAnim(m_craftQueue.Count > 0);
 		}

@@ -602,7 +602,7 @@ public class Currencies
 		return m_currencies[(int)currencyType] >= cost || m_ignoreCosts;
 	}
 
-	public void SpendCurrency (Type currencyType, int amount, ExpenditureContext context, string itemID, int specificArg )
+	public void SpendCurrency (Type currencyType, int amount, ExpenditureContext context, string itemID, int specificArg = INVALID_ARG )
 	{
         // It forwards with no second argument, no spending tip and zero time skipped.
         SpendCurrency(currencyType, amount, context, itemID, specificArg, INVALID_ARG, false, 0.0f);
@@ -612,7 +612,7 @@ public class Currencies
         // It is the same as the call above, but carries the time skipped for time-skip contexts.
         SpendCurrency(currencyType, amount, context, itemID, specificArg, INVALID_ARG, false, timeSkipped);
     }
-    public void SpendCurrency(Type currencyType, int amount, ExpenditureContext context, string itemID, int specificArg, int specificArg2, bool hasDisplayedSpendingTip, float timeSkipped)
+    public void SpendCurrency(Type currencyType, int amount, ExpenditureContext context, string itemID, int specificArg, int specificArg2, bool hasDisplayedSpendingTip, float timeSkipped = 0.0f)
 	{
 	    // When costs are ignored this check always passes, and the block at "if (!m_ignoreCosts)"
 	    // then skips the deduction, so nothing is charged or reported.
@@ -725,7 +725,7 @@ public class Currencies
         }
     }
 
-    public void GainCurrency(Type currencyType, int amount, IncomeContext context, string itemID, int specificArg, bool sendAnalyticEvent = true)
+    public void GainCurrency(Type currencyType, int amount, IncomeContext context, string itemID, int specificArg = INVALID_ARG, bool sendAnalyticEvent = true)
 	{
         // Zero or negative amounts are ignored entirely, with no analytics and no FX. Spending
         // must go through SpendCurrency.

@@ -142,7 +142,7 @@ public abstract class DestroyObjectsMission : ScriptableMission
                                                 string pathName,
                                                 int enemyLevel,
                                                 string markerText,
-                                                ObjectiveType type)
+                                                ObjectiveType type = ObjectiveType.None)
     {
         CombatEntity destroyableObject = DeployEnemy(characterType, pathName, false, enemyLevel);
 

@@ -110,7 +110,7 @@ public class DynamicMissionBurrowersAttack : EmptyMission
 			CharID = "TribeArcheryTowerHard",
 			PathName = "_DMBurrowersAttackTower1"
 		});
-		AddMarker(m_Tower1, StringLocalisation.Localise("STRING_MISSION_PROTECT_MARKER"), Vector3.zero, ObjectiveType.Tower, deployHealthBar: true);
+		AddMarker(m_Tower1, StringLocalisation.Localise("STRING_MISSION_PROTECT_MARKER"), Vector3.zero, ObjectiveType.Tower, scaleDown: true);
 		// The bonus is 2.5 times the tower's health stat as read here. If bonuses add to the base
 		// value, 1000 health becomes 3500. This must run after DeployEnemy, because it reads the
 		// deployed entity's data.
@@ -121,7 +121,7 @@ public class DynamicMissionBurrowersAttack : EmptyMission
 			CharID = "TribeArcheryTowerHard",
 			PathName = "_DMBurrowersAttackTower2"
 		});
-		AddMarker(m_Tower2, StringLocalisation.Localise("STRING_MISSION_PROTECT_MARKER"), Vector3.zero, ObjectiveType.Tower, deployHealthBar: true);
+		AddMarker(m_Tower2, StringLocalisation.Localise("STRING_MISSION_PROTECT_MARKER"), Vector3.zero, ObjectiveType.Tower, scaleDown: true);
 		m_Tower2.CurrentData.AddStatBonus(StatType.Health, m_Tower2.CurrentData.GetStat(StatType.Health) * 2.5f);
 		m_Tower2.CurrentData.AddStatBonus(StatType.Defense, 0.25f);
 		// The three branches share the same burrower timing. They differ in crocodile counts and

@@ -80,7 +80,7 @@ public class DynamicMissionCoward : EmptyMission
 		// Keeps him alive through the health thresholds. Update re-enables killing only after the
 		// third hide.
 		m_leader.CanBeKilled = false;
-		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, lookAt: true);
+		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, scaleDown: true);
 		enemyConfig = new EnemyConfig();
 		enemyConfig.CharID = "Hideout";
 		enemyConfig.PathName = "HidingSpot3";
@@ -152,10 +152,10 @@ public class DynamicMissionCoward : EmptyMission
 			m_leader.TapDisabled = false;
 			if (!m_marker)
 			{
-				m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, lookAt: true);
+				m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, scaleDown: true);
 			}
 			m_LeaderOut = true;
-			m_leader.GoAndFollowPath(Page.GetPathByName("Sentry1"), reInitPath: false, returnOnDie: false);
+			m_leader.GoAndFollowPath(Page.GetPathByName("Sentry1"), reversed: false, forced: false);
 			// Drops the flee bonuses from the cutscene so he fights at normal stats again.
 			m_leader.CurrentData.ResetStatBonus(StatType.Movement);
 			m_leader.CurrentData.ResetStatBonus(StatType.Damage);
@@ -200,7 +200,7 @@ public class DynamicMissionCoward : EmptyMission
 	private IEnumerator Cutscene01()
 	{
 		m_combatController.PushStage(BattleStage.CUTSCENE);
-		App.Instance.GameTimer.Pause(force: false);
+		App.Instance.GameTimer.Pause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		leaderActive = false;
 		RemoveMarker(m_marker);
@@ -231,7 +231,7 @@ public class DynamicMissionCoward : EmptyMission
 	private IEnumerator Cutscene02()
 	{
 		m_combatController.PushStage(BattleStage.CUTSCENE);
-		App.Instance.GameTimer.Pause(force: false);
+		App.Instance.GameTimer.Pause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		leaderActive = false;
 		m_leader.CurrentData.AddStatBonus(StatType.Defense, 1f);
@@ -256,7 +256,7 @@ public class DynamicMissionCoward : EmptyMission
 	private IEnumerator Cutscene03()
 	{
 		m_combatController.PushStage(BattleStage.CUTSCENE);
-		App.Instance.GameTimer.Pause(force: false);
+		App.Instance.GameTimer.Pause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		leaderActive = false;
 		RemoveMarker(m_marker);

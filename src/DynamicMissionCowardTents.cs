@@ -58,7 +58,7 @@ public class DynamicMissionCowardTents : EmptyMission
 		// Adds 14 times max health (about 15x total) to outlast three flights. Unlike the hay
 		// mission, he can be killed at any time.
 		m_leader.CurrentData.AddStatBonus(StatType.Health, m_leader.CurrentData.MaxHealth * 14f);
-		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, lookAt: true);
+		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, scaleDown: true);
 		// Difficulty 1 and 2 soften his damage by 50% and 20%; hard keeps full damage.
 		if (GetMissionDifficulty() == 1)
 		{
@@ -210,7 +210,7 @@ public class DynamicMissionCowardTents : EmptyMission
 		m_leader.ClearKnownAndPeopleWhoKnowMe(true);
 		atTent = 1;
 		// returnOnDie true; arrival is detected in OnFinalWaypointReached.
-		m_leader.GoAndFollowPath(Tents[m_currentTent].Path, reInitPath: false, returnOnDie: true);
+		m_leader.GoAndFollowPath(Tents[m_currentTent].Path, reversed: false, forced: true);
 		m_leader.IsRunning = true;
 		m_leader.TapDisabled = true;
 		m_leader.CurrentData.AddStatBonus(StatType.Movement, 1.6f);
@@ -243,8 +243,8 @@ public class DynamicMissionCowardTents : EmptyMission
 		{
 			atTent = 2;
 			CombatController.GetInstance().CreateEffect("Vanishing_02", m_leader.transform.position, null, false, 1f);
-			m_leader.ActivateSight(visible: false);
-			m_leader.AllowMovement(allow: false);
+			m_leader.ActivateSight(active: false);
+			m_leader.AllowMovement(allowMovement: false);
 			m_leader.Controller.FadeOut(0f, true);
 			m_leader.Controller.ShowHealthBar(false, false);
 			RemoveMarker(m_marker);
@@ -260,18 +260,18 @@ public class DynamicMissionCowardTents : EmptyMission
 		CombatController.GetInstance().CreateEffect("Vanishing_02", m_leader.transform.position, null, false, 1f);
 		m_leader.Controller.ShowHealthBar(true, false);
 		m_leader.Controller.FadeOut(1f, true);
-		m_leader.ActivateSight(visible: true);
-		m_leader.AllowMovement(allow: true);
+		m_leader.ActivateSight(active: true);
+		m_leader.AllowMovement(allowMovement: true);
 		m_leader.TapDisabled = false;
 		m_leader.IsInvisible = false;
-		m_leader.GoAndFollowPath(Page.GetPathByName("Sentry1"), reInitPath: false, returnOnDie: false);
+		m_leader.GoAndFollowPath(Page.GetPathByName("Sentry1"), reversed: false, forced: false);
 		m_leader.CurrentData.ResetStatBonus(StatType.Movement);
 		m_leader.CurrentData.ResetStatBonus(StatType.Damage);
 		m_leader.CurrentData.ResetStatBonus(StatType.Defense);
 		m_leader.CurrentData.AddStatBonus(StatType.Damage, -0.5f);
-		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, lookAt: true);
+		m_marker = AddMarker(m_leader, StringLocalisation.Localise("STRING_MISSION_TARGET_MARKER"), Vector3.zero, ObjectiveType.None, scaleDown: true);
 		CombatEntity aliveHero = GetAliveHero();
-		m_leader.ChangeTarget(aliveHero, pushState: true);
+		m_leader.ChangeTarget(aliveHero, forceNewTarget: true);
 		m_leader.Push(CombatState.Attacking, new CombatEvent(CombatEventType.Params, aliveHero));
 		atTent = 0;
 		m_currentTent = -1;

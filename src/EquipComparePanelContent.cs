@@ -266,9 +266,9 @@ public class EquipComparePanelContent : PanelContent {
 	int DefaultSort (Character p1, Character p2)
 	{
 		// level
-		if (!p1)
+		if (p1 == null)
 			return 1;
-		else if (!p2)
+		else if (p2 == null)
 			return -1;
 
 		if (p1.CharacterData.Level > p2.CharacterData.Level)

@@ -28,7 +28,7 @@ public class FacebookProcess : MonoBehaviour
         // Force a save
         MonoSingleton<App>.Instance.SavegameManager.UploadToServer(delegate(FileTransfertResult flt)
         {
-            if (flt == FileTransfertResult.OK)
+            if (flt == FileTransfertResult.Success)
             {
                 // Recorded only after a successful upload.
                 RaidersServer.instance.SetLastDevice();

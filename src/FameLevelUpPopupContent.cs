@@ -125,7 +125,7 @@ public class FameLevelUpPopupContent : MonoBehaviour {
                    
                     string buildingName = StringLocalisation.Localise(buildingsUnlocked[index].NameStringLookup);
                     // All house types share one "houses" label.
-                    if (buildingsUnlocked[index].Type == Building.eBuildingType.eHouseBase ||
+                    if (buildingsUnlocked[index].Type == Building.eBuildingType.eDwelling ||
                         buildingsUnlocked[index].Type == Building.eBuildingType.eHeroHouse ||
                         buildingsUnlocked[index].Type == Building.eBuildingType.ePlayerHouse) {
                         buildingName = StringLocalisation.Localise("STRING_HOUSES");

@@ -99,6 +99,18 @@ public class ResourcesItem : GameItem
 		Clone(toBeCloned);
 	}
 
+	public ResourcesItem GetClone()
+	{
+		return new ResourcesItem(this);
+	}
+
+	public T GetClone<T>() where T : ResourcesItem, new()
+	{
+		T clone = new T();
+		clone.Clone(this);
+		return clone;
+	}
+
 	public override void Clone(GameItem toBeCloned)
 	{
 		// A source that is not a ResourcesItem copies nothing, not even the base fields.

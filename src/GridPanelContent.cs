@@ -104,7 +104,7 @@ public class GridPanelContent : PanelContent {
 
         // Description is shown if toggled, or on first selection when the info panel was hidden
         // and description-first is configured.
-        if (this.InfoPanel.DescriptionToggled || (m_initInfoContent && this.InfoPanel.GetLastState() == State.Hidden && m_showItemDescriptionFirst)) {
+        if (this.InfoPanel.DescriptionToggled || (m_initInfoContent && this.InfoPanel.GetLastState() == InfoPanel.State.Hidden && m_showItemDescriptionFirst)) {
             this.InfoPanel.ShowInfo();
         } else {
             this.InfoPanel.ShowContent();

@@ -115,8 +115,8 @@ public class HurryComaContent : PanelContent
 			// The store is opened with a different expenditure context on the map than in menus.
 			MenuManager.Instance.OpenIAPMenu( mCharacter.GetController().gameObject, 
 				 							  App.Instance.IsInState("Map") ? 
-											  Currencies.ExpenditureContext.TimeSkipComaInMap :  
-											  Currencies.ExpenditureContext.TimeSkipComaInMenus,
+											  Currencies.ExpenditureContext.TimeSkipHealTroopPanel :  
+											  Currencies.ExpenditureContext.TimeSkipHealTree,
 											  true);
         }
     }

@@ -679,8 +679,8 @@ public class LRPlayer : MonoBehaviour, ISavable
 			// Level 0 means first construction; higher levels are upgrades, which decides the
 			// spending context.
 			Currencies.ExpenditureContext context = building.Desc.UpgradeLevel == 0
-				? Currencies.ExpenditureContext.BuildingConstructionWaitReduce
-				: Currencies.ExpenditureContext.BuildingUpgradeWaitReduce;
+				? Currencies.ExpenditureContext.TimeSkipBuilding
+				: Currencies.ExpenditureContext.TimeSkipUpgrade;
 
 			m_currencies.SpendCurrency(Currencies.Type.Amber, amberCost, context, building.Desc.SwrveID, 
 				building.Desc.UpgradeLevel, remainingTime);

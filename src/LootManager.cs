@@ -91,6 +91,13 @@ public class LootManager : MonoBehaviour
 		DropLoot(deadGuy.transform.position, item, autoConsume, allowPicking);
 	}
 
+	// Drops the reward where it lies, for the player to pick up; the reward is handed back.
+	public MissionReward DropLoot(Vector3 dropPosition, MissionReward item)
+	{
+		DropLoot(dropPosition, item, false, true);
+		return item;
+	}
+
 	public LootObject DropLoot(Vector3 dropPosition, MissionReward item, bool autoConsume, bool allowPicking)
 	{
 		string icon = string.Empty;
@@ -176,7 +183,7 @@ public class LootManager : MonoBehaviour
 				if (deadGuy.CurrentData.Data.lootEquipment > 0)
 				{
 					List<string> list4 = new List<string>();
-					if (deadGuy.CurrentData.GetPrimaryEquipment().type == EItemType.NONE)
+					if (deadGuy.CurrentData.GetPrimaryEquipment().type == EItemType.Undefined)
 					{
 						List<EItemType> list5 = MonoSingleton<App>.Instance.CharacterManager.ListUnlockedEquipmentTypes();
 						// An enemy with no primary item drops an unlocked equipment type within

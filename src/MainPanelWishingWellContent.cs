@@ -280,7 +280,7 @@ public class MainPanelWishingWellContent : PanelContent
 
 			// The item is rolled before spending, so the spend can record its id.
 			EquipmentItem randomEquipmentItem = m_building.MakeAWish(m_currency);		
-			Currencies.ExpenditureContext context = m_currency == Currencies.Type.Amber ? Currencies.ExpenditureContext.WellPremium : Currencies.ExpenditureContext.WellCurrency;
+			Currencies.ExpenditureContext context = m_currency == Currencies.Type.Amber ? Currencies.ExpenditureContext.WellPremium : Currencies.ExpenditureContext.WellSocial;
 			MonoSingleton<App>.Instance.LRPlayer.Currencies.SpendCurrency(m_currency, m_cost, context, randomEquipmentItem.SwrveID, 1);
 
 

@@ -11,7 +11,7 @@ public class MissileData
     public float lifeTime = 0;
     public bool triggerDamageOnProximityUnit = false;
     public float proximityTriggerRadius = 0f;
-    public CombatState m_nextStateOnHit = null;
+    public CombatState m_nextStateOnHit = CombatState.Invalid;
     public CombatStateParams m_nextStateParams = null;
     public AnimationCurve flyingCurve = null;
     public Vector3 targetPos = Vector3.zero;
@@ -93,8 +93,8 @@ public class MissileData
     }
 
     private CombatEntity m_shooter = null;
-    private CombatAlliance m_shooterAlliance = null;
-    private CombatBehaviour m_shooterBehaviour = null;
+    private CombatAlliance m_shooterAlliance = CombatAlliance.None;
+    private CombatBehaviour m_shooterBehaviour = CombatBehaviour.None;
     /// <summary>
     /// -1 sets every bit, so the mask defaults to all layers until a shooter is set.
     /// </summary>

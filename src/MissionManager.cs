@@ -1658,7 +1658,7 @@ public class MissionManager : MonoBehaviour, ISavable
     /// only when that slot is empty. When force is set, the current mission in the slot is expired
     /// first.
     /// </summary>
-    public void SpawnDynamicMissionFromReward(RewardType type, DifficultyLevel level, bool force, bool infiniteTime)
+    public void SpawnDynamicMissionFromReward(RewardType type, DifficultyLevel level = DifficultyLevel.Undefined, bool force = true, bool infiniteTime = false)
     {
         List<Character> heroes = MonoSingleton<App>.Instance.CharacterManager.ListHeroesInTree();
         List<Character> villagers = MonoSingleton<App>.Instance.CharacterManager.ListTrainedVillagers();

@@ -39,7 +39,7 @@ public class MissionReward : ISavable
         }
     }
 
-    public MissionReward(int sectionID, RewardType rt, DifficultyLevel level, bool looted, int amount)
+    public MissionReward(int sectionID, RewardType rt, DifficultyLevel level, bool looted, int amount = 0)
     {
         type = rt;
         this.level = level;

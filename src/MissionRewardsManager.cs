@@ -359,7 +359,7 @@ public class MissionRewardsManager : MonoBehaviour, ISavable
 		{
 			// The quest level and the looted flag together choose one of four income contexts for
 			// the currency gain.
-			Currencies.IncomeContext incomeContext = (reward.level == DifficultyLevel.Quest) ? (reward.looted ? Currencies.IncomeContext.ELootQuest : Currencies.IncomeContext.ECombatQuest) : (reward.looted ? Currencies.IncomeContext.ELootNormal : Currencies.IncomeContext.ECombatNormal);
+			Currencies.IncomeContext incomeContext = (reward.level == DifficultyLevel.Quest) ? (reward.looted ? Currencies.IncomeContext.QuestMissionLoot : Currencies.IncomeContext.QuestMissionReward) : (reward.looted ? Currencies.IncomeContext.DynamicMissionLoot : Currencies.IncomeContext.DynamicMissionReward);
 			App.Instance.LRPlayer.Currencies.GainCurrency(currency, reward.amount, incomeContext, reward.missionDataSwrveId, reward.sectionID, true /* reward->mission, don't send to view */);
 		}
 		

@@ -519,7 +519,7 @@ public partial class NotificationManager : MonoBehaviour, ISavable
         for (int i = 0; i < buildings.Count; ++i)
         {
             // Only the three house types are counted; uses the longest time to full rent.
-            if (buildings[i].Desc.Type == Building.eBuildingType.eHouse ||
+            if (buildings[i].Desc.Type == Building.eBuildingType.eDwelling ||
                 buildings[i].Desc.Type == Building.eBuildingType.eHeroHouse ||
                 buildings[i].Desc.Type == Building.eBuildingType.ePlayerHouse)
             {

@@ -367,10 +367,11 @@ public class FeedAllRaidersStep : ObjectiveStepBase {
     }
 
     /// <summary>
-    /// The default null lets the same handler serve both the character events and the parameterless
-    /// tree-entry event.
+    /// The parameterless form serves the tree-entry event, the other the character events.
     /// </summary>
-    void OnCheckCharacterHealths(Character ch = null) {
+    void OnCheckCharacterHealths() { OnCheckCharacterHealths(null); }
+
+    void OnCheckCharacterHealths(Character ch) {
         List<Character> characters = App.Instance.CharacterManager.ListRaiders(false);
 
         foreach (Character c in characters) {

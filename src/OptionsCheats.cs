@@ -968,7 +968,7 @@ public class OptionsCheats : MonoBehaviour
 	
 	void CompleteMissionSkipRwd()
 	{
-		App.Instance.MissionRewardsManager.SetPendingReward(null);
+		App.Instance.MissionRewardsManager.SetPendingReward((Mission)null);
 		CompleteMission();
 	}
 	

@@ -210,7 +210,7 @@ public class PathTriggerCharacterAction : PathTrigger
 	
 	protected override void TriggerForwardEvent(TriggerContext context)
 	{
-		if (ActionType.Nill != ForwardAction)
+		if (ActionType.None != ForwardAction)
 		{
 			TriggerAction(context, ForwardAction);
 		}
@@ -218,7 +218,7 @@ public class PathTriggerCharacterAction : PathTrigger
  
 	protected override void TriggerReverseEvent(TriggerContext context)
 	{
-		if (ActionType.Nill != ReverseAction)
+		if (ActionType.None != ReverseAction)
 		{
 			TriggerAction(context, ReverseAction);
 		}

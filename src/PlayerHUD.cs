@@ -334,7 +334,7 @@ public class PlayerHUD : MonoBehaviour {
 		ShowMidScreenMessage( StringLocalisation.Localise("STRING_AREA_COMPLETE"),1.5f );
 	}
 		
-	public void		ShowMissionObjectives(string objectivesText, int currentPage, int totalPages)
+	public void		ShowMissionObjectives(string objectivesText, int currentPage = 1, int totalPages = 1)
 	{
 		// An empty objectives text shows nothing and leaves any current message as it is.
 		if( objectivesText == string.Empty )

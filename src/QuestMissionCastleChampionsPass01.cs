@@ -236,7 +236,7 @@ public class QuestMissionCastleChampionsPass01 : EmptyMission
 
         // Unpausing first makes sure the following Pause call starts from a known running state.
         MonoSingleton<App>.Instance.GameTimer.Pause(false);
-        MonoSingleton<App>.Instance.GameTimer.Pause();
+        MonoSingleton<App>.Instance.GameTimer.Pause(true);
 
         PlayerHUD.Instance.OnGamePause(false);
 
@@ -310,7 +310,7 @@ public class QuestMissionCastleChampionsPass01 : EmptyMission
         // so the dialogue never starts while it is still walking.
         yield return StartCoroutine(LionMoved());
 
-        MonoSingleton<App>.Instance.GameTimer.Pause();
+        MonoSingleton<App>.Instance.GameTimer.Pause(true);
         PlayerHUD.Instance.OnGamePause(false);
         PlayerHUD.Instance.ShowAreaProgressBar(false);
 

@@ -185,7 +185,7 @@ public class QuestMissionCastleChampionsPass02 : EmptyMission
 
         m_combatController.PushStage(BattleStage.CUTSCENE);
         MonoSingleton<App>.Instance.GameTimer.Pause(false);
-        MonoSingleton<App>.Instance.GameTimer.Pause();
+        MonoSingleton<App>.Instance.GameTimer.Pause(true);
         PlayerHUD.Instance.OnGamePause(false);
 
 

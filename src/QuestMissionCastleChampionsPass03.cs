@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 public class QuestMissionCastleChampionsPass03 : EmptyMission
 {
+    [SerializeField] private AudioClip m_victoryVO;
+    [SerializeField] private AudioClip m_victoryMusic;
     private Collider m_myCollider;
     private MeshRenderer m_myRenderer;
     private CombatWaypointDesc m_myWaypointDesc;
@@ -712,7 +714,7 @@ public class QuestMissionCastleChampionsPass03 : EmptyMission
     {
         //turn on cinema mode and end all quest gameplay.
         MonoSingleton<BackgroundMusicManager>.Instance.TransitionToMenuMusic();
-        PlayerHUD.Instance.DisablePlayHUD(true, true);
+        PlayerHUD.Instance.DisableHUD();
         // Enemies and allies are stripped of their current states before the outro so nobody keeps
         // fighting on camera. Null checks skip units that have died.
         foreach (CombatEntity enemy in m_Soldiers)

@@ -313,7 +313,7 @@ public class QuestMissionCinderHavenChurch04 : KillEnemiesMission
 		{
 			m_areaProgress = StringLocalisation.Localise("STRING_MISSIONTYPE_DEFEAT_ALL_ENEMIES");
 			m_areaDescription = StringLocalisation.Localise("STRING_MISSIONTYPE_DEFEAT_ALL_ENEMIES");
-			PlayerHUD.Instance.ShowMidScreenMessage(m_areaDescription, 3f, null);
+			PlayerHUD.Instance.ShowMidScreenMessage(m_areaDescription, 3f);
 			PlayerHUD.Instance.ShowMissionObjectives(m_areaProgress, 1, 1);
 		}
 	}

@@ -163,7 +163,7 @@ public class QuestMissionCinderHavenChurch05 : KillEnemiesMission
 		// the cutscene stage is popped.
 		m_combatController.PushStage(BattleStage.CUTSCENE);
 		MonoSingleton<App>.Instance.GameTimer.Pause(pause: true);
-		PlayerHUD.Instance.OnGamePause(show: false);
+		PlayerHUD.Instance.OnGamePause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST30_PAGE5_INTRO_01"), GetAliveHeroName()));
 		MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);
@@ -227,38 +227,38 @@ public class QuestMissionCinderHavenChurch05 : KillEnemiesMission
 			activeEntity.BecomePassive();
 			activeEntity.IsInvisible = true;
 		}
-		Sheriff.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2"), pauseBeforeComplete: false, patrolMode: true);
-		GuardID01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush1"), pauseBeforeComplete: false, patrolMode: true);
-		GuardID02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush3"), pauseBeforeComplete: false, patrolMode: true);
-		m_DKnight01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush4"), pauseBeforeComplete: false, patrolMode: true);
-		m_DKnight02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush5"), pauseBeforeComplete: false, patrolMode: true);
+		Sheriff.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2"), reversed: false, forced: true);
+		GuardID01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush1"), reversed: false, forced: true);
+		GuardID02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush3"), reversed: false, forced: true);
+		m_DKnight01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush4"), reversed: false, forced: true);
+		m_DKnight02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush5"), reversed: false, forced: true);
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST30_PAGE5_INTRO_02"), GetAliveHeroName()));
 		yield return new WaitForSeconds(1f);
-		m_camera.PointTo(Page.GetPathByName("Sentry12").transform.position, canInterrupt: false, rush: true, 1f);
+		m_camera.PointTo(Page.GetPathByName("Sentry12").transform.position, lockToTarget: false, limit: true, 1f);
 		yield return new WaitForSeconds(1.5f);
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST30_PAGE5_INTRO_03"), "SheriffBlackthorne"));
 		// Only one hero per flee path: Lucius else Turk on Flee1, Robin else Sara on Flee3; Emelia
 		// alone takes Flee2.
 		if (playerLucius != null && playerLucius.IsAlive)
 		{
-			playerLucius.GoAndFollowPath(Page.GetPathByName("_Quest_Flee1"), pauseBeforeComplete: false, patrolMode: true);
+			playerLucius.GoAndFollowPath(Page.GetPathByName("_Quest_Flee1"), reversed: false, forced: true);
 		}
 		else if (playerTurk != null && playerTurk.IsAlive)
 		{
-			playerTurk.GoAndFollowPath(Page.GetPathByName("_Quest_Flee1"), pauseBeforeComplete: false, patrolMode: true);
+			playerTurk.GoAndFollowPath(Page.GetPathByName("_Quest_Flee1"), reversed: false, forced: true);
 		}
 		if (playerRobin != null && playerRobin.IsAlive)
 		{
-			playerRobin.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), pauseBeforeComplete: false, patrolMode: true);
+			playerRobin.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 		}
 		else if (playerSara != null && playerSara.IsAlive)
 		{
-			playerSara.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), pauseBeforeComplete: false, patrolMode: true);
+			playerSara.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 		}
 		if (playerEmelia != null && playerEmelia.IsAlive)
 		{
-			playerEmelia.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), pauseBeforeComplete: false, patrolMode: true);
+			playerEmelia.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), reversed: false, forced: true);
 		}
 		yield return new WaitForSeconds(1f);
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST30_PAGE5_INTRO_04"), "SheriffBlackthorne"));
@@ -266,20 +266,20 @@ public class QuestMissionCinderHavenChurch05 : KillEnemiesMission
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST30_PAGE5_INTRO_06"), "SheriffBlackthorne"));
 		// The sheriff and both guards retreat along the same path; only the dark knights stay to
 		// fight.
-		Sheriff.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), pauseBeforeComplete: false, patrolMode: true);
+		Sheriff.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), reversed: false, forced: true);
 		Sheriff.IsRunning = true;
-		GuardID01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), pauseBeforeComplete: false, patrolMode: true);
-		GuardID02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), pauseBeforeComplete: false, patrolMode: true);
+		GuardID01.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), reversed: false, forced: true);
+		GuardID02.GoAndFollowPath(Page.GetPathByName("_Quest_Bush2_Flee"), reversed: false, forced: true);
 		yield return new WaitForSeconds(2f);
 		foreach (CombatEntity activeEntity2 in m_combatController.GetActiveEntities(CombatAlliance.Ally))
 		{
-			activeEntity2.EnterPlayArea(walkIn: true);
+			activeEntity2.EnterPlayArea(inPlayArea: true);
 			activeEntity2.IsInvisible = false;
 		}
-		GuardID01.EnterPlayArea(walkIn: true);
-		GuardID02.EnterPlayArea(walkIn: true);
-		m_DKnight01.EnterPlayArea(walkIn: true);
-		m_DKnight02.EnterPlayArea(walkIn: true);
+		GuardID01.EnterPlayArea(inPlayArea: true);
+		GuardID02.EnterPlayArea(inPlayArea: true);
+		m_DKnight01.EnterPlayArea(inPlayArea: true);
+		m_DKnight02.EnterPlayArea(inPlayArea: true);
 		// A -0.35 damage bonus on each dark knight, e.g. a 100-damage hit becomes 65 if the bonus
 		// is a fraction.
 		m_DKnight01.CurrentData.AddStatBonus(StatType.Damage, -0.35f);

@@ -49,12 +49,12 @@ public class QuestMissionDarkwoodBridge01 : ReachWaypointMission
 		enemyLevel = GetMission().GetEnemyLevel();
 		m_camera = m_combatController.CombatCamera;
 		firePoints = m_currentPage.GetPathByName("QuestGrenadeTarget1");
-		alchemistHero = DeployEnemy("EnemyAlchemistHero", "QuestAlchemist1", walkin: false, enemyLevel);
+		alchemistHero = DeployEnemy("EnemyAlchemistHero", "QuestAlchemist1", pathReversed: false, enemyLevel);
 		// The alchemist is held in place until the flee trigger in state 2.
-		alchemistHero.AllowMovement(allow: false);
+		alchemistHero.AllowMovement(allowMovement: false);
 		for (int i = 1; i <= 4; i++)
 		{
-			barrel.Add(DeployEnemy("BombBarrel", "QuestBarrel" + i, walkin: false, enemyLevel));
+			barrel.Add(DeployEnemy("BombBarrel", "QuestBarrel" + i, pathReversed: false, enemyLevel));
 		}
 		SpawnUnit("ArchersBasic3", 1, "Sentry1");
 		SpawnUnit("SwordsmenBasic3", 1, "Sentry2");
@@ -67,8 +67,8 @@ public class QuestMissionDarkwoodBridge01 : ReachWaypointMission
 			PathType = ECombatPathType.Bush,
 			InitialDelay = 10f
 		});
-		DeployEnemy("LootBox", "QuestCrate1", walkin: false, enemyLevel);
-		DeployEnemy("HealthBox", "QuestCrate2", walkin: false, enemyLevel);
+		DeployEnemy("LootBox", "QuestCrate1", pathReversed: false, enemyLevel);
+		DeployEnemy("HealthBox", "QuestCrate2", pathReversed: false, enemyLevel);
 		SpawnNavmeshObstacle(MonoSingleton<CombatLoader>.Instance.GetPrefab(ECombatAsset.Campfire), "Campfire", 1);
 	}
 
@@ -100,9 +100,9 @@ public class QuestMissionDarkwoodBridge01 : ReachWaypointMission
 		else if (alchemistState == 2 && collider == "QuestAlchemistFlee")
 		{
 			alchemistState = 3;
-			alchemistHero.AllowMovement(allow: true);
+			alchemistHero.AllowMovement(allowMovement: true);
 			// Reinforcements arrive once, as the alchemist starts his retreat.
-			alchemistHero.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat1"), pauseBeforeComplete: false, patrolMode: true);
+			alchemistHero.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat1"), reversed: false, forced: true);
 			CreateSpawner(new SpawnConfig
 			{
 				EnemyGroupName = "SwordsmenWithHeavy4",
@@ -124,16 +124,16 @@ public class QuestMissionDarkwoodBridge01 : ReachWaypointMission
 		// Time runs while the camera pans to the alchemist, then is paused for the dialogue.
 		MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);
 		yield return new WaitForSeconds(1.5f);
-		m_camera.PointTo(alchemistHero.transform.position, canInterrupt: false, rush: true, 1.5f);
+		m_camera.PointTo(alchemistHero.transform.position, lockToTarget: false, limit: true, 1.5f);
 		yield return new WaitForSeconds(1.5f);
 		MonoSingleton<App>.Instance.GameTimer.Pause(pause: true);
-		PlayerHUD.Instance.OnGamePause(show: false);
+		PlayerHUD.Instance.OnGamePause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST8_INTRO1_TURK"), "Turk"));
 		MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);
 		// Points the camera so the lower edge of the view sits at the page start, using the camera
 		// half height.
-		m_camera.PointTo(new Vector3(0f, 0f, m_currentPage.LimitZBegin - m_camera.GetVerticalHalfSize()), canInterrupt: false, rush: true, 1.5f);
+		m_camera.PointTo(new Vector3(0f, 0f, m_currentPage.LimitZBegin - m_camera.GetVerticalHalfSize()), lockToTarget: false, limit: true, 1.5f);
 		yield return new WaitForSeconds(1.5f);
 		PlayerHUD.Instance.EnableHUD();
 		m_combatController.PopStage();

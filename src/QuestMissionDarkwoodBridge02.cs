@@ -22,7 +22,7 @@ public class QuestMissionDarkwoodBridge02 : SurvivalMission
 	{
 		if (m_areaProgress == string.Empty)
 		{
-			PlayerHUD.Instance.ShowAreaProgressBar(visible: false);
+			PlayerHUD.Instance.ShowAreaProgressBar(show: false);
 			return m_areaProgress;
 		}
 		return StringLocalisation.Localise("STRING_MISSIONTYPE_SURVIVE") + " " + TimeString.GetFormatedTimeString(m_timeLeft.TotalMinutes);
@@ -37,13 +37,13 @@ public class QuestMissionDarkwoodBridge02 : SurvivalMission
 	{
 		base.OnMissionSetup();
 		enemyLevel = GetMission().GetEnemyLevel();
-		CombatEntity combatEntity = DeployEnemy("EnemyAlchemistHero", "QuestAlchemistRetreat1", walkin: false, enemyLevel);
+		CombatEntity combatEntity = DeployEnemy("EnemyAlchemistHero", "QuestAlchemistRetreat1", pathReversed: false, enemyLevel);
 		// The alchemist retreats along the same path he is deployed on.
-		combatEntity.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat1"), pauseBeforeComplete: false, patrolMode: true);
+		combatEntity.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat1"), reversed: false, forced: true);
 		// Fifteen barrels, at paths "QuestBarrel1" through "QuestBarrel15".
 		for (int i = 1; i <= 15; i++)
 		{
-			DeployEnemy("BombBarrel", "QuestBarrel" + i, walkin: false, enemyLevel);
+			DeployEnemy("BombBarrel", "QuestBarrel" + i, pathReversed: false, enemyLevel);
 		}
 		SpawnUnit("SwordsmenBasic2", 1, "QuestPatrol1");
 		SpawnUnit("ArchersBasic2", 1, "QuestPatrol2A", 5f);
@@ -58,9 +58,9 @@ public class QuestMissionDarkwoodBridge02 : SurvivalMission
 			PathType = ECombatPathType.Bush,
 			InitialDelay = 10f
 		});
-		DeployEnemy("HealthBox", "QuestCrate1", walkin: false, enemyLevel);
-		DeployEnemy("HealthBox", "QuestCrate2", walkin: false, enemyLevel);
-		DeployEnemy("HealthBox", "QuestCrate3", walkin: false, enemyLevel);
+		DeployEnemy("HealthBox", "QuestCrate1", pathReversed: false, enemyLevel);
+		DeployEnemy("HealthBox", "QuestCrate2", pathReversed: false, enemyLevel);
+		DeployEnemy("HealthBox", "QuestCrate3", pathReversed: false, enemyLevel);
 	}
 
 	public override void OnEntityEntered(CombatEntity entity, string collider)
@@ -69,7 +69,7 @@ public class QuestMissionDarkwoodBridge02 : SurvivalMission
 		if (entity.IsPlayerAlly && !timerStarted && collider == "QuestTimerTrigger")
 		{
 			StartSurvivalTimer();
-			PlayerHUD.Instance.ShowAreaProgressBar(visible: true);
+			PlayerHUD.Instance.ShowAreaProgressBar(show: true);
 			string formatedTimeString = TimeString.GetFormatedTimeString(m_timeLeft.TotalMinutes);
 			m_areaProgress = StringLocalisation.Localise("STRING_MISSIONTYPE_SURVIVAL_DESC") + " " + formatedTimeString;
 			PlayerHUD.Instance.ShowMidScreenMessage(m_areaProgress, 3f);

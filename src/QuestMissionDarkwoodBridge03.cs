@@ -19,10 +19,10 @@ public class QuestMissionDarkwoodBridge03 : DestroyObjectsMission
 		enemyLevel = GetMission().GetEnemyLevel();
 		for (int i = 1; i <= 5; i++)
 		{
-			DeployEnemy("BombBarrel", "QuestBarrel" + i, walkin: false, enemyLevel);
+			DeployEnemy("BombBarrel", "QuestBarrel" + i, pathReversed: false, enemyLevel);
 		}
-		DeployEnemy("AlchemistTowerMedium", "QuestTower1", walkin: false, enemyLevel);
-		DeployEnemy("AlchemistTowerMedium", "QuestTower2", walkin: false, enemyLevel);
+		DeployEnemy("AlchemistTowerMedium", "QuestTower1", pathReversed: false, enemyLevel);
+		DeployEnemy("AlchemistTowerMedium", "QuestTower2", pathReversed: false, enemyLevel);
 		SpawnUnit("ArchersBasic2", 1, "Sentry1");
 		SpawnUnit("SwordsmenBasic2", 1, "Sentry2");
 		SpawnUnit("SwordsmenBasic2", 1, "Sentry3");
@@ -41,7 +41,7 @@ public class QuestMissionDarkwoodBridge03 : DestroyObjectsMission
 		// Only the wooden chest is named as the target object; the towers and barrels are set
 		// apart as enemies.
 		CreateChest("WoodChest", "QuestReward1");
-		DeployEnemy("HealthBox", "QuestCrate1", walkin: false, enemyLevel);
+		DeployEnemy("HealthBox", "QuestCrate1", pathReversed: false, enemyLevel);
 		SpawnNavmeshObstacle(MonoSingleton<CombatLoader>.Instance.GetPrefab(ECombatAsset.Campfire), "Campfire", 1);
 	}
 }

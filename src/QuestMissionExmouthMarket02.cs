@@ -304,11 +304,11 @@ public class QuestMissionExmouthMarket02 : KillEnemiesMission
 		// The cutscene stage is pushed and the game timer paused around the dialogue, then
 		// restored in reverse order once the text has finished.
 		m_combatController.PushStage(BattleStage.CUTSCENE);
-		MonoSingleton<App>.Instance.GameTimer.Pause(t: true);
-		PlayerHUD.Instance.OnGamePause(instant: false);
+		MonoSingleton<App>.Instance.GameTimer.Pause(pause: true);
+		PlayerHUD.Instance.OnGamePause(pause: false);
 		PlayerHUD.Instance.DisableHUD();
 		yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST26_PAGE2_INTRO_01"), GetAliveHeroName()));
-		MonoSingleton<App>.Instance.GameTimer.Pause(t: false);
+		MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);
 		PlayerHUD.Instance.EnableHUD();
 		m_combatController.PopStage();
 	}
@@ -393,42 +393,42 @@ public class QuestMissionExmouthMarket02 : KillEnemiesMission
 				// run only once.
 				VillagerSpawners01.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners01.ForceFleeingAni = true;
-				VillagerSpawners01.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners01.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 				VillagerSpawners01.IsRunning = true;
 			}
 			if (VillagerSpawners02 != null)
 			{
 				VillagerSpawners02.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners02.ForceFleeingAni = true;
-				VillagerSpawners02.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners02.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), reversed: false, forced: true);
 				VillagerSpawners02.IsRunning = true;
 			}
 			if (VillagerSpawners03 != null)
 			{
 				VillagerSpawners03.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners03.ForceFleeingAni = true;
-				VillagerSpawners03.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners03.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 				VillagerSpawners03.IsRunning = true;
 			}
 			if (VillagerSpawners04 != null)
 			{
 				VillagerSpawners04.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners04.ForceFleeingAni = true;
-				VillagerSpawners04.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners04.GoAndFollowPath(Page.GetPathByName("_Quest_Flee2"), reversed: false, forced: true);
 				VillagerSpawners04.IsRunning = true;
 			}
 			if (VillagerSpawners05 != null)
 			{
 				VillagerSpawners05.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners05.ForceFleeingAni = true;
-				VillagerSpawners05.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners05.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 				VillagerSpawners05.IsRunning = true;
 			}
 			if (VillagerSpawners06 != null)
 			{
 				VillagerSpawners06.CurrentData.AddStatBonus(StatType.Movement, 0.25f);
 				VillagerSpawners06.ForceFleeingAni = true;
-				VillagerSpawners06.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), isLooping: false, useClosestPoint: true);
+				VillagerSpawners06.GoAndFollowPath(Page.GetPathByName("_Quest_Flee3"), reversed: false, forced: true);
 				VillagerSpawners06.IsRunning = true;
 			}
 			StallMarker01 = AddMarker(null, StringLocalisation.Localise("STRING_MISSION_PROTECT_MARKER"), m_currentPage.GetPathByName("_Quest_ObjectLarge1").GetNode(0).pos, ObjectiveType.None, true);
@@ -624,42 +624,42 @@ public class QuestMissionExmouthMarket02 : KillEnemiesMission
 			// Waits a second after the stall markers are removed, before pausing the game timer
 			// for dialogue.
 			yield return new WaitForSeconds(1f);
-			MonoSingleton<App>.Instance.GameTimer.Pause(t: true);
-			PlayerHUD.Instance.OnGamePause(instant: false);
+			MonoSingleton<App>.Instance.GameTimer.Pause(pause: true);
+			PlayerHUD.Instance.OnGamePause(pause: false);
 			PlayerHUD.Instance.DisableHUD();
 			yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST26_PAGE2_OUTRO_01"), "Sara"));
 			yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST26_PAGE2_OUTRO_02"), "Sara"));
 			PlayerHUD.Instance.EnableHUD();
-			MonoSingleton<App>.Instance.GameTimer.Pause(t: false);
+			MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);
 			// The rogue fields stay null if ten kills were never reached, so each rogue is checked
 			// before being sent off along the exit path.
 			if (RogueSpawners01 != null)
 			{
-				RogueSpawners01.AllowMovement(allow: true);
+				RogueSpawners01.AllowMovement(allowMovement: true);
 				RogueSpawners01.CurrentData.AddStatBonus(StatType.Movement, 0.7f);
 				RogueSpawners01.IsRunning = true;
-				RogueSpawners01.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), isLooping: false, useClosestPoint: true);
+				RogueSpawners01.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), reversed: false, forced: true);
 			}
 			if (RogueSpawners02 != null)
 			{
-				RogueSpawners02.AllowMovement(allow: true);
+				RogueSpawners02.AllowMovement(allowMovement: true);
 				RogueSpawners02.CurrentData.AddStatBonus(StatType.Movement, 0.7f);
 				RogueSpawners02.IsRunning = true;
-				RogueSpawners02.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), isLooping: false, useClosestPoint: true);
+				RogueSpawners02.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), reversed: false, forced: true);
 			}
 			if (RogueSpawners03 != null)
 			{
-				RogueSpawners03.AllowMovement(allow: true);
+				RogueSpawners03.AllowMovement(allowMovement: true);
 				RogueSpawners03.CurrentData.AddStatBonus(StatType.Movement, 0.7f);
 				RogueSpawners03.IsRunning = true;
-				RogueSpawners03.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), isLooping: false, useClosestPoint: true);
+				RogueSpawners03.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), reversed: false, forced: true);
 			}
 			if (RogueSpawners04 != null)
 			{
-				RogueSpawners04.AllowMovement(allow: true);
+				RogueSpawners04.AllowMovement(allowMovement: true);
 				RogueSpawners04.CurrentData.AddStatBonus(StatType.Movement, 0.7f);
 				RogueSpawners04.IsRunning = true;
-				RogueSpawners04.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), isLooping: false, useClosestPoint: true);
+				RogueSpawners04.GoAndFollowPath(Page.GetPathByName("_Quest_Flee5"), reversed: false, forced: true);
 			}
 			// Gives the rogues six seconds to leave before completion.
 			yield return new WaitForSeconds(6f);

@@ -96,7 +96,7 @@ public class QuestMissionLogHollow01 : KillEnemiesMission
 		m_camera = m_combatController.CombatCamera;
 
 		// Point it to the bottom on mission start
-		m_camera.PointTo(Page.GetPathByName(CAMERA_SCREEN_BOTTOM).transform.position, false);
+		m_camera.PointTo(Page.GetPathByName(CAMERA_SCREEN_BOTTOM).transform.position, false, true);
 	}
 
 	protected override void OnPlayerDeployed()

@@ -106,8 +106,8 @@ public class QuestMissionStables03 : EmptyMission
         this.m_Rogue1.CurrentData.AddStatBonus(StatType.Movement, -0.53f);
         this.m_Rogue2.CurrentData.AddStatBonus(StatType.Movement, -0.54f);
         this.m_Sara.CurrentData.AddStatBonus(StatType.Movement, 0.4f);
-        DeployEnemy("Hideout", "HidingSpot4", isOptional: false, GetMission().GetEnemyLevel());
-        DeployEnemy("Hideout", "HidingSpot5", isOptional: false, GetMission().GetEnemyLevel());
+        DeployEnemy("Hideout", "HidingSpot4", pathReversed: false, GetMission().GetEnemyLevel());
+        DeployEnemy("Hideout", "HidingSpot5", pathReversed: false, GetMission().GetEnemyLevel());
         StartCoroutine(IntroCamera());
     }
 
@@ -456,7 +456,7 @@ public class QuestMissionStables03 : EmptyMission
         this.m_myCollider.gameObject.SetActive(value: false);
         // Pauses game time for the dialogue, then resumes before the first wave spawns.
         MonoSingleton<App>.Instance.GameTimer.Pause(pause: true);
-        PlayerHUD.Instance.OnGamePause(gamePaused: false);
+        PlayerHUD.Instance.OnGamePause(pause: false);
         PlayerHUD.Instance.DisableHUD();
         yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST25_P3_HERO_INTRO2"), base.GetAliveHeroName()));
         MonoSingleton<App>.Instance.GameTimer.Pause(pause: false);

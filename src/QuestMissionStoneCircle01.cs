@@ -34,7 +34,7 @@ public class QuestMissionStoneCircle01 : KillEnemiesMission
         });
         this.firePoints1 = this.m_currentPage.GetPathByName("_QuestGrenadeTarget1");
         // Held in place so they fire from their sentry spot until a stop trigger releases them.
-        this.m_alchemist01.AllowMovement(val: false);
+        this.m_alchemist01.AllowMovement(allowMovement: false);
         this.m_alchemist02 = DeployEnemy(new EnemyConfig
         {
             CharID = "TribeAlchemistHard",
@@ -42,7 +42,7 @@ public class QuestMissionStoneCircle01 : KillEnemiesMission
             Alliance = CombatAlliance.Enemy
         });
         this.firePoints2 = this.m_currentPage.GetPathByName("_QuestGrenadeTarget2");
-        this.m_alchemist02.AllowMovement(val: false);
+        this.m_alchemist02.AllowMovement(allowMovement: false);
         CreateSpawner(new SpawnConfig
         {
             EnemyGroupName = "TribeSwordsmen3",
@@ -105,7 +105,7 @@ public class QuestMissionStoneCircle01 : KillEnemiesMission
         // regardless.
         if (collider == "_QuestStopGrenades1" && this.startGrenades1 && this.m_alchemist01.IsEnable)
         {
-            this.m_alchemist01.AllowMovement(val: true);
+            this.m_alchemist01.AllowMovement(allowMovement: true);
             this.m_alchemist01.Push(CombatState.Attacking);
         }
         if (collider == "_QuestStartGrenades2" && !this.startGrenades2)
@@ -115,7 +115,7 @@ public class QuestMissionStoneCircle01 : KillEnemiesMission
         }
         if (collider == "_QuestStopGrenades2" && this.startGrenades2)
         {
-            this.m_alchemist02.AllowMovement(val: true);
+            this.m_alchemist02.AllowMovement(allowMovement: true);
             this.m_alchemist02.Push(CombatState.Attacking);
         }
         // m_AnimalsGenericID guards against repeat spawns: the passive animals are created only on
@@ -153,7 +153,7 @@ public class QuestMissionStoneCircle01 : KillEnemiesMission
         // The cutscene stage is pushed and then popped after the dialogue. Game time is resumed
         // before the pop so combat restarts with the HUD.
         this.m_combatController.PushStage(BattleStage.CUTSCENE);
-        PlayerHUD.Instance.OnGamePause(gamePaused: false);
+        PlayerHUD.Instance.OnGamePause(pause: false);
         PlayerHUD.Instance.DisableHUD();
         yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST15_INTRO1_LUCIUS"), "Lucius"));
         yield return StartCoroutine(DisplayText(StringLocalisation.Localise("STRING_QUEST15_INTRO2_TURK"), "Turk"));

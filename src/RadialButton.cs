@@ -127,9 +127,9 @@ public class RadialButton : MonoBehaviour
 	/// </summary>
 	public void OnRadialReady()
 	{
-		if (MenuManager.Instance.MenuState != MenusState.Active)
+		if (MenuManager.Instance.MenuState != GameConsts.MenuStates.Active)
 		{
-			MenuManager.Instance.MenuState = MenusState.Active;
+			MenuManager.Instance.MenuState = GameConsts.MenuStates.Active;
 		}
 	}
 }

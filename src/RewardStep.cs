@@ -69,7 +69,7 @@ public class RewardStep : ObjectiveStepBase
 
     void OnPendingItemAwarded( TraderItemType traderItem )
     {
-        if ( traderItem == TraderItemType.ACORN && m_type == RewardType.Acorn )
+        if ( traderItem == TraderItemType.Acorn && m_type == RewardType.Acorn )
         {
             if ( HasEnoughRewards() )
             {

@@ -236,13 +236,13 @@ public abstract class ScriptableMission : MonoBehaviour
         m_associateEntityWithSpawn.Clear();
     }
 
-    public CombatEffect SpawnParticle(string particleName, string pathName, int nodeNumber)
+    public CombatEffect SpawnParticle(string particleName, string pathName, int nodeNumber = 0)
     {
         CombatPath pathToSpawnAt = m_currentPage.GetPathByName(pathName);
         return m_combatController.CreateEffect(particleName, pathToSpawnAt.GetNode(nodeNumber).pos);
     }
 
-    public GameObject SpawnNavmeshObstacle(GameObject prefab, string pathName, int nodeNumber)
+    public GameObject SpawnNavmeshObstacle(GameObject prefab, string pathName, int nodeNumber = 1)
     {
         GameObject toReturn = Instantiate(prefab) as GameObject;
         toReturn.transform.parent = m_currentPage.transform;
@@ -570,12 +570,12 @@ public abstract class ScriptableMission : MonoBehaviour
         return newSpawner.index;
     }
 
-    protected int CreateSpawner(string enemyGroupName, string pathName, bool pathReversed, int enemyLevel, int enemyNumber, float initialDelay, int totalGroupsToSpawn, float spawnDelay)
+    protected int CreateSpawner(string enemyGroupName, string pathName, bool pathReversed, int enemyLevel, int enemyNumber = 1, float initialDelay = 0f, int totalGroupsToSpawn = 1, float spawnDelay = 0f)
     {
         return CreateSpawner(enemyGroupName,pathName, pathReversed, enemyLevel, enemyNumber,initialDelay,totalGroupsToSpawn,spawnDelay,false);
     }
 
-    protected int CreateSpawner(string enemyGroupName, ECombatPathType pathType, bool pathReversed, int enemyLevel, int enemyNumber, float initialDelay, int totalGroupsToSpawn, float spawnDelay)
+    protected int CreateSpawner(string enemyGroupName, ECombatPathType pathType, bool pathReversed, int enemyLevel, int enemyNumber = 1, float initialDelay = 0f, int totalGroupsToSpawn = 1, float spawnDelay = 0f)
     {
         if (!m_spawningActive)
         {
@@ -660,7 +660,7 @@ public abstract class ScriptableMission : MonoBehaviour
         return m_combatController.DeployEnemy(data, m_currentPage.GetRandomPathOfType(pathType), enemyLevel, pathReversed);
     }
 
-    protected CombatEntity DeployEnemy(string charID, string pathName, bool pathReversed, int enemyLevel)
+    protected CombatEntity DeployEnemy(string charID, string pathName, bool pathReversed = false, int enemyLevel = 1)
     {
         CharacterData data = MonoSingleton<App>.Instance.GameDB.QueryCharacterData(charID);
         CombatPath path = m_currentPage.GetPathByName(pathName);
@@ -862,7 +862,7 @@ public abstract class ScriptableMission : MonoBehaviour
         m_playerDeployPaths = pathNames;
     }
 
-    protected CombatEntity SpawnRefugee(int level, string charID, CombatPath path, Gender gender, bool random)
+    protected CombatEntity SpawnRefugee(int level, string charID, CombatPath path, Gender gender = Gender.None, bool random = true)
     {
         string mapRegion = GetMission().GetMapLocation().mapRegion;
         Character refugee = null;
@@ -1143,7 +1143,7 @@ public abstract class ScriptableMission : MonoBehaviour
         m_combatController.AddIndicator(null, type, collider.gameObject);
     }
 
-    public GameObject AddMarker(CombatEntity entity, string text, Vector3 position, ObjectiveType type, bool scaleDown = true)
+    public GameObject AddMarker(CombatEntity entity, string text, Vector3 position = default(Vector3), ObjectiveType type = ObjectiveType.None, bool scaleDown = true)
     {
         GameObject instance = Instantiate(MonoSingleton<App>.Instance.TutorialManager.m_arrow3DWorldPrefab) as GameObject;
         if (entity != null)
@@ -1263,7 +1263,7 @@ public abstract class ScriptableMission : MonoBehaviour
         }
     }
 
-    protected void AttachEntity(CombatEntity attachTo, CombatEntity attach, bool inFront)
+    protected void AttachEntity(CombatEntity attachTo, CombatEntity attach, bool inFront = true)
     {
         
         // Positive offset attaches in front, negative behind; both entities face the path

@@ -1,6 +1,8 @@
 using UnityEngine;
 using System;
 
+// Currencies is declared in Currencies.cs, which every caller uses; this older copy stays out of the build.
+#if SHOPS_STATIC_CURRENCIES
 public static class Currencies
 {
     public enum Type
@@ -22,6 +24,7 @@ public static class Currencies
         EnumMaxValue // DO NOT USE. This value is used to get the last actual value in the enum
     }
 }
+#endif
 
 #region Promo
 [Serializable]

@@ -45,7 +45,7 @@ public class SocialBuilding : Building
     {
         base.OnBuildingWorkBeginPre(state);
 
-        if (state == Building.eState.Constructing)
+        if (state == Building.eState.eStateUnderConstruction)
             SocialManager.Instance.TavernLevel = -1; //As the building is under construction, reset the tavern state
     }
 

@@ -71,7 +71,7 @@ public class SpecialOfferManager : ISavable
             return false;
         }
 
-        List<IAPSpecialPackageData> listData = App.Instance.GameDB.GetSpecialOffers();
+        List<IAPSpecialPackageData> listData = new List<IAPSpecialPackageData>(App.Instance.GameDB.GetSpecialOffers());
         for (int i = 0; i < listData.Count; ++i)
         {
             // A bundle already offered or bought is never offered again.

@@ -250,7 +250,7 @@ public class SpecialPower
 				// Assumes every affected controller is an OscarCharacterController; any other type
 				// makes animatable null here.
 				var animatable = affected.Controller as OscarCharacterController;
-				animatable.ActivateDisguise( blackCloak ? DisguiseType.Leaves : DisguiseType.Wood );
+				animatable.ActivateDisguise( blackCloak ? DisguiseType.LEAVES : DisguiseType.Wood );
 				affected.IsInvisible = true;
 				
 				// Wipes what these entities know and who knows them, so enemies lose track of the
@@ -629,7 +629,7 @@ public class SpecialPower
                     {
                         if (UnityEngine.Random.Range(0f,1f) < m_description.GetParam<float>("hpDropChance"))
                         {
-                            MissionReward reward = new MissionReward( 0, RewardType.Health, DifficultyLevel.Easy, true  );
+                            MissionReward reward = new MissionReward( 0, RewardType.Health, DifficultyLevel.Easy, true, 0 );
                             MissionReward mreward = CombatController.GetInstance().LootManager.DropLoot( m_owner.CurrentTarget.transform.position, reward);
                             // The dropped health reward amount is set after the drop is made.
                             mreward.amount = m_description.GetParam<int>( "hpDropRegen" );

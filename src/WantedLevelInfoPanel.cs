@@ -65,7 +65,7 @@ public class WantedLevelInfoPanel : MonoBehaviour
 		}
 		else
 		{
-			MenuController activeMenu = MenuManager.Instance.ActiveMenu;
+			EntityMenu activeMenu = MenuManager.Instance.ActiveMenu;
 			activeMenu.InfoPanel.SetPortraitId("ui_portrait_wanted" + App.Instance.MissionManager.WantedLevelSystem.WantedLevel);
 		}
 	}

@@ -126,12 +126,12 @@ public class WantedLevelSystem : ISavable
         {
             if(!m_canbeEnabled)
             {
-                m_canbeEnabled = success && ((int)mission.MapLocationID == 9) ? true : false;
+                m_canbeEnabled = success && (mission.MapLocationID.ToInt() == 9) ? true : false;
             }
         }
         else
         {
-            if(!m_canbeEnabled && ((int)MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MapLocationID) > 9)
+            if(!m_canbeEnabled && MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MapLocationID.ToInt() > 9)
             {
                 m_canbeEnabled = true;
             }

@@ -355,7 +355,7 @@ public class WishingWell : Building
 	{
 		if(m_pendingWishItem != null && !SocialManager.Instance.IsSpectatorMode)
 		{
-			MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(m_pendingWishItem.id);
+			MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(m_pendingWishItem.id, true);
 			m_pendingWishItem = null;
 		}
 	}
@@ -558,7 +558,7 @@ public class WishingWell : Building
 		for(int i = 0; i < numWishes; i++)
 		{
 			var item = MakeAWish(Currencies.Type.Amber);
-			MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(item);
+			MonoSingleton<App>.Instance.PlayerInventory.AddEquipmentItem(item, true);
 		}
 	}
 

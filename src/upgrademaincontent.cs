@@ -292,7 +292,7 @@ public class UpgradeMainContent : PanelContent
                     case BuildingCategory.StoneProduction:
                         id = "STRING_STOREHOUSE_WARNING_LOOSING_STONE";
                         break;
-                    case BuildingCategory.Residential:
+                    case BuildingCategory.Home:
                         id = "STRING_STOREHOUSE_WARNING_LOOSING_SILVER";
                         break;
                 }

@@ -49,7 +49,7 @@ namespace Tutorial
 				// Restores reward consumption, which OnRewardGranted turned off, and clears the
 				// pending reward.
 				MonoSingleton<App>.Instance.MissionRewardsManager.ConsumeReward = true;
-				MonoSingleton<App>.Instance.MissionRewardsManager.SetPendingReward(null);
+				MonoSingleton<App>.Instance.MissionRewardsManager.SetPendingReward((Mission)null);
 			}
 			else
 			{

@@ -75,7 +75,7 @@ namespace Tutorial
 				Object.Destroy(m_arrow);
 				m_arrow = null;
 			}
-			if(status == MissionFinishStatus.SUCCESS)
+			if(status == MissionFinishStatus.Success)
 			{
 				CompleteAction();
 			}

@@ -20,7 +20,7 @@ namespace Tutorial
         private bool                m_enableFullScreenClose = true;
         private bool                m_forceCamFocus;
         
-        public TutorialActionDialog(TutorialDialog[] dialog, System.Action onDialogBoxClosed, bool completeOnShow, bool camOnCharacter, bool shouldPause, bool enableFullScreenClose, bool forceCamFocus)
+        public TutorialActionDialog(TutorialDialog[] dialog, System.Action onDialogBoxClosed, bool completeOnShow, bool camOnCharacter = true, bool shouldPause = false, bool enableFullScreenClose = false, bool forceCamFocus = false)
         {
             // Texts are treated as already localised by default. With PreLocalized false, each
             // text is localised when it is shown.

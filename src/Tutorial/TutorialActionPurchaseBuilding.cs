@@ -74,7 +74,7 @@ public class TutorialActionPurchaseBuilding : TutorialAction {
 
         // Rebuilt from a copy of the item's data, so only the displayed cost changes, not the
         // shared data.
-        bic.Setup(desc, setupBlueprint: false, playSelect: false, blueprint: bic.Blueprint);
+        bic.Setup(desc, false, false, bic.Blueprint);
 
         GameObject goldGload = ObjectUtility.FindChildObject(m_gridItem.gameObject, "Gloss");
 

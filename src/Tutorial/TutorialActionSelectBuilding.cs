@@ -28,7 +28,7 @@ public class TutorialActionSelectBuilding : TutorialAction {
         m_textToDisplay = null;
     }
 
-    public TutorialActionSelectBuilding(Building.eBuildingType buildingToSelect, string textToDisplay, Vector3 vignetteOffset, bool completeAfterSelect) {
+    public TutorialActionSelectBuilding(Building.eBuildingType buildingToSelect, string textToDisplay, Vector3 vignetteOffset, bool completeAfterSelect = true) {
         m_buildingToSelect = buildingToSelect;
         m_textToDisplay = textToDisplay;
         m_completeAfterSelect = completeAfterSelect;

@@ -14,7 +14,7 @@ public class TutorialActionSelectVillager : TutorialAction {
         m_completeAfterSelect = completeAfterSelect;
     }
 
-    public TutorialActionSelectVillager(string villagerName, Vector3 arrowOffset, bool completeAfterSelect) {
+    public TutorialActionSelectVillager(string villagerName, Vector3 arrowOffset, bool completeAfterSelect = false) {
         m_villagerName = villagerName;
         m_arrowOffset = arrowOffset;
         m_completeAfterSelect = completeAfterSelect;

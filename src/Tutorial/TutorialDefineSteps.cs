@@ -37,7 +37,7 @@ namespace Tutorial
         {
             Mission mission = CombatController.GetInstance().CurrentMission.GetMission();
 
-            if (status != MissionFinishStatus.STATUS_WIN && mission.IsQuestMission && mission.MapLocationID == "4")
+            if (status != MissionFinishStatus.Success && mission.IsQuestMission && mission.MapLocationID == "4")
             {
                 CombatController.OnMissionFinished -= OnMissionFinished;
 

@@ -50,6 +50,17 @@ namespace Tutorial
             m_rotation = rotation;
         }
 
+        public bool m_showImage;
+
+        public TutorialImage m_image;
+
+        public TutorialDialogTopBarHighlight(string portrait, string text, ETopBarScalerEffectType[] types, string elementName, Vector3 offset, Vector3 rotation, bool showImage, TutorialImage image)
+            : this(portrait, text, types, elementName, offset, rotation)
+        {
+            m_showImage = showImage;
+            m_image = image;
+        }
+
         /// <summary>
         /// No element, zero offset and zero rotation.
         /// </summary>

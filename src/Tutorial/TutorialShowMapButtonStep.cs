@@ -26,7 +26,7 @@ namespace Tutorial
         private GameObject m_arrowPrefab = null;
         private bool m_firstUpdate = true;
 
-        public TutorialShowMapButtonStep(string name, string[] disableHUDs, String startScene, bool enableHUDsOnExit, GameObject arrowPrefab, Vector3 arrowOffset, bool questMission, string locationId)
+        public TutorialShowMapButtonStep(string name, string[] disableHUDs, String startScene, bool enableHUDsOnExit, GameObject arrowPrefab, Vector3 arrowOffset, bool questMission = false, string locationId = null)
             : base(name, disableHUDs, startScene, enableHUDsOnExit)
         {
             m_arrowPrefab = arrowPrefab;

@@ -19,7 +19,7 @@ namespace Tutorial
         private string m_locationId;
         private Mission m_activeMission;
 
-        public TutorialShowMapMissionStep(string name, string[] disableHUDs, String startScene, bool enableHUDsOnExit, bool questMission, string locationId)
+        public TutorialShowMapMissionStep(string name, string[] disableHUDs, String startScene, bool enableHUDsOnExit, bool questMission = false, string locationId = null)
             : base(name, disableHUDs, startScene, enableHUDsOnExit)
         {
             m_questMission = questMission;
@@ -119,8 +119,8 @@ namespace Tutorial
         {
             base.OnUpdate();
 
-            // The arrow is created lazily, once the marker exists and is no longer Inactive.
-            if (m_arrow == null && m_levelMarker != null && m_levelMarker.GetState() != LevelMarker.eLevelMarkerState.Inactive)
+            // The arrow is created lazily, once the marker exists and is no longer hidden.
+            if (m_arrow == null && m_levelMarker != null && m_levelMarker.GetState() != LevelState.HIDDEN)
             {
                 m_arrow = App.Instance.TutorialManager.HighlightElement(m_levelMarker.gameObject, -Vector3.forward, Vector3.zero, m_activeMission.IsQuestMission ? StringLocalisation.Localise("STRING_QUEST") : StringLocalisation.Localise("STRING_MISSION"), new Vector3(0, 0, 180));
                 

@@ -34,7 +34,7 @@ namespace Tutorial
 			// Requires a mission that was not lost, a completed HealVillager tutorial, and a quest
 			// mission at questMissionId 11 or higher. A raider must be knocked out, and no
 			// enchanted item may have been bought.
-			if( ( status != MissionFinishStatus.Lost ) &&
+			if( ( status != MissionFinishStatus.Failed ) &&
 				( MonoSingleton<App>.Instance.TutorialManager.IsDynamicTutorialCompleted("HealVillager") ) &&
 				( MonoSingleton<App>.Instance.MissionManager.LastStartedMission.IsQuestMission ) &&
 			    ( MonoSingleton<App>.Instance.GameDB.GetMapLocation( MonoSingleton<App>.Instance.MissionManager.LastStartedMission.MapLocationID ).questMissionId >= 11 ) && 

@@ -44,7 +44,7 @@ namespace Tutorial
 			AddAction( new Tutorial.TutorialActionMapCamera( "CameraZoomAnchor_Castle" ) );
 
 			// The soldier line plays only when the current quest's map location id is 10.
-			if( (int)MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MapLocationID == 10 )
+			if( MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MapLocationID.ToInt() == 10 )
 			{
 				AddAction( new Tutorial.TutorialActionDialog( new Tutorial.TutorialDialog[] { new Tutorial.TutorialDialog( "ui_portrait_sheriffsmen", StringLocalisation.Localise("STRING_NAME_SOLDIER"), StringLocalisation.Localise("STRING_TUTORIAL_WANTED_1")) }, null, false, false, false, false, false ));
 			}

@@ -1,0 +1,95 @@
+// The world map scene ("Map"): what MapController finds in it. One quest marker per map location of
+// the database, named "LevelMarker<id>" under "/Levels" (the tutorial finds them by that name), the
+// first path, the cloud markers, the fog of each region, the region names and their anchors, the
+// vignette, the ground that taps are cast onto, the main camera and the map's panels. Positions lay
+// the markers out along the map.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static partial void RegisterMap()
+	{
+		Engine.RegisterScene("Map", BuildMap);
+		Engine.RegisterPrefab("Map/MapFriendMarker", go => go.AddComponent<MapFriendMarker>());
+	}
+
+	static void BuildMap()
+	{
+		GameDatabase db = MonoSingleton<App>.Instance.GameDB;
+
+		GameObject levels = new GameObject("Levels");
+		Child(levels, "Path0-1").AddComponent<PathMarker>();
+
+		int numLocations = 0;
+		while (db.MapLocationExists((numLocations + 1).ToString()))
+		{
+			numLocations++;
+			GameObject marker = Child(levels, "LevelMarker" + numLocations);
+			marker.transform.position = MapMarkerPosition(numLocations);
+			marker.AddComponent<LevelMarkerQuest>();
+		}
+
+		GameObject clouds = new GameObject("CloudMarkers");
+		GameObject tradingPost = Child(clouds, "TradingPost");
+		tradingPost.transform.position = new Vector3(-450f, 0f, 300f);
+		LevelMarkerTradingPost tradingPostMarker = tradingPost.AddComponent<LevelMarkerTradingPost>();
+		Set(tradingPostMarker, "mapRegion", db.GetMapLocation("1").mapRegion);
+		Set(tradingPostMarker, "displayName", "STRING_TRADINGPOST_NAME");
+		Set(tradingPostMarker, "infoPanelDescription", "STRING_TRADINGPOST_DESCRIPTION");
+
+		new GameObject("Vignette").AddComponent<exSprite>();
+
+		List<string> regionIds = db.GetMapRegionIds();
+		regionIds.Add("Dungeon");
+		foreach (string region in regionIds)
+		{
+			GameObject anchor = new GameObject(region);
+			anchor.tag = "RegionNameAnchors";
+			GameObject regionName = new GameObject(region);
+			regionName.tag = "RegionNames";
+			regionName.AddComponent<exSprite>().enabled = false;
+			regionName.AddComponent<Animation>();
+
+			new GameObject("Fog" + region).AddComponent<FogMarker>().mapRegion = region;
+		}
+
+		new GameObject("Map");
+		GameObject cameraObject = new GameObject("Main Camera");
+		cameraObject.tag = "MainCamera";
+		cameraObject.transform.position = new Vector3(0f, 1000f, 0f);
+		cameraObject.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 480f;
+		cameraObject.AddComponent<TreeCamera>();
+
+		GameObject friendAnchors = new GameObject("FriendMarkerAnchors");
+		for (int i = 1; i <= numLocations; i++)
+		{
+			Child(friendAnchors, "FriendAnchor" + i).transform.position = MapMarkerPosition(i) + new Vector3(40f, 0f, 0f);
+		}
+
+		GameObject controllerObject = new GameObject("MapController");
+		GameObject infoPanel = Child(controllerObject, "MapMissionInfoPanel");
+		infoPanel.AddComponent<MapMissionInfoPanel>();
+		GameObject cloudInfoPanel = Child(controllerObject, "CloudMarkerInfoPanel");
+		cloudInfoPanel.AddComponent<InfoContent>();
+		GameObject friendInfoPanel = Child(controllerObject, "MapFriendInfoPanel");
+		friendInfoPanel.AddComponent<MapFriendInfoPanel>();
+
+		MapController controller = controllerObject.AddComponent<MapController>();
+		controllerObject.AddComponent<MapDialogs>();
+		Set(controller, "m_InfoPanel", infoPanel);
+		Set(controller, "m_CloudMarkerInfoPanel", cloudInfoPanel);
+		Set(controller, "m_FriendInfoPanel", friendInfoPanel);
+		Set(controller, "m_friendMarkerPrefab", Resources.Load("Map/MapFriendMarker") as GameObject);
+		Set(controller, "m_friendMarkerAnchorsRoot", friendAnchors.transform);
+	}
+
+	// The quest path winds up the map, 150 units between markers.
+	static Vector3 MapMarkerPosition(int locationNumber)
+	{
+		return new Vector3(((locationNumber % 4) - 2) * 150f, 0f, locationNumber * 150f);
+	}
+}

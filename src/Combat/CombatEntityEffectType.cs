@@ -1,0 +1,9 @@
+/// <summary>
+/// The kinds of effect an entity carries.
+/// </summary>
+public enum CombatEntityEffectType
+{
+	Buff,
+	StatusEffect,
+	Weapon
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Status effects an entity can receive.
+/// </summary>
+public enum CombatStatusEffectType
+{
+	Daze
+}

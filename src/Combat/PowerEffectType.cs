@@ -1,0 +1,9 @@
+/// <summary>
+/// Who a special power's effects reach.
+/// </summary>
+public enum PowerEffectType
+{
+	JustLauncher,
+	FriendlyGroup,
+	FriendlyRange
+}

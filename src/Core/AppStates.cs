@@ -1,0 +1,266 @@
+using UnityEngine;
+using System;
+using Object = UnityEngine.Object;
+using System.Collections;
+
+/// <summary>
+/// An app state that owns a scene: entering loads it (args: scene name, show tips, wait for the
+/// player's input) and, a frame after the load so the scene's objects have started, calls
+/// OnSceneReady. OnUpdate runs OnSceneUpdate once the scene is ready.
+/// </summary>
+public abstract class AppSceneState : OBROFENState
+{
+	private bool m_sceneReady = false;
+	private int m_entryCount = 0;
+
+	public bool SceneReady
+	{
+		get { return m_sceneReady; }
+	}
+
+	public override void OnEnter(OBROFENState previousState, params object[] args)
+	{
+		string sceneName = (args.Length > 0 && args[0] is string) ? (string)args[0] : name;
+		m_sceneReady = false;
+		m_entryCount++;
+		App.Instance.StartCoroutine(LoadScene(sceneName, m_entryCount));
+	}
+
+	public override void OnUpdate()
+	{
+		if (m_sceneReady)
+		{
+			OnSceneUpdate();
+		}
+	}
+
+	public override void OnExit(OBROFENState nextState)
+	{
+		// A scene still loading is not left half set up: its readiness is simply dropped.
+		if (m_sceneReady)
+		{
+			m_sceneReady = false;
+			OnSceneExit();
+		}
+		m_entryCount++;
+	}
+
+	private IEnumerator LoadScene(string sceneName, int entry)
+	{
+		AsyncOperation loading = LoadSceneAsync(sceneName);
+		while (!loading.isDone)
+		{
+			yield return null;
+		}
+		yield return null;
+
+		// Left again while loading.
+		if (entry != m_entryCount)
+		{
+			yield break;
+		}
+		m_sceneReady = true;
+		OnSceneReady();
+	}
+
+	protected virtual AsyncOperation LoadSceneAsync(string sceneName)
+	{
+		return Application.LoadLevelAsync(sceneName);
+	}
+
+	protected abstract void OnSceneReady();
+
+	protected virtual void OnSceneUpdate()
+	{
+	}
+
+	protected virtual void OnSceneExit()
+	{
+	}
+}
+
+/// <summary>
+/// The town: reads the tree's part of the save, builds the tree and its villagers, and keeps the
+/// tree updated. Leaving writes the tree back into the save.
+/// </summary>
+public class TreeState : AppSceneState, ISavable
+{
+	/// <summary>
+	/// Raised each time the tree has been entered and set up.
+	/// </summary>
+	public static Action OnTreeEntered;
+
+	/// <summary>
+	/// When false, coming back from the background does not restore the tree (a purchase in
+	/// progress sends the game there).
+	/// </summary>
+	public static bool m_EnableRestore = true;
+
+	private const string kTreeTimerKey = "TreeTimer";
+
+	public string Key
+	{
+		get { return "TreeManager"; }
+	}
+
+	protected override void OnSceneReady()
+	{
+		App app = App.Instance;
+		TreeManager tree = TreeManager.Instance;
+
+		bool bIsFirstGame = !app.SavegameManager.HasTreeData;
+		if (!bIsFirstGame)
+		{
+			// The tree's data was written at its last save: time away is measured from then.
+			app.GameTimer.ReadTreeSaveData(kTreeTimerKey, 0);
+			app.GameTimer.UseLastTreeSave(true);
+			ResetSaveKeys();
+			tree.ReadSaveData(Key, 0);
+		}
+
+		tree.Initialise(bIsFirstGame);
+		app.CharacterManager.InitialiseCharactersForTree(bIsFirstGame);
+		app.CharacterManager.InitialiseCharactersBehaviour(bIsFirstGame);
+		app.LRPlayer.InitialiseForTree();
+		app.GameTimer.UseLastTreeSave(false);
+
+		app.SavegameManager.Register(this);
+
+		app.TutorialManager.OnSceneEnter(name);
+		app.ObjectiveManager.OnSceneEnter(name);
+		app.ObjectiveManager.PostOnSceneEnter(name);
+
+		if (OnTreeEntered != null)
+		{
+			OnTreeEntered();
+		}
+	}
+
+	protected override void OnSceneUpdate()
+	{
+		TreeManager.Instance.OnUpdate();
+	}
+
+	protected override void OnSceneExit()
+	{
+		App app = App.Instance;
+		WriteTreeData();
+		app.SavegameManager.Unregister(this);
+		app.LRPlayer.NoteReadyToLeaveTree(false);
+		app.CharacterManager.FinaliseCharacters();
+		TreeManager.Instance.Finalise();
+	}
+
+	/// <summary>
+	/// Writes the tree's part into the save dictionary (nothing when the tree is not set up).
+	/// </summary>
+	public void WriteTreeData()
+	{
+		if (SceneReady && TreeManager.Instance != null)
+		{
+			ResetSaveKeys();
+			WriteSaveData(Key, 0);
+		}
+	}
+
+	public void WriteSaveData(string key, int index)
+	{
+		TreeManager.Instance.WriteSaveData(key, index);
+		App.Instance.GameTimer.WriteTreeSaveData(kTreeTimerKey, 0);
+		App.Instance.SavegameManager.NoteTreeDataWritten();
+	}
+
+	/// <summary>
+	/// The tree is read when it is entered, not with the other parts.
+	/// </summary>
+	public void ReadSaveData(string key, int index)
+	{
+	}
+
+	private static void ResetSaveKeys()
+	{
+		OBROFENSaveData.Dico.m_lastKeys.Clear();
+		OBROFENSaveData.Dico.m_currentKey = string.Empty;
+	}
+}
+
+/// <summary>
+/// The world map, where missions are chosen; the villagers come along as map avatars.
+/// </summary>
+public class MapState : AppSceneState
+{
+	protected override void OnSceneReady()
+	{
+		App app = App.Instance;
+		app.CharacterManager.InitialiseCharactersForMap();
+		app.TutorialManager.OnSceneEnter(name);
+		app.ObjectiveManager.OnSceneEnter(name);
+		app.ObjectiveManager.PostOnSceneEnter(name);
+	}
+
+	protected override void OnSceneExit()
+	{
+		App.Instance.CharacterManager.FinaliseCharacters();
+	}
+}
+
+/// <summary>
+/// A fight: the combat scene, with the mission's level (the scene name given) loaded into it.
+/// </summary>
+public class InGameState : AppSceneState
+{
+	private string m_levelScene;
+
+	public override void OnEnter(OBROFENState previousState, params object[] args)
+	{
+		m_levelScene = (args.Length > 0 && args[0] is string) ? (string)args[0] : null;
+		base.OnEnter(previousState, name);
+	}
+
+	protected override void OnSceneReady()
+	{
+		if (!string.IsNullOrEmpty(m_levelScene) && m_levelScene != name)
+		{
+			Application.LoadLevelAdditive(m_levelScene);
+		}
+		App.Instance.TutorialManager.OnSceneEnter(name);
+		App.Instance.ObjectiveManager.OnSceneEnter(name);
+	}
+}
+
+/// <summary>
+/// The story scene played after the intro fight; once it has been shown the game goes on to the
+/// town.
+/// </summary>
+public class IntroState : AppSceneState
+{
+	private IntroUI m_introUI;
+
+	protected override void OnSceneReady()
+	{
+		App.Instance.TutorialManager.OnSceneEnter(name);
+		m_introUI = Object.FindObjectOfType(typeof(IntroUI)) as IntroUI;
+		if (m_introUI != null)
+		{
+			m_introUI.OnIntroDisplayed += OnIntroDisplayed;
+		}
+		else
+		{
+			OnIntroDisplayed();
+		}
+	}
+
+	protected override void OnSceneExit()
+	{
+		if (m_introUI != null)
+		{
+			m_introUI.OnIntroDisplayed -= OnIntroDisplayed;
+			m_introUI = null;
+		}
+	}
+
+	private void OnIntroDisplayed()
+	{
+		App.Instance.SwitchScene("Tree");
+	}
+}

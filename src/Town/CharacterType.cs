@@ -1,0 +1,5 @@
+public enum CharacterType
+{
+	Villager,
+	Hero
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// What an item row of the craft and storehouse panels offers the selected villager.
+/// </summary>
+public enum ECharacterCraftStatus
+{
+	Craft,
+	Equip,
+	UpgradeBuilding,
+	QueueFull,
+	BuildingUpgradeNotPossible
+}

@@ -1,0 +1,7 @@
+public enum ShadowStatus
+{
+	NORMAL,
+	SELECTED,
+	TARGETED,
+	VILLAGER_SELECTED
+}

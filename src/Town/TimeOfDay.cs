@@ -1,0 +1,7 @@
+public enum TimeOfDay
+{
+	Dawn,
+	Day,
+	Dusk,
+	Night
+}

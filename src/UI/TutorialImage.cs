@@ -1,0 +1,7 @@
+/// <summary>
+/// Pictures a tutorial dialog can show beside its text.
+/// </summary>
+public enum TutorialImage
+{
+	StoreHouse,
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A queue slot after the item being made.
+/// </summary>
+public class UISlotQueueItem : UISlotItem
+{
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 15 (fight a mission) from the program's start, and the combat rules it rests on: damage and
+/// death, a group fleeing once too many of its members are dead, a mission lost when the squad
+/// falls.
+/// </summary>
+public class CombatTests
+{
+	// The dynamic mission fought: swordsmen and archers come down the patrol paths.
+	private const int kMissionId = 4;
+
+	// Game seconds allowed to reach the fight, and for the fight itself.
+	private const float kLoadTimeout = 30f;
+	private const float kFightTimeout = 600f;
+
+	[Fact]
+	public void AMissionIsFoughtToItsEndWithResultPanelAndRewards()
+	{
+		App app = GameFixture.StartNewGame();
+		int silverBefore = app.LRPlayer.Currencies.Silver;
+
+		Mission mission = StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+
+		// Both sides are on the field: the squad from the army, the enemies from the mission's setup.
+		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Count > 0, 60f), "no enemy came");
+		Assert.NotEmpty(combat.GetActiveEntities(CombatAlliance.Ally));
+
+		// Both sides fight frame by frame until the mission is won or lost.
+		Assert.True(Engine.RunUntil(() => combat.IsGameOver(), kFightTimeout), "the fight did not end, stage " + combat.GetBattleStage());
+		bool won = combat.GetBattleStage() == BattleStage.VICTORY;
+		Assert.True(combat.CombatStats.GetStat(CombatStatType.KILLS) > 0 || combat.CombatStats.GetStat(CombatStatType.NUMKNOCKOUTS) > 0, "nobody fell");
+
+		// The result panel comes after the banner; closing it goes back to the town.
+		CombatResultPanel panel = null;
+		Assert.True(Engine.RunUntil(() => (panel = FindResultPanel()) != null, 30f), "no result panel");
+		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
+		panel.SendMessage("Dismiss");
+		Assert.True(Engine.RunUntil(() => Scenes.InTree(), kLoadTimeout), "not back in the town");
+
+		if (won)
+		{
+			// A won mission's reward is given in the town.
+			Assert.True(Engine.RunUntil(() => app.LRPlayer.Currencies.Silver > silverBefore, 30f), "no reward");
+		}
+	}
+
+	[Fact]
+	public void DamageKillsAnEnemyWhichCountsAndLeavesTheField()
+	{
+		App app = GameFixture.StartNewGame();
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Exists(e => e.IsAlive && e.IsEnable), 60f), "no enemy came");
+
+		CombatEntity enemy = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsEnable);
+		CombatEntity hero = combat.GetHero(0);
+		int kills = combat.CombatStats.GetStat(CombatStatType.KILLS);
+
+		// A hit below its health hurts it and it lives; one above kills it.
+		int health = enemy.CurrentData.CurrentHealth;
+		enemy.InflictDamage(1, hero, false);
+		Assert.Equal(health - 1, enemy.CurrentData.CurrentHealth);
+		Assert.True(enemy.IsAlive);
+
+		enemy.InflictDamage(health * 10, hero, false);
+		Engine.RunFrames(2);
+		Assert.False(enemy.IsAlive);
+		Assert.Equal(CombatState.Dying, enemy.CurrentState);
+		Assert.Equal(kills + 1, combat.CombatStats.GetStat(CombatStatType.KILLS));
+		Assert.DoesNotContain(enemy, combat.GetActiveEnemies(CombatAlliance.Ally));
+	}
+
+	[Fact]
+	public void AGroupFleesOnceHalfOfItIsDead()
+	{
+		App app = GameFixture.StartNewGame();
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+
+		// A group of two that flees at 50 percent dead.
+		CombatGroup group = null;
+		Action<int, CombatGroup> deployed = (id, g) => { if (g.Size == 2) group = g; };
+		CombatController.OnEnemyGroupDeployed += deployed;
+		try
+		{
+			combat.CurrentMission.CreateSpawner(new SpawnConfig { EnemyGroupName = "SwordsmenBasic1", PathName = "Road1", EnemyNumber = 2, EnemyLevel = 1 });
+			Assert.True(Engine.RunUntil(() => group != null, 30f), "the group did not come");
+		}
+		finally
+		{
+			CombatController.OnEnemyGroupDeployed -= deployed;
+		}
+
+		List<CombatEntity> members = new List<CombatEntity>(group.GetMembers());
+		members[0].InflictDamage(members[0].CurrentData.CurrentHealth * 10, combat.GetHero(0), false);
+		Engine.RunFrames(2);
+
+		Assert.False(members[0].IsAlive);
+		Assert.True(members[1].IsAlive);
+		Assert.True(members[1].IsFleeing, "the survivor is " + members[1].CurrentState);
+	}
+
+	[Fact]
+	public void TheMissionIsLostWhenTheSquadFalls()
+	{
+		App app = GameFixture.StartNewGame();
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => combat.GetBattleStage() == BattleStage.BATTLESTART || combat.GetBattleStage() == BattleStage.ATTACKING, 60f));
+
+		foreach (CombatGroup group in combat.GetPlayerGroups())
+		{
+			foreach (CombatEntity member in new List<CombatEntity>(group.GetMembers()))
+			{
+				member.CanBeKilled = true;
+				member.InflictDamage(member.CurrentData.CurrentHealth * 10, null, false);
+			}
+		}
+
+		Assert.True(Engine.RunUntil(() => combat.IsGameOver(), 30f), "the fight went on, stage " + combat.GetBattleStage());
+		Assert.False(combat.AnyPlayerControllableLeft());
+		CombatResultPanel panel = null;
+		Assert.True(Engine.RunUntil(() => (panel = FindResultPanel()) != null, 30f), "no result panel");
+		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
+	}
+
+	// The player's side of the map: the mission chosen, the squads filled as the troop selection
+	// does, and the mission started; then frames run until the battle has begun.
+	private static Mission StartFight(App app)
+	{
+		Mission mission = new Mission(false, "1", DateTime.Now, kMissionId, new MissionReward(1, RewardType.Silver, DifficultyLevel.Easy, false, 100));
+		app.ArmyManager.AutoFillArmy(mission.MissionData);
+		app.MissionManager.StartMission(mission);
+
+		Assert.True(Engine.RunUntil(() => CombatController.GetInstance() != null && CombatController.GetInstance().CurrentMission != null
+			&& CombatController.GetInstance().GetPlayerGroups().Count > 0, kLoadTimeout), "the fight did not start");
+		return mission;
+	}
+
+	private static CombatResultPanel FindResultPanel()
+	{
+		CombatResultPanel panel = UnityEngine.Object.FindObjectOfType(typeof(CombatResultPanel)) as CombatResultPanel;
+		return (panel != null && panel.gameObject.activeInHierarchy) ? panel : null;
+	}
+}

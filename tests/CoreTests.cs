@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class CoreTests
+{
+	// Job 1: from Bootstrap through the splash and connection screens to a new guest game in the
+	// town, with the database loaded from the bundled file.
+	[Fact]
+	public void NewGuestGameOpensTheTown()
+	{
+		App app = GameFixture.StartNewGame();
+
+		Assert.True(app.IsInState("Tree"));
+		Assert.Equal(RSLoginType.Guest, RaidersServer.instance.LoginType);
+		Assert.True(System.IO.File.Exists(Application.persistentDataPath + GameDatabase.s_dbFile));
+
+		Currencies currencies = app.LRPlayer.Currencies;
+		Assert.Equal(app.GameDB.InitialGold(), currencies.Amber);
+		Assert.Equal(app.GameDB.InitialTokens(), currencies.Tokens);
+
+		Assert.True(TreeManager.Instance.BuildingGraph.NumBuildings > 0);
+		Assert.NotNull(app.CharacterManager.GetCharacter("Robin"));
+		Assert.Same(app.CharacterManager.GetCharacter("Robin"), app.LRPlayer.MainCharacter);
+	}
+
+	// Job 2: the game saves when the player quits; the next start restores currencies, buildings,
+	// villagers and mission progress.
+	[Fact]
+	public void QuitAndStartAgainRestoresTheGame()
+	{
+		App app = GameFixture.StartNewGame();
+		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Silver, 123, Currencies.IncomeContext.TreeCollectable, "Silver_Test");
+		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Amber, 7, Currencies.IncomeContext.TreeCollectable, "Amber_Test");
+		Engine.RunFor(1f);
+
+		int amber = app.LRPlayer.Currencies.Amber;
+		int silver = app.LRPlayer.Currencies.Silver;
+		List<string> buildings = TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList();
+		List<string> villagers = app.CharacterManager.Characters.Values.Select(c => c.CharacterData.Data.charId).OrderBy(n => n).ToList();
+		string questLocation = app.MissionManager.CurrentQuestMission.MapLocationID;
+		string userId = RaidersServer.instance.UserID;
+
+		app = GameFixture.Restart();
+
+		Assert.True(app.SavegameManager.IsOperational());
+		Assert.Equal(userId, RaidersServer.instance.UserID);
+		Assert.Equal(amber, app.LRPlayer.Currencies.Amber);
+		Assert.Equal(silver, app.LRPlayer.Currencies.Silver);
+		Assert.Equal(buildings, TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList());
+		Assert.Equal(villagers, app.CharacterManager.Characters.Values.Select(c => c.CharacterData.Data.charId).OrderBy(n => n).ToList());
+		Assert.Equal(questLocation, app.MissionManager.CurrentQuestMission.MapLocationID);
+	}
+
+	// A save that can't be read (damaged, or written under another key) leaves a new game: the
+	// first-start setup runs again instead of the game stopping.
+	[Fact]
+	public void UnreadableSaveStartsANewGame()
+	{
+		App app = GameFixture.StartNewGame();
+		string savePath = SavegameManager.CurrentUserFilename;
+		Application.Quit();
+		Assert.True(System.IO.File.Exists(savePath));
+		byte[] bytes = System.IO.File.ReadAllBytes(savePath);
+		// Past the file's header the game data is garbled.
+		for (int i = 40; i < bytes.Length; i++)
+		{
+			bytes[i] ^= 0x5A;
+		}
+		System.IO.File.WriteAllBytes(savePath, bytes);
+
+		app = GameFixture.Start(GameFixture.DataFolder);
+
+		Assert.False(app.SavegameManager.IsOperational());
+		Assert.Equal(app.GameDB.InitialGold(), app.LRPlayer.Currencies.Amber);
+		Assert.NotNull(app.CharacterManager.GetCharacter("Robin"));
+	}
+}

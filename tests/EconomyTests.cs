@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Trader, trading post, wishing well, objectives, achievements, tutorial, daily rewards, fame and
+/// wanted levels (jobs 11, 12, 13, 19 to 22), driven from the program's start.
+/// </summary>
+public class EconomyTests
+{
+	private static T Field<T>(object owner, string name)
+	{
+		FieldInfo info = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		return (T)info.GetValue(owner);
+	}
+
+	private static void SetField(object owner, string name, object value)
+	{
+		FieldInfo info = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		info.SetValue(owner, value);
+	}
+
+	private static void OpenMenu(MenuManager.eMenus menu, GUIMenuDescription desc)
+	{
+		MenuData data = new MenuData();
+		data.MenuDesc = desc;
+		MenuManager.Instance.ShowMenu(menu, data, false);
+		Engine.RunFrames(5);
+	}
+
+	[Fact]
+	public void TraderSellsFoodForSilverAndRestocks()
+	{
+		App app = GameFixture.StartNewGame();
+		Currencies currencies = app.LRPlayer.Currencies;
+		currencies.SetCurrency(Currencies.Type.Silver, 5000);
+		currencies.SetCurrency(Currencies.Type.Food, 0);
+		TraderManager trader = TreeManager.Instance.TraderManager;
+
+		// Restocking fills the stall.
+		trader.ForceRestock();
+		Assert.NotEqual(TraderRestockType.None, trader.CheckStock());
+
+		OpenMenu(MenuManager.eMenus.eTraderMenu, GUIMenuDatabase.Instance.GUITraderMenu);
+		TraderGridItem food = Array.Find((TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>(), x => x.Data != null && x.Data.itemType == TraderItemType.Food);
+		Assert.NotNull(food);
+		int price = food.Price;
+		int quantity = food.Quantity;
+		food.OnBuy();
+		Engine.RunFrames(2);
+
+		Assert.Equal(5000 - price, currencies.Silver);
+		Assert.Equal(Math.Min(quantity, currencies.MaxFood), currencies.Food);
+	}
+
+	[Fact]
+	public void SpecialOfferIsDeliveredOnlyWhenPaid()
+	{
+		App app = GameFixture.StartNewGame();
+		IAPSpecialPackageData offer = app.GameDB.GetSpecialOffers()[0];
+		int amber = app.LRPlayer.Currencies.Amber;
+
+		// The store refuses the unpaid purchase: nothing is delivered.
+		ConfirmPopup popup = ConfirmPopup.ShowSpecialOfferPopup(offer.id, new List<EquipmentItem> { null, null, null });
+		Engine.RunFrames(2);
+		popup.OnConfirm(popup);
+		Engine.RunFrames(2);
+		Assert.Equal(amber, app.LRPlayer.Currencies.Amber);
+		Assert.False(app.LRPlayer.Currencies.HasPurchasedSpecialIAP);
+
+		ServiceStandIns.BillingStore.SetPaymentsAccepted(true);
+		try
+		{
+			popup.OnConfirm(popup);
+			Engine.RunFrames(2);
+		}
+		finally
+		{
+			ServiceStandIns.BillingStore.SetPaymentsAccepted(false);
+		}
+		Assert.Equal(amber + offer.Quantity1, app.LRPlayer.Currencies.Amber);
+		Assert.True(app.LRPlayer.Currencies.HasPurchasedSpecialIAP);
+	}
+
+	[Fact]
+	public void TradingPostPaysForASubmittedRequest()
+	{
+		App app = GameFixture.StartNewGame();
+		TradingPost post = TreeManager.Instance.BuildingGraph.TradingPost;
+		Assert.NotNull(post);
+		post.Unlock();
+		Engine.RunFrames(2);
+
+		TradeRequest request = Array.Find(post.GetCurrentTradeRequests(), x => x != null && x.requestItems.Count > 0);
+		Assert.NotNull(request);
+		foreach (TradeRequestItem item in request.requestItems)
+		{
+			for (int i = 0; i < item.requiredAmount; i++)
+			{
+				app.PlayerInventory.AddEquipmentItem(item.itemID, true);
+			}
+		}
+		Assert.True(request.CanBeSubmitted);
+
+		Currencies.Type currency = MissionReward.CurrencyTypeFromRewarType(request.reward);
+		int before = app.LRPlayer.Currencies.GetCurrency(currency);
+		OpenMenu(MenuManager.eMenus.ePopupMenu, GUIMenuDatabase.Instance.GUITradingPostMenu);
+		Assert.True(post.SubmitTradeRequest(request));
+		Engine.RunFrames(2);
+		Assert.Equal(before + request.RewardAmount, app.LRPlayer.Currencies.GetCurrency(currency));
+	}
+
+	[Fact]
+	public void WishCostsItsPriceAndGivesAnItemFromTheTable()
+	{
+		App app = GameFixture.StartNewGame();
+		WishingWell well = TreeManager.Instance.BuildingGraph.WishingWell;
+		Assert.NotNull(well);
+		Currencies currencies = app.LRPlayer.Currencies;
+		currencies.SetCurrency(Currencies.Type.Tokens, 100);
+		int cost = well.GetWishCost(Currencies.Type.Tokens);
+		Assert.Equal(app.GameDB.WishWithTokensCost(), cost);
+
+		EquipmentItem item = well.MakeAWish(Currencies.Type.Tokens);
+		currencies.SpendCurrency(Currencies.Type.Tokens, cost, Currencies.ExpenditureContext.WellSocial, item.SwrveID, 1);
+		well.SetPendingWishItem(item);
+		well.SendPendingWishItemToStorehouse();
+
+		Assert.Equal(100 - cost, currencies.Tokens);
+		Assert.Contains(item.equipmentItemCategory, new[] { EEquipmentItemCategory.Master, EEquipmentItemCategory.Enchanted });
+		Assert.Null(well.PendingWishItem);
+	}
+
+	[Fact]
+	public void WishDrawsEveryCategoryOfItsTable()
+	{
+		App app = GameFixture.StartNewGame();
+		WishingWell well = TreeManager.Instance.BuildingGraph.WishingWell;
+		HashSet<EEquipmentItemCategory> drawn = new HashSet<EEquipmentItemCategory>();
+		for (int i = 0; i < 200; i++)
+		{
+			drawn.Add(well.MakeAWish(Currencies.Type.Tokens).equipmentItemCategory);
+		}
+		Assert.Equal(new HashSet<EEquipmentItemCategory> { EEquipmentItemCategory.Master, EEquipmentItemCategory.Enchanted }, drawn);
+
+		// A forced category is used for the next wish only.
+		well.ForceNextWishItemCategory(EEquipmentItemCategory.Enchanted);
+		Assert.Equal(EEquipmentItemCategory.Enchanted, well.MakeAWish(Currencies.Type.Amber).equipmentItemCategory);
+	}
+
+	[Fact]
+	public void ObjectiveStepsTrackThePlayerAndAchievementsUnlock()
+	{
+		App app = GameFixture.StartNewGame();
+		ObjectiveManager objectives = app.ObjectiveManager;
+		objectives.Activate();
+		Assert.False(objectives.IsObjectiveComplete(1));
+
+		// Liking the game's page completes the objective that asks for it.
+		SocialManager.Instance.LikeFacebook();
+		Assert.True(objectives.IsObjectiveComplete(1));
+		Assert.Equal(1, objectives.GetNumberOfRewardsToCollect());
+
+		Objective liked = null;
+		for (int i = 0; i < objectives.NumObjectives; i++)
+		{
+			if (objectives.GetObjectiveByIndex(i).ID == 1)
+			{
+				liked = objectives.GetObjectiveByIndex(i);
+			}
+		}
+		objectives.RewardCollected(liked);
+		Assert.True(liked.IsRewardCollected);
+		Assert.Equal(0, objectives.GetNumberOfRewardsToCollect());
+
+		// Collecting amber counts toward the amber achievement, whose first tier then unlocks.
+		LRAchievement amberAchievement = app.LRAchievementManager.GetAchievement(0);
+		int reached = -1;
+		LRAchievementManager.OnAchievementComplete += (a, n) => reached = a.Data.id;
+		int toFirstTier = Math.Max(1, amberAchievement.StepTarget(0) - app.Gamestats.GetStat(Gamestats.StatTotal.TotalGoldCollected));
+		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Amber, toFirstTier, Currencies.IncomeContext.Cheat, "Test");
+		Assert.Equal(0, reached);
+		Assert.True(amberAchievement.HasNewAchievementCompleted);
+		Assert.Equal(1, app.LRAchievementManager.GetNumberOfAchievementsToCollect(AchievementCategory.Combat));
+
+		RewardType rewardType = amberAchievement.RewardType;
+		amberAchievement.ConsumeStep();
+		Assert.Equal(1, amberAchievement.StepCollected);
+		Assert.False(amberAchievement.HasNewAchievementCompleted);
+		Assert.Equal(RewardType.Silver, rewardType);
+	}
+
+	[Fact]
+	public void AchievementTiersFollowTheirStat()
+	{
+		App app = GameFixture.StartNewGame();
+		LRAchievement wish = app.LRAchievementManager.GetAchievement(1);
+		int target;
+		Assert.Equal(0, wish.GetCompletionLevel(out target));
+		Assert.Equal(wish.StepTarget(0), target);
+
+		app.Gamestats.IncrementStat(Gamestats.StatTotal.WishAmberCompleted, wish.StepTarget(1));
+		Assert.Equal(2, wish.GetCompletionLevel(out target));
+		Assert.Equal(wish.StepTarget(2), target);
+		// Tiers are collected one at a time.
+		wish.ConsumeStep();
+		Assert.True(wish.HasNewAchievementCompleted);
+		wish.ConsumeStep();
+		Assert.False(wish.HasNewAchievementCompleted);
+		Assert.Equal(2, wish.StepCollected);
+	}
+
+	[Fact]
+	public void NewGameWalksTheTutorialStepsInOrder()
+	{
+		App app = GameFixture.StartNewGame();
+		TutorialManager tutorial = app.TutorialManager;
+		Assert.Equal("DialogIntro", tutorial.CurrentStep.Name);
+		Assert.False(tutorial.IsTutorialCompleted());
+
+		// The player reads the intro dialogs; the next step asks for the storehouse.
+		Assert.True(Engine.RunUntil(() =>
+		{
+			if (MenuManager.Instance.DialogBoxActive)
+			{
+				MenuManager.Instance.CloseDialogBox();
+			}
+			return tutorial.CurrentStep.Name != "DialogIntro";
+		}, 60f), "the intro dialog did not end");
+		Assert.Equal("BuildStorehouse", tutorial.CurrentStep.Name);
+		Assert.Equal("BuildStorehouse", tutorial.currentTutorialStep);
+	}
+
+	[Fact]
+	public void FirstStartOfADayGivesThatDaysReward()
+	{
+		App app = GameFixture.StartNewGame();
+		// A player far enough on the map to have the wishing well, last rewarded yesterday.
+		app.MissionManager.Debug_SetQuestMission("8");
+		DailyRewardsManager daily = TreeManager.Instance.DailyRewardManager;
+		SetField(daily, "m_firstDailyRewardGiven", true);
+		SetField(daily, "m_lastDailyRewardTime", app.GameTimer.GetUserLocalTime().AddDays(-1));
+		int tokens = app.LRPlayer.Currencies.Tokens;
+		int given = 0;
+		Action onReward = () => given++;
+		DailyRewardsManager.OnDailyReward += onReward;
+		try
+		{
+			app = GameFixture.Restart();
+			Assert.Equal(1, given);
+			Assert.Equal(tokens + app.GameDB.DailyRewardTokens(), app.LRPlayer.Currencies.Tokens);
+
+			// Another start on the same day gives nothing more.
+			TreeManager.Instance.DailyRewardManager.Initialise();
+			Assert.Equal(1, given);
+		}
+		finally
+		{
+			DailyRewardsManager.OnDailyReward -= onReward;
+		}
+	}
+
+	[Fact]
+	public void FamePointsRaiseTheFameLevel()
+	{
+		App app = GameFixture.StartNewGame();
+		LRPlayer player = app.LRPlayer;
+		int level = player.FameLevel;
+		int needed = app.GameDB.FameRequiredPoints(level + 1) - player.FamePoints;
+		int newLevel = -1;
+		LRPlayer.OnFameLevelUp += l => newLevel = l;
+
+		player.AddExtraFamePoints(needed);
+		Assert.True(player.IncreaseFamePoints(null));
+		Assert.Equal(level + 1, player.FameLevel);
+		Assert.Equal(level + 1, newLevel);
+		Assert.NotNull(app.GameDB.ListBuildingUnlockedByFameLevel(player.FameLevel));
+	}
+
+	[Fact]
+	public void WantedLevelRisesWithWinsAndFallsWithTime()
+	{
+		App app = GameFixture.StartNewGame();
+		WantedLevelSystem wanted = app.MissionManager.WantedLevelSystem;
+		wanted.Unlock();
+		Mission mission = app.MissionManager.CurrentQuestMission;
+		for (int i = 0; i < 3; i++)
+		{
+			wanted.OnMissionFinished(mission, true);
+		}
+		Assert.Equal(3, wanted.WantedPoints);
+		Assert.Equal(1, wanted.WantedLevel);
+
+		// Each decrease period without a win takes a point away.
+		app.GameTimer.SkipTime(TimeSpan.FromMinutes(app.GameDB.MissionsGlobal.wantedPointsDecreaseFrequency * 2 + 1));
+		wanted.Update();
+		Assert.Equal(1, wanted.WantedPoints);
+		Assert.Equal(0, wanted.WantedLevel);
+	}
+}

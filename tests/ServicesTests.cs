@@ -1,0 +1,257 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using ServiceStandIns;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game server client, social, purchases and notifications (jobs 23 to 26), driven from the
+/// program's start against the service stand-ins.
+/// </summary>
+public class ServicesTests
+{
+	private const string kPlayerFacebookId = "1001";
+	private const string kFriendId = "FB_2002";
+	private const string kSecondFriendId = "FB_3003";
+
+	/// <summary>
+	/// A new game whose player signs in with Facebook on the connection screen; the game server
+	/// already knows two friends of the player.
+	/// </summary>
+	private static App StartFacebookGame()
+	{
+		LocalGameServer.Reset();
+		FacebookSignIn.Reset();
+		FacebookSignIn.SignInForTest(kPlayerFacebookId, "Player", "public_profile", "user_friends");
+
+		LocalGameServer server = LocalGameServer.Instance;
+		server.CreatePlayer("FB_" + kPlayerFacebookId, "FB_" + kPlayerFacebookId, "Player");
+		server.CreatePlayer(kFriendId, kFriendId, "Friend");
+		server.CreatePlayer(kSecondFriendId, kSecondFriendId, "Second friend");
+		server.AddFriends("FB_" + kPlayerFacebookId, kFriendId);
+		server.AddFriends("FB_" + kPlayerFacebookId, kSecondFriendId);
+		server.SetGameInfo(kFriendId, 3, 2);
+		server.SetGameInfo(kSecondFriendId, 5, 7);
+
+		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		Engine.Reset();
+		string baseDir = AppContext.BaseDirectory;
+		Engine.Configure(Path.Combine(baseDir, "StreamingAssets"), Path.Combine(baseDir, "Resources"), folder);
+		Scenes.Register();
+		Application.LoadLevel("Bootstrap");
+
+		bool started = Engine.RunUntil(() =>
+		{
+			ConnectionScreenNew screen = UnityEngine.Object.FindObjectOfType(typeof(ConnectionScreenNew)) as ConnectionScreenNew;
+			if (screen != null)
+			{
+				Transform start = screen.transform.Find("StartButton");
+				Transform facebook = screen.transform.Find("AccountCreationPopup/FacebookButton");
+				if (start != null && start.gameObject.activeInHierarchy)
+				{
+					start.gameObject.SendMessage("OnClick");
+				}
+				else if (facebook != null && facebook.gameObject.activeInHierarchy)
+				{
+					facebook.gameObject.SendMessage("OnClick");
+				}
+			}
+			return Scenes.InTree();
+		}, 120f);
+		Assert.True(started, "the Facebook game did not reach the town");
+		return App.Instance;
+	}
+
+	[Fact]
+	public void MailGiftsAndAFriendsTownGoThroughTheServer()
+	{
+		App app = StartFacebookGame();
+		Assert.True(SocialManager.Instance.LoggedInWithFacebookAccount);
+		Assert.True(RaidersServer.instance.Connected);
+		Assert.Contains(SocialManager.Instance.FacebookFriends, x => x.UserId == kFriendId);
+
+		// A friend's gift mail reaches the mailbox.
+		LocalGameServer.Instance.SendMail(kFriendId, "FB_" + kPlayerFacebookId, MailType.None.ToString(), new Hashtable());
+		app.MailBox.CheckMails();
+		List<Mail> gifts = app.MailBox.GetMails(MailType.None);
+		Assert.Single(gifts);
+		Assert.Equal(kFriendId, gifts[0].From);
+		// Read mails are deleted on the server.
+		Assert.Empty(LocalGameServer.Instance.GetMails("FB_" + kPlayerFacebookId));
+
+		// Collecting the gift found in the friend's town pays it and thanks the friend by mail.
+		int amber = app.LRPlayer.Currencies.Amber;
+		SocialManager.Instance.PendingFriendGiftData = new FriendGiftData { reward = RewardType.Amber, amount = 5, playerId = kFriendId };
+		app.PlayerGiftManager.ConsumeCurrentGift();
+		Assert.Equal(amber + 5, app.LRPlayer.Currencies.Amber);
+		Assert.Equal(1, app.Gamestats.GetStat(Gamestats.StatTotal.GiftCollected));
+		Assert.False(app.PlayerGiftManager.IsGiftAvailableForPlayer(kFriendId) && SocialManager.Instance.TavernLevel >= 0);
+		List<LocalGameServer.Message> sent = LocalGameServer.Instance.GetMails(kFriendId);
+		Assert.Single(sent);
+		Assert.Equal(MailType.TreeVisit.ToString(), sent[0].Type);
+
+		// The friend's town is downloaded from the server for a visit.
+		FileTransfertResult upload = FileTransfertResult.ErrorServerCommunication;
+		app.SavegameManager.UploadToServer(result => upload = result);
+		Assert.Equal(FileTransfertResult.Success, upload);
+		LocalGameServer.Instance.UploadSave(kFriendId, LocalGameServer.Instance.DownloadSave("FB_" + kPlayerFacebookId));
+		FacebookFriend friend = SocialManager.Instance.FacebookFriends.Find(x => x.UserId == kFriendId);
+		bool downloaded = false;
+		friend.DownloadSavedata(f => downloaded = f.SavedFile != null);
+		Assert.True(downloaded);
+	}
+
+	[Fact]
+	public void LeaderboardListsTheServersPlayersByStreak()
+	{
+		App app = StartFacebookGame();
+
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, null, false);
+		Engine.RunFrames(5);
+		LeaderboardPanelContent panel = UnityEngine.Object.FindObjectOfType(typeof(LeaderboardPanelContent)) as LeaderboardPanelContent;
+		Assert.NotNull(panel);
+
+		// Rows by rank: the friends as the server ranks them, then the player with no streak yet.
+		SortedDictionary<int, string> rows = new SortedDictionary<int, string>();
+		foreach (LeaderboardGridItem row in UnityEngine.Object.FindObjectsOfType(typeof(LeaderboardGridItem)))
+		{
+			rows[int.Parse(Label(row, "m_rankLabel"))] = Label(row, "m_nameLabel");
+		}
+		Assert.Equal(new[] { "Second friend", "Friend", "Player" }, new List<string>(rows.Values).ToArray());
+	}
+
+	private static string Label(LeaderboardGridItem row, string field)
+	{
+		System.Reflection.FieldInfo info = typeof(LeaderboardGridItem).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		return ((UILabel)info.GetValue(row)).text;
+	}
+
+	[Fact]
+	public void StoreListsPackagesAndTheUnpaidPurchaseIsRefused()
+	{
+		App app = GameFixture.StartNewGame();
+		List<IAPPackageData> packagesData = app.GameDB.GetAllIAPPackages();
+
+		MenuManager.Instance.OpenIAPMenu(null, Currencies.ExpenditureContext.Invalid);
+		Engine.RunFrames(5);
+		IAPItemController[] items = (IAPItemController[])UnityEngine.Object.FindObjectsOfType<IAPItemController>();
+		Assert.Equal(packagesData.Count, Array.FindAll(items, x => x.gameObject.activeInHierarchy && !string.IsNullOrEmpty(x.Id)).Length);
+
+		int amber = app.LRPlayer.Currencies.Amber;
+		string failure = null;
+		bool paid = false;
+		InAppPurchase.Instance.OnItemPurchaseFail += error => failure = error;
+		InAppPurchase.Instance.OnItemPurchaseSuccessful += (id, receipt) => paid = true;
+		IAPItemController first = Array.Find(items, x => x.Id == packagesData[0].id);
+		first.BuyItem();
+		Engine.RunFrames(5);
+		Assert.Equal("unpaid", failure);
+		Assert.False(paid);
+		Assert.Equal(amber, app.LRPlayer.Currencies.Amber);
+	}
+
+	[Fact]
+	public void GoldPaysForMissingSilver()
+	{
+		App app = GameFixture.StartNewGame();
+		Currencies currencies = app.LRPlayer.Currencies;
+		currencies.SetCurrency(Currencies.Type.Silver, 100);
+		currencies.SetCurrency(Currencies.Type.Amber, 1000);
+
+		int missing;
+		int gold = currencies.GetRequiredGoldToBuy(150, out missing);
+		Assert.Equal(50, missing);
+		Assert.True(gold > 0);
+
+		currencies.AutorizeMixedPayment = true;
+		currencies.SpendCurrency(Currencies.Type.Silver, 150, Currencies.ExpenditureContext.TraderFoodRefill, "Food_Trader");
+		Assert.Equal(0, currencies.Silver);
+		Assert.Equal(1000 - gold, currencies.Amber);
+	}
+
+	[Fact]
+	public void PaidPurchaseGrantsItsAmber()
+	{
+		App app = GameFixture.StartNewGame();
+		IAPPackageData package = app.GameDB.GetAllIAPPackages()[0];
+		int amber = app.LRPlayer.Currencies.Amber;
+
+		BillingStore.SetPaymentsAccepted(true);
+		try
+		{
+			CmdIAPPurchase granted = null;
+			InAppPurchase.Instance.OnItemPurchaseSuccessful += (id, receipt) =>
+			{
+				granted = new CmdIAPPurchase();
+				granted.PackageId = id;
+				granted.TransactionReceipt = receipt;
+				granted.Execute();
+			};
+			app.TriggerProcess(new ServerIAPProcess(InAppPurchase.Instance.ProcessPurchase, package.id, 1, null));
+			Assert.NotNull(granted);
+		}
+		finally
+		{
+			BillingStore.SetPaymentsAccepted(false);
+		}
+		Assert.Equal(amber + package.virtualAmount, app.LRPlayer.Currencies.Amber);
+		Assert.True(app.LRPlayer.Currencies.HasPurchasedIAP);
+	}
+
+	[Fact]
+	public void LeavingTheGameKeepsTheTownsNotificationsScheduled()
+	{
+		App app = GameFixture.StartNewGame();
+
+		app.SendMessage("OnApplicationPause", true);
+		Dictionary<string, AndroidNotificationPlugin.Scheduled> scheduled = Scenes.NotificationPlugin.Notifications;
+		string sevenDays = ((int)NotificationType.SevenDays).ToString();
+		Assert.True(scheduled.ContainsKey(sevenDays));
+		Assert.True(scheduled[sevenDays].FireTime > DateTime.Now.AddDays(6));
+		// The tutorial holds every other reminder back.
+		Assert.Single(scheduled);
+	}
+
+	[Fact]
+	public void GuestStartsOfflineAndKeepsItsAccount()
+	{
+		App app = GameFixture.StartNewGame();
+		Assert.Equal(RSLoginType.Guest, RaidersServer.instance.LoginType);
+		Assert.False(RaidersServer.instance.Connected);
+		string userId = RaidersServer.instance.UserID;
+		Assert.False(string.IsNullOrEmpty(userId));
+
+		GameFixture.Restart();
+		Assert.Equal(userId, RaidersServer.instance.UserID);
+		Assert.Equal(RSLoginType.Guest, RaidersServer.instance.LoginType);
+	}
+
+	[Fact]
+	public void OfflineMailWaitsForTheNextSend()
+	{
+		App app = StartFacebookGame();
+		RaidersServer.instance.Connected = false;
+		app.MailBox.SendMail(new Mail(kFriendId, MailType.TreeVisit, null));
+		Assert.Empty(LocalGameServer.Instance.GetMails(kFriendId));
+
+		RaidersServer.instance.Connected = true;
+		app.MailBox.SendMessage("ResendPendingMails");
+		Assert.Single(LocalGameServer.Instance.GetMails(kFriendId));
+	}
+
+	[Fact]
+	public void FacebookSignInWithoutAUserFailsAndPlayServicesStaySignedOut()
+	{
+		FacebookSignIn.Reset();
+		LoginCompleteStatus status = LoginCompleteStatus.LoginSuccess;
+		SocialManager.Instance.FacebookAPILoginWithId(true, (s, id) => status = s);
+		Assert.Equal(LoginCompleteStatus.FB_API_LoginFailed, status);
+
+		SocialPlatformManager.Instance.AuthenticateLocalPlayer();
+		Assert.False(SocialPlatformManager.Instance.IsAuthenticated);
+		Assert.Equal("Cancelled", PlayerPrefs.GetString("LoginPlayServices"));
+	}
+}
