@@ -1,7 +1,7 @@
 // The world map scene ("Map"): what MapController finds in it. One quest marker per map location of
 // the database, named "LevelMarker<id>" under "/Levels" (the tutorial finds them by that name), the
 // first path, the cloud markers, the fog of each region, the region names and their anchors, the
-// vignette, the ground that taps are cast onto, the main camera and the map's panels. Positions lay
+// vignette, the ground that taps are cast onto, the main camera, the top bar and the map's panels. Positions lay
 // the markers out along the map.
 using System.Collections.Generic;
 using UnityEngine;
@@ -40,7 +40,12 @@ public static partial class Scenes
 
 		new GameObject("Vignette").AddComponent<exSprite>();
 
+		// The regions' fog, names and name anchors; the map's intro starts at the "Dungeon" anchor.
 		List<string> regionIds = db.GetMapRegionIds();
+		foreach (string region in regionIds)
+		{
+			new GameObject("Fog" + region).AddComponent<FogMarker>().mapRegion = region;
+		}
 		regionIds.Add("Dungeon");
 		foreach (string region in regionIds)
 		{
@@ -50,8 +55,6 @@ public static partial class Scenes
 			regionName.tag = "RegionNames";
 			regionName.AddComponent<exSprite>().enabled = false;
 			regionName.AddComponent<Animation>();
-
-			new GameObject("Fog" + region).AddComponent<FogMarker>().mapRegion = region;
 		}
 
 		new GameObject("Map");
@@ -62,7 +65,10 @@ public static partial class Scenes
 		Camera camera = cameraObject.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.orthographicSize = 480f;
-		cameraObject.AddComponent<TreeCamera>();
+		cameraObject.AddComponent<UICamera>();
+		cameraObject.AddComponent<TreeCamera>().ZisVerticalAxis = true;
+
+		BuildStatusBar();
 
 		GameObject friendAnchors = new GameObject("FriendMarkerAnchors");
 		for (int i = 1; i <= numLocations; i++)
@@ -72,7 +78,10 @@ public static partial class Scenes
 
 		GameObject controllerObject = new GameObject("MapController");
 		GameObject infoPanel = Child(controllerObject, "MapMissionInfoPanel");
-		infoPanel.AddComponent<MapMissionInfoPanel>();
+		MapMissionInfoPanel missionInfo = infoPanel.AddComponent<MapMissionInfoPanel>();
+		GameObject raidButton = Child(infoPanel, "RaidButton");
+		raidButton.AddComponent<UIButtonMessage>();
+		Set(missionInfo, "raidButton", raidButton);
 		GameObject cloudInfoPanel = Child(controllerObject, "CloudMarkerInfoPanel");
 		cloudInfoPanel.AddComponent<InfoContent>();
 		GameObject friendInfoPanel = Child(controllerObject, "MapFriendInfoPanel");

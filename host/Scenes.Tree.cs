@@ -10,14 +10,17 @@ using UnityEngine;
 public static partial class Scenes
 {
 	// Spots each kind of building prefab has a path to (besides its centre hub).
-	static readonly PathLocation[] s_housePaths = { PathLocation.Bed, PathLocation.Left, PathLocation.Right };
-	static readonly PathLocation[] s_buildingPaths = { PathLocation.Left, PathLocation.Right };
+	// The sides and roof are where bridges and the canopy's square connect.
+	static readonly PathLocation[] s_buildingPaths = { PathLocation.Left, PathLocation.Right, PathLocation.RoofTopLeft, PathLocation.RoofTopCentre,
+		PathLocation.RoofTopRight, PathLocation.RoofBottomLeft, PathLocation.RoofBottomCentre, PathLocation.RoofBottomRight, PathLocation.BalconyBottomRight };
+	static readonly PathLocation[] s_housePaths = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(s_buildingPaths, PathLocation.Bed));
 	static readonly PathLocation[] s_constructionPaths = { PathLocation.Saw, PathLocation.Hammer, PathLocation.Hammer1 };
 
 	const int kNumTreeCollectables = 4;
 
-	// Anchors of the icons, progress bar and ribbon shown over a building.
-	static readonly string[] s_buildingMarkers = { "CollectableMarker", "Building_ProgressBar", "RibbonMarker", "MenuOffsetAnchor", "CenterMenuAnchorPoint" };
+	// Anchors of the icons, progress bar and ribbon shown over a building (and, in the player's
+	// house, of Wakaba and the acorn).
+	static readonly string[] s_buildingMarkers = { "CollectableMarker", "Building_ProgressBar", "RibbonMarker", "MenuOffsetAnchor", "CenterMenuAnchorPoint", "Wakaba", "AcornPosition", "RobinGiveAcornAnchor", "UpgradeSignAnchor" };
 
 	// The name lists (string keys) that generated villagers draw from.
 	static readonly string[] s_femaleForenames = { "STRING_NAME_FEMALE_01", "STRING_NAME_FEMALE_02", "STRING_NAME_FEMALE_03", "STRING_NAME_FEMALE_04" };
@@ -32,6 +35,9 @@ public static partial class Scenes
 		names.Surnames.AddRange(s_surnames);
 		master.GetComponent<CharacterManager>().NamesFromUnity = names;
 
+		// The ribbon a finished building shows until it is tapped.
+		master.GetComponentInChildren<FxManager>().m_buildingRibbonFX = Resources.Load("Fx/BuildingRibbon") as GameObject;
+
 		// Renders the villagers' portraits, in the town and on the map.
 		TreeChild(master, "CameraPortait", Vector3.zero).AddComponent<CameraPortait>();
 	}
@@ -41,12 +47,33 @@ public static partial class Scenes
 		Engine.RegisterScene("Tree", BuildTree);
 		Engine.RegisterPrefab("Prefabs/GUIPrefabs/BuildingCreationsOptions", BuildPlacementOptions);
 		Engine.RegisterPrefab("Tree/TrunkSection", go => { go.tag = "TrunkSectionPrefab"; go.AddComponent<exSprite>(); });
-		Engine.RegisterPrefab("Tree/Acorn", go => go.AddComponent<AcornController>());
+		Engine.RegisterPrefab("Tree/Acorn", go =>
+		{
+			// The acorn's sprite, animated as it grows.
+			GameObject sprite = TreeChild(go, "Sprite", Vector3.zero);
+			sprite.AddComponent<exSprite>();
+			sprite.AddComponent<exSpriteAnimation>();
+			sprite.AddComponent<Animation>();
+			Set(go.AddComponent<AcornController>(), "m_spriteObject", sprite);
+		});
+		Engine.RegisterPrefab("Tree/UpgradeSign", go => { go.AddComponent<exSprite>(); go.AddComponent<exSpriteAnimation>(); });
+		Engine.RegisterPrefab("Fx/BuildingRibbon", go => { go.AddComponent<BuildingRibbon>(); go.AddComponent<CommandClick>(); });
+		Engine.RegisterPrefab("Prefabs/GUIPrefabs/BuildingProgressBar", go =>
+		{
+			ProgressBar bar = go.AddComponent<ProgressBar>();
+			bar.fillSprite = TreeChild(go, "Fill", Vector3.zero).AddComponent<UISprite>();
+			bar.remainingLbl = TreeChild(go, "Label", Vector3.zero).AddComponent<UILabel>();
+		});
 	}
 
 	static void BuildTree()
 	{
 		RegisterBuildingPrefabs();
+
+		// The bars shown over buildings at work and over houses where villagers recover.
+		GUIMenuDatabase menus = GUIMenuDatabase.Instance;
+		menus.BuildingGUIProgressBar = Resources.Load("Prefabs/GUIPrefabs/BuildingProgressBar") as GameObject;
+		menus.HouseGUIRecoverBar = menus.BuildingGUIProgressBar;
 
 		GameObject cameraObject = new GameObject("Main Camera");
 		cameraObject.tag = "MainCamera";
@@ -58,11 +85,11 @@ public static partial class Scenes
 
 		GameObject tree = new GameObject("TreeManager");
 		tree.AddComponent<TreeManager>().m_acornPrefab = Resources.Load("Tree/Acorn") as GameObject;
-		tree.AddComponent<BuildingFactory>();
+		Set(tree.AddComponent<BuildingFactory>(), "m_upgradeSignPrefab", Resources.Load("Tree/UpgradeSign"));
 		tree.AddComponent<TreeStructure>();
 		tree.AddComponent<BuildingGraph>();
 		tree.AddComponent<TreeLightController>();
-		tree.AddComponent<InfoBoxContentFactory>();
+		FillInfoBoxContentFactory(tree.AddComponent<InfoBoxContentFactory>());
 		tree.AddComponent<TraderManager>();
 		tree.AddComponent<DailyRewardsManager>();
 		tree.AddComponent<SpendingTipsManager>();
@@ -70,6 +97,11 @@ public static partial class Scenes
 		tree.GetComponent<TreeStructure>().m_TrunkSectionPrefab = Resources.Load("Tree/TrunkSection") as GameObject;
 
 		new GameObject("NightMask").AddComponent<exSprite>();
+
+		// The tints of a building being placed: where it may stand, and where it may not.
+		GUICreator guiCreator = new GameObject("GUICreator").AddComponent<GUICreator>();
+		guiCreator.allowed = new Color(0.5f, 1f, 0.5f, 1f);
+		guiCreator.not_allowed = new Color(1f, 0.4f, 0.4f, 1f);
 
 		// The trunk that TreeStructure replaces, and the tagged parts of the tree it tracks.
 		new GameObject("TrunkSection").transform.position = Vector3.zero;
@@ -182,10 +214,14 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// Paths that all start at one hub point, each ending at its spot a little way off.
+	/// The hit box, and paths that all start at one hub point, each ending at its spot a little way
+	/// off.
 	/// </summary>
 	static void AddPaths(GameObject go, PathLocation[] locations)
 	{
+		// What a tap on the building hits (its progress bar sits under it).
+		go.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+
 		GameObject hub = TreeChild(go, "PathHub", new Vector3(0f, -20f, -1f));
 		for (int i = 0; i < locations.Length; ++i)
 		{
@@ -211,10 +247,15 @@ public static partial class Scenes
 		GameObject arm = Bone(body, "Arm");
 		Bone(arm, "Weapon");
 		Bone(arm, "Shield");
-		// The bones as the controller holds them once set up (the reference skeleton is read
-		// without being set up at run time).
-		go.GetComponent<OscarCharacterController>().SetupSkeleton();
+		// The health bar over the character, and the bones as the controller holds them once set
+		// up (the reference skeleton is read without being set up at run time).
+		OscarCharacterController controller = go.GetComponent<OscarCharacterController>();
+		GameObject healthPanel = TreeChild(go, "HealthPanel", new Vector3(0f, 60f, -1f));
+		TreeChild(healthPanel, "HealthBarFill", Vector3.zero).AddComponent<exSprite>();
+		Set(controller, "healthPanel", healthPanel);
+		controller.SetupSkeleton();
 		go.AddComponent<CharacterStateMachine>().enabled = false;
+		go.AddComponent<AudioSource>();
 	}
 
 	static GameObject Bone(GameObject parent, string name)

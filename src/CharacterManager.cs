@@ -95,8 +95,7 @@ public class CharacterManager : MonoBehaviour, ISavable
         // Robin is only generated here if he is not already stored.
         if (!CharacterExists("Robin"))
         {
-            // This result is not passed to AddCharacter here.
-            GenerateCharacter("Robin");
+            AddCharacter(GenerateCharacter("Robin"));
         }
 
         CreateWakaba();

@@ -1,8 +1,28 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+
+/// <summary>
+/// Starts the game of a returning player who is past the guided tutorial (while it runs, the
+/// tutorial takes every command for itself).
+/// </summary>
+internal static class ReturningPlayer
+{
+	public static App Start()
+	{
+		App app = GameFixture.StartNewGame();
+		TutorialManager tutorial = app.TutorialManager;
+		BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		IList steps = (IList)typeof(TutorialManager).GetField("m_tutorialSteps", flags).GetValue(tutorial);
+		typeof(TutorialManager).GetField("m_currentStepIndex", flags).SetValue(tutorial, steps.Count);
+		app = GameFixture.Restart();
+		Assert.True(app.TutorialManager.IsTutorialCompleted());
+		return app;
+	}
+}
 
 /// <summary>
 /// Trader, trading post, wishing well, objectives, achievements, tutorial, daily rewards, fame and
@@ -31,34 +51,40 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void TraderSellsFoodForSilverAndRestocks()
+	public void TraderSellsForCurrencyAndRestocks()
 	{
 		App app = GameFixture.StartNewGame();
 		Currencies currencies = app.LRPlayer.Currencies;
-		currencies.SetCurrency(Currencies.Type.Silver, 5000);
-		currencies.SetCurrency(Currencies.Type.Food, 0);
+		currencies.SetCurrency(Currencies.Type.Amber, 100);
 		TraderManager trader = TreeManager.Instance.TraderManager;
 
-		// Restocking fills the stall.
+		// A restock is due once its time has come, and not again right after.
 		trader.ForceRestock();
-		Assert.NotEqual(TraderRestockType.None, trader.CheckStock());
+		Assert.Equal(TraderRestockType.Restocked, trader.CheckStock());
+		Assert.Equal(TraderRestockType.None, trader.CheckStock());
 
 		OpenMenu(MenuManager.eMenus.eTraderMenu, GUIMenuDatabase.Instance.GUITraderMenu);
-		TraderGridItem food = Array.Find((TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>(), x => x.Data != null && x.Data.itemType == TraderItemType.Food);
-		Assert.NotNull(food);
-		int price = food.Price;
-		int quantity = food.Quantity;
-		food.OnBuy();
-		Engine.RunFrames(2);
+		TraderGridItem[] stall = (TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>();
 
-		Assert.Equal(5000 - price, currencies.Silver);
-		Assert.Equal(Math.Min(quantity, currencies.MaxFood), currencies.Food);
+		// The acorn is bought with amber and sold out until the next restock.
+		TraderGridItem acorn = Array.Find(stall, x => x.Data != null && x.Data.itemType == TraderItemType.Acorn);
+		Assert.NotNull(acorn);
+		int price = acorn.Price;
+		Assert.True(price > 0);
+		acorn.OnBuy();
+		Engine.RunFrames(2);
+		Assert.Equal(100 - price, currencies.Amber);
+		Assert.True(acorn.Data.purchased);
+
+		trader.ForceRestock();
+		trader.CheckStock();
+		Assert.False(acorn.Data.purchased);
 	}
 
 	[Fact]
 	public void SpecialOfferIsDeliveredOnlyWhenPaid()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = ReturningPlayer.Start();
 		IAPSpecialPackageData offer = app.GameDB.GetSpecialOffers()[0];
 		int amber = app.LRPlayer.Currencies.Amber;
 
@@ -87,14 +113,30 @@ public class EconomyTests
 	[Fact]
 	public void TradingPostPaysForASubmittedRequest()
 	{
-		App app = GameFixture.StartNewGame();
-		TradingPost post = TreeManager.Instance.BuildingGraph.TradingPost;
-		Assert.NotNull(post);
+		App app = ReturningPlayer.Start();
+		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
+		currenciesForBuilding(app);
+
+		// A weapon workshop makes the goods the customers ask for.
+		BuildingDescription desc = app.GameDB.GetBuildingDescription("Fletcher_00");
+		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Building fletcher = graph.GetBuildingsFromType(desc.Type)[0];
+		app.GameTimer.SkipTime(TimeSpan.FromMinutes(desc.BuildTime));
+		Engine.RunFrames(3);
+		new CmdSelectBuilding { Building = fletcher }.Execute();
+		Engine.RunFrames(2);
+		Assert.True(fletcher.IsOperational());
+
+		TradingPost post = graph.TradingPost;
 		post.Unlock();
 		Engine.RunFrames(2);
-
 		TradeRequest request = Array.Find(post.GetCurrentTradeRequests(), x => x != null && x.requestItems.Count > 0);
 		Assert.NotNull(request);
+		Assert.False(request.CanBeSubmitted);
+
+		// The goods crafted, the request is handed in for its reward.
 		foreach (TradeRequestItem item in request.requestItems)
 		{
 			for (int i = 0; i < item.requiredAmount; i++)
@@ -103,13 +145,22 @@ public class EconomyTests
 			}
 		}
 		Assert.True(request.CanBeSubmitted);
-
 		Currencies.Type currency = MissionReward.CurrencyTypeFromRewarType(request.reward);
 		int before = app.LRPlayer.Currencies.GetCurrency(currency);
+		int reward = request.RewardAmount;
 		OpenMenu(MenuManager.eMenus.ePopupMenu, GUIMenuDatabase.Instance.GUITradingPostMenu);
-		Assert.True(post.SubmitTradeRequest(request));
-		Engine.RunFrames(2);
-		Assert.Equal(before + request.RewardAmount, app.LRPlayer.Currencies.GetCurrency(currency));
+		TradingPostItemController row = Array.Find((TradingPostItemController[])UnityEngine.Object.FindObjectsOfType<TradingPostItemController>(), x => x.TradeRequest == request);
+		Assert.NotNull(row);
+		row.SendMessage("MainButtonPressed");
+		Engine.RunFor(3f);
+		Assert.Equal(before + reward, app.LRPlayer.Currencies.GetCurrency(currency));
+		Assert.True(request.hasBeenSubmitted);
+	}
+
+	private static void currenciesForBuilding(App app)
+	{
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
 	}
 
 	[Fact]
@@ -220,15 +271,15 @@ public class EconomyTests
 		Assert.Equal("DialogIntro", tutorial.CurrentStep.Name);
 		Assert.False(tutorial.IsTutorialCompleted());
 
-		// The player reads the intro dialogs; the next step asks for the storehouse.
-		Assert.True(Engine.RunUntil(() =>
+		// The player reads the intro dialogs, one tap each; the next step asks for the storehouse.
+		for (int i = 0; i < 60 && tutorial.CurrentStep.Name == "DialogIntro"; i++)
 		{
+			Engine.RunFor(0.5f);
 			if (MenuManager.Instance.DialogBoxActive)
 			{
 				MenuManager.Instance.CloseDialogBox();
 			}
-			return tutorial.CurrentStep.Name != "DialogIntro";
-		}, 60f), "the intro dialog did not end");
+		}
 		Assert.Equal("BuildStorehouse", tutorial.CurrentStep.Name);
 		Assert.Equal("BuildStorehouse", tutorial.currentTutorialStep);
 	}

@@ -47,6 +47,12 @@ public static class GameFixture
 	public static App Start(string folder)
 	{
 		DataFolder = folder;
+		// The town of the game before is taken down as leaving it does: its buildings let go of
+		// the game's static events, which outlive the engine's objects in this process.
+		if (TreeManager.Instance != null)
+		{
+			TreeManager.Instance.Finalise();
+		}
 		Engine.Reset();
 		string baseDir = AppContext.BaseDirectory;
 		Engine.Configure(Path.Combine(baseDir, "StreamingAssets"), Path.Combine(baseDir, "Resources"), folder);

@@ -26,7 +26,10 @@ public class MissionTests
 			Engine.Step();
 			app.LRPlayer.NoteReadyToLeaveTree(true);
 		}
-		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null && !MapController.GetInstance().HasMapAnimationRunning(), kLoadTimeout), "the map did not open");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, kLoadTimeout), "the map did not open");
+		// The map plays the step from the last completed quest marker to the current one.
+		Engine.RunFor(1f);
+		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), kLoadTimeout), "the map's animations did not end");
 
 		LevelMarkerQuest completed = Marker(2);
 		LevelMarkerQuest current = Marker(3);
@@ -37,14 +40,18 @@ public class MissionTests
 		Assert.True(current.HasActiveMission());
 		Assert.Same(dynamic, completed.dynamicMissionDot.MarkerMission);
 		Assert.True(completed.dynamicMissionDot.HasActiveMission());
-		FogMarker darkwoodFog = Object.FindObjectsOfType<FogMarker>().First(f => f.mapRegion == app.MissionManager.CurrentQuestMission.GetMapLocation().mapRegion);
-		Assert.False(darkwoodFog.gameObject.activeSelf);
+		// The fog is lifted from the regions reached, and stays on those ahead.
+		string region = app.MissionManager.CurrentQuestMission.GetMapLocation().mapRegion;
+		Assert.DoesNotContain(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == region);
+		Assert.Contains(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == app.GameDB.GetMapLocation(app.GameDB.MissionsGlobal.comingSoonQuestLocationID).mapRegion);
 
 		// The player taps the quest marker, then the raid button of its info panel.
 		TapOnMap(current.transform.position);
 		Assert.Same(current, MapController.GetInstance().SelectedLevel);
 		Assert.Same(app.MissionManager.CurrentQuestMission, MapController.GetInstance().SelectedLevel.GetActiveMission());
-		MapController.GetInstance().gameObject.SendMessage("RaidButtonClicked");
+		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
+		Assert.True(raidButton.activeInHierarchy);
+		raidButton.SendMessage("OnClick");
 
 		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the mission did not start");
 		Assert.True(app.IsInState("InGame"));
@@ -129,12 +136,24 @@ public class MissionTests
 			Assert.Equal(wave, colosseum.WaveId);
 			Assert.Equal(script, colosseum.GetMissionScript()[0]);
 
-			// The player's squads clear the wave.
-			foreach (CombatEntity enemy in CombatController.GetInstance().GetActiveEntities(CombatAlliance.Enemy))
+			// The player's squads strike down each enemy of the wave as it comes in.
+			int next = wave + 1;
+			Assert.True(Engine.RunUntil(() =>
 			{
-				CurrentScript().OnEntityDestroyed(enemy);
-			}
-			Assert.True(Engine.RunUntil(() => colosseum.WaveId == wave + 1, kLoadTimeout), "wave " + wave + " did not end");
+				CombatController combat = CombatController.GetInstance();
+				if (combat != null)
+				{
+					CombatEntity hero = combat.GetActiveEntities(CombatAlliance.Ally).FirstOrDefault();
+					foreach (CombatEntity enemy in combat.GetActiveEntities(CombatAlliance.Enemy))
+					{
+						if (enemy.IsAlive)
+						{
+							enemy.InflictDamage(1000000, hero, false);
+						}
+					}
+				}
+				return colosseum.WaveId == next;
+			}, 120f), "wave " + wave + " did not end");
 		}
 	}
 
@@ -154,7 +173,7 @@ public class MissionTests
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
-		MapController.GetInstance().OnClick();
+		UICamera.Notify(null, "OnClick", null);
 		Engine.Step();
 	}
 

@@ -109,7 +109,9 @@ public class ServicesTests
 	{
 		App app = StartFacebookGame();
 
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, null, false);
+		MenuData menuData = new MenuData();
+		menuData.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, menuData, false);
 		Engine.RunFrames(5);
 		LeaderboardPanelContent panel = UnityEngine.Object.FindObjectOfType(typeof(LeaderboardPanelContent)) as LeaderboardPanelContent;
 		Assert.NotNull(panel);
@@ -175,7 +177,7 @@ public class ServicesTests
 	[Fact]
 	public void PaidPurchaseGrantsItsAmber()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = ReturningPlayer.Start();
 		IAPPackageData package = app.GameDB.GetAllIAPPackages()[0];
 		int amber = app.LRPlayer.Currencies.Amber;
 
@@ -246,6 +248,10 @@ public class ServicesTests
 	public void FacebookSignInWithoutAUserFailsAndPlayServicesStaySignedOut()
 	{
 		FacebookSignIn.Reset();
+		GameFixture.StartNewGame();
+		// The start screen tried Play services sign-in once, and the refusal is remembered.
+		Assert.Equal("Cancelled", PlayerPrefs.GetString("LoginPlayServices"));
+
 		LoginCompleteStatus status = LoginCompleteStatus.LoginSuccess;
 		SocialManager.Instance.FacebookAPILoginWithId(true, (s, id) => status = s);
 		Assert.Equal(LoginCompleteStatus.FB_API_LoginFailed, status);

@@ -12,6 +12,20 @@ using Xunit;
 public class TownTests
 {
 	static BuildingGraph Graph { get { return TreeManager.Instance.BuildingGraph; } }
+
+	/// <summary>
+	/// A new game in the town. A new game's tutorial holds the player's commands for its steps and
+	/// hands out the starting silver and wood on the way; the jobs here are played as after it,
+	/// with the commands going to the town.
+	/// </summary>
+	static App StartTown()
+	{
+		App app = GameFixture.StartNewGame();
+		app.CommandManager.HookCommands(null);
+		Purse.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		Purse.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
+		return app;
+	}
 	static Currencies Purse { get { return App.Instance.LRPlayer.Currencies; } }
 
 	/// <summary>
@@ -77,7 +91,7 @@ public class TownTests
 	[Fact]
 	public void BuildABuilding()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		int silver = Purse.Silver;
 
 		Building bakery = PlaceNewBuilding("Bakery_00");
@@ -92,7 +106,7 @@ public class TownTests
 	[Fact]
 	public void HurryABuildingForAmber()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Building bakery = PlaceNewBuilding("Bakery_00");
 		int amber = Purse.Amber;
 		int cost = app.GameDB.ConvertMinutesToAmber(bakery.GetBuildingWorkRemainingTime());
@@ -108,7 +122,7 @@ public class TownTests
 	[Fact]
 	public void ABuildingTooDearIsRefused()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		BuildingDescription desc = app.GameDB.GetBuildingDescription("Bakery_00");
 		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost - 1);
 
@@ -124,7 +138,7 @@ public class TownTests
 	[Fact]
 	public void UpgradeAHouse()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Building house = BuildAndOpen("FlatVillagerHouse_00");
 		BuildingDescription next = house.Desc.UpgradesTo;
 
@@ -141,7 +155,7 @@ public class TownTests
 	[Fact]
 	public void MoveABuilding()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Building house = BuildAndOpen("FlatVillagerHouse_00");
 		uint from = house.Location;
 		uint to = Graph.GetFreeBuildingPosition(house.Desc.DimensionX, house.Desc.DimensionY);
@@ -160,7 +174,8 @@ public class TownTests
 	[Fact]
 	public void ProduceAndCollectFood()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
+		BuildAndOpen("Storehouse_00");
 		ResourceProductionBuilding bakery = (ResourceProductionBuilding)BuildAndOpen("Bakery_00");
 		ResourcesItem bread = (ResourcesItem)bakery.AvailableCraftingItems.Values.First()[0];
 		int food = Purse.Food;
@@ -174,24 +189,33 @@ public class TownTests
 		Assert.False(bakery.IsAnythingReadyToCollect());
 	}
 
-	// Job 5: what a storehouse holds caps the food collected.
+	// Job 5: what the storehouses hold caps what is collected; the rest stays in the building.
 	[Fact]
 	public void TheStorehouseCapsTheFood()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Building storehouse = BuildAndOpen("Storehouse_00");
-		Purse.UpdateMaxFoodQuantity();
+		ResourceProductionBuilding bakery = (ResourceProductionBuilding)BuildAndOpen("Bakery_00");
+		ResourcesItem bread = (ResourcesItem)bakery.AvailableCraftingItems.Values.First()[0];
+		int room = 10;
+		Purse.SetCurrency(Currencies.Type.Food, storehouse.Desc.FoodUnitCapacity - room);
+
+		bakery.EnqueueItemForCrafting(bread, false);
+		PassMinutes(bread.craftingTime);
+		new CmdSelectBuilding { Building = bakery }.Execute();
 
 		Assert.Equal(storehouse.Desc.FoodUnitCapacity, Purse.MaxFood);
-		Purse.GainCurrency(Currencies.Type.Food, storehouse.Desc.FoodUnitCapacity * 2, Currencies.IncomeContext.TreeCollectable, "Food_Test", 0);
 		Assert.Equal(storehouse.Desc.FoodUnitCapacity, Purse.Food);
+		Assert.True(bakery.HasResourceOverflow);
 	}
 
-	// Job 5: a house's rent builds up over time and a tap collects it.
+	// Job 5: a house's rent builds up over time and a tap collects it into the silver the
+	// storehouse holds.
 	[Fact]
 	public void HouseRentIsCollected()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
+		BuildAndOpen("Storehouse_00");
 		Character villager = HousedVillager(app);
 		House house = villager.GetHouse();
 		int silver = Purse.Silver;
@@ -206,7 +230,7 @@ public class TownTests
 	[Fact]
 	public void PickUpATreeCollectable()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		TreeCollectable collectable = TreeManager.Instance.TreeStructure.SpawnCollectable(ECollectableType.None, 1).Single();
 		int food = Purse.Food;
 
@@ -216,11 +240,27 @@ public class TownTests
 		Assert.False(collectable.gameObject.activeSelf);
 	}
 
+	// Job 6: an acorn given to the tree is eaten by Wakaba and the trunk grows a floor.
+	[Fact]
+	public void AnAcornGrowsTheTree()
+	{
+		App app = StartTown();
+		TreeStructure tree = TreeManager.Instance.TreeStructure;
+		int sections = tree.NumTrunkSections;
+		int floors = Graph.GetNumFloors();
+
+		tree.GrowTree();
+		Engine.RunFor(30f);
+
+		Assert.Equal(sections + 1, tree.NumTrunkSections);
+		Assert.Equal(floors + 1, Graph.GetNumFloors());
+	}
+
 	// Job 7: CmdMoveInCharacter houses a villager from the camp.
 	[Fact]
 	public void AVillagerMovesIntoAHouse()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Character villager = HousedVillager(app);
 
 		Assert.NotNull(villager.GetHouse());
@@ -232,7 +272,7 @@ public class TownTests
 	[Fact]
 	public void FeedAVillager()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Character villager = HousedVillager(app);
 		villager.CharacterData.CurrentHealth = villager.CharacterData.MaxHealth / 2;
 		int missing = villager.GetMissingHealth();
@@ -248,10 +288,10 @@ public class TownTests
 	[Fact]
 	public void HurryAVillagerOutOfAComa()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Character villager = HousedVillager(app);
 		villager.CharacterData.CurrentHealth = 0;
-		villager.m_StateMachine.GotoComaState();
+		villager.PutInComa();
 		Engine.RunFrames(2);
 		Assert.True(villager.IsCriticallyInjured());
 
@@ -265,7 +305,7 @@ public class TownTests
 	[Fact]
 	public void AVillagerLivesInTheTown()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Character villager = HousedVillager(app);
 
 		Engine.RunFor(20f);
@@ -273,14 +313,14 @@ public class TownTests
 
 		new CmdSelectVillager { Character = villager }.Execute();
 		Engine.RunFrames(2);
-		Assert.Same(villager, app.CharacterManager.SelectedCharacter);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
 	}
 
 	// Job 8: CmdTrainCharacter, then after the training time and a tap the villager has the class.
 	[Fact]
 	public void TrainAVillager()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
 		Character villager = HousedVillager(app);
 		TrainingItem archer = (TrainingItem)academy.AvailableCraftingItems.Values.First()[0];
@@ -303,7 +343,7 @@ public class TownTests
 	[Fact]
 	public void HurryTraining()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
 		Character villager = HousedVillager(app);
 		academy.SetTrainingType((TrainingItem)academy.AvailableCraftingItems.Values.First()[0]);
@@ -323,12 +363,12 @@ public class TownTests
 	[Fact]
 	public void CraftAndEquipABow()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Character robin = app.CharacterManager.GetCharacter("Robin");
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("Fletcher_00");
 		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
 		int silver = Purse.Silver;
-		int attack = robin.CharacterData.AttackDamage;
+		float attack = robin.CharacterData.GetStat(StatType.Damage);
 
 		new CmdCraftEquipment { Building = fletcher, Item = bow }.Execute();
 		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
@@ -340,14 +380,14 @@ public class TownTests
 		new CmdEquipCharacter { Character = robin, Item = item }.Execute();
 
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
-		Assert.NotEqual(attack, robin.CharacterData.AttackDamage);
+		Assert.NotEqual(attack, robin.CharacterData.GetStat(StatType.Damage));
 	}
 
 	// Job 9: CmdHurryCrafting finishes the item in production for amber.
 	[Fact]
 	public void HurryCrafting()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("Fletcher_00");
 		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
 		new CmdCraftEquipment { Building = fletcher, Item = bow }.Execute();
@@ -363,7 +403,7 @@ public class TownTests
 	[Fact]
 	public void ResearchRaisesAStat()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		ResearchCraftBuilding lab = (ResearchCraftBuilding)BuildAndOpen("Research_00");
 		ResearchItem research = (ResearchItem)lab.AvailableCraftingItems.Values.First()[0];
 		float before = app.PlayerInventory.GetResearchStatValue(research.statModified, research.classId);
@@ -386,7 +426,7 @@ public class TownTests
 	[Fact]
 	public void CommandsCanBeDisabledOrHooked()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		TreeCollectable collectable = TreeManager.Instance.TreeStructure.SpawnCollectable(ECollectableType.None, 1).Single();
 		int food = Purse.Food;
 		List<Command> hooked = new List<Command>();
@@ -408,7 +448,7 @@ public class TownTests
 	[Fact]
 	public void ConstructionTimeRunsDown()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		Building house = PlaceNewBuilding("FlatVillagerHouse_00");
 		float total = house.Desc.BuildTime;
 
@@ -421,7 +461,7 @@ public class TownTests
 	[Fact]
 	public void OneBuilderBuildsOneBuildingAtATime()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		PlaceNewBuilding("FlatVillagerHouse_00");
 
 		Building.BuildingFailType fail = BuildingFactory.CheckConstructionPossible(app.GameDB.GetBuildingDescription("Bakery_00"));
@@ -433,7 +473,7 @@ public class TownTests
 	[Fact]
 	public void TrainingTooDearIsNotStarted()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
 		Character villager = HousedVillager(app);
 		TrainingItem archer = (TrainingItem)academy.AvailableCraftingItems.Values.First()[0];

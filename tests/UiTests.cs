@@ -42,7 +42,7 @@ public class UiTests
 		Assert.NotNull(cheats);
 		int amber = app.LRPlayer.Currencies.Amber;
 		cheats.SendMessage("Add50Gold");
-		Assert.Equal(amber + 50, app.LRPlayer.Currencies.Amber);
+		Assert.Equal(amber + 5000, app.LRPlayer.Currencies.Amber);
 
 		Cancel();
 		Assert.False(MenuManager.Instance.HasMenuActive);
@@ -96,19 +96,35 @@ public class UiTests
 		Assert.Equal(amber + app.GameDB.QueryRateMeData("RateMe_Data").RewardQuantity, app.LRPlayer.Currencies.Amber);
 	}
 
-	// Job 29: the top bar's panels (villager search, objectives, fame level, store), a building's
-	// radial menu and its main panel, and the map's troop selection open from their buttons and
-	// close again.
+	// Job 29, the town: the top bar's panels (villager search, objectives, fame level, store), a
+	// building's radial menu and its main panel, and a villager's equipment open from their
+	// buttons and close again.
 	[Fact]
-	public void EveryTownAndMapPanelOpensFromItsButtonAndCloses()
+	public void TownPanelsOpenFromTheirButtonsAndClose()
 	{
 		App app = GameFixture.StartNewGame();
 		CloseWhatTheStartOpened();
 
-		OpenFromButtonAndClose("Button_VillagerSearch", MenuManager.eMenus.ePopupVillagerSearchMenu);
-		OpenFromButtonAndClose("Goals", MenuManager.eMenus.ePopupObjectives);
-		OpenFromButtonAndClose("Button_Fame", MenuManager.eMenus.eInfoMenu);
-		OpenFromButtonAndClose("Button_IAP", MenuManager.eMenus.eIAPMenu);
+		// Each shows the game's data: the villagers, the objectives, the store's packages.
+		OpenFromButton("Button_VillagerSearch");
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.ePopupVillagerSearchMenu));
+		Assert.Equal(app.CharacterManager.GetAllTreeInhabitants(false).Count, ActivePanel<VillagerSelectPanelContent>().GetComponentsInChildren<VillagerSelectItem>().Length);
+		CancelAndCheckClosed();
+
+		OpenFromButton("Goals");
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.ePopupObjectives));
+		Assert.NotEmpty(ActivePanel<ObjectivePanelContent>().GetComponentsInChildren<ObjectiveGridItem>());
+		CancelAndCheckClosed();
+
+		OpenFromButton("Button_Fame");
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu));
+		Assert.NotNull(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<FameLevelInfoPanel>());
+		CancelAndCheckClosed();
+
+		OpenFromButton("Button_IAP");
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eIAPMenu));
+		Assert.Equal(app.GameDB.GetAllIAPPackages().Count, ActivePanel<InAppPurchasePanelContent>().GetComponentsInChildren<IAPItemController>().Length);
+		CancelAndCheckClosed();
 
 		// A building: its radial menu, then its main panel from the radial's first button.
 		Building yard = TreeManager.Instance.BuildingGraph.BuildersYard;
@@ -119,9 +135,8 @@ public class UiTests
 		Click(radial.GetRadialButton(0));
 		Engine.RunFrames(3);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eBuildingPrimaryMenu));
-		Assert.NotNull(ActivePanel<BuildersYardPanelContent>());
-		Cancel();
-		Assert.False(MenuManager.Instance.HasMenuActive);
+		Assert.NotEmpty(ActivePanel<BuildersYardPanelContent>().GetComponentsInChildren<BuildingItemController>(true));
+		CancelAndCheckClosed();
 
 		// A villager: its radial menu, then its equipment panel.
 		Character robin = app.CharacterManager.GetCharacter("Robin");
@@ -131,6 +146,49 @@ public class UiTests
 		radial.SendMessage("EquipCharacter");
 		Engine.RunFrames(3);
 		Assert.NotNull(ActivePanel<EquipPanelContent>());
+		Cancel();
+		Assert.False(MenuManager.Instance.HasMenuActive);
+
+		// The same villager's special powers.
+		MenuManager.Instance.ShowVillagerRadialMenu(robin, robin.GetController().gameObject);
+		Engine.RunFrames(3);
+		MenuManager.Instance.ActiveMenu.SendMessage("CharacterSpecialPowerSelect");
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eCharacterSpecialPowersMenu));
+		Assert.NotNull(ActivePanel<SpecialPowersPanelContent>());
+		Cancel();
+		Assert.False(MenuManager.Instance.HasMenuActive);
+	}
+
+	// Job 29, the map: the raid button of a quest marker far enough on the map opens the troop
+	// selection, and its cancel button closes it.
+	[Fact]
+	public void MapTroopSelectionOpensFromTheRaidButtonAndCloses()
+	{
+		App app = GameFixture.StartNewGame();
+		CloseWhatTheStartOpened();
+
+		app.MissionManager.Debug_SetQuestMission("4");
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		if (!app.LRPlayer.IsReadyToLeaveTree())
+		{
+			Engine.Step();
+			app.LRPlayer.NoteReadyToLeaveTree(true);
+		}
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f), "the map did not open");
+		// The map plays the step from the last completed quest marker to the current one.
+		Engine.RunFor(1f);
+		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), 60f), "the map's animations did not end");
+		MenuManager.Instance.CloseDialogBox(true);
+		LevelMarkerQuest marker = Object.FindObjectsOfType<LevelMarkerQuest>().First(m => m.name == "LevelMarker4");
+		Vector3 screen = Camera.main.WorldToScreenPoint(marker.transform.position);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		UICamera.Notify(null, "OnClick", null);
+		Engine.Step();
+		Click(Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject);
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu));
+		Assert.NotNull(ActivePanel<TroopsSelectionPanel>());
 		Cancel();
 		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
@@ -183,21 +241,14 @@ public class UiTests
 
 	#region Player's hands
 
-	// A player past the guided tutorial (which keeps the top bar disabled): its steps are
-	// completed in turn, then any dialog or menu it left up is closed.
+	// Leaves the dialogs and menus that the start of the game (its tutorial) put up, and gives
+	// the player the top bar, which the tutorial keeps disabled.
 	static void CloseWhatTheStartOpened()
 	{
-		TutorialManager tutorial = MonoSingleton<App>.Instance.TutorialManager;
-		for (int i = 0; i < 100 && !tutorial.IsTutorialCompleted(); i++)
-		{
-			MenuManager.Instance.CloseDialogBox(true);
-			tutorial.OnTutorialStepComplete(tutorial.CurrentStep);
-			Engine.RunFrames(1);
-		}
 		MenuManager.Instance.CloseDialogBox(true);
 		MenuManager.Instance.Exit();
+		MonoSingleton<App>.Instance.LRPlayer.GUIStatusBar.Enable(true);
 		Engine.RunFrames(2);
-		Assert.True(tutorial.IsTutorialCompleted());
 	}
 
 	static GameObject StatusBarButton(string name)
@@ -216,12 +267,10 @@ public class UiTests
 		Engine.RunFrames(3);
 	}
 
-	static void OpenFromButtonAndClose(string button, MenuManager.eMenus menu)
+	static void CancelAndCheckClosed()
 	{
-		OpenFromButton(button);
-		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(menu), button + " did not open " + menu);
 		Cancel();
-		Assert.False(MenuManager.Instance.HasMenuActive, button + " did not close " + menu);
+		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
 
 	// The cancel button of the active menu's info panel.

@@ -27,6 +27,13 @@ public class LevelLauncherData
 }
 
 /// <summary>
+/// The app's own states (one per scene), kept apart from the other state machines on App's object.
+/// </summary>
+public class AppStateMachine : StateMachine
+{
+}
+
+/// <summary>
 /// The hub of the game, living in the Master scene for the whole session. It loads the database,
 /// creates the managers that hang off it, loads the player's save, and moves between the scenes
 /// ("Tree", "Map", "InGame", "Intro"), one app state each. It also queues the server processes
@@ -71,7 +78,7 @@ public class App : MonoSingleton<App>
 	private PlayerGiftManager m_playerGiftManager;
 	private OptionsCheats m_optionsCheats;
 
-	private StateMachine m_states;
+	private AppStateMachine m_states;
 	private bool m_ready = false;
 	private bool m_leaving = false;
 
@@ -142,6 +149,18 @@ public class App : MonoSingleton<App>
 	}
 
 	/// <summary>
+	/// True once the scene of the current app state is loaded and set up.
+	/// </summary>
+	public bool IsSceneReady
+	{
+		get
+		{
+			AppSceneState state = m_states != null ? m_states.GetCurrentState() as AppSceneState : null;
+			return state != null && state.SceneReady;
+		}
+	}
+
+	/// <summary>
 	/// The app state the game is in ("Tree", "Map", "InGame", "Intro"), or null while starting.
 	/// </summary>
 	public string CurrentStateName
@@ -189,7 +208,7 @@ public class App : MonoSingleton<App>
 		Require<FacebookProcess>();
 		ServerProcess.SetProcessFinishCallback(OnProcessFinished);
 
-		m_states = Require<StateMachine>();
+		m_states = Require<AppStateMachine>();
 		m_states.AddState("Tree", new TreeState());
 		m_states.AddState("Map", new MapState());
 		m_states.AddState("InGame", new InGameState());
@@ -216,7 +235,15 @@ public class App : MonoSingleton<App>
 
 	private T Require<T>() where T : Component
 	{
-		T component = GetComponent<T>();
+		// The exact type: TutorialManager, on the same object, is a StateMachine too.
+		T component = null;
+		foreach (T candidate in GetComponents<T>())
+		{
+			if (candidate.GetType() == typeof(T))
+			{
+				component = candidate;
+			}
+		}
 		if (component == null)
 		{
 			component = gameObject.AddComponent<T>();
@@ -265,8 +292,17 @@ public class App : MonoSingleton<App>
 		SwitchScene(m_defaultState);
 	}
 
+	/// <summary>
+	/// The session ends with App: the current state is left (the tree lets go of what it holds)
+	/// without saving.
+	/// </summary>
 	public override void FinaliseMonoSingleton()
 	{
+		m_leaving = true;
+		if (m_states != null)
+		{
+			m_states.ClearActiveStates();
+		}
 		if (m_player != null)
 		{
 			m_player.OnPlayerReadyToLeaveTree -= OnPlayerReadyToLeaveTree;
@@ -302,6 +338,7 @@ public class App : MonoSingleton<App>
 			m_states.ClearActiveStates();
 			m_savegameManager.SaveLocal();
 		}
+		Debug.Log("App: going to " + stateName + (sceneName != stateName ? " (" + sceneName + ")" : ""));
 		m_states.SwapState(stateName, sceneName, showTips, requireUserInputToStart);
 	}
 

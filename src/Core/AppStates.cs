@@ -118,8 +118,9 @@ public class TreeState : AppSceneState, ISavable
 			tree.ReadSaveData(Key, 0);
 		}
 
-		tree.Initialise(bIsFirstGame);
+		// The characters' avatars first: buildings place some of them (Wakaba in the player's house).
 		app.CharacterManager.InitialiseCharactersForTree(bIsFirstGame);
+		tree.Initialise(bIsFirstGame);
 		app.CharacterManager.InitialiseCharactersBehaviour(bIsFirstGame);
 		app.LRPlayer.InitialiseForTree();
 		app.GameTimer.UseLastTreeSave(false);
@@ -148,7 +149,11 @@ public class TreeState : AppSceneState, ISavable
 		app.SavegameManager.Unregister(this);
 		app.LRPlayer.NoteReadyToLeaveTree(false);
 		app.CharacterManager.FinaliseCharacters();
-		TreeManager.Instance.Finalise();
+		// Gone already when the whole game is torn down.
+		if (TreeManager.Instance != null)
+		{
+			TreeManager.Instance.Finalise();
+		}
 	}
 
 	/// <summary>

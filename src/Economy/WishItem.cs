@@ -1,7 +1,8 @@
 /// <summary>
-/// An item the wishing well may give, with its weight and its chance within its category.
+/// An item the wishing well may give, with its weight and its chance within its category; items
+/// sort by chance.
 /// </summary>
-public class WishItem
+public class WishItem : System.IComparable<WishItem>
 {
 	public EquipmentItem item;
 	public float weightFactor;
@@ -11,13 +12,18 @@ public class WishItem
 	{
 		this.item = item;
 	}
+
+	public int CompareTo(WishItem other)
+	{
+		return awardChance.CompareTo(other.awardChance);
+	}
 }
 
 /// <summary>
 /// A quality of item the wishing well draws from, with its chance to be picked and the average
-/// value of a drop from it.
+/// value of a drop from it; categories sort by chance.
 /// </summary>
-public class WishCategory
+public class WishCategory : System.IComparable<WishCategory>
 {
 	public EEquipmentItemCategory itemCategory;
 	public float dropChance;
@@ -26,6 +32,11 @@ public class WishCategory
 	public WishCategory(EEquipmentItemCategory itemCategory)
 	{
 		this.itemCategory = itemCategory;
+	}
+
+	public int CompareTo(WishCategory other)
+	{
+		return dropChance.CompareTo(other.dropChance);
 	}
 }
 

@@ -183,7 +183,7 @@ namespace Tutorial
 				OnStepStart();
 			}
 
-			if (CurrentAction != null && !CurrentAction.HasStarted)
+			if (CurrentAction != null)
 			{
 				CurrentAction.Start();
 			}

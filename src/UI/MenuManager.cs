@@ -509,7 +509,7 @@ public class MenuManager : MonoBehaviour
 		DialogBox box = CreateDialogBox();
 		box.Setup(text, name, portrait, onClosed, shouldPause, enableFullScreenClose, hideMapPanel);
 
-		if ((camOnCharacter || forceCamFocus) && character != null && character.GetController() != null && Camera.main != null)
+		if ((camOnCharacter || forceCamFocus) && character != null && character.Avatar != null && character.GetController() != null && Camera.main != null)
 		{
 			TreeCamera treeCamera = Camera.main.GetComponent<TreeCamera>();
 

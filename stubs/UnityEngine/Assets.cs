@@ -80,19 +80,6 @@ namespace UnityEngine
 		ARGB32 = 5
 	}
 
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
 	public class Texture : Object
 	{
 		internal int m_width;
@@ -100,100 +87,34 @@ namespace UnityEngine
 
 		public virtual int width { get { return m_width; } set { m_width = value; } }
 		public virtual int height { get { return m_height; } set { m_height = value; } }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
-		private Color[] m_pixels = new Color[0];
 		public TextureFormat format { get; private set; } = TextureFormat.ARGB32;
 
 		public Texture2D(int width, int height)
 		{
-			Resize(width, height);
+			m_width = width;
+			m_height = height;
 		}
 
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
 		{
 			this.format = format;
-			Resize(width, height);
 		}
 
 		internal Texture2D() : this(0, 0)
 		{
 		}
 
-		public bool Resize(int width, int height)
-		{
-			m_width = Math.Max(0, width);
-			m_height = Math.Max(0, height);
-			m_pixels = new Color[m_width * m_height];
-			return true;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			if (m_width == 0 || m_height == 0)
-				return Color.clear;
-			x = Mathf.Clamp(x, 0, m_width - 1);
-			y = Mathf.Clamp(y, 0, m_height - 1);
-			return m_pixels[y * m_width + x];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < m_width && y < m_height)
-				m_pixels[y * m_width + x] = color;
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])m_pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors != null && colors.Length == m_pixels.Length)
-				m_pixels = (Color[])colors.Clone();
-		}
-
-		// Reads from the screen: the stand-in draws nothing, so the pixels come back clear.
+		// Reads from the screen: the stand-in draws nothing.
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			ReadPixels(source, destX, destY, true);
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-		{
-			for (int y = 0; y < (int)source.height; y++)
-			{
-				for (int x = 0; x < (int)source.width; x++)
-					SetPixel(destX + x, destY + y, Color.clear);
-			}
 		}
 
 		public void Apply()
 		{
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-		{
-		}
-
-		public byte[] EncodeToPNG()
-		{
-			return new byte[0];
-		}
-
-		public bool LoadImage(byte[] data)
-		{
-			return data != null && data.Length > 0;
 		}
 	}
 
@@ -235,11 +156,6 @@ namespace UnityEngine
 		public void Release()
 		{
 		}
-
-		public bool IsCreated()
-		{
-			return true;
-		}
 	}
 
 	public class Shader : Object
@@ -261,8 +177,6 @@ namespace UnityEngine
 		private readonly Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; }
-
 		public Material(Shader shader)
 		{
 			this.shader = shader;
@@ -290,18 +204,6 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { return GetTextureOffset("_MainTex"); }
-			set { SetTextureOffset("_MainTex", value); }
-		}
-
-		public Vector2 mainTextureScale
-		{
-			get { return GetTextureScale("_MainTex"); }
-			set { SetTextureScale("_MainTex", value); }
-		}
-
 		public void SetColor(string propertyName, Color color) { m_colors[propertyName] = color; }
 		public Color GetColor(string propertyName) { Color c; return m_colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
@@ -309,13 +211,13 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_offsets[propertyName] = offset; }
-		public Vector2 GetTextureOffset(string propertyName) { Vector2 v; return m_offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_scales[propertyName] = scale; }
 		public Vector2 GetTextureScale(string propertyName) { Vector2 v; return m_scales.TryGetValue(propertyName, out v) ? v : Vector2.one; }
 
-		public bool HasProperty(string propertyName)
+		public Vector2 mainTextureScale
 		{
-			return m_colors.ContainsKey(propertyName) || m_floats.ContainsKey(propertyName) || m_textures.ContainsKey(propertyName);
+			get { return GetTextureScale("_MainTex"); }
+			set { SetTextureScale("_MainTex", value); }
 		}
 
 		public void CopyPropertiesFromMaterial(Material mat)
@@ -340,57 +242,22 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Bounds bounds { get; set; }
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			uv = new Vector2[0];
-			triangles = new int[0];
-			colors = new Color[0];
-		}
-
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0)
-			{
-				bounds = new Bounds();
-				return;
-			}
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices)
-				b.Encapsulate(v);
-			bounds = b;
-		}
-
-		public void RecalculateNormals()
-		{
-		}
-	}
-
-	public class Font : Object
-	{
 	}
 
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
-		public int samples { get { return 0; } }
-		public int channels { get { return 1; } }
-		public int frequency { get { return 44100; } }
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public sealed class Resources
 	{
 		private static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+		private static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 
 		internal static void ClearCache()
 		{
 			s_cache.Clear();
+			s_prefabs.Clear();
 		}
 
 		public static Object Load(string path)
@@ -442,6 +309,9 @@ namespace UnityEngine
 
 		private static GameObject LoadPrefab(string key, Action<GameObject> build)
 		{
+			GameObject cached;
+			if (s_prefabs.TryGetValue(key, out cached) && !Object.IsNull(cached))
+				return cached;
 			Engine.BuildContext ctx = Engine.BeginBuild(true, true);
 			GameObject prefab;
 			try
@@ -462,6 +332,8 @@ namespace UnityEngine
 			{
 				Engine.EndBuild(ctx);
 			}
+			if (prefab != null)
+				s_prefabs[key] = prefab;
 			return prefab;
 		}
 
@@ -590,10 +462,6 @@ namespace UnityEngine
 			op.m_isDone = true;
 			return op;
 		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
 	}
 
 	// Reads file:// addresses and paths from disk; the stand-in has no network for other addresses.
@@ -609,18 +477,6 @@ namespace UnityEngine
 			m_url = url;
 			m_frame = Time.frameCount;
 			Fetch();
-		}
-
-		public WWW(string url, WWWForm form) : this(url)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url)
-		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url)
-		{
 		}
 
 		private void Fetch()
@@ -647,13 +503,9 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get { return m_url; } }
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
 		public string error { get { return m_error; } }
 		public byte[] bytes { get { return m_bytes; } }
-		public int size { get { return m_bytes.Length; } }
-
 		public string text
 		{
 			get
@@ -669,58 +521,13 @@ namespace UnityEngine
 			get { return new Texture2D(); }
 		}
 
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return new Dictionary<string, string>(); }
-		}
-
 		public static WWW LoadFromCacheOrDownload(string url, int version)
 		{
 			return new WWW(url);
 		}
 
-		public static string EscapeURL(string s)
-		{
-			return Uri.EscapeDataString(s);
-		}
-
-		public static string UnEscapeURL(string s)
-		{
-			return Uri.UnescapeDataString(s);
-		}
-
 		public void Dispose()
 		{
-		}
-	}
-
-	public sealed class WWWForm
-	{
-		private readonly Dictionary<string, string> m_fields = new Dictionary<string, string>();
-
-		public void AddField(string fieldName, string value)
-		{
-			m_fields[fieldName] = value;
-		}
-
-		public void AddField(string fieldName, int i)
-		{
-			m_fields[fieldName] = i.ToString();
-		}
-
-		public byte[] data
-		{
-			get
-			{
-				StringBuilder sb = new StringBuilder();
-				foreach (KeyValuePair<string, string> kv in m_fields)
-				{
-					if (sb.Length > 0)
-						sb.Append('&');
-					sb.Append(Uri.EscapeDataString(kv.Key)).Append('=').Append(Uri.EscapeDataString(kv.Value ?? ""));
-				}
-				return Encoding.UTF8.GetBytes(sb.ToString());
-			}
 		}
 	}
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
@@ -58,25 +57,6 @@ namespace UnityEngine
 				GameObject cam = new GameObject("Main Camera");
 				cam.tag = "MainCamera";
 				return cam.AddComponent<Camera>();
-			}
-		}
-
-		public static Camera current
-		{
-			get { return main; }
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> result = new List<Camera>();
-				foreach (Object o in Engine.FindObjects(typeof(Camera), false))
-				{
-					if (((Camera)o).enabled)
-						result.Add((Camera)o);
-				}
-				return result.ToArray();
 			}
 		}
 
@@ -131,27 +111,13 @@ namespace UnityEngine
 			return ViewportToWorldPoint(new Vector3(r.width > 0f ? (position.x - r.x) / r.width : 0f, r.height > 0f ? (position.y - r.y) / r.height : 0f, position.z));
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.width > 0f ? (position.x - r.x) / r.width : 0f, r.height > 0f ? (position.y - r.y) / r.height : 0f, position.z);
-		}
-
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
-		}
-
 		public Ray ScreenPointToRay(Vector3 position)
 		{
-			return ViewportPointToRay(ScreenToViewportPoint(position));
-		}
-
-		public Ray ViewportPointToRay(Vector3 position)
-		{
-			Vector3 near = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-			Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
+			Rect r = pixelRect;
+			float vx = r.width > 0f ? (position.x - r.x) / r.width : 0f;
+			float vy = r.height > 0f ? (position.y - r.y) / r.height : 0f;
+			Vector3 near = ViewportToWorldPoint(new Vector3(vx, vy, nearClipPlane));
+			Vector3 far = ViewportToWorldPoint(new Vector3(vx, vy, nearClipPlane + 1f));
 			return new Ray(orthographic ? near : transform.position, far - near);
 		}
 	}
@@ -166,15 +132,6 @@ namespace UnityEngine
 			get { return m_enabled; }
 			set { m_enabled = value; }
 		}
-
-		public bool isVisible
-		{
-			get { return m_enabled && gameObject.activeInHierarchy; }
-		}
-
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public int sortingOrder { get; set; }
 
 		public Material material
 		{
@@ -199,12 +156,6 @@ namespace UnityEngine
 			set { m_materials = value ?? new Material[0]; }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return m_materials; }
-			set { m_materials = value ?? new Material[0]; }
-		}
-
 		public Bounds bounds
 		{
 			get { return new Bounds(transform.position, transform.lossyScale); }
@@ -220,11 +171,6 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
-	}
-
-	public class SkinnedMeshRenderer : Renderer
-	{
-		public Mesh sharedMesh { get; set; }
 	}
 
 	public class MeshFilter : Component
@@ -262,24 +208,6 @@ namespace UnityEngine
 		Default = 0,
 		ClampForever = 8,
 		Clamp = 1
-	}
-
-	public enum PlayMode
-	{
-		StopSameLayer = 0,
-		StopAll = 4
-	}
-
-	public enum QueueMode
-	{
-		CompleteOthers = 0,
-		PlayNow = 2
-	}
-
-	public enum AnimationBlendMode
-	{
-		Blend = 0,
-		Additive = 1
 	}
 
 	public class AnimationClip : Object
@@ -327,8 +255,6 @@ namespace UnityEngine
 		public float weight { get; set; } = 1f;
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public AnimationBlendMode blendMode { get; set; }
-
 		public float length
 		{
 			get { return clip != null ? clip.length : 0f; }
@@ -345,10 +271,6 @@ namespace UnityEngine
 			get { return length > 0f ? speed / length : 0f; }
 			set { speed = value * length; }
 		}
-
-		public void AddMixingTransform(Transform mix)
-		{
-		}
 	}
 
 	// Plays clips by name: a state plays for its clip's length (looping ones until stopped).
@@ -359,8 +281,6 @@ namespace UnityEngine
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
-		public bool animatePhysics { get; set; }
-
 		public AnimationState this[string name]
 		{
 			get { return Find(name); }
@@ -392,16 +312,6 @@ namespace UnityEngine
 				this.clip = clip;
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			m_states.RemoveAll(s => s.name == clipName);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			m_states.RemoveAll(s => s.clip == clip);
-		}
-
 		public int GetClipCount()
 		{
 			return m_states.Count;
@@ -429,65 +339,20 @@ namespace UnityEngine
 			return clip != null && Play(clip.name);
 		}
 
-		public bool Play(PlayMode mode)
-		{
-			return Play();
-		}
-
+		// Stops the other clips of its layer.
 		public bool Play(string animation)
-		{
-			return Play(animation, PlayMode.StopSameLayer);
-		}
-
-		public bool Play(string animation, PlayMode mode)
 		{
 			AnimationState s = Find(animation);
 			if (s == null)
 				return false;
 			foreach (AnimationState other in m_states)
 			{
-				if (other != s && (mode == PlayMode.StopAll || other.layer == s.layer))
+				if (other != s && other.layer == s.layer)
 					other.m_playing = false;
 			}
 			s.m_playing = true;
 			s.time = 0f;
 			return true;
-		}
-
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength, PlayMode mode)
-		{
-			Play(animation, mode);
-		}
-
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-		{
-			AnimationState s = Find(animation);
-			if (s != null)
-			{
-				s.weight = targetWeight;
-				s.m_playing = true;
-			}
-		}
-
-		public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			Play(animation, mode);
-			return Find(animation);
-		}
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-		{
-			return PlayQueued(animation, queue, mode);
 		}
 
 		public void Stop()
@@ -637,32 +502,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length
-		{
-			get { return m_keys.Length; }
-		}
-
-		public Keyframe this[int index]
-		{
-			get { return m_keys[index]; }
-		}
-
-		public WrapMode preWrapMode { get; set; }
-		public WrapMode postWrapMode { get; set; }
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
-		public int AddKey(Keyframe key)
-		{
-			List<Keyframe> list = new List<Keyframe>(m_keys);
-			list.Add(key);
-			keys = list.ToArray();
-			return Array.IndexOf(m_keys, key);
-		}
-
 		public float Evaluate(float time)
 		{
 			if (m_keys.Length == 0)
@@ -694,17 +533,6 @@ namespace UnityEngine
 			}
 			return last.value;
 		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 	}
 
 	// Plays for the clip's length (looping ones until stopped).
@@ -717,15 +545,8 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float time { get; set; }
-		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
-		public float panLevel { get; set; } = 1f;
-		public int priority { get; set; } = 128;
-		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
-
 		public bool isPlaying
 		{
 			get { return m_playing; }
@@ -735,16 +556,6 @@ namespace UnityEngine
 		{
 			m_playing = clip != null;
 			time = 0f;
-		}
-
-		public void Play(ulong delay)
-		{
-			Play();
-		}
-
-		public void PlayDelayed(float delay)
-		{
-			Play();
 		}
 
 		public void Stop()
@@ -758,19 +569,8 @@ namespace UnityEngine
 			m_playing = false;
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-		}
-
+		// A one-shot sound plays over the source's own and is not reported by isPlaying.
 		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
 		{
 		}
 
@@ -799,44 +599,21 @@ namespace UnityEngine
 			pitch = a.pitch;
 			loop = a.loop;
 			mute = a.mute;
-			playOnAwake = a.playOnAwake;
-			minDistance = a.minDistance;
 			maxDistance = a.maxDistance;
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	// Plays for its duration (and start delay) unless it loops.
 	public class ParticleSystem : Component, ITicking
 	{
 		private bool m_playing;
-		private bool m_paused;
 
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public float startDelay { get; set; }
-		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
-		public float startRotation { get; set; }
-		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
-		public bool playOnAwake { get; set; } = true;
-		public float playbackSpeed { get; set; } = 1f;
 		public float time { get; set; }
-		public int particleCount { get { return 0; } }
-		public int maxParticles { get; set; } = 1000;
-
-		public bool isPlaying { get { return m_playing && !m_paused; } }
-		public bool isPaused { get { return m_paused; } }
-		public bool isStopped { get { return !m_playing; } }
-
+		public bool isPlaying { get { return m_playing; } }
 		private IEnumerable<ParticleSystem> Systems(bool withChildren)
 		{
 			if (withChildren)
@@ -853,7 +630,6 @@ namespace UnityEngine
 				if (!p.m_playing)
 					p.time = 0f;
 				p.m_playing = true;
-				p.m_paused = false;
 			}
 		}
 
@@ -864,33 +640,12 @@ namespace UnityEngine
 			foreach (ParticleSystem p in Systems(withChildren))
 			{
 				p.m_playing = false;
-				p.m_paused = false;
 			}
-		}
-
-		public void Pause() { Pause(true); }
-
-		public void Pause(bool withChildren)
-		{
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.m_paused = p.m_playing;
 		}
 
 		public void Clear() { Clear(true); }
 
 		public void Clear(bool withChildren)
-		{
-		}
-
-		public void Simulate(float t) { Simulate(t, true); }
-
-		public void Simulate(float t, bool withChildren)
-		{
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.time += t;
-		}
-
-		public void Emit(int count)
 		{
 		}
 
@@ -908,9 +663,9 @@ namespace UnityEngine
 
 		void ITicking.Tick()
 		{
-			if (!m_playing || m_paused || !gameObject.activeInHierarchy)
+			if (!m_playing || !gameObject.activeInHierarchy)
 				return;
-			time += Time.deltaTime * playbackSpeed;
+			time += Time.deltaTime;
 			if (!loop && time >= startDelay + duration)
 			{
 				m_playing = false;
@@ -925,8 +680,6 @@ namespace UnityEngine
 			loop = p.loop;
 			startDelay = p.startDelay;
 			enableEmission = p.enableEmission;
-			playOnAwake = p.playOnAwake;
-			playbackSpeed = p.playbackSpeed;
 		}
 	}
 
@@ -947,20 +700,9 @@ namespace UnityEngine
 			get { return new Bounds(transform.position, Vector3.zero); }
 		}
 
-		public Rigidbody attachedRigidbody
-		{
-			get { return GetComponentInParent<Rigidbody>(); }
-		}
-
 		public Vector3 ClosestPointOnBounds(Vector3 position)
 		{
 			return bounds.ClosestPoint(position);
-		}
-
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			hitInfo = new RaycastHit();
-			return false;
 		}
 
 		internal override void EngineCopyFrom(Component source)
@@ -989,29 +731,6 @@ namespace UnityEngine
 			base.EngineCopyFrom(source);
 			center = ((BoxCollider)source).center;
 			size = ((BoxCollider)source).size;
-		}
-	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; }
-		public float radius { get; set; } = 0.5f;
-
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 ls = transform.lossyScale;
-				float r = radius * Mathf.Max(Mathf.Abs(ls.x), Mathf.Abs(ls.y), Mathf.Abs(ls.z));
-				return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
-			}
-		}
-
-		internal override void EngineCopyFrom(Component source)
-		{
-			base.EngineCopyFrom(source);
-			center = ((SphereCollider)source).center;
-			radius = ((SphereCollider)source).radius;
 		}
 	}
 
@@ -1044,81 +763,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-		public Mesh sharedMesh { get; set; }
-	}
-
-	public enum ForceMode
-	{
-		Force = 0,
-		Impulse = 1,
-		VelocityChange = 2,
-		Acceleration = 5
-	}
-
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public bool detectCollisions { get; set; } = true;
-
-		public Vector3 position
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Quaternion rotation
-		{
-			get { return transform.rotation; }
-			set { transform.rotation = value; }
-		}
-
-		public void MovePosition(Vector3 position)
-		{
-			transform.position = position;
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			transform.rotation = rot;
-		}
-
-		public void AddForce(Vector3 force)
-		{
-		}
-
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-		}
-
-		public void Sleep()
-		{
-		}
-
-		public void WakeUp()
-		{
-		}
-
-		internal override void EngineCopyFrom(Component source)
-		{
-			Rigidbody r = (Rigidbody)source;
-			mass = r.mass;
-			drag = r.drag;
-			useGravity = r.useGravity;
-			isKinematic = r.isKinematic;
-		}
-	}
-
-	public class Light : Behaviour
-	{
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 	}
 }

@@ -24,10 +24,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
@@ -54,10 +50,6 @@ namespace UnityEngine
 		{
 			get { return m_isDone ? 1f : 0f; }
 		}
-
-		public int priority { get; set; }
-
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	internal static class Scheduler

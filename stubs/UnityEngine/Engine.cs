@@ -140,7 +140,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Runs frames until cond holds (checked before each frame) or maxGameSeconds of game time have gone.
+		// Runs frames until cond holds (checked before each frame) or maxGameSeconds have gone, counted
+		// in frame time before Time.timeScale, so that a paused game (timeScale 0) still stops.
 		public static bool RunUntil(Func<bool> cond, float maxGameSeconds)
 		{
 			float startReal = Time.realtimeSinceStartup;
@@ -441,21 +442,6 @@ namespace UnityEngine
 			return op;
 		}
 
-		internal static string SceneName(int index)
-		{
-			foreach (KeyValuePair<string, Scene> kv in s_scenes)
-			{
-				if (kv.Value.index == index)
-					return kv.Key;
-			}
-			return null;
-		}
-
-		internal static int SceneCount
-		{
-			get { return s_scenes.Count; }
-		}
-
 		private static void RunLoads()
 		{
 			while (s_loads.Count > 0)
@@ -479,7 +465,6 @@ namespace UnityEngine
 				}
 				s_loadedLevelName = name;
 				s_loadedLevel = scene.index;
-				Time.LevelLoaded();
 			}
 			BuildContext ctx = BeginBuild(false, true);
 			try
@@ -522,6 +507,13 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		// The player leaves the game (paused: true) or comes back to it: Unity sends
+		// OnApplicationPause to every script.
+		public static void Pause(bool paused)
+		{
+			SendToAll("OnApplicationPause", paused);
 		}
 
 		internal static void SendToAll(string message, object arg)

@@ -390,7 +390,7 @@ namespace UnityEngine
 				string rest = slash < 0 ? null : path.Substring(slash + 1);
 				foreach (GameObject go in Engine.SceneObjects())
 				{
-					if (go.name != first || !go.activeInHierarchy)
+					if (Object.IsNull(go) || go.name != first || !go.activeInHierarchy)
 						continue;
 					if (fromRoot && go.m_transform.m_parent != null)
 						continue;
@@ -404,7 +404,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (go.name == name && go.activeInHierarchy)
+				if (!Object.IsNull(go) && go.name == name && go.activeInHierarchy)
 					return go;
 			}
 			return null;
@@ -414,7 +414,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (go.m_tag == tag && go.activeInHierarchy)
+				if (!Object.IsNull(go) && go.m_tag == tag && go.activeInHierarchy)
 					return go;
 			}
 			return null;
@@ -430,7 +430,7 @@ namespace UnityEngine
 			List<GameObject> result = new List<GameObject>();
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (go.m_tag == tag && go.activeInHierarchy)
+				if (!Object.IsNull(go) && go.m_tag == tag && go.activeInHierarchy)
 					result.Add(go);
 			}
 			return result.ToArray();

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Reflection;
 
 namespace UnityEngine
@@ -113,15 +114,67 @@ namespace UnityEngine
 			CallMessage(target, name, arg, true);
 		}
 
+		private static readonly Dictionary<Type, Dictionary<string, Func<object, object>>> s_calls = new Dictionary<Type, Dictionary<string, Func<object, object>>>();
+
+		// The message without argument, compiled once per type: the frame loop sends it often.
+		private static Func<object, object> MessageCall(Type type, string name)
+		{
+			Dictionary<string, Func<object, object>> byName;
+			if (!s_calls.TryGetValue(type, out byName))
+			{
+				byName = new Dictionary<string, Func<object, object>>();
+				s_calls[type] = byName;
+			}
+			Func<object, object> call;
+			if (byName.TryGetValue(name, out call))
+				return call;
+			MethodInfo m = Pick(FindMethods(type, name), null, false);
+			if (m != null && m.GetParameters().Length == 0)
+			{
+				ParameterExpression p = Expression.Parameter(typeof(object));
+				Expression invoke = Expression.Call(Expression.Convert(p, m.DeclaringType), m);
+				Expression body = m.ReturnType == typeof(void) ? Expression.Block(invoke, Expression.Constant(null)) : (Expression)Expression.Convert(invoke, typeof(object));
+				call = Expression.Lambda<Func<object, object>>(body, p).Compile();
+			}
+			else if (m != null)
+			{
+				call = target => Invoke(target, m, null);
+			}
+			byName[name] = call;
+			return call;
+		}
+
 		private static void CallMessage(object target, string name, object arg, bool hasArg)
 		{
+			if (!hasArg)
+			{
+				Func<object, object> call = MessageCall(target.GetType(), name);
+				if (call == null)
+					return;
+				object value = null;
+				try
+				{
+					value = call(target);
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e, target as Object);
+				}
+				StartIfRoutine(target, value);
+				return;
+			}
 			MethodInfo[] methods = FindMethods(target.GetType(), name);
 			if (methods.Length == 0)
 				return;
 			MethodInfo m = Pick(methods, arg, hasArg);
 			if (m == null)
 				return;
-			object result = Invoke(target, m, arg);
+			StartIfRoutine(target, Invoke(target, m, arg));
+		}
+
+		// A message that returns IEnumerator runs as a coroutine (Start, SendMessage...).
+		private static void StartIfRoutine(object target, object result)
+		{
 			IEnumerator routine = result as IEnumerator;
 			MonoBehaviour b = target as MonoBehaviour;
 			if (routine != null && b != null && !Object.IsNull(b))
@@ -143,10 +196,7 @@ namespace UnityEngine
 				if (m == null)
 					continue;
 				received = true;
-				object result = Invoke(b, m, arg);
-				IEnumerator routine = result as IEnumerator;
-				if (routine != null && !Object.IsNull(b))
-					Scheduler.StartCoroutine(b, routine, null);
+				StartIfRoutine(b, Invoke(b, m, arg));
 			}
 			return received;
 		}
@@ -250,21 +300,21 @@ namespace UnityEngine
 			}
 		}
 
-		private static void CollectActive(GameObject go, List<GameObject> result, bool active)
+		// The objects of the subtree whose activeInHierarchy follows go's.
+		private static void CollectActive(GameObject go, List<GameObject> result)
 		{
-			// The objects of the subtree whose activeInHierarchy follows go's.
 			result.Add(go);
 			foreach (Transform child in go.m_transform.m_children)
 			{
 				if (child.m_gameObject.m_activeSelf)
-					CollectActive(child.m_gameObject, result, active);
+					CollectActive(child.m_gameObject, result);
 			}
 		}
 
 		internal static void HierarchyActiveChanged(GameObject go, bool active)
 		{
 			List<GameObject> objects = new List<GameObject>();
-			CollectActive(go, objects, active);
+			CollectActive(go, objects);
 			bool building = Engine.CurrentBuild != null;
 			foreach (GameObject o in objects)
 			{

@@ -36,11 +36,6 @@ namespace UnityEngine
 			return s_layers.Count - 1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_layers.Count ? s_layers[layer] : "";
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
@@ -57,62 +52,17 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
-		Escape = 27,
-		Space = 32,
-		Alpha0 = 48,
-		Alpha1 = 49,
-		Alpha2 = 50,
-		Alpha3 = 51,
-		Alpha4 = 52,
-		Alpha5 = 53,
-		Alpha6 = 54,
-		Alpha7 = 55,
-		Alpha8 = 56,
-		Alpha9 = 57,
-		A = 97,
-		B = 98,
-		C = 99,
 		D = 100,
 		E = 101,
-		F = 102,
-		G = 103,
-		H = 104,
-		I = 105,
-		J = 106,
-		K = 107,
-		L = 108,
 		M = 109,
-		N = 110,
-		O = 111,
 		P = 112,
-		Q = 113,
 		R = 114,
-		S = 115,
-		T = 116,
-		U = 117,
-		V = 118,
-		W = 119,
-		X = 120,
-		Y = 121,
-		Z = 122,
-		Delete = 127,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Menu = 319
+		W = 119
 	}
 
 	// No colliders are ever hit.
 	public static class Physics
 	{
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
@@ -125,15 +75,10 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return new RaycastHit[0]; }
 		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, int layerMask) { return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
 	}
 
 	public struct NavMeshHit
@@ -145,32 +90,9 @@ namespace UnityEngine
 		public bool hit;
 	}
 
-	public enum NavMeshPathStatus
-	{
-		PathComplete = 0,
-		PathPartial = 1,
-		PathInvalid = 2
-	}
-
-	public sealed class NavMeshPath
-	{
-		internal Vector3[] m_corners = new Vector3[0];
-
-		public Vector3[] corners { get { return m_corners; } }
-		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-
-		public void ClearCorners()
-		{
-			m_corners = new Vector3[0];
-			status = NavMeshPathStatus.PathInvalid;
-		}
-	}
-
 	// The navmesh of the stand-in is everywhere and open: every point is on it, every straight line is free.
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
-
 		private static readonly List<string> s_layers = new List<string>(new string[] { "Default", "Not Walkable", "Jump" });
 
 		public static int GetNavMeshLayerFromName(string layerName)
@@ -195,19 +117,6 @@ namespace UnityEngine
 			hit = new NavMeshHit { position = targetPosition, normal = Vector3.zero, distance = Vector3.Distance(sourcePosition, targetPosition), mask = passableMask, hit = false };
 			return false;
 		}
-
-		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int passableMask, NavMeshPath path)
-		{
-			path.m_corners = new Vector3[] { sourcePosition, targetPosition };
-			path.status = NavMeshPathStatus.PathComplete;
-			return true;
-		}
-
-		public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int passableMask)
-		{
-			hit = new NavMeshHit { position = sourcePosition, mask = passableMask, hit = false };
-			return false;
-		}
 	}
 
 	// Moves straight toward its destination at its speed each frame.
@@ -218,40 +127,20 @@ namespace UnityEngine
 		private bool m_stopped;
 
 		public float speed { get; set; } = 3.5f;
-		public float angularSpeed { get; set; } = 120f;
-		public float acceleration { get; set; } = 8f;
 		public float stoppingDistance { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
-		public float baseOffset { get; set; }
 		public bool updatePosition { get; set; } = true;
 		public bool updateRotation { get; set; } = true;
-		public bool autoBraking { get; set; } = true;
-		public bool autoRepath { get; set; } = true;
 		public int walkableMask { get; set; } = -1;
-		public int avoidancePriority { get; set; } = 50;
 		public Vector3 velocity { get; set; }
 
 		public bool pathPending { get { return false; } }
 		public bool hasPath { get { return m_hasPath; } }
-		public bool isOnNavMesh { get { return true; } }
-		public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
-
 		public Vector3 destination
 		{
 			get { return m_hasPath ? m_destination : transform.position; }
 			set { SetDestination(value); }
-		}
-
-		public Vector3 nextPosition
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Vector3 steeringTarget
-		{
-			get { return destination; }
 		}
 
 		public float remainingDistance
@@ -283,12 +172,6 @@ namespace UnityEngine
 			m_stopped = false;
 		}
 
-		public void ResetPath()
-		{
-			m_hasPath = false;
-			velocity = Vector3.zero;
-		}
-
 		public bool Warp(Vector3 newPosition)
 		{
 			transform.position = newPosition;
@@ -300,19 +183,9 @@ namespace UnityEngine
 			transform.position += offset;
 		}
 
-		public bool SamplePathPosition(int passableMask, float maxDistance, out NavMeshHit hit)
-		{
-			return NavMesh.SamplePosition(transform.position, out hit, maxDistance, passableMask);
-		}
-
 		public bool Raycast(Vector3 targetPosition, out NavMeshHit hit)
 		{
 			return NavMesh.Raycast(transform.position, targetPosition, out hit, walkableMask);
-		}
-
-		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
-		{
-			return NavMesh.CalculatePath(transform.position, targetPosition, walkableMask, path);
 		}
 
 		void ITicking.Tick()
@@ -340,8 +213,6 @@ namespace UnityEngine
 		{
 			NavMeshAgent a = (NavMeshAgent)source;
 			speed = a.speed;
-			angularSpeed = a.angularSpeed;
-			acceleration = a.acceleration;
 			stoppingDistance = a.stoppingDistance;
 			radius = a.radius;
 			height = a.height;
@@ -368,75 +239,23 @@ namespace UnityEngine
 	// Nothing is drawn.
 	public static class Gizmos
 	{
-		public static Color color { get; set; } = Color.white;
-
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-	}
-
-	public class GUIStyle
-	{
-		public GUIStyle()
-		{
-		}
-
-		public GUIStyle(GUIStyle other)
-		{
-		}
-
-		public int fontSize { get; set; }
-		public bool wordWrap { get; set; }
 	}
 
 	public sealed class GUISkin : ScriptableObject
-	{
-		public Font font { get; set; }
-		public GUIStyle label { get; set; } = new GUIStyle();
-		public GUIStyle button { get; set; } = new GUIStyle();
-		public GUIStyle box { get; set; } = new GUIStyle();
-	}
-
-	public class GUILayoutOption
 	{
 	}
 
 	// Immediate-mode GUI draws nothing and is never clicked.
 	public static class GUI
 	{
-		public static GUISkin skin { get; set; }
-		public static Color color { get; set; } = Color.white;
-		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
-
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 		public static string TextArea(Rect position, string text) { return text; }
-		public static string TextField(Rect position, string text) { return text; }
-		public static void DrawTexture(Rect position, Texture image) { }
 	}
 
 	public static class GUILayout
 	{
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static void BeginArea(Rect screenRect) { }
-		public static void EndArea() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
-		public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-		public static void EndScrollView() { }
-		public static void Space(float pixels) { }
-		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
+		public static bool Button(string text) { return false; }
 	}
 
 	// Java classes of the Android plug-ins. A stand-in plug-in object registered under the class name

@@ -12,24 +12,16 @@ namespace UnityEngine
 	{
 		private static float s_time;
 		private static float s_deltaTime;
-		private static float s_unscaledTime;
 		private static float s_unscaledDeltaTime;
 		private static float s_realtime;
-		private static float s_levelLoadTime;
 		private static int s_frameCount;
 		private static float s_timeScale = 1f;
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_deltaTime; } }
-		public static float smoothDeltaTime { get { return s_deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return s_time; } }
-		public static float unscaledTime { get { return s_unscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_unscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static int frameCount { get { return s_frameCount; } }
-		public static int renderedFrameCount { get { return s_frameCount; } }
 
 		public static float timeScale
 		{
@@ -41,25 +33,17 @@ namespace UnityEngine
 		{
 			s_frameCount++;
 			s_unscaledDeltaTime = frameTime;
-			s_unscaledTime += frameTime;
 			s_realtime += frameTime;
 			s_deltaTime = frameTime * s_timeScale;
 			s_time += s_deltaTime;
-		}
-
-		internal static void LevelLoaded()
-		{
-			s_levelLoadTime = s_time;
 		}
 
 		internal static void Reset()
 		{
 			s_time = 0f;
 			s_deltaTime = 0f;
-			s_unscaledTime = 0f;
 			s_unscaledDeltaTime = 0f;
 			s_realtime = 0f;
-			s_levelLoadTime = 0f;
 			s_frameCount = 0;
 			s_timeScale = 1f;
 		}
@@ -76,11 +60,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		private static void Write(LogType type, string message, string stackTrace)
 		{
 			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
@@ -99,10 +78,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message), ""); }
 		public static void LogError(object message) { Write(LogType.Error, Text(message), ""); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message), ""); }
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), ""); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
-
 		public static void LogException(Exception exception)
 		{
 			LogException(exception, null);
@@ -115,17 +90,6 @@ namespace UnityEngine
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 			Console.WriteLine(exception.StackTrace);
 		}
-
-		public static void Break()
-		{
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 
 	public enum RuntimePlatform
@@ -201,8 +165,6 @@ namespace UnityEngine
 
 		public static string persistentDataPath { get { return Engine.s_persistentDataPath; } }
 		public static string streamingAssetsPath { get { return Engine.s_streamingAssetsPath; } }
-		public static string temporaryCachePath { get { return Path.Combine(Engine.s_persistentDataPath, "Cache"); } }
-
 		// The player's data folder: the streaming assets sit in dataPath + "/StreamingAssets".
 		public static string dataPath
 		{
@@ -215,12 +177,7 @@ namespace UnityEngine
 		}
 
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static bool isLoadingLevel { get { return Engine.s_isLoadingLevel; } }
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
-		public static string unityVersion { get { return "4.6.0f3"; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
@@ -236,19 +193,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static int loadedLevel { get { return Engine.s_loadedLevel; } }
 		public static string loadedLevelName { get { return Engine.s_loadedLevelName; } }
-		public static int levelCount { get { return Engine.SceneCount; } }
-
 		public static void LoadLevel(string name) { Engine.LoadLevel(name, false, false); }
-		public static void LoadLevel(int index) { Engine.LoadLevel(Engine.SceneName(index), false, false); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.LoadLevel(levelName, false, true); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.LoadLevel(Engine.SceneName(index), false, true); }
 		public static void LoadLevelAdditive(string name) { Engine.LoadLevel(name, true, false); }
-		public static void LoadLevelAdditive(int index) { Engine.LoadLevel(Engine.SceneName(index), true, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return Engine.LoadLevel(levelName, true, true); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.LoadLevel(Engine.SceneName(index), true, true); }
-
 		public static void OpenURL(string url)
 		{
 			Console.WriteLine("Application.OpenURL: " + url);
@@ -270,11 +219,6 @@ namespace UnityEngine
 			s_logCallbacks.Clear();
 			if (handler != null)
 				s_logCallbacks.Add(handler);
-		}
-
-		public static void RegisterLogCallbackThreaded(LogCallback handler)
-		{
-			RegisterLogCallback(handler);
 		}
 
 		internal static void Notify(string condition, string stackTrace, LogType type)
@@ -328,50 +272,6 @@ namespace UnityEngine
 		public static float Range(float min, float max)
 		{
 			return min + (max - min) * value;
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f)
-						return v;
-				}
-			}
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f)
-						return v;
-				}
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = insideUnitSphere;
-					if (v.sqrMagnitude > 1E-06f)
-						return v.normalized;
-				}
-			}
-		}
-
-		public static Quaternion rotation
-		{
-			get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); }
 		}
 	}
 
@@ -504,30 +404,6 @@ namespace UnityEngine
 		}
 	}
 
-	public static class SystemInfo
-	{
-		private static string s_deviceUniqueIdentifier;
-
-		// Stable for this machine and user, as a player's is for its device.
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				if (s_deviceUniqueIdentifier == null)
-				{
-					byte[] hash = System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
-					s_deviceUniqueIdentifier = Convert.ToHexString(hash).ToLowerInvariant();
-				}
-				return s_deviceUniqueIdentifier;
-			}
-		}
-
-		public static string deviceModel { get { return "PC"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 4096; } }
-	}
-
 	public enum ScreenOrientation
 	{
 		Unknown = 0,
@@ -539,84 +415,30 @@ namespace UnityEngine
 		Landscape = 3
 	}
 
-	public struct Resolution
-	{
-		public int width;
-		public int height;
-		public int refreshRate;
-	}
-
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-		public static float dpi { get { return 96f; } }
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; }
-		public static bool showCursor { get; set; } = true;
-
-		public static Resolution currentResolution
-		{
-			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
-		}
-
-		public static void SetResolution(int w, int h, bool fullscreen)
-		{
-			width = w;
-			height = h;
-			fullScreen = fullscreen;
-		}
-	}
-
-	public enum TouchPhase
-	{
-		Began = 0,
-		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	// No keyboard, mouse or touch on the stand-in: nothing is ever pressed.
 	public static class Input
 	{
 		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetKeyUp(string name) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-
 		public static Touch GetTouch(int index)
 		{
 			throw new ArgumentException("Index out of bounds.");
@@ -634,14 +456,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
 	public sealed class ExecuteInEditMode : Attribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public AddComponentMenu(string menuName)
-		{
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]

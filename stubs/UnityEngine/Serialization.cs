@@ -182,29 +182,24 @@ namespace UnityEngine
 				return null;
 			string name = PlaceholderName(fieldName);
 			if (t == typeof(GameObject))
-			{
-				GameObject go = new GameObject(name);
-				go.m_isPlaceholder = true;
-				go.m_transform.SetParent(owner.transform, false);
-				return go;
-			}
+				return NewPlaceholder(owner, name);
 			if (t == typeof(Transform))
-			{
-				GameObject go = new GameObject(name);
-				go.m_isPlaceholder = true;
-				go.m_transform.SetParent(owner.transform, false);
-				return go.transform;
-			}
+				return NewPlaceholder(owner, name).transform;
 			if (typeof(Component).IsAssignableFrom(t))
 			{
-				// A scene holds one object of that type: the scene wires it; a prefab cannot point into
-				// the scene, so its field stays empty until the script finds the object.
-				Component existing = UniqueSceneComponent(t);
-				if (existing != null)
-					return ctx.asset ? null : existing;
-				GameObject go = new GameObject(name);
-				go.m_isPlaceholder = true;
-				go.m_transform.SetParent(owner.transform, false);
+				// What the scene or prefab wires, for a type of the owner's own code: an object of
+				// that type in the owner's hierarchy, else the only one in the scene. A prefab cannot
+				// point into the scene, so there the field stays empty until the script finds it.
+				if (t.Assembly == owner.GetType().Assembly)
+				{
+					Component existing = HierarchyComponent(owner, t);
+					if (existing != null)
+						return existing;
+					existing = UniqueSceneComponent(t);
+					if (existing != null)
+						return ctx.asset ? null : existing;
+				}
+				GameObject go = NewPlaceholder(owner, name);
 				int before = ctx.added.Count;
 				Component c = go.AddComponent(t);
 				for (int i = before; i < ctx.added.Count; i++)
@@ -224,11 +219,52 @@ namespace UnityEngine
 			return asset;
 		}
 
+		// A blank object, child of the owner's.
+		private static GameObject NewPlaceholder(Component owner, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_isPlaceholder = true;
+			go.m_transform.SetParent(owner.transform, false);
+			return go;
+		}
+
 		private static string PlaceholderName(string fieldName)
 		{
 			if (fieldName.StartsWith("m_", StringComparison.Ordinal))
 				fieldName = fieldName.Substring(2);
 			return fieldName;
+		}
+
+		// The component of that type on the owner's object or its parents, else the only one below
+		// the owner's root (placeholders aside).
+		private static Component HierarchyComponent(Component owner, Type t)
+		{
+			// One object is not wired into two fields of the owner.
+			HashSet<object> used = new HashSet<object>();
+			foreach (FieldInfo f in SerializedFields(owner.GetType()))
+			{
+				object v = f.GetValue(owner);
+				if (v is Object)
+					used.Add(v);
+			}
+			for (Transform tr = owner.transform; tr != null; tr = tr.m_parent)
+			{
+				if (tr.m_gameObject.m_isPlaceholder)
+					continue;
+				Component c = tr.m_gameObject.GetComponent(t);
+				if (c != null && c != owner && !used.Contains(c))
+					return c;
+			}
+			Component found = null;
+			foreach (Component c in owner.transform.root.gameObject.GetComponentsInChildren(t, true))
+			{
+				if (c == owner || IsUnderPlaceholder(c.m_gameObject) || used.Contains(c))
+					continue;
+				if (found != null)
+					return null;
+				found = c;
+			}
+			return found;
 		}
 
 		// A scene object (not a placeholder) that is the only one carrying that type: what the scene wires.

@@ -148,45 +148,6 @@ namespace UnityEngine
 			return m_children[index];
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_parent == null)
-				return;
-			m_parent.m_children.Remove(this);
-			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_children.ToArray())
-				child.parent = null;
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent)
-			{
-				if (t == parent)
-					return true;
-			}
-			return false;
-		}
-
 		// Finds a child by name, or by path "a/b/c" below this transform.
 		public Transform Find(string name)
 		{
@@ -231,11 +192,6 @@ namespace UnityEngine
 			return m_parent == null ? p : m_parent.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = m_parent == null ? position : m_parent.InverseTransformPoint(position);
@@ -243,19 +199,9 @@ namespace UnityEngine
 			return new Vector3(m_localScale.x != 0f ? p.x / m_localScale.x : 0f, m_localScale.y != 0f ? p.y / m_localScale.y : 0f, m_localScale.z != 0f ? p.z / m_localScale.z : 0f);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		// Moving.

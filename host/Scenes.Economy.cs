@@ -1,0 +1,72 @@
+using System.Reflection;
+using UnityEngine;
+
+// The economy's part of the host: the game database asset's inspector data that no table of the
+// database file holds.
+public static partial class Scenes
+{
+	static partial void AddEconomyToMaster(GameObject master)
+	{
+		AddTutorialPrefabs(master);
+
+		GameDatabase db = MonoSingleton<App>.Instance != null ? MonoSingleton<App>.Instance.GameDB : null;
+		if (db == null)
+		{
+			return;
+		}
+
+		// The trading post's customers: one from each region, those of the first region always there.
+		FieldInfo clients = typeof(GameDatabase).GetField("m_tradingPostClients", BindingFlags.Instance | BindingFlags.NonPublic);
+		TradingPostCustomerData[] current = clients.GetValue(db) as TradingPostCustomerData[];
+		if (current == null || current.Length == 0)
+		{
+			clients.SetValue(db, new TradingPostCustomerData[]
+			{
+				Customer("STRING_TRADINGPOST_CUSTOMER_FARMER", "Darkwood", false),
+				Customer("STRING_TRADINGPOST_CUSTOMER_HUNTER", "Darkwood", false),
+				Customer("STRING_TRADINGPOST_CUSTOMER_MERCHANT", "Darkwood", false),
+				Customer("STRING_TRADINGPOST_CUSTOMER_KNIGHT", "Snowbourne", true),
+			});
+		}
+	}
+
+	private static TradingPostCustomerData Customer(string name, string region, bool excludeIfRegionIsLocked)
+	{
+		TradingPostCustomerData customer = new TradingPostCustomerData();
+		customer.m_name = name;
+		customer.m_mapRegionId = region;
+		customer.m_excludeIfRegionIsLocked = excludeIfRegionIsLocked;
+		return customer;
+	}
+
+	// The tutorial's highlight, arrow and hand prefabs: each a root with a text label under a child,
+	// the highlights with the anchors the tutorial moves. They are kept under an inactive holder.
+	private static void AddTutorialPrefabs(GameObject master)
+	{
+		TutorialManager tutorial = master.GetComponent<TutorialManager>();
+		if (tutorial == null)
+		{
+			return;
+		}
+		GameObject holder = Child(master, "TutorialPrefabs");
+		holder.SetActive(false);
+
+		GameObject highlight = TutorialPrefab(holder, "TutorialHighlight", "Anchor");
+		Set(tutorial, "m_highlightItemPrefab", highlight);
+		Set(tutorial, "m_highlightUIItemPrefab", TutorialPrefab(holder, "TutorialHighlightUI", "TutorialArrowWorld"));
+		tutorial.m_arrow3DWorldPrefab = TutorialPrefab(holder, "TutorialArrow3DWorld", "Arrow");
+		tutorial.m_arrowUIPrefab = TutorialPrefab(holder, "TutorialArrowUI", "Arrow");
+		tutorial.m_horizontalArrowUIPrefab = TutorialPrefab(holder, "TutorialHorizontalArrowUI", "Arrow");
+		tutorial.m_handUIPrefab = TutorialPrefab(holder, "TutorialHandUI", "Hand");
+		tutorial.m_swipeHandUIPrefab = TutorialPrefab(holder, "TutorialSwipeHandUI", "Hand");
+	}
+
+	private static GameObject TutorialPrefab(GameObject holder, string name, string anchorName)
+	{
+		GameObject prefab = Child(holder, name);
+		GameObject anchor = Child(prefab, anchorName);
+		GameObject labelRoot = Child(anchor, "LabelRoot");
+		Child(labelRoot, "Label").AddComponent<UILabel>();
+		return prefab;
+	}
+}
