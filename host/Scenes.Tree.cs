@@ -3,8 +3,11 @@
 // spending tips), the tree camera, the tagged tree elements TreeStructure tracks, the special
 // locations BuildingGraph places buildings at, and the tree collectables. The building prefabs are
 // built from the database's descriptions: an exterior and interior (construction stages for the
-// construction prefabs) and walkable paths from a centre hub to the spots villagers go to.
+// construction prefabs), the anchors of their icons and walkable paths from a centre hub to the
+// spots villagers go to. The Master scene gets the villagers' name lists and the portrait camera;
+// a human skeleton gets its body part bones, health bar and villager state machine.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -13,7 +16,7 @@ public static partial class Scenes
 	// The sides and roof are where bridges and the canopy's square connect.
 	static readonly PathLocation[] s_buildingPaths = { PathLocation.Left, PathLocation.Right, PathLocation.RoofTopLeft, PathLocation.RoofTopCentre,
 		PathLocation.RoofTopRight, PathLocation.RoofBottomLeft, PathLocation.RoofBottomCentre, PathLocation.RoofBottomRight, PathLocation.BalconyBottomRight };
-	static readonly PathLocation[] s_housePaths = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(s_buildingPaths, PathLocation.Bed));
+	static readonly PathLocation[] s_housePaths = s_buildingPaths.Append(PathLocation.Bed).ToArray();
 	static readonly PathLocation[] s_constructionPaths = { PathLocation.Saw, PathLocation.Hammer, PathLocation.Hammer1 };
 
 	const int kNumTreeCollectables = 4;
@@ -156,10 +159,10 @@ public static partial class Scenes
 	{
 		foreach (string button in new[] { "Cross", "Tick" })
 		{
-			GameObject buttonObject = TreeChild(go, button, Vector3.zero);
-			TreeChild(buttonObject, button + "Sprite", Vector3.zero).AddComponent<CommandClick>();
-			buttonObject.transform.Find(button + "Sprite").gameObject.AddComponent<UISprite>();
-			buttonObject.transform.Find(button + "Sprite").gameObject.AddComponent<BoxCollider>();
+			GameObject sprite = TreeChild(TreeChild(go, button, Vector3.zero), button + "Sprite", Vector3.zero);
+			sprite.AddComponent<CommandClick>();
+			sprite.AddComponent<UISprite>();
+			sprite.AddComponent<BoxCollider>();
 		}
 		GameObject gloss = TreeChild(go.transform.Find("Tick").gameObject, "TickButtonGloss", Vector3.zero);
 		TreeChild(gloss, "Gloss", Vector3.zero).AddComponent<UISprite>();

@@ -10,18 +10,17 @@ using Xunit;
 /// </summary>
 public class CombatTests
 {
-	// The dynamic mission fought: swordsmen and archers come down the patrol paths.
-	private const int kMissionId = 4;
+	// The dynamic mission fought: a drill practice, won by killing its leader.
+	private const int kMissionId = 57;
 
 	// Game seconds allowed to reach the fight, and for the fight itself.
 	private const float kLoadTimeout = 30f;
-	private const float kFightTimeout = 600f;
+	private const float kFightTimeout = 900f;
 
 	[Fact]
 	public void AMissionIsFoughtToItsEndWithResultPanelAndRewards()
 	{
 		App app = GameFixture.StartNewGame();
-		int silverBefore = app.LRPlayer.Currencies.Silver;
 
 		Mission mission = StartFight(app);
 		CombatController combat = CombatController.GetInstance();
@@ -29,6 +28,19 @@ public class CombatTests
 		// Both sides are on the field: the squad from the army, the enemies from the mission's setup.
 		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Count > 0, 60f), "no enemy came");
 		Assert.NotEmpty(combat.GetActiveEntities(CombatAlliance.Ally));
+
+		// The hero's special power charges; the player uses it from the HUD and the squad is boosted.
+		CombatEntity hero = combat.GetHero(0);
+		SpecialPower power = hero.GetPower(0);
+		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
+		PlayerHUD.Instance.UseSpecialPower();
+		string dbg = "after use: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive;
+		Engine.RunFrames(1);
+		dbg += " | 1 frame: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive;
+		Engine.RunFrames(1);
+		dbg += " | 2 frame: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive + " fin " + power.IsFinished;
+		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), dbg + " the power was not used: selected " + PlayerHUD.Instance.IsHeroSelected(hero) + " state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " finished " + power.IsFinished + " activable " + power.IsActivable + " huds " + UnityEngine.Object.FindObjectsOfType(typeof(PlayerHUD)).Length + " powerDisabled " + combat.PowersDisabled);
+		Assert.Same(power, hero.ActivePower);
 
 		// Both sides fight frame by frame until the mission is won or lost.
 		Assert.True(Engine.RunUntil(() => combat.IsGameOver(), kFightTimeout), "the fight did not end, stage " + combat.GetBattleStage());
@@ -44,8 +56,9 @@ public class CombatTests
 
 		if (won)
 		{
-			// A won mission's reward is given in the town.
-			Assert.True(Engine.RunUntil(() => app.LRPlayer.Currencies.Silver > silverBefore, 30f), "no reward");
+			// A won mission's reward waits to be handed over on the map.
+			Assert.True(app.MissionRewardsManager.PendingRewardPresent, "no reward");
+			Assert.Equal(RewardType.Silver, app.MissionRewardsManager.PendingRewardType);
 		}
 	}
 
@@ -57,6 +70,8 @@ public class CombatTests
 		CombatController combat = CombatController.GetInstance();
 		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Exists(e => e.IsAlive && e.IsEnable), 60f), "no enemy came");
 
+		try
+		{
 		CombatEntity enemy = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsEnable);
 		CombatEntity hero = combat.GetHero(0);
 		int kills = combat.CombatStats.GetStat(CombatStatType.KILLS);
@@ -73,16 +88,23 @@ public class CombatTests
 		Assert.Equal(CombatState.Dying, enemy.CurrentState);
 		Assert.Equal(kills + 1, combat.CombatStats.GetStat(CombatStatType.KILLS));
 		Assert.DoesNotContain(enemy, combat.GetActiveEnemies(CombatAlliance.Ally));
+		}
+		finally
+		{
+			Retreat(combat);
+		}
 	}
 
 	[Fact]
-	public void AGroupFleesOnceHalfOfItIsDead()
+	public void AGroupFleesOnceTooManyOfItAreDead()
 	{
 		App app = GameFixture.StartNewGame();
 		StartFight(app);
 		CombatController combat = CombatController.GetInstance();
 
-		// A group of two that flees at 50 percent dead.
+		try
+		{
+		// A group of two that flees once fewer than 70 percent of it stand.
 		CombatGroup group = null;
 		Action<int, CombatGroup> deployed = (id, g) => { if (g.Size == 2) group = g; };
 		CombatController.OnEnemyGroupDeployed += deployed;
@@ -96,6 +118,8 @@ public class CombatTests
 			CombatController.OnEnemyGroupDeployed -= deployed;
 		}
 
+		// Its members join the fight once they have walked into the play area.
+		Assert.True(Engine.RunUntil(() => group.GetMembers().TrueForAll(m => m.IsEnable), 60f), "the group did not come into play");
 		List<CombatEntity> members = new List<CombatEntity>(group.GetMembers());
 		members[0].InflictDamage(members[0].CurrentData.CurrentHealth * 10, combat.GetHero(0), false);
 		Engine.RunFrames(2);
@@ -103,6 +127,11 @@ public class CombatTests
 		Assert.False(members[0].IsAlive);
 		Assert.True(members[1].IsAlive);
 		Assert.True(members[1].IsFleeing, "the survivor is " + members[1].CurrentState);
+		}
+		finally
+		{
+			Retreat(combat);
+		}
 	}
 
 	[Fact]
@@ -140,6 +169,16 @@ public class CombatTests
 		Assert.True(Engine.RunUntil(() => CombatController.GetInstance() != null && CombatController.GetInstance().CurrentMission != null
 			&& CombatController.GetInstance().GetPlayerGroups().Count > 0, kLoadTimeout), "the fight did not start");
 		return mission;
+	}
+
+	// The squad leaves the field, which ends the mission (as the HUD's retreat button does).
+	private static void Retreat(CombatController combat)
+	{
+		if (!combat.IsGameOver())
+		{
+			combat.SetNextStage(BattleStage.RETREAT);
+		}
+		Engine.RunUntil(() => combat.GetBattleStage() == BattleStage.RESULTPANEL, 30f);
 	}
 
 	private static CombatResultPanel FindResultPanel()

@@ -76,4 +76,25 @@ public class CoreTests
 		Assert.Equal(app.GameDB.InitialGold(), app.LRPlayer.Currencies.Amber);
 		Assert.NotNull(app.CharacterManager.GetCharacter("Robin"));
 	}
+
+	// Leaving the town for the map and coming back (as the map's tree button does) keeps the
+	// town as it was: the tree writes itself into the save when left and reads it back.
+	[Fact]
+	public void LeavingForTheMapAndComingBackKeepsTheTown()
+	{
+		App app = GameFixture.StartNewGame();
+		List<string> buildings = TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList();
+		int villagers = app.CharacterManager.Characters.Count;
+
+		app.SwitchScene("Map");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map"), 60f));
+		Assert.False(app.IsInState("Tree"));
+
+		app.SwitchScene("Tree");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Tree"), 60f));
+
+		Assert.Equal(buildings, TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList());
+		Assert.Equal(villagers, app.CharacterManager.Characters.Count);
+		Assert.Same(app.CharacterManager.GetCharacter("Robin"), app.LRPlayer.MainCharacter);
+	}
 }

@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Starts the game of a returning player who is past the guided tutorial (while it runs, the
-/// tutorial takes every command for itself).
+/// Starts the game of a returning player who is past the guided tutorial and its reminders (while
+/// the tutorial runs, it takes every command for itself).
 /// </summary>
 internal static class ReturningPlayer
 {
@@ -18,6 +18,10 @@ internal static class ReturningPlayer
 		BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
 		IList steps = (IList)typeof(TutorialManager).GetField("m_tutorialSteps", flags).GetValue(tutorial);
 		typeof(TutorialManager).GetField("m_currentStepIndex", flags).SetValue(tutorial, steps.Count);
+		foreach (Tutorial.TutorialDynamicStep step in (IList)typeof(TutorialManager).GetField("m_dynamicTutorialSteps", flags).GetValue(tutorial))
+		{
+			step.Consumed = true;
+		}
 		app = GameFixture.Restart();
 		Assert.True(app.TutorialManager.IsTutorialCompleted());
 		return app;

@@ -26,6 +26,12 @@ public static class GameFixture
 	/// </summary>
 	public static App StartNewGame()
 	{
+		// The last new game's folder goes: each test starts from nothing.
+		if (DataFolder != null && DataFolder.StartsWith(Path.Combine(Path.GetTempPath(), "game-tests-")) && Directory.Exists(DataFolder))
+		{
+			Engine.Reset();
+			Directory.Delete(DataFolder, true);
+		}
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
 		return Start(folder);

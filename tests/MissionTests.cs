@@ -197,7 +197,8 @@ public class MissionTests
 	{
 		bool running = Engine.RunUntil(() => app.IsInState("InGame") && CurrentScript() != null && CurrentScript().GetType().Name == script
 			&& CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress(), kLoadTimeout);
-		Assert.True(running, script + " did not start");
+		Assert.True(running, script + " did not start: state " + app.CurrentStateName + ", script " + (CurrentScript() != null ? CurrentScript().GetType().Name + (CurrentScript().enabled ? " on" : " off") : "none")
+			+ ", stage " + (CombatController.GetInstance() != null ? CombatController.GetInstance().GetBattleStage().ToString() : "none"));
 		ScriptableMission mission = CurrentScript();
 		Engine.RunFor(kPlaySeconds);
 		Assert.True(mission != null, script + " stopped");
@@ -205,6 +206,11 @@ public class MissionTests
 
 	private static MissionData Copy(MissionData row)
 	{
-		return Newtonsoft.Json.JsonConvert.DeserializeObject<MissionData>(Newtonsoft.Json.JsonConvert.SerializeObject(row));
+		MissionData copy = new MissionData();
+		foreach (System.Reflection.FieldInfo field in typeof(MissionData).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+		{
+			field.SetValue(copy, field.GetValue(row));
+		}
+		return copy;
 	}
 }

@@ -206,15 +206,36 @@ public class ServicesTests
 	[Fact]
 	public void LeavingTheGameKeepsTheTownsNotificationsScheduled()
 	{
-		App app = GameFixture.StartNewGame();
-
-		app.SendMessage("OnApplicationPause", true);
+		App app = ReturningPlayer.Start();
 		Dictionary<string, AndroidNotificationPlugin.Scheduled> scheduled = Scenes.NotificationPlugin.Notifications;
 		string sevenDays = ((int)NotificationType.SevenDays).ToString();
+		string construction = ((int)NotificationType.ConstructionComplete).ToString();
+		Assert.False(scheduled.ContainsKey(construction));
+
+		// A building under construction calls for a reminder when its works end.
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
+		BuildingDescription desc = app.GameDB.GetBuildingDescription("Fletcher_00");
+		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+
+		app.SendMessage("OnApplicationPause", true);
 		Assert.True(scheduled.ContainsKey(sevenDays));
 		Assert.True(scheduled[sevenDays].FireTime > DateTime.Now.AddDays(6));
-		// The tutorial holds every other reminder back.
-		Assert.Single(scheduled);
+		Assert.True(scheduled.ContainsKey(construction));
+		Assert.True(scheduled[construction].FireTime > DateTime.Now);
+		Assert.True(scheduled[construction].FireTime <= DateTime.Now.AddMinutes(desc.BuildTime + 1));
+	}
+
+	[Fact]
+	public void TheTutorialHoldsTheTownsRemindersBack()
+	{
+		App app = GameFixture.StartNewGame();
+		app.SendMessage("OnApplicationPause", true);
+		// Only the seven days reminder is set while the guided tutorial runs.
+		Assert.Single(Scenes.NotificationPlugin.Notifications);
+		Assert.True(Scenes.NotificationPlugin.Notifications.ContainsKey(((int)NotificationType.SevenDays).ToString()));
 	}
 
 	[Fact]

@@ -193,6 +193,64 @@ public class UiTests
 		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
 
+	// Job 29, the town's buildings (jobs 8 to 13): the main panel of each building opens from the
+	// first button of its radial menu, as a tap on the building opens it, shows the building's
+	// items, and closes again; the trader's stall from the trader's radial menu.
+	[Fact]
+	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
+	{
+		System.Console.SetOut(new System.IO.StreamWriter("/tmp/ui2-log.txt") { AutoFlush = true }); // XXX
+		App app = GameFixture.StartNewGame();
+		CloseWhatTheStartOpened();
+		System.Console.WriteLine("==== TEST START");
+		app.CommandManager.HookCommands(null);
+		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
+
+		System.Collections.Generic.List<Building> buildings = new System.Collections.Generic.List<Building>();
+		foreach (string name in new string[] { "Academy_00", "Bakery_00", "Fletcher_00", "Research_00" })
+		{
+			buildings.Add(Build(app, name));
+		}
+		graph.TradingPost.Unlock();
+		buildings.Add(graph.TradingPost);
+		buildings.Add(graph.WishingWell);
+
+		foreach (Building building in buildings)
+		{
+			System.Console.WriteLine("==== " + building.Desc.name);
+			new CmdSelectBuilding { Building = building }.Execute();
+			Engine.RunFrames(3);
+			RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+			Assert.True(radial != null, building.Desc.name + ": no radial menu");
+			Click(radial.GetRadialButton(0));
+			Engine.RunFrames(5);
+			PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
+			Assert.True(menu != null && menu.Content != null && menu.Content.gameObject.activeInHierarchy, building.Desc.name + ": no panel");
+			System.Console.WriteLine(building.Desc.name + " -> " + menu.Content.GetType().Name + " items " + menu.Content.GetComponentsInChildren<GridItem>(true).Length);
+			CancelAndCheckClosed();
+		}
+	}
+
+	static Building Build(App app, string name)
+	{
+		Currencies purse = app.LRPlayer.Currencies;
+		purse.SetCurrency(Currencies.Type.Silver, 100000);
+		purse.SetCurrency(Currencies.Type.Wood, 100000);
+		purse.SetCurrency(Currencies.Type.Stone, 100000);
+		BuildingDescription desc = app.GameDB.GetBuildingDescription(name);
+		System.Collections.Generic.List<Building> before = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type);
+		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Building building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type).Except(before).Single();
+		app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(desc.BuildTime));
+		Engine.RunFrames(3);
+		new CmdSelectBuilding { Building = building }.Execute();
+		Engine.RunFrames(2);
+		Assert.True(building.IsOperational());
+		return building;
+	}
+
 	// A menu opened over another one freezes it; going back resumes it, and leaving closes both.
 	[Fact]
 	public void MenuOpenedOverAnotherGoesBackToIt()

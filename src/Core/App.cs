@@ -225,7 +225,7 @@ public class App : MonoSingleton<App>
 		m_savegameManager.Register(m_missionManager);
 		m_savegameManager.Register(m_missionRewardsManager);
 		m_savegameManager.Register(m_objectiveManager);
-		m_savegameManager.Register(m_achievementManager as ISavable);
+		m_savegameManager.Register(m_achievementManager);
 		m_savegameManager.Register(m_tutorialManager);
 		m_savegameManager.Register(m_notificationManager);
 		m_savegameManager.Register(m_mailBox);
@@ -312,9 +312,13 @@ public class App : MonoSingleton<App>
 	#endregion
 
 	#region States and scenes
+	/// <summary>
+	/// True when the game is in the named app state and its scene is up: while a scene loads, the
+	/// game is in none.
+	/// </summary>
 	public bool IsInState(string stateName)
 	{
-		return CurrentStateName == stateName;
+		return CurrentStateName == stateName && IsSceneReady;
 	}
 
 	public void SwitchScene(string stateName)
