@@ -29,17 +29,13 @@ public class CombatTests
 		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Count > 0, 60f), "no enemy came");
 		Assert.NotEmpty(combat.GetActiveEntities(CombatAlliance.Ally));
 
-		// The hero's special power charges; the player uses it from the HUD and the squad is boosted.
+		// The hero's special power charges; the player taps the hero's button, then the power button.
 		CombatEntity hero = combat.GetHero(0);
 		SpecialPower power = hero.GetPower(0);
 		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
+		PlayerHUD.Instance.SelectHeroExclusive(hero);
 		PlayerHUD.Instance.UseSpecialPower();
-		string dbg = "after use: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive;
-		Engine.RunFrames(1);
-		dbg += " | 1 frame: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive;
-		Engine.RunFrames(1);
-		dbg += " | 2 frame: state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " isActive " + power.IsActive + " fin " + power.IsFinished;
-		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), dbg + " the power was not used: selected " + PlayerHUD.Instance.IsHeroSelected(hero) + " state " + hero.CurrentState + " active " + (hero.ActivePower != null) + " finished " + power.IsFinished + " activable " + power.IsActivable + " huds " + UnityEngine.Object.FindObjectsOfType(typeof(PlayerHUD)).Length + " powerDisabled " + combat.PowersDisabled);
+		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), "the power was not used");
 		Assert.Same(power, hero.ActivePower);
 
 		// Both sides fight frame by frame until the mission is won or lost.

@@ -213,6 +213,7 @@ public class UiTests
 		}
 		graph.TradingPost.Unlock();
 		buildings.Add(graph.TradingPost);
+		graph.WishingWell.WishingEnabled = true;
 		buildings.Add(graph.WishingWell);
 
 		foreach (Building building in buildings)
@@ -227,8 +228,24 @@ public class UiTests
 			PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
 			Assert.True(menu != null && menu.Content != null && menu.Content.gameObject.activeInHierarchy, building.Desc.name + ": no panel");
 			System.Console.WriteLine(building.Desc.name + " -> " + menu.Content.GetType().Name + " items " + menu.Content.GetComponentsInChildren<GridItem>(true).Length);
-			CancelAndCheckClosed();
+			Cancel();
+			System.Console.WriteLine("after cancel: " + MenuManager.Instance.ActiveMenu + " tips " + Object.FindObjectsOfType<SpendingTipsPanelContent>().Length + " popups " + Object.FindObjectsOfType<ConfirmPopup>().Length);
+			Assert.False(MenuManager.Instance.HasMenuActive);
 		}
+
+		MenuData traderData = new MenuData();
+		traderData.MenuDesc = GUIMenuDatabase.Instance.GUITraderMenu;
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.eTraderMenu, traderData, false);
+		Engine.RunFrames(5);
+		System.Console.WriteLine("trader: " + MenuManager.Instance.ActiveMenu + " items " + ActivePanel<TraderPanelContent>().GetComponentsInChildren<TraderGridItem>(true).Length);
+		CancelAndCheckClosed();
+
+		MenuData data = new MenuData();
+		data.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, data, false);
+		Engine.RunFrames(5);
+		System.Console.WriteLine("leaderboard: " + MenuManager.Instance.ActiveMenu + " items " + ActivePanel<LeaderboardPanelContent>().GetComponentsInChildren<LeaderboardGridItem>(true).Length);
+		CancelAndCheckClosed();
 	}
 
 	static Building Build(App app, string name)

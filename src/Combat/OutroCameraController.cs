@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -18,7 +19,8 @@ public class OutroCameraController
 	private float					m_timer;
 	private bool					m_characterPartStarted;
 	private bool					m_finished;
-	private AudioSource				m_audio;
+	private List<AudioSource>		m_sources		= new List<AudioSource>();
+	private AudioSource				m_voiceSource;
 
 	public OutroCameraController(bool completeMission, OutroOrthographicCamera orthographic, OutroCharacterCamera character)
 	{
@@ -59,7 +61,7 @@ public class OutroCameraController
 		{
 			m_characterPartStarted = true;
 			PlayClip(m_character.Music, false);
-			PlayClip(m_character.Voice, false);
+			PlayClip(m_character.Voice, true);
 			m_timer = m_character.Duration;
 			if (m_timer > 0.0f)
 			{
@@ -74,12 +76,16 @@ public class OutroCameraController
 
 	public void Stop()
 	{
-		if (m_audio != null)
+		foreach (AudioSource source in m_sources)
 		{
-			m_audio.Stop();
-			Object.Destroy(m_audio.gameObject);
-			m_audio = null;
+			if (source != null)
+			{
+				source.Stop();
+				Object.Destroy(source.gameObject);
+			}
 		}
+		m_sources.Clear();
+		m_voiceSource = null;
 	}
 
 	private void StartAction(OutroAction action)
@@ -101,25 +107,29 @@ public class OutroCameraController
 		PlayClip(action.Voice, true);
 	}
 
-	private void PlayClip(AudioClip clip, bool stopPrevious)
+	// A voice-over cuts the one before it; music plays on its own source beside it.
+	private void PlayClip(AudioClip clip, bool isVoice)
 	{
 		if (clip == null)
 		{
 			return;
 		}
 
-		if (m_audio == null)
+		AudioSource source = isVoice ? m_voiceSource : null;
+		if (source == null)
 		{
-			GameObject go = new GameObject("OutroAudio");
-			m_audio = go.AddComponent<AudioSource>();
-		}
-		else if (stopPrevious)
-		{
-			m_audio.Stop();
+			GameObject go = new GameObject(isVoice ? "OutroVoice" : "OutroMusic");
+			source = go.AddComponent<AudioSource>();
+			m_sources.Add(source);
+			if (isVoice)
+			{
+				m_voiceSource = source;
+			}
 		}
 
-		m_audio.clip = clip;
-		m_audio.loop = false;
-		m_audio.Play();
+		source.Stop();
+		source.clip = clip;
+		source.loop = false;
+		source.Play();
 	}
 }

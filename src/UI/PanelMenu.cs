@@ -63,6 +63,11 @@ public class PanelMenu : EntityMenu
 		m_menu.InfoPanel.SetCancelHandler(m_content.gameObject, "Back");
 		m_menu.InfoPanel.CancelButton.SetActive(true);
 
+		// The info panel holds the description's content (the building's info box) from the start,
+		// as it did under the radial menu: a panel may keep it and fill it as its items are
+		// selected (the academy's), or put its own in its place.
+		CreateMainInfoPanelContent();
+
 		bool showDefaultInfo = m_content.MenuLoaded();
 
 		if (onPanelContentLoaded != null)
