@@ -193,9 +193,10 @@ public class UiTests
 		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
 
-	// Job 29, the town's buildings (jobs 8 to 13): the main panel of each building opens from the
-	// first button of its radial menu, as a tap on the building opens it, shows the building's
-	// items, and closes again; the trader's stall from the trader's radial menu.
+	// Job 29, the buildings of jobs 8 to 13: the main panel of the academy, a bakery, a weapon
+	// workshop, the research lab, the trading post and the wishing well opens from the button of
+	// the radial menu that a tap on the building opens, shows the building's items, and its cancel
+	// button closes it; the trader's stall and the leaderboard open as their buttons open them.
 	[Fact]
 	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
 	{
@@ -203,69 +204,64 @@ public class UiTests
 		App app = GameFixture.StartNewGame();
 		CloseWhatTheStartOpened();
 		System.Console.WriteLine("==== TEST START");
+		System.Reflection.FieldInfo evf = typeof(UITabPanel).GetField("OnItemSelected", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		System.Delegate ev = evf.GetValue(null) as System.Delegate;
+		if (ev != null) foreach (System.Delegate d in ev.GetInvocationList()) System.Console.WriteLine("STALE " + d.Target + " " + ((Component)d.Target).gameObject.name);
 		app.CommandManager.HookCommands(null);
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
-
-		System.Collections.Generic.List<Building> buildings = new System.Collections.Generic.List<Building>();
-		foreach (string name in new string[] { "Academy_00", "Bakery_00", "Fletcher_00", "Research_00" })
-		{
-			buildings.Add(Build(app, name));
-		}
+		TrainingBuilding academy = (TrainingBuilding)Build(app, "Academy_00");
+		CraftBuilding bakery = (CraftBuilding)Build(app, "Bakery_00");
+		CraftBuilding fletcher = (CraftBuilding)Build(app, "Fletcher_00");
+		Building lab = Build(app, "Research_00");
 		graph.TradingPost.Unlock();
-		buildings.Add(graph.TradingPost);
 		graph.WishingWell.WishingEnabled = true;
-		buildings.Add(graph.WishingWell);
+		Engine.RunFrames(2);
 
-		foreach (Building building in buildings)
-		{
-			System.Console.WriteLine("==== " + building.Desc.name);
-			new CmdSelectBuilding { Building = building }.Execute();
-			Engine.RunFrames(3);
-			RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
-			Assert.True(radial != null, building.Desc.name + ": no radial menu");
-			Click(radial.GetRadialButton(0));
-			Engine.RunFrames(5);
-			PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
-			Assert.True(menu != null && menu.Content != null && menu.Content.gameObject.activeInHierarchy, building.Desc.name + ": no panel");
-			System.Console.WriteLine(building.Desc.name + " -> " + menu.Content.GetType().Name + " items " + menu.Content.GetComponentsInChildren<GridItem>(true).Length);
-			Cancel();
-			System.Console.WriteLine("after cancel: " + MenuManager.Instance.ActiveMenu + " tips " + Object.FindObjectsOfType<SpendingTipsPanelContent>().Length + " popups " + Object.FindObjectsOfType<ConfirmPopup>().Length);
-			Assert.False(MenuManager.Instance.HasMenuActive);
-		}
-
-		MenuData traderData = new MenuData();
-		traderData.MenuDesc = GUIMenuDatabase.Instance.GUITraderMenu;
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.eTraderMenu, traderData, false);
-		Engine.RunFrames(5);
-		System.Console.WriteLine("trader: " + MenuManager.Instance.ActiveMenu + " items " + ActivePanel<TraderPanelContent>().GetComponentsInChildren<TraderGridItem>(true).Length);
+		// The academy's classes; the selected one's text in the academy's info box.
+		TrainingPanelContent training = OpenFromRadial<TrainingPanelContent>(academy, "BuildingPrimaryFunction");
+		Assert.NotEmpty(training.GetComponentsInChildren<AcademyItemController>(true));
+		Assert.Equal(StringLocalisation.Localise(training.GetComponentsInChildren<AcademyItemController>(true)[0].Data.description), training.InfoPanel.Content.GetComponent<TrainingBuildingInfo>().descriptionLbl.text);
 		CancelAndCheckClosed();
 
-		MenuData data = new MenuData();
-		data.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, data, false);
-		Engine.RunFrames(5);
-		System.Console.WriteLine("leaderboard: " + MenuManager.Instance.ActiveMenu + " items " + ActivePanel<LeaderboardPanelContent>().GetComponentsInChildren<LeaderboardGridItem>(true).Length);
+		FoodCraftPanelContent food = OpenFromRadial<FoodCraftPanelContent>(bakery, "BuildingPrimaryFunction");
+		Assert.Equal(bakery.CraftableItems.Values.Sum(x => x.Count), food.GetComponentsInChildren<BakeryItemController>(true).Count(x => x.Data != null));
 		CancelAndCheckClosed();
-	}
 
-	static Building Build(App app, string name)
-	{
-		Currencies purse = app.LRPlayer.Currencies;
-		purse.SetCurrency(Currencies.Type.Silver, 100000);
-		purse.SetCurrency(Currencies.Type.Wood, 100000);
-		purse.SetCurrency(Currencies.Type.Stone, 100000);
-		BuildingDescription desc = app.GameDB.GetBuildingDescription(name);
-		System.Collections.Generic.List<Building> before = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type);
-		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
-		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
-		Engine.RunFrames(2);
-		Building building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type).Except(before).Single();
-		app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(desc.BuildTime));
-		Engine.RunFrames(3);
-		new CmdSelectBuilding { Building = building }.Execute();
-		Engine.RunFrames(2);
-		Assert.True(building.IsOperational());
-		return building;
+		WeaponCraftPanelContent weapons = OpenFromRadial<WeaponCraftPanelContent>(fletcher, "BuildingPrimaryFunction");
+		Assert.Equal(fletcher.CraftableItems.Values.Sum(x => x.Count), weapons.GetComponentsInChildren<WeaponCraftItemController>(true).Count(x => x.Data != null));
+		CancelAndCheckClosed();
+
+		ResearchPanelContent research = OpenFromRadial<ResearchPanelContent>(lab, "BuildingPrimaryFunction");
+		Assert.NotEmpty(research.GetComponentsInChildren<ResearchGridItem>(true));
+		CancelAndCheckClosed();
+
+		TradingPostPanelContent post = OpenFromRadial<TradingPostPanelContent>(graph.TradingPost, "BuildingPrimaryFunction");
+		Assert.Equal(graph.TradingPost.GetCurrentTradeRequests().Count(x => x != null), post.GetComponentsInChildren<TradingPostItemController>(true).Count(x => x.TradeRequest != null));
+		CancelAndCheckClosed();
+
+		// The wishing well: a wish with Amber from its first button, with tokens from its second.
+		MainPanelWishingWellContent well = OpenFromRadial<MainPanelWishingWellContent>(graph.WishingWell, "BuildingPrimaryFunction");
+		Assert.Equal("[amber] " + graph.WishingWell.GetCachedWishCost(Currencies.Type.Amber), Field<UILabel>(well, "m_LabelCurrencyCostAmount").text);
+		CancelAndCheckClosed();
+		well = OpenFromRadial<MainPanelWishingWellContent>(graph.WishingWell, "BuildingSecondaryFunction");
+		Assert.Equal("[token] " + graph.WishingWell.GetCachedWishCost(Currencies.Type.Tokens), Field<UILabel>(well, "m_LabelCurrencyCostAmount").text);
+		CancelAndCheckClosed();
+
+		// The trader's stall, as the trader's radial menu opens it.
+		MenuData trader = new MenuData();
+		trader.MenuDesc = GUIMenuDatabase.Instance.GUITraderMenu;
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.eTraderMenu, trader, false);
+		Engine.RunFrames(5);
+		Assert.NotEmpty(ActivePanel<TraderPanelContent>().GetComponentsInChildren<TraderGridItem>(true).Where(x => x.Data != null));
+		CancelAndCheckClosed();
+
+		// The leaderboard, as the wanted level's leaderboard button opens it.
+		MenuData leaderboard = new MenuData();
+		leaderboard.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, leaderboard, false);
+		Engine.RunFrames(5);
+		Assert.NotNull(ActivePanel<LeaderboardPanelContent>());
+		CancelAndCheckClosed();
 	}
 
 	// A menu opened over another one freezes it; going back resumes it, and leaving closes both.
@@ -361,6 +357,44 @@ public class UiTests
 		UITabButton tab = panel.GetComponentsInChildren<UITabButton>(true).First(t => t.TabId == tabId);
 		Click(tab.gameObject);
 		Engine.RunFrames(2);
+	}
+
+	// Buys a building, places it, lets the builders finish it and collects its ribbon.
+	static Building Build(App app, string name)
+	{
+		Currencies purse = app.LRPlayer.Currencies;
+		purse.SetCurrency(Currencies.Type.Silver, 100000);
+		purse.SetCurrency(Currencies.Type.Wood, 100000);
+		purse.SetCurrency(Currencies.Type.Stone, 100000);
+		BuildingDescription desc = app.GameDB.GetBuildingDescription(name);
+		System.Collections.Generic.List<Building> before = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type);
+		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Building building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type).Except(before).Single();
+		app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(desc.BuildTime));
+		Engine.RunFrames(3);
+		new CmdSelectBuilding { Building = building }.Execute();
+		Engine.RunFrames(2);
+		Assert.True(building.IsOperational());
+		return building;
+	}
+
+	// A tap on the building, then the radial menu's button of that function.
+	static T OpenFromRadial<T>(Building building, string function) where T : PanelContent
+	{
+		new CmdSelectBuilding { Building = building }.Execute();
+		Engine.RunFrames(3);
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		Assert.NotNull(radial);
+		Click(Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).First(b => b.name == function));
+		Engine.RunFrames(5);
+		return ActivePanel<T>();
+	}
+
+	static T Field<T>(object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 	}
 
 	static T ActivePanel<T>() where T : PanelContent

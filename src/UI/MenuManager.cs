@@ -145,7 +145,7 @@ public class MenuManager : MonoBehaviour
 		{
 			if (keepPrevious)
 			{
-				if (!current.IsFrozen)
+				if (!IsStopped(current))
 				{
 					current.Freeze();
 				}
@@ -208,7 +208,7 @@ public class MenuManager : MonoBehaviour
 
 		if (previous != null)
 		{
-			if (previous.IsFrozen)
+			if (IsStopped(previous))
 			{
 				previous.UnFreeze();
 				previous.OnResume();
@@ -239,13 +239,22 @@ public class MenuManager : MonoBehaviour
 		OnAllMenusClosed(openingAnother);
 	}
 
+	/// <summary>
+	/// A frozen menu is stopped and hidden; it stays IsFrozen after UnFreeze until its camera has
+	/// re-centred, but it is shown and running again from UnFreeze on.
+	/// </summary>
+	private static bool IsStopped(EntityMenu menu)
+	{
+		return !menu.gameObject.activeSelf;
+	}
+
 	private void CloseMenu(EntityMenu menu)
 	{
 		// Removed first: a menu may leave the others from its own close, and must not be closed
 		// twice.
 		m_menuStack.Remove(menu);
 
-		if (!menu.IsFrozen)
+		if (!IsStopped(menu))
 		{
 			menu.OnStop();
 		}
@@ -281,7 +290,7 @@ public class MenuManager : MonoBehaviour
 
 		m_frozen = true;
 
-		if (menu != null && !menu.IsFrozen)
+		if (menu != null && !IsStopped(menu))
 		{
 			menu.Freeze();
 		}
@@ -293,7 +302,7 @@ public class MenuManager : MonoBehaviour
 
 		m_frozen = false;
 
-		if (menu != null && menu.IsFrozen)
+		if (menu != null && IsStopped(menu))
 		{
 			menu.UnFreeze();
 			menu.OnResume();

@@ -66,7 +66,10 @@ public class PanelMenu : EntityMenu
 		// The info panel holds the description's content (the building's info box) from the start,
 		// as it did under the radial menu: a panel may keep it and fill it as its items are
 		// selected (the academy's), or put its own in its place.
-		CreateMainInfoPanelContent();
+		if (mData.MenuDesc != null)
+		{
+			CreateMainInfoPanelContent();
+		}
 
 		bool showDefaultInfo = m_content.MenuLoaded();
 
