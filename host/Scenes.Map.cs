@@ -54,7 +54,11 @@ public static partial class Scenes
 			GameObject regionName = new GameObject(region);
 			regionName.tag = "RegionNames";
 			regionName.AddComponent<exSprite>().enabled = false;
-			regionName.AddComponent<Animation>();
+			// The name fades in when its region opens (MapController.DisplayRegionName).
+			AnimationClip appear = new AnimationClip();
+			appear.name = "RegionAppear";
+			appear.length = 1f;
+			regionName.AddComponent<Animation>().AddClip(appear, "RegionAppear");
 		}
 
 		new GameObject("Map");
@@ -85,6 +89,11 @@ public static partial class Scenes
 		GameObject cloudInfoPanel = Child(controllerObject, "CloudMarkerInfoPanel");
 		cloudInfoPanel.AddComponent<InfoContent>();
 		GameObject friendInfoPanel = Child(controllerObject, "MapFriendInfoPanel");
+		// The friend's panel slides in and out with one clip played both ways.
+		AnimationClip panelShow = new AnimationClip();
+		panelShow.name = "InfoPanelShow";
+		panelShow.length = 0.3f;
+		friendInfoPanel.AddComponent<Animation>().AddClip(panelShow, "InfoPanelShow");
 		friendInfoPanel.AddComponent<MapFriendInfoPanel>();
 
 		MapController controller = controllerObject.AddComponent<MapController>();

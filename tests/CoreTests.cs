@@ -97,4 +97,27 @@ public class CoreTests
 		Assert.Equal(villagers, app.CharacterManager.Characters.Count);
 		Assert.Same(app.CharacterManager.GetCharacter("Robin"), app.LRPlayer.MainCharacter);
 	}
+
+	// Job 16, the intro: a new game holds the fight it opens with (the intro mission, no place on
+	// the map); entering the combat scene with it sets up its script on the scene's first page.
+	[Fact]
+	public void ANewGameHoldsTheIntroMissionWhichSetsUpInCombat()
+	{
+		App app = GameFixture.StartNewGame();
+		Mission intro = app.MissionManager.LastStartedMission;
+		Assert.NotNull(intro);
+		Assert.True(intro.IsIntroMission);
+		Assert.Null(intro.GetMapLocation());
+		Assert.Equal(new[] { "IntroMission" }, intro.GetMissionScript());
+
+		app.SwitchScene("InGame", intro.GetCombatScene(), true, false);
+		Assert.True(Engine.RunUntil(() => app.IsInState("InGame") && CombatController.GetInstance() != null
+			&& CombatController.GetInstance().GetComponent("IntroMission") != null, 60f));
+		Assert.True(CombatController.GetInstance().IsIntroScene);
+		Assert.Equal(BattleStage.INITSTAGE, CombatController.GetInstance().GetBattleStage());
+
+		// A resumed game has no intro to play.
+		app = GameFixture.Restart();
+		Assert.Null(app.MissionManager.LastStartedMission);
+	}
 }

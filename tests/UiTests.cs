@@ -200,13 +200,8 @@ public class UiTests
 	[Fact]
 	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
 	{
-		System.Console.SetOut(new System.IO.StreamWriter("/tmp/ui2-log.txt") { AutoFlush = true }); // XXX
 		App app = GameFixture.StartNewGame();
 		CloseWhatTheStartOpened();
-		System.Console.WriteLine("==== TEST START");
-		System.Reflection.FieldInfo evf = typeof(UITabPanel).GetField("OnItemSelected", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-		System.Delegate ev = evf.GetValue(null) as System.Delegate;
-		if (ev != null) foreach (System.Delegate d in ev.GetInvocationList()) System.Console.WriteLine("STALE " + d.Target + " " + ((Component)d.Target).gameObject.name);
 		app.CommandManager.HookCommands(null);
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
 		TrainingBuilding academy = (TrainingBuilding)Build(app, "Academy_00");

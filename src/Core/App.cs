@@ -282,6 +282,10 @@ public class App : MonoSingleton<App>
 		LoadGame();
 
 		m_missionManager.Initialise();
+		if (!m_savegameManager.IsOperational() && !InLevelLauncher && !SocialManager.Instance.IsSpectatorMode)
+		{
+			m_missionManager.SetIntroMission(CreateIntroMission());
+		}
 		m_playerInventory.Initialise();
 		m_mailBox.Initialise();
 		m_tutorialManager.Initialise();
@@ -290,6 +294,18 @@ public class App : MonoSingleton<App>
 
 		m_ready = true;
 		SwitchScene(m_defaultState);
+	}
+
+	/// <summary>
+	/// The fight a new game opens with: no place on the map ("Intro"), no reward, played by the
+	/// IntroMission script on the combat scene's first page.
+	/// </summary>
+	private Mission CreateIntroMission()
+	{
+		Mission intro = new Mission(false, "Intro", m_gameTimer.GetTime(), 0, null);
+		intro.MissionData = new MissionData();
+		intro.MissionData.ScriptName = "IntroMission";
+		return intro;
 	}
 
 	/// <summary>

@@ -123,6 +123,13 @@ namespace Tutorial
 				return;
 			}
 
+			// Once the player leaves the step's scene (or while another loads), the running action
+			// waits: what it works on is gone until the scene is entered again.
+			if (PendingStart())
+			{
+				return;
+			}
+
 			if (CurrentAction != null && CurrentAction.HasStarted)
 			{
 				CurrentAction.OnUpdate();

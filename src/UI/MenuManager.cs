@@ -112,8 +112,24 @@ public class MenuManager : MonoBehaviour
 		MenuState = GameConsts.MenuStates.None;
 	}
 
+	/// <summary>
+	/// The open menus are left with the UI, so that their panels let go of the static events they
+	/// listen to.
+	/// </summary>
 	void OnDestroy()
 	{
+		while (m_menuStack.Count > 0)
+		{
+			EntityMenu menu = m_menuStack[m_menuStack.Count - 1];
+			m_menuStack.Remove(menu);
+
+			if (!IsStopped(menu))
+			{
+				menu.OnStop();
+			}
+			menu.OnExit();
+		}
+
 		if (s_instance == this)
 		{
 			s_instance = null;

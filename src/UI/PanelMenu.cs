@@ -63,10 +63,11 @@ public class PanelMenu : EntityMenu
 		m_menu.InfoPanel.SetCancelHandler(m_content.gameObject, "Back");
 		m_menu.InfoPanel.CancelButton.SetActive(true);
 
-		// The info panel holds the description's content (the building's info box) from the start,
-		// as it did under the radial menu: a panel may keep it and fill it as its items are
-		// selected (the academy's), or put its own in its place.
-		if (mData.MenuDesc != null)
+		// The info panel holds the description's content (the info box of the building or
+		// villager the menu is about) from the start, as it did under the radial menu: a panel may
+		// keep it and fill it as its items are selected (the academy's), or put its own in its
+		// place.
+		if (mData.MenuDesc != null && mData.DataObject != null)
 		{
 			CreateMainInfoPanelContent();
 		}

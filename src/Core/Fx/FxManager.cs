@@ -40,7 +40,7 @@ public class FxManager : MonoSingleton<FxManager>
 		Prepare(ref m_fireworksFX, "FireworksFX", typeof(ParticleSystemAutoDestroy));
 		Prepare(ref m_hurryHealFX, "HurryHealFX", typeof(FxActions));
 		Prepare(ref m_mapDotUnlockAnimFX, "MapDotUnlockAnimFX");
-		Prepare(ref m_mapRegionNamesAppearEffectPrefab, "MapRegionNamesAppearFX");
+		Prepare(ref m_mapRegionNamesAppearEffectPrefab, "MapRegionNamesAppearFX", typeof(ParticleSystem));
 		Prepare(ref m_newFxBigPrefab, "NewFxBig");
 		Prepare(ref m_newFxPrefab, "NewFx");
 		Prepare(ref m_placeBuildingFX, "PlaceBuildingFX");
