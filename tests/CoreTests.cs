@@ -120,4 +120,26 @@ public class CoreTests
 		app = GameFixture.Restart();
 		Assert.Null(app.MissionManager.LastStartedMission);
 	}
+
+	// The first visit to the map plays its opening: the first region's fog lifts and its name
+	// shows; the town's tutorial step waits meanwhile and the town comes back as it was.
+	[Fact]
+	public void TheFirstVisitToTheMapPlaysItsOpening()
+	{
+		App app = GameFixture.StartNewGame();
+		string step = app.TutorialManager.CurrentStep.Name;
+
+		app.SwitchScene("Map");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f));
+		Engine.RunFor(1f);
+		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), 60f));
+
+		GameObject regionName = GameObject.FindGameObjectsWithTag("RegionNames").First(g => g.name == "Darkwood");
+		Assert.True(regionName.GetComponent<exSprite>().enabled);
+		Assert.DoesNotContain(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == "Darkwood");
+
+		app.SwitchScene("Tree");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Tree"), 60f));
+		Assert.Equal(step, app.TutorialManager.CurrentStep.Name);
+	}
 }

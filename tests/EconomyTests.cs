@@ -54,10 +54,25 @@ public class EconomyTests
 		Engine.RunFrames(5);
 	}
 
+	// The options' cheat page, opened from the top bar's pause button.
+	private static OptionsCheats OpenCheatsPage()
+	{
+		MenuManager.Instance.CloseDialogBox(true);
+		MenuManager.Instance.Exit();
+		MonoSingleton<App>.Instance.LRPlayer.GUIStatusBar.transform.Find("Button_Pause").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		OptionsPanelContent options = (OptionsPanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
+		UITabButton tab = Array.Find(options.GetComponentsInChildren<UITabButton>(true), t => t.TabId == "Cheats");
+		tab.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		return options.GetComponentInChildren<OptionsCheats>();
+	}
+
 	[Fact]
 	public void TraderSellsForCurrencyAndRestocks()
 	{
-		App app = GameFixture.StartNewGame();
+		// Past the guided tutorial, which takes the taps on the town for itself.
+		App app = ReturningPlayer.Start();
 		Currencies currencies = app.LRPlayer.Currencies;
 		currencies.SetCurrency(Currencies.Type.Amber, 100);
 		TraderManager trader = TreeManager.Instance.TraderManager;
@@ -67,7 +82,29 @@ public class EconomyTests
 		Assert.Equal(TraderRestockType.Restocked, trader.CheckStock());
 		Assert.Equal(TraderRestockType.None, trader.CheckStock());
 
-		OpenMenu(MenuManager.eMenus.eTraderMenu, GUIMenuDatabase.Instance.GUITraderMenu);
+		// The trader is in the town (the cheat page adds it as a rescue does); a tap on the
+		// trader, then its radial button, opens the stall.
+		OpenCheatsPage().SendMessage("AddTrader");
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Character character = app.CharacterManager.GetCharacter("Trader");
+		Assert.NotNull(character);
+		character.GetController().gameObject.GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		Assert.NotNull(radial);
+		GameObject stallButton = null;
+		for (int i = 0; i < radial.ButtonCount; i++)
+		{
+			if (radial.GetRadialButton(i).name == "BuildingPrimaryFunction")
+			{
+				stallButton = radial.GetRadialButton(i);
+			}
+		}
+		Assert.NotNull(stallButton);
+		stallButton.SendMessage("OnClick");
+		Engine.RunFrames(5);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eTraderMenu));
 		TraderGridItem[] stall = (TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>();
 
 		// The acorn is bought with amber and sold out until the next restock.

@@ -145,9 +145,13 @@ public class CombatGroup
 		}
 	}
 
+	/// <summary>
+	/// A copy of the members: callers go through it while members leave the group (a member
+	/// disabled for combat removes itself).
+	/// </summary>
 	public List<CombatEntity> GetMembers()
 	{
-		return m_members;
+		return new List<CombatEntity>(m_members);
 	}
 
 	public CombatEntity GetLeader()

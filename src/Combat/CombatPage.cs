@@ -92,10 +92,8 @@ public class CombatPage : MonoBehaviour
 				return path;
 			}
 		}
-		s_missingTMP.Add("P " + pathName);
 		return null;
 	}
-	public static HashSet<string> s_missingTMP = new HashSet<string>();
 
 	public int GetPathsOfTypeCount(ECombatPathType type)
 	{
@@ -152,7 +150,6 @@ public class CombatPage : MonoBehaviour
 				return volume;
 			}
 		}
-		s_missingTMP.Add("V " + volumeName);
 		return null;
 	}
 }
