@@ -1,20 +1,10 @@
 using System.Reflection;
 using UnityEngine;
 
-// The economy's part of the host: the trader's sign in the town, and the game database asset's
-// inspector data that no table of the database file holds.
+// The economy's part of the host: the game database asset's inspector data that no table of the
+// database file holds, and the tutorial's prefabs.
 public static partial class Scenes
 {
-	static partial void RegisterEconomy()
-	{
-		// The town holds the trader's stall: the sign a rescued trader stands at.
-		Engine.RegisterScene("Tree", () =>
-		{
-			BuildTree();
-			new GameObject("TraderSign").transform.position = new Vector3(100f, -250f, 0f);
-		});
-	}
-
 	static partial void AddEconomyToMaster(GameObject master)
 	{
 		AddTutorialPrefabs(master);

@@ -85,6 +85,8 @@ public static partial class Scenes
 		cameraObject.AddComponent<UICamera>();
 		cameraObject.AddComponent<TreeCamera>();
 		new GameObject("ScaleRoot");
+		// The sign a rescued trader stands at.
+		new GameObject("TraderSign").transform.position = new Vector3(100f, -250f, 0f);
 
 		GameObject tree = new GameObject("TreeManager");
 		tree.AddComponent<TreeManager>().m_acornPrefab = Resources.Load("Tree/Acorn") as GameObject;
