@@ -1439,9 +1439,9 @@ public class CombatEntity : StateMachine
 
     public void OnDestroy()
     {
-        CleanupStates();
-
         GameTimer.OnPause -= OnPause;
+
+        CleanupStates();
 
         if (IsHero && PlayerHUD.Instance != null)
         {

@@ -110,38 +110,6 @@ public class MissionTests
 		Assert.Equal(129, rows.Select(r => r.ScriptName).Distinct().Count());
 	}
 
-	[Fact]
-	public void ZzScratchAllTMP()
-	{
-		App app = GameFixture.StartNewGame();
-		foreach (MissionData row in app.GameDB.GetAllQuestMissions())
-		{
-			string[] pages = row.ScriptName.Split(':');
-			for (int page = 1; page <= pages.Length; page++)
-			{
-				Mission quest = new Mission(true, row.MissionID.ToString(), app.GameTimer.GetTime(), row.MissionID, null);
-				if (page > 1)
-				{
-					quest.MissionData = Copy(row);
-					quest.MissionData.specialStartPage = page;
-					quest.MissionData.specialStartPageScript = pages[page - 1];
-				}
-				app.ArmyManager.AutoFillArmy(quest.MissionData);
-				string r = TryPlay(app, pages[page - 1], () => app.MissionManager.StartMission(quest, false, false));
-				System.IO.File.AppendAllText("/tmp/ig/runs2.txt", "Q " + row.MissionID + " " + page + " " + pages[page - 1] + " " + (r ?? "RUN").Replace("\n", " ") + "\n");
-			}
-		}
-		app.MissionManager.Debug_SetQuestMission(app.GameDB.MissionsGlobal.comingSoonQuestLocationID);
-		foreach (MissionData row in app.GameDB.GetAllDynamicMissions())
-		{
-			string location = row.LocationIDs.Count > 0 ? row.LocationIDs[0] : "2";
-			Mission mission = SpawnActiveDynamicMission(app, row, location);
-			app.ArmyManager.AutoFillArmy(mission.MissionData);
-			string r = TryPlay(app, row.ScriptName, () => app.MissionManager.StartMission(mission, false, false));
-			System.IO.File.AppendAllText("/tmp/ig/runs2.txt", "D " + row.MissionID + " " + row.ScriptName + " " + (r ?? "RUN").Replace("\n", " ") + "\n");
-		}
-	}
-
 	// Job 18: the colosseum plays its waves in order, each with the script of its row.
 	[Fact]
 	public void TheColosseumRunsItsWavesInOrder()
