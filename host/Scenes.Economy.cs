@@ -55,6 +55,8 @@ public static partial class Scenes
 		Set(tutorial, "m_highlightItemPrefab", highlight);
 		Set(tutorial, "m_highlightUIItemPrefab", TutorialPrefab(holder, "TutorialHighlightUI", "TutorialArrowWorld"));
 		tutorial.m_arrow3DWorldPrefab = TutorialPrefab(holder, "TutorialArrow3DWorld", "Arrow");
+		// The world arrow keeps its size on screen (mission markers scale it down).
+		tutorial.m_arrow3DWorldPrefab.transform.GetChild(0).gameObject.AddComponent<PixelPerfectTranformScale>();
 		tutorial.m_arrowUIPrefab = TutorialPrefab(holder, "TutorialArrowUI", "Arrow");
 		tutorial.m_horizontalArrowUIPrefab = TutorialPrefab(holder, "TutorialHorizontalArrowUI", "Arrow");
 		tutorial.m_handUIPrefab = TutorialPrefab(holder, "TutorialHandUI", "Hand");

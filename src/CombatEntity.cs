@@ -1439,9 +1439,9 @@ public class CombatEntity : StateMachine
 
     public void OnDestroy()
     {
-        GameTimer.OnPause -= OnPause;
-
         CleanupStates();
+
+        GameTimer.OnPause -= OnPause;
 
         if (IsHero && PlayerHUD.Instance != null)
         {

@@ -13,7 +13,7 @@ public class CombatStateFlee : CombatStateBase
 
 		CombatEvent eventContainingPoint = null;
 
-		if(args != null && args.Length > 0 && args[0] != null)
+		if(args != null && args[0] != null)
 		{
 			eventContainingPoint = args[0] as CombatEvent;
 

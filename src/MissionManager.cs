@@ -591,7 +591,7 @@ public class MissionManager : MonoBehaviour, ISavable
 
         if(mapLocationID == "Colosseum")
         {
-            Mission colosseumMission = new Mission(false, mapLocationID, DateTime.MaxValue, 0,null);
+            Mission colosseumMission = new Mission(false, mapLocationID, DateTime.MaxValue, 0,new MissionReward(-1, RewardType.None, DifficultyLevel.Undefined, false));
             colosseumMission.MissionStartPage = 1;
             colosseumMission.MissionData = new MissionData();
             colosseumMission.MissionData.ScriptName = "ColosseumTest";

@@ -47,14 +47,15 @@ public class CombatTests
 		CombatResultPanel panel = null;
 		Assert.True(Engine.RunUntil(() => (panel = FindResultPanel()) != null, 30f), "no result panel");
 		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
+		int silver = app.LRPlayer.Currencies.Silver;
 		panel.SendMessage("Dismiss");
 		Assert.True(Engine.RunUntil(() => Scenes.InTree(), kLoadTimeout), "not back in the town");
 
 		if (won)
 		{
-			// A won mission's reward waits to be handed over on the map.
-			Assert.True(app.MissionRewardsManager.PendingRewardPresent, "no reward");
-			Assert.Equal(RewardType.Silver, app.MissionRewardsManager.PendingRewardType);
+			// A won mission's silver is handed over on returning to the town.
+			Assert.False(app.MissionRewardsManager.PendingRewardPresent);
+			Assert.True(app.LRPlayer.Currencies.Silver > silver, "no reward");
 		}
 	}
 

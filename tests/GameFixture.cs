@@ -74,6 +74,9 @@ public static class GameFixture
 			return Scenes.InTree();
 		}, kStartTimeout);
 		Assert.True(started, "the game did not reach the town");
+		// The town's first frames (the squad portraits render from the villagers' avatars a frame
+		// after the town is up); a player cannot leave it sooner.
+		Engine.RunFrames(3);
 		return App.Instance;
 	}
 }

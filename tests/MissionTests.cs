@@ -254,9 +254,7 @@ public class MissionTests
 	}
 
 	// Counts the exceptions that the engine stand-in logs (an "Exception: ..." line, then its
-	// stack). Left out: the squad portraits that the HUD renders from the villagers' town avatars
-	// (CameraPortait.GeneratePortraits), which the combat scene does not have yet: a gap of the
-	// town's part, logged in every fight.
+	// stack).
 	private class ExceptionCounter : System.IO.TextWriter
 	{
 		private readonly System.IO.TextWriter m_inner;
@@ -267,9 +265,8 @@ public class MissionTests
 			m_inner = inner;
 		}
 
-		private IEnumerable<string> Counted { get { return m_entries.Where(e => !e.Contains("CameraPortait.GeneratePortraits")); } }
-		public int Count { get { return Counted.Count(); } }
-		public string First { get { string first = Counted.FirstOrDefault(); return first != null && first.Length > 600 ? first.Substring(0, 600) : first; } }
+		public int Count { get { return m_entries.Count; } }
+		public string First { get { string first = m_entries.FirstOrDefault(); return first != null && first.Length > 600 ? first.Substring(0, 600) : first; } }
 
 		public override System.Text.Encoding Encoding { get { return m_inner.Encoding; } }
 

@@ -297,12 +297,12 @@ public class App : MonoSingleton<App>
 	}
 
 	/// <summary>
-	/// The fight a new game opens with: no place on the map ("Intro"), no reward, played by the
-	/// IntroMission script on the combat scene's first page.
+	/// The fight a new game opens with: no place on the map ("Intro"), nothing to win, at the easy
+	/// level, played by the IntroMission script on the combat scene's first page.
 	/// </summary>
 	private Mission CreateIntroMission()
 	{
-		Mission intro = new Mission(false, "Intro", m_gameTimer.GetTime(), 0, null);
+		Mission intro = new Mission(false, "Intro", m_gameTimer.GetTime(), 0, new MissionReward(-1, RewardType.None, DifficultyLevel.Easy, false));
 		intro.MissionData = new MissionData();
 		intro.MissionData.ScriptName = "IntroMission";
 		return intro;

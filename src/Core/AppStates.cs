@@ -130,6 +130,8 @@ public class TreeState : AppSceneState, ISavable
 		app.TutorialManager.OnSceneEnter(name);
 		app.ObjectiveManager.OnSceneEnter(name);
 		app.ObjectiveManager.PostOnSceneEnter(name);
+		// A reward won in the last fight, or still pending when the game was saved, is handed over.
+		app.MissionRewardsManager.AwardLastMissionRewardIfNecessary();
 
 		if (OnTreeEntered != null)
 		{

@@ -64,7 +64,8 @@ public class StateMachine : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the active state (if any) and enters the named one in its place.
+	/// Leaves the active state (if any) and enters the named one in its place; a state entered
+	/// without arguments gets null for them, as the states expect.
 	/// </summary>
 	public void SwapState(string name, params object[] args)
 	{
@@ -78,12 +79,13 @@ public class StateMachine : MonoBehaviour
 		if (next != null)
 		{
 			m_stack.Add(next);
-			next.OnEnter(previous, args ?? new object[0]);
+			next.OnEnter(previous, args != null && args.Length > 0 ? args : null);
 		}
 	}
 
 	/// <summary>
-	/// Pauses the active state and enters the named one on top of it.
+	/// Pauses the active state and enters the named one on top of it; without arguments the state
+	/// gets null for them.
 	/// </summary>
 	public void Push(string name, params object[] args)
 	{
@@ -96,7 +98,7 @@ public class StateMachine : MonoBehaviour
 		if (next != null)
 		{
 			m_stack.Add(next);
-			next.OnEnter(previous, args ?? new object[0]);
+			next.OnEnter(previous, args != null && args.Length > 0 ? args : null);
 		}
 	}
 

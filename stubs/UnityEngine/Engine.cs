@@ -158,7 +158,7 @@ namespace UnityEngine
 		// Destroys every object and forgets the loaded scene, the time and the pending work.
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects.ToArray())
+			foreach (GameObject go in TeardownRoots(true))
 			{
 				if (!Object.IsNull(go) && go.m_transform.m_parent == null)
 					DestroyNow(go);
@@ -419,6 +419,22 @@ namespace UnityEngine
 			obj.OnEngineDestroy();
 		}
 
+		// The roots a teardown destroys, in that order. A scene unload takes the scene's roots last made
+		// first (Unity sets no order): what its scripts spawned (units, effects) goes before the scripts
+		// that spawned them and still use them in OnDestroy. Reset, the game closed, first takes the roots
+		// kept across scenes as made (the App first, which leaves its state as on quitting), then the scene.
+		private static List<GameObject> TeardownRoots(bool keptToo)
+		{
+			List<GameObject> roots = s_objects.FindAll(go => !Object.IsNull(go) && go.m_transform.m_parent == null);
+			List<GameObject> scene = roots.FindAll(go => !go.m_dontDestroyOnLoad);
+			scene.Reverse();
+			if (!keptToo)
+				return scene;
+			List<GameObject> order = roots.FindAll(go => go.m_dontDestroyOnLoad);
+			order.AddRange(scene);
+			return order;
+		}
+
 		// Internal: levels.
 
 		internal static AsyncOperation LoadLevel(string name, bool additive, bool async)
@@ -458,7 +474,7 @@ namespace UnityEngine
 			s_isLoadingLevel = true;
 			if (!additive)
 			{
-				foreach (GameObject go in s_objects.ToArray())
+				foreach (GameObject go in TeardownRoots(false))
 				{
 					if (!Object.IsNull(go) && go.m_transform.m_parent == null && !go.m_dontDestroyOnLoad)
 						DestroyNow(go);

@@ -355,11 +355,14 @@ namespace UnityEngine
 						Disable(b);
 				}
 			}
+			// Unity destroys an object's components last to first (the Transform last), so a component
+			// gets OnDestroy before those it requires, which it may still use then.
 			foreach (GameObject o in objects)
 			{
-				foreach (Component c in o.m_components.ToArray())
+				Component[] components = o.m_components.ToArray();
+				for (int i = components.Length - 1; i >= 0; i--)
 				{
-					MonoBehaviour b = c as MonoBehaviour;
+					MonoBehaviour b = components[i] as MonoBehaviour;
 					if (b != null && !Object.IsNull(b) && b.m_awoken)
 						CallMessage(b, "OnDestroy");
 				}
