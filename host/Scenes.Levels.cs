@@ -1,8 +1,9 @@
 // The level-specific part of the combat scene's stand-in layout: the paths and trigger volumes that
 // the mission scripts look up by name (QuestMission*, DynamicMission*, IntroMission, the colosseum and
 // the mission templates), beyond the generic ones of Scenes.InGame.cs. Every page holds those that the
-// started mission's scripts use (a few dozen: a path is a behaviour that every frame goes over, and
-// all of them on every page would make each frame several times slower), and the trigger volumes.
+// started mission's scripts use (a few dozen: a path is a behaviour that every frame goes over, and a
+// trigger volume is tested against every collider each frame; all of them on every page would make
+// each frame many times slower).
 // Each is laid out by what its name says, about a spot drawn from the name's hash inside the play
 // area, so that distinct names stand apart and every build lays them out the same.
 using System;
@@ -36,6 +37,10 @@ public static partial class Scenes
 		"QuestReinforce2", "QuestReinforce3", "QuestReinforce4", "QuestReinforceAlly1", "QuestReinforceAlly2",
 		"QuestReinforceAlly3", "QuestReinforceAlly4", "QuestReinforcements1", "QuestReinforcements2", "QuestSentryEntry1",
 		"QuestSentryEntry2", "QuestSentryEntry3", "QuestTraderRunIn", "RoadQuest", "RoadQuest1", "RoadQuest2" };
+
+	// Squad entries from above the play area, left, middle and right (a squad that comes down on
+	// what it defends at the area's lower end).
+	static readonly string[] kLevelTopEntries = { "PlayerEntry1Top", "PlayerEntry2Top", "PlayerEntry3Top" };
 
 	// Patrols: walkers go round a loop about a point.
 	static readonly string[] kLevelPatrols = {
@@ -304,7 +309,8 @@ public static partial class Scenes
 			"_DM_DeepBurn_ObjectSmall3", "_DM_DeepBurn_Road1", "_DM_DeepBurn_Road2", "Campfire" } },
 		{ "DynamicMissionDefendCartBridge", new[] { "_DM_CartDefenceBridge_Cart1", "_DM_CartDefenceBridge_ObjectLarge1",
 			"_DM_CartDefenceBridge_ObjectLarge2", "_DM_CartDefenceBridge_Patrol1" } },
-		{ "DynamicMissionDefendGateSlough", new[] { "DM_Gate", "QuestSentry6", "QuestSentry7", "QuestSentry8" } },
+		{ "DynamicMissionDefendGateSlough", new[] { "DM_Gate", "PlayerEntry1Top", "PlayerEntry2Top", "PlayerEntry3Top",
+			"QuestSentry6", "QuestSentry7", "QuestSentry8" } },
 		{ "DynamicMissionDestroy3Chest", new[] { "Campfire" } },
 		{ "DynamicMissionDestroyCampSeekersRoad", new[] { "DMDestroyCampTower" } },
 		{ "DynamicMissionDestroyCampShadowfield", new[] { "DMDestroyCampSentry1", "DMDestroyCampSentry2",
@@ -677,6 +683,131 @@ public static partial class Scenes
 		{ "levelTourAllObjects", new[] { "Campfire" } },
 	};
 
+	// The trigger volumes each script uses, by class, as kLevelNamesByScript.
+	static readonly Dictionary<string, string[]> kLevelVolumesByScript = new Dictionary<string, string[]>
+	{
+		{ "DynamicMissionArcherAssassin", new[] { "Lower" } },
+		{ "DynamicMissionBigTentAttack", new[] { "Upper" } },
+		{ "DynamicMissionBrokenCart", new[] { "Middle" } },
+		{ "DynamicMissionCampDestory", new[] { "Middle" } },
+		{ "DynamicMissionCampDestoryHard", new[] { "Middle" } },
+		{ "DynamicMissionCampRaid", new[] { "Middle" } },
+		{ "DynamicMissionCampRaidHard", new[] { "Middle" } },
+		{ "DynamicMissionCampRescue", new[] { "Middle" } },
+		{ "DynamicMissionCollectUnexpectedSurprise", new[] { "Bottom2" } },
+		{ "DynamicMissionDestroy3Chest", new[] { "Upper" } },
+		{ "DynamicMissionDestroyCampShadowfield", new[] { "Middle" } },
+		{ "DynamicMissionDestroySupplyCamp", new[] { "Upper" } },
+		{ "DynamicMissionDogsAttack", new[] { "Middle" } },
+		{ "DynamicMissionEscortCartBigTrunk", new[] { "DMEscortCart", "Middle" } },
+		{ "DynamicMissionEscortCartDarkwoodBridge", new[] { "DMEscortCart" } },
+		{ "DynamicMissionEscortCartFenBridge", new[] { "DMEscortCart", "Middle" } },
+		{ "DynamicMissionEscortCartMorassGlen", new[] { "DMEscortCart" } },
+		{ "DynamicMissionEscortCartNoonGate", new[] { "DMEscortCart" } },
+		{ "DynamicMissionEscortCartTollBridge", new[] { "DMEscortCart" } },
+		{ "DynamicMissionHeavyHoldOut", new[] { "Middle" } },
+		{ "DynamicMissionInfiltrate", new[] { "_DMInfiltrate_Trigger" } },
+		{ "DynamicMissionKillBanditChief", new[] { "PromptObjective" } },
+		{ "DynamicMissionKillCartRescue", new[] { "Middle" } },
+		{ "DynamicMissionKillEnemiesDawnGate", new[] { "Lower", "Middle", "Upper" } },
+		{ "DynamicMissionKillEnemiesRebelAllies", new[] { "Lower", "Middle", "Upper" } },
+		{ "DynamicMissionKillEnemiesTheRaid", new[] { "Middle" } },
+		{ "DynamicMissionKillSwordmanTrainer", new[] { "Middle" } },
+		{ "DynamicMissionLockdown", new[] { "_DM_Lockdown_Upper" } },
+		{ "DynamicMissionLostForestTowers", new[] { "Lower" } },
+		{ "DynamicMissionMaze", new[] { "_DM_Maze_trigger" } },
+		{ "DynamicMissionReachWaypointMorassGlen", new[] { "HigherUpper", "MiddleSwamp", "TopThin" } },
+		{ "DynamicMissionRebelHide", new[] { "_DM_RebelHide_Search1", "_DM_RebelHide_Search2",
+			"_DM_RebelHide_Search3" } },
+		{ "DynamicMissionRescueCityPrisonner", new[] { "Middle" } },
+		{ "DynamicMissionShadowFieldReturn", new[] { "_DMShadowFieldReturn" } },
+		{ "DynamicMissionSnowbourneGate", new[] { "_DM_SnowbourneGate_Trigger" } },
+		{ "DynamicMissionStealth", new[] { "_DMStealth" } },
+		{ "DynamicMissionStopCartBushRoad", new[] { "DMStopCart" } },
+		{ "DynamicMissionSurviveStationaryCartAmbush", new[] { "Middle" } },
+		{ "DynamicMissionTheTrap", new[] { "Middle", "Upper" } },
+		{ "DynamicMissionTribeTownGate", new[] { "Upper" } },
+		{ "MissionTemplateReachWaypoint", new[] { "TriggerTop" } },
+		{ "QuestMissionAroundTheRock01", new[] { "Lower", "Middle" } },
+		{ "QuestMissionBakersAlley01", new[] { "Lower", "Middle", "Upper" } },
+		{ "QuestMissionBakersAlley02", new[] { "_questSpawnPatrol1" } },
+		{ "QuestMissionBigTrunk02", new[] { "Lower", "Middle" } },
+		{ "QuestMissionBrightstoneCastle01", new[] { "_QTrigger1", "_QTrigger2" } },
+		{ "QuestMissionBushRoad01", new[] { "QuestObj" } },
+		{ "QuestMissionBushRoad02", new[] { "_QuestTrigger1", "Middle" } },
+		{ "QuestMissionBushRoad03", new[] { "Middle" } },
+		{ "QuestMissionCastleChampionsPass03", new[] { "_quest_1", "_quest_2", "_quest_3", "_quest_4", "_quest_5",
+			"_quest_Target" } },
+		{ "QuestMissionCinderHavenChurch03", new[] { "_Quest_Hay1", "_Quest_Hay2", "_Quest_Top", "_Quest_Upper",
+			"_Quest_Upper2" } },
+		{ "QuestMissionCinderHavenChurch04", new[] { "_Quest_Top" } },
+		{ "QuestMissionCinderHavenChurch05", new[] { "_Quest_Upper" } },
+		{ "QuestMissionDarkwoodBridge01", new[] { "QuestAlchemistFlee", "QuestBombTrigger1" } },
+		{ "QuestMissionDarkwoodBridge02", new[] { "QuestTimerTrigger" } },
+		{ "QuestMissionDawnGate03", new[] { "_Quest" } },
+		{ "QuestMissionDawnGate04", new[] { "Middle" } },
+		{ "QuestMissionDrawBridge01", new[] { "Middle" } },
+		{ "QuestMissionDrawBridge02", new[] { "Upper" } },
+		{ "QuestMissionExmouthMarket01", new[] { "Middle" } },
+		{ "QuestMissionExmouthMarket02", new[] { "_Quest_Middle" } },
+		{ "QuestMissionExmouthMarket04", new[] { "_Quest_Middle" } },
+		{ "QuestMissionFenBridge02", new[] { "Middle" } },
+		{ "QuestMissionForestClearing01", new[] { "PromptObjective" } },
+		{ "QuestMissionForgottenPath01", new[] { "_QuestSpawnBurrowers", "Middle" } },
+		{ "QuestMissionForgottenPath04", new[] { "_QuestDropMeat" } },
+		{ "QuestMissionHuntingGrounds01", new[] { "Lower" } },
+		{ "QuestMissionInfestedWaters01", new[] { "_questBackupTrigger", "_questBombTriggerF", "_questBombTriggerS" } },
+		{ "QuestMissionInfestedWaters02", new[] { "_questBombTriggerF", "_questBombTriggerS" } },
+		{ "QuestMissionKingsRoad01", new[] { "_QMiddle", "Middle" } },
+		{ "QuestMissionLittleBridge01", new[] { "Lower" } },
+		{ "QuestMissionLittleBridge02", new[] { "QuestObj" } },
+		{ "QuestMissionLittleBridge03", new[] { "Lower", "Upper" } },
+		{ "QuestMissionLogHollow01", new[] { "Middle", "QuestEnemies" } },
+		{ "QuestMissionLogHollow02", new[] { "_QuestMissionTent", "Upper" } },
+		{ "QuestMissionLostForest01", new[] { "Upper" } },
+		{ "QuestMissionLostForest02", new[] { "_questTower1Activate", "_questTower1Passive", "_questTower2Passive",
+			"_questTower3Activate", "_questTower3Passive" } },
+		{ "QuestMissionLostForest03", new[] { "_questBottom", "_questMiddle", "_questMiddle2" } },
+		{ "QuestMissionMoldHolm01", new[] { "Middle" } },
+		{ "QuestMissionMoldHolm02", new[] { "Middle", "Upper" } },
+		{ "QuestMissionMorassGlen01", new[] { "Lower" } },
+		{ "QuestMissionMorassGlen02", new[] { "Lower" } },
+		{ "QuestMissionMorassGlen03", new[] { "Upper" } },
+		{ "QuestMissionNewBridge01", new[] { "Middle" } },
+		{ "QuestMissionNewBridge02", new[] { "QuestMiddle" } },
+		{ "QuestMissionNewBridge03", new[] { "Lower", "Upper" } },
+		{ "QuestMissionNoonGate01", new[] { "_QTriggerComplete" } },
+		{ "QuestMissionNoonGate02", new[] { "_QTrigger" } },
+		{ "QuestMissionOldBridge01", new[] { "QuestExit", "QuestMiddle" } },
+		{ "QuestMissionOldBridge02", new[] { "Middle", "QuestExit" } },
+		{ "QuestMissionOldBridge03", new[] { "QuestMiddle", "QuestTop" } },
+		{ "QuestMissionRoadsideCamp01", new[] { "Lower" } },
+		{ "QuestMissionRoadsideCamp02", new[] { "Middle" } },
+		{ "QuestMissionSeekersRoad01", new[] { "QuestExit" } },
+		{ "QuestMissionSeekersRoad02", new[] { "QuestBombTrigger1", "QuestBombTrigger2", "QuestExit" } },
+		{ "QuestMissionSeekersRoad03", new[] { "QuestPos1GoAC", "QuestPos1GoCW", "QuestPos2GoAC", "QuestPos2GoCW",
+			"QuestPos3GoAC", "QuestPos3GoCW", "QuestPos4GoAC", "QuestPos4GoCW" } },
+		{ "QuestMissionSnowbourne02", new[] { "Lower" } },
+		{ "QuestMissionSnowbourne03", new[] { "Lower" } },
+		{ "QuestMissionSnowbourne05", new[] { "_QuestTrigger" } },
+		{ "QuestMissionSnowbourneRoad02", new[] { "_QuestTriggerVolume1" } },
+		{ "QuestMissionSnowbourneRoad04", new[] { "_QuestTrigger1" } },
+		{ "QuestMissionSnowbourneRoad05", new[] { "_QuestRoadRight01", "Middle" } },
+		{ "QuestMissionStables01", new[] { "_questBottom", "_questHideSpot" } },
+		{ "QuestMissionStables03", new[] { "Upper" } },
+		{ "QuestMissionStoneCircle01", new[] { "_QuestStartGrenades1", "_QuestStartGrenades2", "_QuestStopGrenades1",
+			"_QuestStopGrenades2", "Upper" } },
+		{ "QuestMissionStoneCircle02", new[] { "Upper" } },
+		{ "QuestMissionStoneCircle03", new[] { "_QuestBottom", "_QuestMiddle", "_QuestTop", "Middle" } },
+		{ "QuestMissionTribeTown01", new[] { "QuestExit", "QuestReinforceTrigger" } },
+		{ "QuestMissionTribeTown02", new[] { "QuestReinforceTrigger" } },
+		{ "QuestMissionTribeTown03", new[] { "QuestReinforceTrigger1" } },
+		{ "QuestMissionTwoRivers01", new[] { "QuestAlchemistAttack", "QuestAlchemistFlee" } },
+		{ "QuestMissionTwoRivers02", new[] { "Quest1GoLeft", "Quest1GoRight", "Quest2RunAway", "QuestAlchemistAttack1",
+			"QuestAlchemistAttack2", "QuestExit", "Upper" } },
+		{ "QuestMissionTwoRivers03", new[] { "QuestAlchemistRun1", "QuestAlchemistRun2", "QuestAlchemistRun3" } },
+	};
+
 	// The level names the mission's scripts use (none without a mission).
 	static HashSet<string> LevelNamesOf(Mission mission)
 	{
@@ -692,6 +823,10 @@ public static partial class Scenes
 			{
 				string[] used;
 				if (kLevelNamesByScript.TryGetValue(type.Name, out used))
+				{
+					names.UnionWith(used);
+				}
+				if (kLevelVolumesByScript.TryGetValue(type.Name, out used))
 				{
 					names.UnionWith(used);
 				}
@@ -711,6 +846,16 @@ public static partial class Scenes
 			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			AddCombatPath(page, name, ECombatPathType.Road, new Vector3(spot.x, 0f, top + 100f), new Vector3(spot.x, 0f, spot.z + 150f), spot);
+		}
+		ECombatPathType[] heroTypes = { ECombatPathType.HeroLeft, ECombatPathType.HeroMid, ECombatPathType.HeroRight };
+		for (int i = 0; i < kLevelTopEntries.Length; ++i)
+		{
+			if (!names.Contains(kLevelTopEntries[i]))
+			{
+				continue;
+			}
+			float x = (i - 1) * 200f;
+			DiscardAtEnd(AddCombatPath(page, kLevelTopEntries[i], heroTypes[i], new Vector3(x, 0f, top + 100f), new Vector3(x, 0f, middle + 150f)));
 		}
 		foreach (string name in kLevelPatrols)
 		{
@@ -777,6 +922,10 @@ public static partial class Scenes
 		// about their spot.
 		foreach (string name in kLevelVolumes)
 		{
+			if (!names.Contains(name))
+			{
+				continue;
+			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			string lower = name.ToLowerInvariant();
 			if (lower.Contains("top") || lower.Contains("upper"))

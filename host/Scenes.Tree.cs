@@ -245,13 +245,15 @@ public static partial class Scenes
 	static void AddHumanSkeletonParts(GameObject go)
 	{
 		GameObject limbs = Bone(go, "Limbs");
+		// The leaves or wood a hiding character is disguised as (off until it hides).
+		Bone(limbs, "Disguise");
 		GameObject body = Bone(limbs, "Body");
 		Bone(Bone(body, "Clothes"), "Armour");
 		Bone(body, "Pouch");
 		Bone(Bone(body, "Face"), "Hair");
-		GameObject arm = Bone(body, "Arm");
-		Bone(arm, "Weapon");
-		Bone(arm, "Shield");
+		// The weapon in one hand, the shield on the other arm.
+		Bone(Bone(body, "Arm"), "Weapon");
+		Bone(Bone(body, "ShieldArm"), "Shield");
 		// The health bar over the character, and the bones as the controller holds them once set
 		// up (the reference skeleton is read without being set up at run time).
 		OscarCharacterController controller = go.GetComponent<OscarCharacterController>();
@@ -263,9 +265,12 @@ public static partial class Scenes
 		go.AddComponent<AudioSource>();
 	}
 
+	// A bone's sprite is drawn by the mesh renderer beside it, with the sprite atlas's material (the
+	// controller shows and hides a body part through it).
 	static GameObject Bone(GameObject parent, string name)
 	{
 		GameObject bone = TreeChild(parent, name, Vector3.zero);
+		bone.AddComponent<MeshRenderer>().sharedMaterial = CombatAtlas.material;
 		bone.AddComponent<exSprite>();
 		bone.AddComponent<exSpriteAnimation>();
 		return bone;

@@ -57,7 +57,10 @@ public class CombatStateFlee : CombatStateBase
 		}
 
 		m_logic.IsRunning = true;
-		m_logic.AllowEntityToWalkOnSpawningArea(true);
+		if (m_logic.IsMobile)
+		{
+			m_logic.AllowEntityToWalkOnSpawningArea(true);
+		}
 		if (m_logic.IsPlayerControllable)
 		{
 			// Lowest priority lets this unit's movement push others aside.

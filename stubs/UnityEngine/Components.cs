@@ -695,6 +695,12 @@ namespace UnityEngine
 
 		public bool isTrigger { get; set; }
 
+		// The Rigidbody that the collider moves with: on its object or the nearest parent.
+		public Rigidbody attachedRigidbody
+		{
+			get { return GetComponentInParent<Rigidbody>(); }
+		}
+
 		public virtual Bounds bounds
 		{
 			get { return new Bounds(transform.position, Vector3.zero); }
@@ -763,7 +769,17 @@ namespace UnityEngine
 		}
 	}
 
+	// Holds its settings; the stand-in's physics only uses it to decide which colliders send trigger
+	// messages.
 	public class Rigidbody : Component
 	{
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+
+		internal override void EngineCopyFrom(Component source)
+		{
+			isKinematic = ((Rigidbody)source).isKinematic;
+			useGravity = ((Rigidbody)source).useGravity;
+		}
 	}
 }

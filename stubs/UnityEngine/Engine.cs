@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): Engine is not part of Unity. It is the host API of this
 // stand-in: it points it at the data folders, registers what the scenes and prefabs hold and runs the
-// frame loop (Start, Update, Invoke, coroutines, LateUpdate, destroys, level loads).
+// frame loop (Start, trigger messages, Update, Invoke, coroutines, LateUpdate, destroys, level loads).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -91,6 +91,7 @@ namespace UnityEngine
 			{
 				Time.Advance(FrameTime);
 				RunStarts();
+				Triggers.Step();
 				foreach (MonoBehaviour b in s_behaviours.ToArray())
 				{
 					if (Object.IsNull(b) || !b.isActiveAndEnabled || !b.m_awoken)
@@ -168,6 +169,7 @@ namespace UnityEngine
 			s_objects.Clear();
 			s_behaviours.Clear();
 			s_ticking.Clear();
+			Triggers.Reset();
 			s_scriptables.Clear();
 			s_destroys.Clear();
 			s_loads.Clear();
@@ -198,6 +200,7 @@ namespace UnityEngine
 				s_behaviours.Add(b);
 			if (c is ITicking)
 				s_ticking.Add(c);
+			Triggers.Register(c);
 		}
 
 		internal static void Unregister(Component c)
@@ -207,6 +210,7 @@ namespace UnityEngine
 				s_behaviours.Remove(b);
 			if (c is ITicking)
 				s_ticking.Remove(c);
+			Triggers.Unregister(c);
 		}
 
 		internal static void Unregister(GameObject go)

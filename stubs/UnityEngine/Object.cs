@@ -32,7 +32,8 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (o == null && other != null)
+			// Only what is no Object at all differs here; a destroyed Object equals null as in Unity.
+			if ((object)o == null && other != null)
 				return false;
 			return this == o;
 		}
