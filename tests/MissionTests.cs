@@ -319,6 +319,8 @@ public class MissionTests
 				enemy.InflictDamage(1000000, hero, false);
 			}
 		}
+		// The knocked-out raiders are revived, as the HUD's revive button does.
+		combat.ReviveKnockedOutRaiders();
 		Engine.RunUntil(() => TapDialog() || page == null || !page.enabled || combat.IsGameOver(), 2f);
 		// A cutscene that the last kills started plays out first.
 		Engine.RunUntil(() => TapDialog() || page == null || !page.enabled || (!app.GameTimer.IsPaused && combat.GetBattleStage() != BattleStage.CUTSCENE) || combat.IsGameOver(), kStartTimeout);
