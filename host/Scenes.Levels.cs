@@ -8,6 +8,7 @@
 // area, so that distinct names stand apart and every build lays them out the same.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
@@ -838,12 +839,8 @@ public static partial class Scenes
 	static void BuildLevelPaths(GameObject page, float bottom, float top, HashSet<string> names)
 	{
 		float middle = (bottom + top) * 0.5f;
-		foreach (string name in kLevelArrivals)
+		foreach (string name in kLevelArrivals.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			AddCombatPath(page, name, ECombatPathType.Road, new Vector3(spot.x, 0f, top + 100f), new Vector3(spot.x, 0f, spot.z + 150f), spot);
 		}
@@ -857,75 +854,43 @@ public static partial class Scenes
 			float x = (i - 1) * 200f;
 			DiscardAtEnd(AddCombatPath(page, kLevelTopEntries[i], heroTypes[i], new Vector3(x, 0f, top + 100f), new Vector3(x, 0f, middle + 150f)));
 		}
-		foreach (string name in kLevelPatrols)
+		foreach (string name in kLevelPatrols.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			AddCombatPatrol(page, name, new Vector3[] { spot + new Vector3(-100f, 0f, -50f), spot + new Vector3(100f, 0f, -50f), spot + new Vector3(100f, 0f, 50f), spot + new Vector3(-100f, 0f, 50f) });
 		}
-		foreach (string name in kLevelSentries)
+		foreach (string name in kLevelSentries.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			AddCombatPath(page, name, ECombatPathType.Sentry, LevelSpot(name, bottom, top));
 		}
-		foreach (string name in kLevelSmallObjects)
+		foreach (string name in kLevelSmallObjects.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			AddCombatPath(page, name, ECombatPathType.ObjectSmall, LevelSpot(name, bottom, top));
 		}
-		foreach (string name in kLevelLargeObjects)
+		foreach (string name in kLevelLargeObjects.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			AddCombatPath(page, name, ECombatPathType.ObjectLarge, LevelSpot(name, bottom, top));
 		}
-		foreach (string name in kLevelExits)
+		foreach (string name in kLevelExits.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			AddCombatPath(page, name, ECombatPathType.Refuge, spot, new Vector3(spot.x, 0f, bottom), new Vector3(spot.x, 0f, bottom - 150f));
 		}
-		foreach (string name in kLevelCrossings)
+		foreach (string name in kLevelCrossings.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			float side = spot.x < 0f ? -600f : 600f;
 			AddCombatPath(page, name, ECombatPathType.Bush, new Vector3(side, 0f, spot.z), new Vector3(0f, 0f, spot.z + 50f), new Vector3(-side, 0f, spot.z));
 		}
-		foreach (string name in kLevelClimbs)
+		foreach (string name in kLevelClimbs.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			AddCombatPath(page, name, ECombatPathType.Road, new Vector3(spot.x, 0f, bottom + 50f), new Vector3(spot.x, 0f, middle), new Vector3(spot.x, 0f, top - 50f));
 		}
 		// The volumes named for the top, bottom or middle of the area lie across it there, the others
 		// about their spot.
-		foreach (string name in kLevelVolumes)
+		foreach (string name in kLevelVolumes.Where(names.Contains))
 		{
-			if (!names.Contains(name))
-			{
-				continue;
-			}
 			Vector3 spot = LevelSpot(name, bottom, top);
 			string lower = name.ToLowerInvariant();
 			if (lower.Contains("top") || lower.Contains("upper"))

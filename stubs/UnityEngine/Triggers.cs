@@ -104,7 +104,7 @@ namespace UnityEngine
 
 		private static bool IsLive(Collider c)
 		{
-			return !Object.IsNull(c) && !c.m_removed && c.enabled && c.m_gameObject.activeInHierarchy;
+			return IsReachable(c) && c.enabled;
 		}
 
 		// Scripts on an active object that still exists hear of the pair it leaves, its collider
