@@ -159,10 +159,14 @@ namespace UnityEngine
 		// Destroys every object and forgets the loaded scene, the time and the pending work.
 		public static void Reset()
 		{
-			foreach (GameObject go in TeardownRoots(true))
+			// What the teardown itself makes (an OnDestroy that loads a kept object again) goes too.
+			for (List<GameObject> roots = TeardownRoots(true); roots.Count > 0; roots = TeardownRoots(true))
 			{
-				if (!Object.IsNull(go) && go.m_transform.m_parent == null)
-					DestroyNow(go);
+				foreach (GameObject go in roots)
+				{
+					if (!Object.IsNull(go) && go.m_transform.m_parent == null)
+						DestroyNow(go);
+				}
 			}
 			foreach (ScriptableObject so in s_scriptables.ToArray())
 				DestroyNow(so);
