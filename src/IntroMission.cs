@@ -397,7 +397,9 @@ class IntroMission : IntroMissionBase
         m_enableCutScene = false;
         DisableCutScene();
         m_combatController.MakeEnemiesDissapear();
-        // Brunel joins player group 0 so he can be controlled as a hero during the guided fight.
+        // Brunel joins player group 0 so he can be controlled as a hero during the guided fight;
+        // as behind every squad member, a character stands behind him for the XP the squad shares.
+        brunel.TreeCharacter = CreateCharacter("BrunelCombat", brunel.CurrentData.Level);
         m_combatController.GetPlayerGroup(0).Add(brunel);
         m_LastTwo1 = DeployEnemy(new EnemyConfig
         {
