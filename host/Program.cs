@@ -8,8 +8,9 @@ using UnityEngine;
 // It points the engine stand-in at the game's data (StreamingAssets and Resources, copied beside
 // the program) and at the player's folder (FOLDER, by default ~/.local/share/game-host), registers
 // the scenes, loads "Bootstrap" and runs frames. On a first start it plays as a guest when the
-// connection screen asks. It stops by itself after SECONDS of game time (60 by default), quitting
-// the game as the player would, which saves it.
+// connection screen asks, and taps away the dialogs of the intro fight that a new game opens on,
+// which then leads through the story scene to the Tree. It stops by itself after SECONDS of game
+// time (60 by default), quitting the game as the player would, which saves it.
 public static class Program
 {
 	public static int Main(string[] args)
@@ -47,6 +48,7 @@ public static class Program
 			{
 				Scenes.PlayAsGuestWhenAsked();
 			}
+			TapIntroDialogs();
 			Engine.Step();
 		}
 
@@ -54,5 +56,15 @@ public static class Program
 		Application.Quit();
 		Debug.Log("Host: stopped after " + seconds + " s of game time" + (App.Instance != null ? ", in state " + App.Instance.CurrentStateName : ""));
 		return 0;
+	}
+
+	// The player's side of the intro fight: each dialog on screen is tapped away.
+	private static void TapIntroDialogs()
+	{
+		CombatController combat = CombatController.GetInstance();
+		if (combat != null && combat.IsIntroScene && MenuManager.Instance != null && MenuManager.Instance.DialogBoxActive)
+		{
+			MenuManager.Instance.CloseDialogBox();
+		}
 	}
 }

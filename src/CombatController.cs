@@ -3723,8 +3723,7 @@ public class CombatController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// m_skipIntro is only read by GoBackToTree after the fade, and by then it has already been set
-	/// back to false here.
+	/// m_skipIntro is read by GoBackToTree after the fade: a skipped intro goes straight to the Tree.
 	/// </summary>
 	public void EndIntro(bool skippingIntro)
 	{
@@ -3732,8 +3731,6 @@ public class CombatController : MonoBehaviour
 		m_skipIntro = skippingIntro;
 
 		SetNextStage(BattleStage.BACKTOTREE);
-
-		m_skipIntro = false;
 	}
 
 	void DebugShowEntityStats(CombatEntity enemyObj)

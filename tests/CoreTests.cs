@@ -5,24 +5,32 @@ using Xunit;
 
 public class CoreTests
 {
-	// Job 1: from Bootstrap through the splash and connection screens to a new guest game in the
-	// town, with the database loaded from the bundled file.
+	// Job 1: from Bootstrap through the splash and connection screens to a new guest game, with the
+	// database loaded from the bundled file. It opens on the intro fight (the intro mission, no place
+	// on the map, Robin the hero of its squad); the player taps its skip button and the town follows,
+	// its tutorial at the first step.
 	[Fact]
-	public void NewGuestGameOpensTheTown()
+	public void ANewGuestGameOpensOnTheIntroThenTheTown()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = GameFixture.StartNewGameInTheIntro();
 
-		Assert.True(app.IsInState("Tree"));
+		Assert.True(app.IsInState("InGame"));
 		Assert.Equal(RSLoginType.Guest, RaidersServer.instance.LoginType);
 		Assert.True(System.IO.File.Exists(Application.persistentDataPath + GameDatabase.s_dbFile));
+		Mission intro = app.MissionManager.LastStartedMission;
+		Assert.True(intro.IsIntroMission);
+		Assert.Null(intro.GetMapLocation());
+		Assert.Equal("IntroMission", CombatController.GetInstance().CurrentMission.GetType().Name);
+		Assert.Same(app.CharacterManager.GetCharacter("Robin"), CombatController.GetInstance().GetHero(0).TreeCharacter);
+
+		app = GameFixture.SkipTheIntro();
 
 		Currencies currencies = app.LRPlayer.Currencies;
 		Assert.Equal(app.GameDB.InitialGold(), currencies.Amber);
 		Assert.Equal(app.GameDB.InitialTokens(), currencies.Tokens);
-
 		Assert.True(TreeManager.Instance.BuildingGraph.NumBuildings > 0);
-		Assert.NotNull(app.CharacterManager.GetCharacter("Robin"));
 		Assert.Same(app.CharacterManager.GetCharacter("Robin"), app.LRPlayer.MainCharacter);
+		Assert.Equal("DialogIntro", app.TutorialManager.CurrentStep.Name);
 	}
 
 	// Job 2: the game saves when the player quits; the next start restores currencies, buildings,
@@ -53,8 +61,8 @@ public class CoreTests
 		Assert.Equal(questLocation, app.MissionManager.CurrentQuestMission.MapLocationID);
 	}
 
-	// A save that can't be read (damaged, or written under another key) leaves a new game: the
-	// first-start setup runs again instead of the game stopping.
+	// A save that can't be read (damaged, or written under another key) leaves a new game: it
+	// opens on the intro fight and the first-start setup runs again instead of the game stopping.
 	[Fact]
 	public void UnreadableSaveStartsANewGame()
 	{
@@ -70,9 +78,11 @@ public class CoreTests
 		}
 		System.IO.File.WriteAllBytes(savePath, bytes);
 
-		app = GameFixture.Start(GameFixture.DataFolder);
+		app = GameFixture.Launch(GameFixture.DataFolder);
 
 		Assert.False(app.SavegameManager.IsOperational());
+		Assert.True(GameFixture.InTheIntro());
+		app = GameFixture.SkipTheIntro();
 		Assert.Equal(app.GameDB.InitialGold(), app.LRPlayer.Currencies.Amber);
 		Assert.NotNull(app.CharacterManager.GetCharacter("Robin"));
 	}
@@ -96,29 +106,6 @@ public class CoreTests
 		Assert.Equal(buildings, TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList());
 		Assert.Equal(villagers, app.CharacterManager.Characters.Count);
 		Assert.Same(app.CharacterManager.GetCharacter("Robin"), app.LRPlayer.MainCharacter);
-	}
-
-	// Job 16, the intro: a new game holds the fight it opens with (the intro mission, no place on
-	// the map); entering the combat scene with it sets up its script on the scene's first page.
-	[Fact]
-	public void ANewGameHoldsTheIntroMissionWhichSetsUpInCombat()
-	{
-		App app = GameFixture.StartNewGame();
-		Mission intro = app.MissionManager.LastStartedMission;
-		Assert.NotNull(intro);
-		Assert.True(intro.IsIntroMission);
-		Assert.Null(intro.GetMapLocation());
-		Assert.Equal(new[] { "IntroMission" }, intro.GetMissionScript());
-
-		app.SwitchScene("InGame", intro.GetCombatScene(), true, false);
-		Assert.True(Engine.RunUntil(() => app.IsInState("InGame") && CombatController.GetInstance() != null
-			&& CombatController.GetInstance().GetComponent("IntroMission") != null, 60f));
-		Assert.True(CombatController.GetInstance().IsIntroScene);
-		Assert.Equal(BattleStage.INITSTAGE, CombatController.GetInstance().GetBattleStage());
-
-		// A resumed game has no intro to play.
-		app = GameFixture.Restart();
-		Assert.Null(app.MissionManager.LastStartedMission);
 	}
 
 	// The first visit to the map plays its opening: the first region's fog lifts and its name

@@ -9,7 +9,8 @@ using Xunit;
 /// <summary>
 /// Starts the game as host/ does: the engine stand-in pointed at the game's data and at a fresh
 /// player folder, the scenes registered, "Bootstrap" loaded and frames run until the town (Tree
-/// scene) is up; on a first start it plays as a guest when asked.
+/// scene) is up; on a first start it plays as a guest when asked, and skips the intro fight that
+/// a new game opens on with its button.
 /// </summary>
 public static class GameFixture
 {
@@ -22,9 +23,19 @@ public static class GameFixture
 	public static string DataFolder { get; private set; }
 
 	/// <summary>
-	/// A new guest game in a new empty player folder, run until the town is up.
+	/// A new guest game in a new empty player folder, run through the intro (skipped) until the
+	/// town is up.
 	/// </summary>
 	public static App StartNewGame()
+	{
+		StartNewGameInTheIntro();
+		return SkipTheIntro();
+	}
+
+	/// <summary>
+	/// A new guest game in a new empty player folder, run until its intro fight has set up.
+	/// </summary>
+	public static App StartNewGameInTheIntro()
 	{
 		// The last new game's folder goes: each test starts from nothing.
 		if (DataFolder != null && DataFolder.StartsWith(Path.Combine(Path.GetTempPath(), "game-tests-")) && Directory.Exists(DataFolder))
@@ -34,7 +45,39 @@ public static class GameFixture
 		}
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
-		return Start(folder);
+		App app = Launch(folder);
+		Assert.True(InTheIntro(), "a new game did not open on the intro fight");
+		return app;
+	}
+
+	/// <summary>
+	/// The intro fight has set up: its script is on the combat scene.
+	/// </summary>
+	public static bool InTheIntro()
+	{
+		CombatController combat = CombatController.GetInstance();
+		return combat != null && combat.IsIntroScene && combat.CurrentMission != null;
+	}
+
+	/// <summary>
+	/// The player taps away the intro's opening dialogs (a dialog on screen takes every tap) until
+	/// its camera pan starts, then taps its skip button, which leads straight to the town (not
+	/// through the story scene); run until the town is up.
+	/// </summary>
+	public static App SkipTheIntro()
+	{
+		Assert.True(Engine.RunUntil(() =>
+		{
+			if (MenuManager.Instance.DialogBoxActive)
+			{
+				MenuManager.Instance.CloseDialogBox();
+			}
+			return CombatController.GetInstance().GetBattleStage() == BattleStage.STAGEINTRO;
+		}, kStartTimeout), "the intro's camera pan did not start");
+		GameObject.Find("SkipIntroButton").SendMessage("OnClick");
+		Assert.True(Engine.RunUntil(() => App.Instance.CurrentStateName != "InGame", kStartTimeout), "the intro was not left");
+		Assert.Equal("Tree", App.Instance.CurrentStateName);
+		return RunUntilTheTown();
 	}
 
 	/// <summary>
@@ -44,13 +87,25 @@ public static class GameFixture
 	public static App Restart()
 	{
 		Application.Quit();
-		return Start(DataFolder);
+		Launch(DataFolder);
+		Assert.False(InTheIntro(), "a resumed game opened on the intro fight");
+		return RunUntilTheTown();
 	}
 
 	/// <summary>
-	/// Starts the game on the given player folder.
+	/// Starts the game on the given player folder (skipping the intro of a new game).
 	/// </summary>
 	public static App Start(string folder)
+	{
+		Launch(folder);
+		return InTheIntro() ? SkipTheIntro() : RunUntilTheTown();
+	}
+
+	/// <summary>
+	/// Starts the game on the given player folder and runs it until it is up: on the town, or a new
+	/// game in its intro fight.
+	/// </summary>
+	public static App Launch(string folder)
 	{
 		DataFolder = folder;
 		// The town of the game before is taken down as leaving it does: its buildings let go of
@@ -71,9 +126,15 @@ public static class GameFixture
 			{
 				Scenes.PlayAsGuestWhenAsked();
 			}
-			return Scenes.InTree();
+			return Scenes.InTree() || InTheIntro();
 		}, kStartTimeout);
-		Assert.True(started, "the game did not reach the town");
+		Assert.True(started, "the game did not start");
+		return App.Instance;
+	}
+
+	private static App RunUntilTheTown()
+	{
+		Assert.True(Engine.RunUntil(Scenes.InTree, kStartTimeout), "the game did not reach the town");
 		// The town's first frames (the squad portraits render from the villagers' avatars a frame
 		// after the town is up); a player cannot leave it sooner.
 		Engine.RunFrames(3);

@@ -63,25 +63,28 @@ public class MissionTests
 		Retreat();
 	}
 
-	// Job 16: the fight a new game opens with plays through to the story scene that follows it.
-	// (Its guided fight logs an error at each kill once Brunel, a unit of the mission with no
-	// villager behind him, has joined the first squad: CombatController.DispatchXP hands XP to
-	// each member's villager. The fight goes on as in the engine; that is left as the code has it.)
+	// Job 16: the fight a new game opens with plays through to the story scene that follows it,
+	// then the town with its tutorial at the first step. No error is logged on the way (Brunel, who
+	// joins the first squad for the guided fight, shares its XP).
 	[Fact]
 	public void TheIntroFightPlaysThroughToItsStory()
 	{
-		App app = GameFixture.StartNewGame();
-		Mission intro = app.MissionManager.LastStartedMission;
-		Assert.True(intro.IsIntroMission);
-		// The squads are filled as the map's raid button fills them.
-		app.ArmyManager.AutoFillArmy(intro.MissionData);
-
-		app.MissionManager.StartMission(intro, false, false);
-		Assert.True(Engine.RunUntil(() => TapDialog() || CurrentScript() != null, kLoadTimeout), "the intro did not start");
+		App app = GameFixture.StartNewGameInTheIntro();
 		Assert.Equal("IntroMission", CurrentScript().GetType().Name);
-		// The camera pan over the burning village, the guided fight, the last wave and the
-		// retreat, the player tapping the dialogs away; then the story scene.
-		Assert.True(Engine.RunUntil(() => TapDialog() || app.IsInState("Intro"), 300f), "the intro did not end, stage " + (CombatController.GetInstance() != null ? CombatController.GetInstance().GetBattleStage().ToString() : app.CurrentStateName));
+		ExceptionCounter counter = ExceptionCounter.Start();
+		try
+		{
+			// The camera pan over the burning village, the guided fight, the last wave and the
+			// retreat, the player tapping the dialogs away; then the story scene.
+			Assert.True(Engine.RunUntil(() => TapDialog() || app.IsInState("Intro"), 300f), "the intro did not end, stage " + (CombatController.GetInstance() != null ? CombatController.GetInstance().GetBattleStage().ToString() : app.CurrentStateName));
+			Assert.True(Engine.RunUntil(() => app.IsInState("Tree"), kLoadTimeout), "the story scene did not lead to the town");
+			Assert.True(counter.Count == 0, counter.First);
+		}
+		finally
+		{
+			counter.Stop();
+		}
+		Assert.Equal("DialogIntro", app.TutorialManager.CurrentStep.Name);
 	}
 
 	// Pages that need what the story has brought by then, which a new game set at their quest

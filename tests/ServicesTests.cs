@@ -59,10 +59,11 @@ public class ServicesTests
 					facebook.gameObject.SendMessage("OnClick");
 				}
 			}
-			return Scenes.InTree();
+			return Scenes.InTree() || GameFixture.InTheIntro();
 		}, 120f);
 		Assert.True(started, "the Facebook game did not reach the town");
-		return App.Instance;
+		// A new game opens on the intro fight, which the player skips.
+		return GameFixture.InTheIntro() ? GameFixture.SkipTheIntro() : App.Instance;
 	}
 
 	[Fact]

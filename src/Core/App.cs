@@ -271,8 +271,8 @@ public class App : MonoSingleton<App>
 
 	/// <summary>
 	/// Every manager has woken: the save is read and the managers initialised before any of them
-	/// starts, then the default state is entered. The objectives get their data before the save
-	/// orders them; the others set up from what the save holds.
+	/// starts, then the default state is entered (a new game's intro fight first). The objectives
+	/// get their data before the save orders them; the others set up from what the save holds.
 	/// </summary>
 	private void Start()
 	{
@@ -282,9 +282,11 @@ public class App : MonoSingleton<App>
 		LoadGame();
 
 		m_missionManager.Initialise();
+		Mission intro = null;
 		if (!m_savegameManager.IsOperational() && !InLevelLauncher && !SocialManager.Instance.IsSpectatorMode)
 		{
-			m_missionManager.SetIntroMission(CreateIntroMission());
+			intro = CreateIntroMission();
+			m_missionManager.SetIntroMission(intro);
 		}
 		m_playerInventory.Initialise();
 		m_mailBox.Initialise();
@@ -293,7 +295,20 @@ public class App : MonoSingleton<App>
 		m_player.OnPlayerReadyToLeaveTree += OnPlayerReadyToLeaveTree;
 
 		m_ready = true;
-		SwitchScene(m_defaultState);
+		if (intro != null)
+		{
+			// A new game opens on the intro fight, Robin the hero of its one squad (the tree's first
+			// set-up finds him there afterwards); it ends on the Tree.
+			Character robin = m_characterManager.GenerateCharacter("Robin");
+			m_characterManager.AddCharacter(robin);
+			m_armyManager.Army.CreateArmy(1);
+			m_armyManager.Army.SetHero(0, robin);
+			m_missionManager.StartMission(intro, false, false);
+		}
+		else
+		{
+			SwitchScene(m_defaultState);
+		}
 	}
 
 	/// <summary>
