@@ -29,11 +29,24 @@ public class CombatTests
 		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Count > 0, 60f), "no enemy came");
 		Assert.NotEmpty(combat.GetActiveEntities(CombatAlliance.Ally));
 
-		// The hero's special power charges; the player taps the hero's button, then the power button.
+		// Once the battle is on, the player taps the hero's button, then the ground ahead: the squad
+		// walks there.
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled, 60f), "the battle did not begin");
 		CombatEntity hero = combat.GetHero(0);
+		HeroButton(hero).SendMessage("OnClick");
+		Assert.True(combat.IsSelected(hero), "the hero's button did not select the squad " + HeroButton(hero).GetComponent<HeroButtonLogic>().IsSelected + " " + hero.IsHero + " " + (hero.CombatGroup != null) + " " + combat.SelectedGroups.Count + " stage " + combat.GetBattleStage());
+		Vector3 spot = hero.transform.position + new Vector3(100f, 0f, 150f);
+		TapInFight(spot);
+		Assert.True(Engine.RunUntil(() => Vector3.Distance(hero.transform.position, spot) < 30f, 20f), "the squad did not go where it was sent, it is at " + hero.transform.position);
+
+		// A tap on an enemy sends the squad at it.
+		CombatEntity enemy = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable);
+		TapInFight(enemy.transform.position);
+		Assert.True(Engine.RunUntil(() => hero.CurrentTarget == enemy || !enemy.IsAlive, 10f), "the squad did not attack the enemy tapped");
+
+		// The hero's special power charges; the player taps the power button.
 		SpecialPower power = hero.GetPower(0);
 		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
-		PlayerHUD.Instance.SelectHeroExclusive(hero);
 		PlayerHUD.Instance.UseSpecialPower();
 		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), "the power was not used");
 		Assert.Same(power, hero.ActivePower);
@@ -176,6 +189,28 @@ public class CombatTests
 			combat.SetNextStage(BattleStage.RETREAT);
 		}
 		Engine.RunUntil(() => combat.GetBattleStage() == BattleStage.RESULTPANEL, 30f);
+	}
+
+	// A tap in the fight at a world position: the touch lands where the camera shows it, and goes
+	// to the combat controller (UICamera's fall-through).
+	private static void TapInFight(Vector3 worldPosition)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		UICamera.Notify(null, "OnClick", null);
+		Engine.Step();
+	}
+
+	private static GameObject HeroButton(CombatEntity hero)
+	{
+		for (int i = 0; i < PlayerHUD.Instance.HeroButtonsCount; i++)
+		{
+			if (PlayerHUD.Instance.GetHeroButtonLogic(i).Hero == hero)
+			{
+				return PlayerHUD.Instance.GetHeroButton(i);
+			}
+		}
+		return null;
 	}
 
 	private static CombatResultPanel FindResultPanel()
