@@ -34,7 +34,7 @@ public class CombatTests
 		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled, 60f), "the battle did not begin");
 		CombatEntity hero = combat.GetHero(0);
 		HeroButton(hero).SendMessage("OnClick");
-		Assert.True(combat.IsSelected(hero), "the hero's button did not select the squad " + HeroButton(hero).GetComponent<HeroButtonLogic>().IsSelected + " " + hero.IsHero + " " + (hero.CombatGroup != null) + " " + combat.SelectedGroups.Count + " stage " + combat.GetBattleStage());
+		Assert.True(combat.IsSelected(hero), "the hero's button did not select the squad");
 		Vector3 spot = hero.transform.position + new Vector3(100f, 0f, 150f);
 		TapInFight(spot);
 		Assert.True(Engine.RunUntil(() => Vector3.Distance(hero.transform.position, spot) < 30f, 20f), "the squad did not go where it was sent, it is at " + hero.transform.position);
