@@ -1192,9 +1192,7 @@ public class Character : ISavable, IComparable<Character>
 
   public void ShowCharacterCollectBubble(CollectFxType type)
   {
-    // Dynamic-mission bubbles are never shown from here. CreateAvatar has already removed that
-    // type from the queue front before it calls this.
-    if (type == CollectFxType.None || type == CollectFxType.CharacterDynamicMissionBubble)
+    if (type == CollectFxType.None)
     {
       return;
     }

@@ -927,6 +927,7 @@ public class MapController : MonoBehaviour
 		{
             MonoSingleton<SFXPlayer>.Instance.PlaySFX(ESFXEvent.UICancelClick);
 			m_currentlySelected.SetSelected (false);
+			ShowInfoPanel (false);
             MenuManager.Instance.ShowMapPanel(true);
 		}
 
@@ -1012,6 +1013,7 @@ public class MapController : MonoBehaviour
 
 				// enable its material & collider. anim.
 				m_currentlySelected.SetSelected (true);
+				ShowInfoPanel (true);
                 
                 MonoSingleton<SFXPlayer>.Instance.PlaySFX(ESFXEvent.UIItemClicked);
 

@@ -20,19 +20,11 @@ public class MissionTests
 	{
 		App app = GameFixture.StartNewGame();
 		app.MissionManager.Debug_SetQuestMission("3");
+		// Played as after the tutorial, which holds the player's commands for its steps.
+		app.CommandManager.HookCommands(null);
 		Mission dynamic = SpawnActiveDynamicMission(app, app.GameDB.GetAllDynamicMissions()[0], "2");
 
-		// The leave button; a special offer may show first, and the player taps the button again.
-		app.LRPlayer.NoteReadyToLeaveTree(true);
-		if (!app.LRPlayer.IsReadyToLeaveTree())
-		{
-			Engine.Step();
-			app.LRPlayer.NoteReadyToLeaveTree(true);
-		}
-		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, kLoadTimeout), "the map did not open");
-		// The map plays the step from the last completed quest marker to the current one.
-		Engine.RunFor(1f);
-		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), kLoadTimeout), "the map's animations did not end");
+		GoToTheMap(app);
 
 		LevelMarkerQuest completed = Marker(2);
 		LevelMarkerQuest current = Marker(3);
@@ -48,11 +40,17 @@ public class MissionTests
 		Assert.DoesNotContain(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == region);
 		Assert.Contains(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == app.GameDB.GetMapLocation(app.GameDB.MissionsGlobal.comingSoonQuestLocationID).mapRegion);
 
+		// A tap on a finished quest's marker (its dynamic mission aside) selects nothing and shows
+		// no raid button.
+		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
+		TapOnMap(Marker(1).transform.position);
+		Assert.Null(MapController.GetInstance().SelectedLevel);
+		Assert.False(raidButton.activeInHierarchy);
+
 		// The player taps the quest marker, then the raid button of its info panel.
 		TapOnMap(current.transform.position);
 		Assert.Same(current, MapController.GetInstance().SelectedLevel);
 		Assert.Same(app.MissionManager.CurrentQuestMission, MapController.GetInstance().SelectedLevel.GetActiveMission());
-		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
 		Assert.True(raidButton.activeInHierarchy);
 		raidButton.SendMessage("OnClick");
 
@@ -150,6 +148,52 @@ public class MissionTests
 		Assert.True(pagesPlayed > pagesToPlay - 10, pagesPlayed + " of " + pagesToPlay + " pages played");
 	}
 
+	// Job 17: with a storehouse built (the tutorial's first step) and the quest past the second
+	// location, a dynamic mission spawns on its own as game time passes; the villager who brings it
+	// shows a bubble, and the player taps the villager, reads the brief, then picks the mission on
+	// the map: its marker, then the raid button.
+	[Fact]
+	public void ADynamicMissionSpawnsAsTimePassesAndIsPlayedFromTheMap()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("3");
+		// Played as after the tutorial, which hands out the silver for the storehouse and holds the
+		// player's commands for its steps.
+		app.CommandManager.HookCommands(null);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		BuildingDescription storehouse = app.GameDB.GetBuildingDescription("Storehouse_00");
+		new CmdPurchaseBuilding { BuildingDesc = storehouse }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(storehouse.BuildTime));
+		Engine.RunFrames(3);
+		new CmdSelectBuilding { Building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(storehouse.Type)[0] }.Execute();
+		// The player closes the storehouse's menu.
+		MenuManager.Instance.Exit();
+		app.MissionManager.EnableDynamicMissions = true;
+
+		Mission mission = null;
+		for (int minutes = 0; minutes < 60 && mission == null; minutes += 5)
+		{
+			app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(5));
+			Engine.RunFrames(3);
+			mission = Enumerable.Range(0, 3).Select(i => app.MissionManager.GetDynamicMissionAtSlot((MissionSlot)i)).FirstOrDefault(m => m != null);
+		}
+		Assert.True(mission != null, "no dynamic mission spawned");
+		Assert.False(mission.IsActive);
+		BringDynamicMission(app, mission);
+
+		GoToTheMap(app);
+		LevelMarkerDynamic dot = Marker(int.Parse(mission.MapLocationID)).dynamicMissionDot;
+		TapOnMap(dot.transform.position);
+		Assert.Same(dot, MapController.GetInstance().SelectedLevel);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the mission did not start");
+		Assert.Same(mission, app.MissionManager.LastStartedMission);
+		Assert.Equal(mission.GetMissionScript()[0], CurrentScript().GetType().Name);
+		Retreat();
+	}
+
 	// Job 17: each dynamic mission, spawned in a slot and brought by a villager, becomes active at
 	// its map location with its script.
 	[Fact]
@@ -157,6 +201,7 @@ public class MissionTests
 	{
 		App app = GameFixture.StartNewGame();
 		app.MissionManager.Debug_SetQuestMission(app.GameDB.MissionsGlobal.comingSoonQuestLocationID);
+		app.CommandManager.HookCommands(null);
 
 		List<MissionData> rows = app.GameDB.GetAllDynamicMissions();
 		foreach (MissionData row in rows)
@@ -276,17 +321,48 @@ public class MissionTests
 	}
 
 	// Spawns the row's mission in the first slot with a small reward, as the tutorial does, and has
-	// its villager bring it to the player.
+	// its villager bring it to the player. (A row for villagers that a new game lacks, a female
+	// villager, Wakaba, gets no villager: Robin is given its bubble, as a loaded game restores it.)
 	private static Mission SpawnActiveDynamicMission(App app, MissionData row, string location)
 	{
 		MissionReward reward = new MissionReward(app.MissionManager.CurrentQuestMission.GetMapSection(), RewardType.Wood, DifficultyLevel.Easy, false, 5);
 		Mission mission = new Mission(false, location, app.GameTimer.GetTime(), row.MissionID, reward, -1, true);
 		app.MissionManager.SetDynamicMission(mission, MissionSlot.One);
-		Character villager = app.CharacterManager.GetCharacter("Robin");
-		mission.AssociatedCharacterID = villager.ID;
-		app.MissionManager.OnDynamicMissionEnable(villager);
-		Assert.True(Engine.RunUntil(() => mission.IsActive, 5f), "the dynamic mission was not activated");
+		if (app.CharacterManager.GetCharacter(mission.AssociatedCharacterID) == null)
+		{
+			mission.AssociatedCharacterID = app.CharacterManager.GetCharacter("Robin").ID;
+			app.CharacterManager.ShowCharacterCollectBubble(mission.AssociatedCharacterID, CollectFxType.CharacterDynamicMissionBubble);
+		}
+		BringDynamicMission(app, mission);
 		return mission;
+	}
+
+	// The player taps the villager with the mission's bubble and closes the brief that he tells;
+	// the mission becomes active on the map.
+	private static void BringDynamicMission(App app, Mission mission)
+	{
+		Character villager = app.CharacterManager.GetCharacter(mission.AssociatedCharacterID);
+		Assert.Equal(CollectFxType.CharacterDynamicMissionBubble, villager.GetActiveCollectPopupType());
+		new CmdSelectVillager { Character = villager }.Execute();
+		Assert.True(MenuManager.Instance.DialogBoxActive, "no brief");
+		MenuManager.Instance.CloseDialogBox();
+		Assert.True(Engine.RunUntil(() => mission.IsActive, 5f), "the dynamic mission was not activated");
+		Assert.Same(mission, app.MissionManager.GetMissionAtMapLocation(mission.MapLocationID));
+	}
+
+	// The leave button; a special offer may show first, and the player taps the button again. Then
+	// the map plays the step from the last completed quest marker to the current one.
+	private static void GoToTheMap(App app)
+	{
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		if (!app.LRPlayer.IsReadyToLeaveTree())
+		{
+			Engine.Step();
+			app.LRPlayer.NoteReadyToLeaveTree(true);
+		}
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, kLoadTimeout), "the map did not open");
+		Engine.RunFor(1f);
+		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), kLoadTimeout), "the map's animations did not end");
 	}
 
 	// Runs frames until the combat scene plays the given script with the battle under way, then
