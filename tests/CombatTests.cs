@@ -168,6 +168,55 @@ public class CombatTests
 		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
 	}
 
+	// Once the quest has passed its ninth mission, a raider knocked out in a fight waits to be
+	// revived: the player taps the revive button, then the heal button over it, which revives him
+	// for amber; short of amber, the tap opens the store instead.
+	[Fact]
+	public void AKnockedOutRaiderIsRevivedForAmberFromTheReviveButton()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("10");
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		try
+		{
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && PlayerHUD.Instance.ReviveButton != null, 60f), "no revive button");
+		CombatEntity raider = combat.GetHero(0);
+		raider.InflictDamage(raider.CurrentData.CurrentHealth * 10, null, false);
+		Engine.RunFrames(2);
+		Assert.True(raider.WaitingForRevival, "the raider was not knocked out");
+
+		GameObject button = PlayerHUD.Instance.ReviveButton.gameObject;
+		GameObject heal = PlayerHUD.Instance.ReviveButton.HealButton;
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, 0);
+		button.SendMessage("OnClick");
+		Assert.True(heal.activeInHierarchy, "the heal button did not open");
+		heal.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eIAPMenu), "the store did not open");
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Assert.True(raider.WaitingForRevival);
+		Assert.False(app.GameTimer.IsPaused);
+
+		int cost = combat.GetCostToReviveRaiders(1);
+		Assert.True(cost > 0);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, cost);
+		if (!heal.activeInHierarchy)
+		{
+			button.SendMessage("OnClick");
+		}
+		heal.SendMessage("OnClick");
+		Assert.True(raider.IsAlive, "the raider was not revived");
+		Assert.False(raider.WaitingForRevival);
+		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
+		}
+		finally
+		{
+			Retreat(combat);
+		}
+	}
+
 	// The player's side of the map: the mission chosen, the squads filled as the troop selection
 	// does, and the mission started; then frames run until the battle has begun.
 	private static Mission StartFight(App app)
