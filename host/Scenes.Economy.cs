@@ -2,9 +2,32 @@ using System.Reflection;
 using UnityEngine;
 
 // The economy's part of the host: the game database asset's inspector data that no table of the
-// database file holds, and the tutorial's prefabs.
+// database file holds, the tutorial's prefabs and the rows of the economy panels.
 public static partial class Scenes
 {
+	// The economy panels' rows, in place of the plain rows the menus register: their buttons send
+	// what the rows' prefabs send, and the goal rows zoom out as their reward is collected.
+	static partial void RegisterEconomy()
+	{
+		RegisterItem("TraderPanel", typeof(TraderGridItem), go =>
+			SetMenuField(go.GetComponent<TraderGridItem>(), "actionBtn", MenuButton(go, "BuyButton", go, "OnBuy")));
+		RegisterItem("ObjectivesPanel", typeof(AchievementGridItem), go => BuildGoalItem(go, go.GetComponent<AchievementGridItem>()));
+		RegisterItem("ObjectivesPanel", typeof(ObjectiveGridItem), go => BuildGoalItem(go, go.GetComponent<ObjectiveGridItem>()));
+		RegisterItem("TradingPostPanel", typeof(TradingPostItemController), go =>
+		{
+			BuildTradingPostItem(go);
+			SetMenuField(go.GetComponent<TradingPostItemController>(), "m_mainButtonOBJ", MenuButton(go, "SendButton", go, "MainButtonPressed"));
+		});
+		// The wish's reward panel, with its button that sends the item to the storehouse.
+		RegisterPanel<MainPanelWishingWellReward>("WishingWellRewardPanel", go => MenuButton(go, "StorehouseButton", go, "OnSendToStoreHouse"));
+	}
+
+	private static void BuildGoalItem(GameObject go, Component item)
+	{
+		go.AddComponent<TweenScale>();
+		SetMenuField(item, "m_rewardButton", MenuButton(go, "CollectButton", go, "CollectReward"));
+	}
+
 	static partial void AddEconomyToMaster(GameObject master)
 	{
 		AddTutorialPrefabs(master);

@@ -95,6 +95,9 @@ public class WishingWell : Building
 
 		m_State = eState.eStateOperational;
 
+		GetWishCost(Currencies.Type.Tokens);
+		GetWishCost(Currencies.Type.Amber);
+
 		MissionRewardsManager.OnRewardGranted									+= OnRewardGranted;
 
         MonoSingleton<TreeManager>.Instance.TraderManager.OnTraderSaleStarted	+= OnTraderSaleStarted;
@@ -371,6 +374,7 @@ public class WishingWell : Building
 		{
 			m_discountActive = true;
 			m_discountStartTime = MonoSingleton<App>.Instance.GameTimer.GetTime();
+			GetWishCost(Currencies.Type.Amber);
 
 			if(m_overlayIcon != null)
 			{
@@ -391,6 +395,7 @@ public class WishingWell : Building
 		// MinValue marks the absence of a discount. RemainingDiscountMins is only meaningful while
 		// one is active.
 		m_discountStartTime = System.DateTime.MinValue;
+		GetWishCost(Currencies.Type.Amber);
 
 		if(m_overlayIcon != null)
 		{

@@ -46,14 +46,6 @@ public class EconomyTests
 		info.SetValue(owner, value);
 	}
 
-	private static void OpenMenu(MenuManager.eMenus menu, GUIMenuDescription desc)
-	{
-		MenuData data = new MenuData();
-		data.MenuDesc = desc;
-		MenuManager.Instance.ShowMenu(menu, data, false);
-		Engine.RunFrames(5);
-	}
-
 	// The options' cheat page, opened from the top bar's pause button.
 	private static OptionsCheats OpenCheatsPage()
 	{
@@ -66,6 +58,32 @@ public class EconomyTests
 		tab.SendMessage("OnClick");
 		Engine.RunFrames(2);
 		return options.GetComponentInChildren<OptionsCheats>();
+	}
+
+	// A tap on the building, then the button of the radial menu it opens.
+	private static T OpenFromRadial<T>(Building building, string function) where T : PanelContent
+	{
+		MenuManager.Instance.CloseDialogBox(true);
+		MenuManager.Instance.Exit();
+		building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		Assert.NotNull(radial);
+		GameObject button = null;
+		for (int i = 0; i < radial.ButtonCount; i++)
+		{
+			if (radial.GetRadialButton(i).name == function)
+			{
+				button = radial.GetRadialButton(i);
+			}
+		}
+		Assert.NotNull(button);
+		button.SendMessage("OnClick");
+		Engine.RunFrames(5);
+		PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
+		Assert.NotNull(menu);
+		Assert.IsType<T>(menu.Content);
+		return (T)menu.Content;
 	}
 
 	[Fact]
@@ -107,48 +125,79 @@ public class EconomyTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eTraderMenu));
 		TraderGridItem[] stall = (TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>();
 
-		// The acorn is bought with amber and sold out until the next restock.
+		// The acorn (the first row, selected as the stall opens) is in stock and bought with its
+		// buy button for amber; it is sold out until the next restock.
 		TraderGridItem acorn = Array.Find(stall, x => x.Data != null && x.Data.itemType == TraderItemType.Acorn);
 		Assert.NotNull(acorn);
+		Assert.True(acorn.IsInStock);
+		Assert.True(acorn.ActionButton.activeInHierarchy);
 		int price = acorn.Price;
-		Assert.True(price > 0);
-		acorn.OnBuy();
+		Assert.Equal(app.GameDB.TraderAcornPrice(0), price);
+		acorn.ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
 		Assert.Equal(100 - price, currencies.Amber);
 		Assert.True(acorn.Data.purchased);
+		Assert.False(trader.ItemInStock(acorn.Data));
 
 		trader.ForceRestock();
 		trader.CheckStock();
 		Assert.False(acorn.Data.purchased);
 	}
 
-	[Fact]
-	public void SpecialOfferIsDeliveredOnlyWhenPaid()
+	// The leave button of the town shows the special offer first, if one is available.
+	private static SpecialOfferPopup LeaveTheTown(App app)
 	{
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		return UnityEngine.Object.FindObjectOfType(typeof(SpecialOfferPopup)) as SpecialOfferPopup;
+	}
+
+	private static void Tap(Component popup, string button)
+	{
+		Engine.RunFrames(2);
+		popup.transform.Find(button).gameObject.SendMessage("OnClick");
+		Engine.RunFrames(2);
+	}
+
+	[Fact]
+	public void SpecialOfferIsDeliveredOnlyWhenPaidAndShownOnce()
+	{
+		// A declined offer does not come back on the next visit.
 		App app = ReturningPlayer.Start();
-		IAPSpecialPackageData offer = app.GameDB.GetSpecialOffers()[0];
+		SpecialOfferPopup popup = LeaveTheTown(app);
+		Assert.NotNull(popup);
+		Assert.False(app.LRPlayer.IsReadyToLeaveTree());
+		Tap(popup, "CancelButton");
+		app = GameFixture.Restart();
+		Assert.Null(LeaveTheTown(app));
+
+		app = ReturningPlayer.Start();
 		int amber = app.LRPlayer.Currencies.Amber;
+		BuildersYard yard = TreeManager.Instance.BuildingGraph.BuildersYard;
+		int builders = yard.NumBuilders;
+		popup = LeaveTheTown(app);
+		IAPSpecialPackageData offer = popup.Data;
 
 		// The store refuses the unpaid purchase: nothing is delivered.
-		ConfirmPopup popup = ConfirmPopup.ShowSpecialOfferPopup(offer.id, new List<EquipmentItem> { null, null, null });
-		Engine.RunFrames(2);
-		popup.OnConfirm(popup);
-		Engine.RunFrames(2);
+		Tap(popup, "ConfirmButton");
 		Assert.Equal(amber, app.LRPlayer.Currencies.Amber);
-		Assert.False(app.LRPlayer.Currencies.HasPurchasedSpecialIAP);
+		Assert.False(app.LRPlayer.SpecialOfferManager.HasPurchased);
 
+		// Paid, the offer gives its amber and its builder (the builders' yard one level up).
 		ServiceStandIns.BillingStore.SetPaymentsAccepted(true);
 		try
 		{
-			popup.OnConfirm(popup);
-			Engine.RunFrames(2);
+			Tap(popup, "ConfirmButton");
 		}
 		finally
 		{
 			ServiceStandIns.BillingStore.SetPaymentsAccepted(false);
 		}
 		Assert.Equal(amber + offer.Quantity1, app.LRPlayer.Currencies.Amber);
+		Assert.Equal(1, yard.Desc.UpgradeLevel);
+		Assert.Equal(builders + 1, yard.NumBuilders);
 		Assert.True(app.LRPlayer.Currencies.HasPurchasedSpecialIAP);
+		app = GameFixture.Restart();
+		Assert.True(app.LRPlayer.SpecialOfferManager.HasPurchased);
 	}
 
 	[Fact]
@@ -189,10 +238,13 @@ public class EconomyTests
 		Currencies.Type currency = MissionReward.CurrencyTypeFromRewarType(request.reward);
 		int before = app.LRPlayer.Currencies.GetCurrency(currency);
 		int reward = request.RewardAmount;
-		OpenMenu(MenuManager.eMenus.ePopupMenu, GUIMenuDatabase.Instance.GUITradingPostMenu);
-		TradingPostItemController row = Array.Find((TradingPostItemController[])UnityEngine.Object.FindObjectsOfType<TradingPostItemController>(), x => x.TradeRequest == request);
+		// A tap on the post, its panel, the request's send button.
+		TradingPostPanelContent panel = OpenFromRadial<TradingPostPanelContent>(post, "BuildingPrimaryFunction");
+		TradingPostItemController row = Array.Find(panel.GetComponentsInChildren<TradingPostItemController>(true), x => x.TradeRequest == request);
 		Assert.NotNull(row);
-		row.SendMessage("MainButtonPressed");
+		GameObject send = row.transform.Find("SendButton").gameObject;
+		Assert.True(send.activeSelf);
+		send.SendMessage("OnClick");
 		Engine.RunFor(3f);
 		Assert.Equal(before + reward, app.LRPlayer.Currencies.GetCurrency(currency));
 		Assert.True(request.hasBeenSubmitted);
@@ -205,24 +257,44 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void WishCostsItsPriceAndGivesAnItemFromTheTable()
+	public void WishFromTheWellCostsItsPriceAndGivesAnItemFromTheTable()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = ReturningPlayer.Start();
+		// A player far enough on the map to have the well, opened (by the cheat page's switch here).
+		app.MissionManager.Debug_SetQuestMission("8");
+		OpenCheatsPage().SendMessage("ToggleWishingWell");
 		WishingWell well = TreeManager.Instance.BuildingGraph.WishingWell;
-		Assert.NotNull(well);
+		Assert.True(well.WishingEnabled);
 		Currencies currencies = app.LRPlayer.Currencies;
-		currencies.SetCurrency(Currencies.Type.Tokens, 100);
-		int cost = well.GetWishCost(Currencies.Type.Tokens);
-		Assert.Equal(app.GameDB.WishWithTokensCost(), cost);
+		currencies.SetCurrency(Currencies.Type.Tokens, 25);
+		currencies.SetCurrency(Currencies.Type.Amber, 30);
 
-		EquipmentItem item = well.MakeAWish(Currencies.Type.Tokens);
-		currencies.SpendCurrency(Currencies.Type.Tokens, cost, Currencies.ExpenditureContext.WellSocial, item.SwrveID, 1);
-		well.SetPendingWishItem(item);
-		well.SendPendingWishItemToStorehouse();
-
-		Assert.Equal(100 - cost, currencies.Tokens);
+		// The well's second button: its panel shows the price of a wish with tokens, and the wish
+		// button takes it and draws an item from the table.
+		int cost = app.GameDB.WishWithTokensCost();
+		MainPanelWishingWellContent panel = OpenFromRadial<MainPanelWishingWellContent>(well, "BuildingSecondaryFunction");
+		Assert.Equal("[token] " + cost, Field<UILabel>(panel, "m_LabelCurrencyCostAmount").text);
+		Field<GameObject>(panel, "m_wishButton").SendMessage("OnClick");
+		Assert.Equal(25 - cost, currencies.Tokens);
+		EquipmentItem item = well.PendingWishItem;
 		Assert.Contains(item.equipmentItemCategory, new[] { EEquipmentItemCategory.Master, EEquipmentItemCategory.Enchanted });
+
+		// After the wish's animation, its reward panel sends the item to the storehouse.
+		Engine.RunFor(4f);
+		PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
+		Assert.IsType<MainPanelWishingWellReward>(menu.Content);
+		menu.Content.transform.Find("StorehouseButton").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(2);
 		Assert.Null(well.PendingWishItem);
+		Assert.NotNull(app.PlayerInventory.GetItem(item.id));
+
+		// The first button: a wish with amber, at its price.
+		cost = app.GameDB.WishWithAmberCost();
+		panel = OpenFromRadial<MainPanelWishingWellContent>(well, "BuildingPrimaryFunction");
+		Assert.Equal("[amber] " + cost, Field<UILabel>(panel, "m_LabelCurrencyCostAmount").text);
+		Field<GameObject>(panel, "m_wishButton").SendMessage("OnClick");
+		Assert.Equal(30 - cost, currencies.Amber);
+		Assert.Equal(EEquipmentItemCategory.Enchanted, well.PendingWishItem.equipmentItemCategory);
 	}
 
 	[Fact]
@@ -245,7 +317,8 @@ public class EconomyTests
 	[Fact]
 	public void ObjectiveStepsTrackThePlayerAndAchievementsUnlock()
 	{
-		App app = GameFixture.StartNewGame();
+		App app = ReturningPlayer.Start();
+		Currencies currencies = app.LRPlayer.Currencies;
 		ObjectiveManager objectives = app.ObjectiveManager;
 		objectives.Activate();
 		Assert.False(objectives.IsObjectiveComplete(1));
@@ -255,33 +328,41 @@ public class EconomyTests
 		Assert.True(objectives.IsObjectiveComplete(1));
 		Assert.Equal(1, objectives.GetNumberOfRewardsToCollect());
 
-		Objective liked = null;
-		for (int i = 0; i < objectives.NumObjectives; i++)
-		{
-			if (objectives.GetObjectiveByIndex(i).ID == 1)
-			{
-				liked = objectives.GetObjectiveByIndex(i);
-			}
-		}
-		objectives.RewardCollected(liked);
-		Assert.True(liked.IsRewardCollected);
-		Assert.Equal(0, objectives.GetNumberOfRewardsToCollect());
-
 		// Collecting amber counts toward the amber achievement, whose first tier then unlocks.
 		LRAchievement amberAchievement = app.LRAchievementManager.GetAchievement(0);
 		int reached = -1;
 		LRAchievementManager.OnAchievementComplete += (a, n) => reached = a.Data.id;
 		int toFirstTier = Math.Max(1, amberAchievement.StepTarget(0) - app.Gamestats.GetStat(Gamestats.StatTotal.TotalGoldCollected));
-		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Amber, toFirstTier, Currencies.IncomeContext.Cheat, "Test");
+		currencies.GainCurrency(Currencies.Type.Amber, toFirstTier, Currencies.IncomeContext.Cheat, "Test");
 		Assert.Equal(0, reached);
 		Assert.True(amberAchievement.HasNewAchievementCompleted);
 		Assert.Equal(1, app.LRAchievementManager.GetNumberOfAchievementsToCollect(AchievementCategory.Combat));
 
-		RewardType rewardType = amberAchievement.RewardType;
-		amberAchievement.ConsumeStep();
+		// The goals panel, from the top bar: the objective's reward is collected with its button.
+		int amber = currencies.Amber;
+		app.LRPlayer.GUIStatusBar.transform.Find("Goals").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		ObjectivePanelContent panel = (ObjectivePanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
+		ObjectiveGridItem objectiveRow = Array.Find(panel.GetComponentsInChildren<ObjectiveGridItem>(true), x => Field<Objective>(x, "m_objective").ID == 1);
+		objectiveRow.transform.Find("CollectButton").gameObject.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Assert.Equal(amber + app.GameDB.QueryMainObjectiveReward(1).RewardAmount, currencies.Amber);
+		Assert.Equal(0, objectives.GetNumberOfRewardsToCollect());
+
+		// The achievements' tab: the first tier's reward is collected with the row's button, and the
+		// row moves on to the next tier.
+		currencies.SetCurrency(Currencies.Type.Silver, 0);
+		Array.Find(panel.GetComponentsInChildren<UITabButton>(true), t => t.TabId == "Achievements0").SendMessage("OnClick");
+		Engine.RunFrames(2);
+		AchievementGridItem achievementRow = Array.Find(panel.GetComponentsInChildren<AchievementGridItem>(true), x => x.AchievementID == 0);
+		Assert.Equal(RewardType.Silver, amberAchievement.RewardType);
+		int reward = amberAchievement.RewardAmount;
+		achievementRow.transform.Find("CollectButton").gameObject.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Assert.Equal(reward, currencies.Silver);
 		Assert.Equal(1, amberAchievement.StepCollected);
 		Assert.False(amberAchievement.HasNewAchievementCompleted);
-		Assert.Equal(RewardType.Silver, rewardType);
+		Assert.EndsWith("/" + amberAchievement.StepTarget(1), Field<UILabel>(achievementRow, "m_progressLabel").text);
 	}
 
 	[Fact]
@@ -354,41 +435,97 @@ public class EconomyTests
 		}
 	}
 
-	[Fact]
-	public void FamePointsRaiseTheFameLevel()
+	// Buys a building, places it, lets the builders finish it and collects its ribbon.
+	private static Building Build(App app, string name)
 	{
-		App app = GameFixture.StartNewGame();
-		LRPlayer player = app.LRPlayer;
-		int level = player.FameLevel;
-		int needed = app.GameDB.FameRequiredPoints(level + 1) - player.FamePoints;
-		int newLevel = -1;
-		LRPlayer.OnFameLevelUp += l => newLevel = l;
+		currenciesForBuilding(app);
+		BuildingDescription desc = app.GameDB.GetBuildingDescription(name);
+		int count = TreeManager.Instance.BuildingGraph.GetNumBuildingsOfType(desc.Type);
+		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		List<Building> buildings = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(desc.Type);
+		Assert.Equal(count + 1, buildings.Count);
+		Building building = buildings[count];
+		app.GameTimer.SkipTime(TimeSpan.FromMinutes(desc.BuildTime));
+		Engine.RunFrames(3);
+		new CmdSelectBuilding { Building = building }.Execute();
+		Engine.RunFrames(2);
+		Assert.True(building.IsOperational());
+		return building;
+	}
 
-		player.AddExtraFamePoints(needed);
-		Assert.True(player.IncreaseFamePoints(null));
-		Assert.Equal(level + 1, player.FameLevel);
-		Assert.Equal(level + 1, newLevel);
-		Assert.NotNull(app.GameDB.ListBuildingUnlockedByFameLevel(player.FameLevel));
+	// Whether the builders' yard panel, opened from the yard, lets the player buy the building.
+	private static bool YardOffers(string name)
+	{
+		BuildersYardPanelContent panel = OpenFromRadial<BuildersYardPanelContent>(TreeManager.Instance.BuildingGraph.BuildersYard, "BuildingPrimaryFunction");
+		BuildingItemController row = Array.Find(panel.GetComponentsInChildren<BuildingItemController>(true), x => x.Data != null && x.Data.name == name);
+		Assert.NotNull(row);
+		bool offered = row.GetComponent<GridItem>().ActionEnabled;
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		return offered;
+	}
+
+	[Fact]
+	public void NewBuildingsRaiseTheFameLevelWhichUnlocksBuildings()
+	{
+		App app = ReturningPlayer.Start();
+		app.CommandManager.HookCommands(null);
+		LRPlayer player = app.LRPlayer;
+		Assert.Equal(1, player.FameLevel);
+		Assert.Empty(app.GameDB.ListBuildingUnlockedByFameLevel(1));
+		int newLevel = -1;
+		Action<int> onLevelUp = l => newLevel = l;
+		LRPlayer.OnFameLevelUp += onLevelUp;
+		try
+		{
+			// A second bakery (its blueprint won on the map) waits for the next fame level, which new
+			// buildings bring.
+			app.PlayerInventory.ConsumeBlueprint("Bakery1BP");
+			Build(app, "Bakery_00");
+			Assert.False(YardOffers("Bakery_00"));
+			int points = player.FamePoints;
+			Build(app, "Academy_00");
+			Assert.Equal(points + app.GameDB.GetBuildingDescription("Academy_00").famePoints, player.FamePoints);
+			Build(app, "Fletcher_00");
+			Assert.Equal(2, player.FameLevel);
+			Assert.Equal(2, newLevel);
+			Assert.Contains(app.GameDB.ListBuildingUnlockedByFameLevel(2), d => d.Type == Building.eBuildingType.eBakery);
+			Assert.True(YardOffers("Bakery_00"));
+		}
+		finally
+		{
+			LRPlayer.OnFameLevelUp -= onLevelUp;
+		}
 	}
 
 	[Fact]
 	public void WantedLevelRisesWithWinsAndFallsWithTime()
 	{
 		App app = GameFixture.StartNewGame();
+		// A player past the quest that unlocks the wanted level.
+		app.MissionManager.Debug_SetQuestMission("10");
 		WantedLevelSystem wanted = app.MissionManager.WantedLevelSystem;
 		wanted.Unlock();
 		Mission mission = app.MissionManager.CurrentQuestMission;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 4; i++)
 		{
 			wanted.OnMissionFinished(mission, true);
 		}
-		Assert.Equal(3, wanted.WantedPoints);
+		Assert.Equal(4, wanted.WantedPoints);
 		Assert.Equal(1, wanted.WantedLevel);
 
-		// Each decrease period without a win takes a point away.
+		// Each decrease period without a win takes a point away, in the town's frames.
 		app.GameTimer.SkipTime(TimeSpan.FromMinutes(app.GameDB.MissionsGlobal.wantedPointsDecreaseFrequency * 2 + 1));
-		wanted.Update();
-		Assert.Equal(1, wanted.WantedPoints);
+		Engine.RunFrames(3);
+		Assert.Equal(2, wanted.WantedPoints);
 		Assert.Equal(0, wanted.WantedLevel);
+
+		// The points and their decrease timer are kept across a restart.
+		app = GameFixture.Restart();
+		Assert.Equal(2, app.MissionManager.WantedLevelSystem.WantedPoints);
+		float frequency = app.GameDB.MissionsGlobal.wantedPointsDecreaseFrequency;
+		Assert.InRange(app.MissionManager.WantedLevelSystem.RemainingDecreaseWantedPointsTimerMinutes(), frequency - 1f, frequency);
 	}
 }

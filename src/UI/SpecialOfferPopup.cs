@@ -41,6 +41,7 @@ public class SpecialOfferPopup : MonoBehaviour
 		}
 
 		m_items = items;
+		MonoSingleton<App>.Instance.LRPlayer.SpecialOfferManager.SetPackageOffered(m_data.id, false);
 
 		m_titleLabel.text = StringLocalisation.Localise(m_data.packageName);
 		m_priceLabel.text = m_data.priceUSD.ToString("0.00");
@@ -91,6 +92,7 @@ public class SpecialOfferPopup : MonoBehaviour
 		cmd.Items = m_items;
 		cmd.Success = true;
 		cmd.Execute();
+		MonoSingleton<App>.Instance.LRPlayer.SpecialOfferManager.SetPackageOffered(m_data.id, true);
 
 		m_popup.Close();
 	}
