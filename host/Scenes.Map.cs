@@ -95,6 +95,7 @@ public static partial class Scenes
 		panelShow.length = 0.3f;
 		friendInfoPanel.AddComponent<Animation>().AddClip(panelShow, "InfoPanelShow");
 		friendInfoPanel.AddComponent<MapFriendInfoPanel>();
+		Button(friendInfoPanel, "VisitButton", friendInfoPanel, "VisitFriend");
 
 		MapController controller = controllerObject.AddComponent<MapController>();
 		controllerObject.AddComponent<MapDialogs>();

@@ -484,6 +484,39 @@ public class GUIStatusBar : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The wanted level's info, with its button to the friends' leaderboard; opened and closed as
+	/// the fame level's.
+	/// </summary>
+	void ShowWantedLevelMenu()
+	{
+		if (!m_Enable)
+		{
+			return ;
+		}
+
+		if (MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu))
+		{
+			if (MenuManager.Instance.ActiveMenu.MenuData.MenuDesc.infoPanelContentPrefab == GUIMenuDatabase.Instance.GUIWantedLevel.infoPanelContentPrefab)
+			{
+				MenuManager.Instance.Exit(false);
+			}
+		}
+		else
+		{
+			m_pendingTopBarMenu = true;
+			MenuManager.Instance.Exit(true);
+
+			MenuData wantedLevelMenuData = new MenuData();
+			wantedLevelMenuData.MenuDesc = GUIMenuDatabase.Instance.GUIWantedLevel;
+			wantedLevelMenuData.TriggerGameObject = gameObject;
+			wantedLevelMenuData.DataObject = this;
+
+			MenuManager.Instance.ShowMenu(MenuManager.eMenus.eInfoMenu, wantedLevelMenuData, false);
+			m_pendingTopBarMenu = false;
+		}
+	}
+
 	void OpenIAPMenu()
 	{
 		if (!m_Enable)

@@ -114,12 +114,12 @@ public class PlayerGiftManager : MonoBehaviour, ISavable
     }
 
     /// <summary>
-    /// Picks a reward by weighted chance from the current map section and scales its amount by the
-    /// tavern's GiftPercentage. The result is stored as pending, not granted.
+    /// Picks a reward by weighted chance from the map section of the current quest and scales its
+    /// amount by the tavern's GiftPercentage. The result is stored as pending, not granted.
     /// </summary>
     public void GenerateGiftForPlayer(string playerId)
     {
-        MapSectionData mapSectionData = App.Instance.GameDB.GetMapSection(App.Instance.MissionManager.CurrentSectionId);
+        MapSectionData mapSectionData = App.Instance.GameDB.GetMapSection(App.Instance.MissionManager.CurrentQuestMission.GetMapSection());
 
         List<RCPair> RCPairs = new List<RCPair>();
         RCPairs.Add(new RCPair(mapSectionData.FoodGiftChance, RewardType.Food));

@@ -11,9 +11,9 @@ using Xunit;
 /// </summary>
 internal static class ReturningPlayer
 {
-	public static App Start()
+	public static App Start(Func<App> newGame = null)
 	{
-		App app = GameFixture.StartNewGame();
+		App app = newGame != null ? newGame() : GameFixture.StartNewGame();
 		TutorialManager tutorial = app.TutorialManager;
 		BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
 		IList steps = (IList)typeof(TutorialManager).GetField("m_tutorialSteps", flags).GetValue(tutorial);

@@ -19,7 +19,7 @@ public static class GameFixture
 	/// <summary>
 	/// The player's folder of the current game (save, account, preferences, database copy).
 	/// </summary>
-	public static string DataFolder { get; private set; }
+	public static string DataFolder { get; internal set; }
 
 	/// <summary>
 	/// A new guest game in a new empty player folder, run until the town is up.

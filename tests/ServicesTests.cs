@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ServiceStandIns;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -20,7 +22,7 @@ public class ServicesTests
 	/// A new game whose player signs in with Facebook on the connection screen; the game server
 	/// already knows two friends of the player.
 	/// </summary>
-	private static App StartFacebookGame()
+	internal static App StartFacebookGame()
 	{
 		LocalGameServer.Reset();
 		FacebookSignIn.Reset();
@@ -37,6 +39,7 @@ public class ServicesTests
 
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
+		GameFixture.DataFolder = folder;
 		Engine.Reset();
 		string baseDir = AppContext.BaseDirectory;
 		Engine.Configure(Path.Combine(baseDir, "StreamingAssets"), Path.Combine(baseDir, "Resources"), folder);
@@ -65,60 +68,84 @@ public class ServicesTests
 		return App.Instance;
 	}
 
+	// Job 23: a friend's gift mail reaches the mailbox; the player builds the tavern, taps a
+	// friend's marker on the map and the visit button, taps the villager holding the gift in the
+	// friend's town and leaves it: back home the gift is paid and the friend thanked by mail. The
+	// player's progress reaches the server with the save, for the friends' markers.
 	[Fact]
-	public void MailGiftsAndAFriendsTownGoThroughTheServer()
+	public void AFriendsTownIsVisitedAndItsGiftCollected()
 	{
-		App app = StartFacebookGame();
-		Assert.True(SocialManager.Instance.LoggedInWithFacebookAccount);
+		App app = ReturningPlayer.Start(StartFacebookGame);
+		UiTests.CloseWhatTheStartOpened();
 		Assert.True(RaidersServer.instance.Connected);
-		Assert.Contains(SocialManager.Instance.FacebookFriends, x => x.UserId == kFriendId);
 
-		// A friend's gift mail reaches the mailbox.
 		LocalGameServer.Instance.SendMail(kFriendId, "FB_" + kPlayerFacebookId, MailType.None.ToString(), new Hashtable());
 		app.MailBox.CheckMails();
-		List<Mail> gifts = app.MailBox.GetMails(MailType.None);
-		Assert.Single(gifts);
-		Assert.Equal(kFriendId, gifts[0].From);
+		Assert.Equal(kFriendId, Assert.Single(app.MailBox.GetMails(MailType.None)).From);
 		// Read mails are deleted on the server.
 		Assert.Empty(LocalGameServer.Instance.GetMails("FB_" + kPlayerFacebookId));
 
-		// Collecting the gift found in the friend's town pays it and thanks the friend by mail.
-		int amber = app.LRPlayer.Currencies.Amber;
-		SocialManager.Instance.PendingFriendGiftData = new FriendGiftData { reward = RewardType.Amber, amount = 5, playerId = kFriendId };
-		app.PlayerGiftManager.ConsumeCurrentGift();
-		Assert.Equal(amber + 5, app.LRPlayer.Currencies.Amber);
-		Assert.Equal(1, app.Gamestats.GetStat(Gamestats.StatTotal.GiftCollected));
-		Assert.False(app.PlayerGiftManager.IsGiftAvailableForPlayer(kFriendId) && SocialManager.Instance.TavernLevel >= 0);
-		List<LocalGameServer.Message> sent = LocalGameServer.Instance.GetMails(kFriendId);
-		Assert.Single(sent);
-		Assert.Equal(MailType.TreeVisit.ToString(), sent[0].Type);
-
-		// The friend's town is downloaded from the server for a visit.
-		FileTransfertResult upload = FileTransfertResult.ErrorServerCommunication;
-		app.SavegameManager.UploadToServer(result => upload = result);
-		Assert.Equal(FileTransfertResult.Success, upload);
+		UiTests.Build(app, "Tavern_00");
+		Assert.Equal(1, SocialManager.Instance.TavernLevel);
+		// The map button (a second tap when the first showed an offer).
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		if (!app.LRPlayer.IsReadyToLeaveTree())
+		{
+			Engine.Step();
+			app.LRPlayer.NoteReadyToLeaveTree(true);
+		}
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f), "the map did not open");
+		Assert.Equal(app.MissionManager.CurrentQuestMission.MissionData.MissionID, LocalGameServer.Instance.GetPlayer("FB_" + kPlayerFacebookId).QuestProgress);
+		// The friend's town on the server (a copy of the player's).
 		LocalGameServer.Instance.UploadSave(kFriendId, LocalGameServer.Instance.DownloadSave("FB_" + kPlayerFacebookId));
-		FacebookFriend friend = SocialManager.Instance.FacebookFriends.Find(x => x.UserId == kFriendId);
-		bool downloaded = false;
-		friend.DownloadSavedata(f => downloaded = f.SavedFile != null);
-		Assert.True(downloaded);
+
+		MapFriendMarker marker = Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId);
+		UiTests.Click(marker.gameObject);
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the friend's town did not open");
+		Assert.Equal(kFriendId, SocialManager.Instance.FriendToBeVisited.UserId);
+
+		app = App.Instance;
+		Character giver = app.CharacterManager.ListRaiders(false).Single(c => c.GetActiveCollectPopupType() == CollectFxType.CharacterGift);
+		new CmdSelectVillager { Character = giver }.Execute();
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<DialogBox>().gameObject);
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<ToastPanel>().gameObject);
+		FriendGiftData gift = SocialManager.Instance.PendingFriendGiftData;
+
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the player's town did not open again");
+		app = App.Instance;
+		Assert.False(SocialManager.Instance.IsSpectatorMode);
+		Assert.Equal(1, app.Gamestats.GetStat(Gamestats.StatTotal.GiftCollected));
+		Assert.False(app.PlayerGiftManager.IsGiftAvailableForPlayer(kFriendId));
+		Assert.Equal(MailType.TreeVisit.ToString(), Assert.Single(LocalGameServer.Instance.GetMails(kFriendId)).Type);
+		Assert.True(gift.amount > 0);
 	}
 
+	// Job 24: the top bar's wanted level button opens its panel, whose leaderboard button opens
+	// the friends' leaderboard.
 	[Fact]
 	public void LeaderboardListsTheServersPlayersByStreak()
 	{
 		App app = StartFacebookGame();
+		UiTests.CloseWhatTheStartOpened();
 
-		MenuData menuData = new MenuData();
-		menuData.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, menuData, false);
+		UiTests.Click(UiTests.StatusBarButton("Button_Wanted"));
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu));
+		WantedLevelInfoPanel wanted = MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<WantedLevelInfoPanel>();
+		UiTests.Click(wanted.transform.Find("LeaderboardButton").gameObject);
 		Engine.RunFrames(5);
-		LeaderboardPanelContent panel = UnityEngine.Object.FindObjectOfType(typeof(LeaderboardPanelContent)) as LeaderboardPanelContent;
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.ePopupLeaderboards));
+		LeaderboardPanelContent panel = Object.FindObjectOfType(typeof(LeaderboardPanelContent)) as LeaderboardPanelContent;
 		Assert.NotNull(panel);
 
 		// Rows by rank: the friends as the server ranks them, then the player with no streak yet.
 		SortedDictionary<int, string> rows = new SortedDictionary<int, string>();
-		foreach (LeaderboardGridItem row in UnityEngine.Object.FindObjectsOfType(typeof(LeaderboardGridItem)))
+		foreach (LeaderboardGridItem row in Object.FindObjectsOfType(typeof(LeaderboardGridItem)))
 		{
 			rows[int.Parse(Label(row, "m_rankLabel"))] = Label(row, "m_nameLabel");
 		}

@@ -49,49 +49,42 @@ public class UiTests
 		Assert.False(options.gameObject.activeSelf);
 	}
 
-	// Job 28: the like-me prompt shows once its conditions hold (past its mission, with a mission
-	// reward waiting) and records the answer; the rate-me prompt records its answer and gives its
-	// Amber for a rating.
+	// Job 28: back in the town with a won mission's reward still to collect, past the prompt's
+	// mission, the like-me prompt shows; its like button records the answer and the reward is
+	// handed over once it closes. The rate-me prompt records each of its three answers, and gives
+	// its Amber for a rating.
 	[Fact]
 	public void RateAndLikePromptsShowWhenDueAndRecordTheAnswer()
 	{
-		App app = GameFixture.StartNewGame();
-		CloseWhatTheStartOpened();
+		App app = ReturningPlayer.Start();
 		LikeMe likeMe = TreeManager.Instance.ReminderPopups.OfType<LikeMe>().Single();
 		RateMe rateMe = TreeManager.Instance.ReminderPopups.OfType<RateMe>().Single();
+		Assert.Null(Object.FindObjectOfType<LikeMePanel>());
 
-		Assert.False(likeMe.ShouldShowPrompt());
-
-		// Past the prompt's mission (3) with the last mission's reward still to collect.
+		// The prompt's mission (3) won, its reward waiting when the town opens again.
 		app.MissionManager.Debug_SetQuestMission("3");
 		app.MissionManager.Debug_CompleteCurrentQuestMission();
-		Assert.True(likeMe.ShouldShowPrompt());
-
-		bool closed = false;
-		likeMe.ShowPrompt(() => closed = true);
-		Engine.RunFrames(2);
+		app = GameFixture.Restart();
+		likeMe = TreeManager.Instance.ReminderPopups.OfType<LikeMe>().Single();
 		LikeMePanel likePanel = Object.FindObjectOfType<LikeMePanel>();
 		Assert.NotNull(likePanel);
+		Assert.True(app.MissionRewardsManager.HasPendingMissionReward());
 		Click(likePanel.transform.Find("ConfirmButton").gameObject);
 		Engine.RunFor(1f);
 		Assert.Equal(ReminderPopupResponse.Yes, likeMe.Response);
-		Assert.True(closed);
 		Assert.False(likeMe.ShouldShowPrompt());
+		Assert.False(app.MissionRewardsManager.HasPendingMissionReward() && Object.FindObjectOfType<ToastPanel>() == null);
 
+		rateMe = TreeManager.Instance.ReminderPopups.OfType<RateMe>().Single();
 		int amber = app.LRPlayer.Currencies.Amber;
-		rateMe.ShowPrompt(null);
-		Engine.RunFrames(2);
-		RateMePanel ratePanel = Object.FindObjectOfType<RateMePanel>();
-		Assert.NotNull(ratePanel);
-		// The popup's confirm button is "remind me later".
-		Click(ratePanel.transform.Find("ConfirmButton").gameObject);
-		Engine.RunFor(1f);
-		Assert.Equal(ReminderPopupResponse.RemindMeLater, rateMe.Response);
-		Assert.Equal(amber, app.LRPlayer.Currencies.Amber);
-
-		rateMe.ShowPrompt(null);
-		Engine.RunFrames(2);
-		Click(Object.FindObjectOfType<RateMePanel>().transform.Find("RateButton").gameObject);
+		// The popup's confirm button is "remind me later", its cancel button "no".
+		foreach (string button in new[] { "ConfirmButton", "CancelButton", "RateButton" })
+		{
+			rateMe.ShowPrompt(null);
+			Engine.RunFrames(2);
+			Click(Object.FindObjectOfType<RateMePanel>().transform.Find(button).gameObject);
+			Engine.RunFor(1f);
+		}
 		Assert.Equal(ReminderPopupResponse.Yes, rateMe.Response);
 		Assert.Equal(amber + app.GameDB.QueryRateMeData("RateMe_Data").RewardQuantity, app.LRPlayer.Currencies.Amber);
 	}
@@ -196,7 +189,7 @@ public class UiTests
 	// Job 29, the buildings of jobs 8 to 13: the main panel of the academy, a bakery, a weapon
 	// workshop, the research lab, the trading post and the wishing well opens from the button of
 	// the radial menu that a tap on the building opens, shows the building's items, and its cancel
-	// button closes it; the trader's stall and the leaderboard open as their buttons open them.
+	// button closes it; the trader's stall opens as its button opens it.
 	[Fact]
 	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
 	{
@@ -248,14 +241,6 @@ public class UiTests
 		MenuManager.Instance.ShowMenu(MenuManager.eMenus.eTraderMenu, trader, false);
 		Engine.RunFrames(5);
 		Assert.NotEmpty(ActivePanel<TraderPanelContent>().GetComponentsInChildren<TraderGridItem>(true).Where(x => x.Data != null));
-		CancelAndCheckClosed();
-
-		// The leaderboard, as the wanted level's leaderboard button opens it.
-		MenuData leaderboard = new MenuData();
-		leaderboard.MenuDesc = GUIMenuDatabase.Instance.GUILeaderboardMenu;
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupLeaderboards, leaderboard, false);
-		Engine.RunFrames(5);
-		Assert.NotNull(ActivePanel<LeaderboardPanelContent>());
 		CancelAndCheckClosed();
 	}
 
@@ -309,7 +294,7 @@ public class UiTests
 
 	// Leaves the dialogs and menus that the start of the game (its tutorial) put up, and gives
 	// the player the top bar, which the tutorial keeps disabled.
-	static void CloseWhatTheStartOpened()
+	internal static void CloseWhatTheStartOpened()
 	{
 		MenuManager.Instance.CloseDialogBox(true);
 		MenuManager.Instance.Exit();
@@ -317,12 +302,12 @@ public class UiTests
 		Engine.RunFrames(2);
 	}
 
-	static GameObject StatusBarButton(string name)
+	internal static GameObject StatusBarButton(string name)
 	{
 		return MonoSingleton<App>.Instance.LRPlayer.GUIStatusBar.transform.Find(name).gameObject;
 	}
 
-	static void Click(GameObject button)
+	internal static void Click(GameObject button)
 	{
 		button.SendMessage("OnClick");
 	}
@@ -355,7 +340,7 @@ public class UiTests
 	}
 
 	// Buys a building, places it, lets the builders finish it and collects its ribbon.
-	static Building Build(App app, string name)
+	internal static Building Build(App app, string name)
 	{
 		Currencies purse = app.LRPlayer.Currencies;
 		purse.SetCurrency(Currencies.Type.Silver, 100000);

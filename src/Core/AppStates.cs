@@ -130,8 +130,23 @@ public class TreeState : AppSceneState, ISavable
 		app.TutorialManager.OnSceneEnter(name);
 		app.ObjectiveManager.OnSceneEnter(name);
 		app.ObjectiveManager.PostOnSceneEnter(name);
-		// A reward won in the last fight, or still pending when the game was saved, is handed over.
-		app.MissionRewardsManager.AwardLastMissionRewardIfNecessary();
+		// Back from a friend's town, the gift collected there is paid.
+		if (SocialManager.Instance.ConsumeGiftWhenBackOnTree && !SocialManager.Instance.IsSpectatorMode)
+		{
+			SocialManager.Instance.ConsumeGiftWhenBackOnTree = false;
+			app.PlayerGiftManager.ConsumeCurrentGift();
+		}
+		// A reward won in the last fight, or still pending when the game was saved, is handed over;
+		// the first reminder prompt (rate me, like me) whose time has come shows before it.
+		ReminderPopup reminder = tree.ReminderPopups.Find(x => x.ShouldShowPrompt());
+		if (reminder != null)
+		{
+			reminder.ShowPrompt(app.MissionRewardsManager.AwardLastMissionRewardIfNecessary);
+		}
+		else
+		{
+			app.MissionRewardsManager.AwardLastMissionRewardIfNecessary();
+		}
 
 		if (OnTreeEntered != null)
 		{

@@ -279,6 +279,8 @@ public class SavegameManager : MonoBehaviour
 			bytes = stream.ToArray();
 		}
 		RaidersServer.instance.UploadSaveData(bytes, callback);
+		// The friends' map markers and leaderboard show the player's quest progress and best streak.
+		RaidersServer.instance.SetGameInfo(App.Instance.MissionManager.CurrentQuestMission.MissionData.MissionID, App.Instance.LRPlayer.StreakHighestRecord);
 	}
 
 	private void WriteToFile(string path)

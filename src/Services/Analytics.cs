@@ -41,7 +41,7 @@ public class LittleRaidersAnalytics : MonoBehaviour
 		{
 			if (s_instance == null)
 			{
-				GameObject go = new GameObject("LittleRaidersAnalytics");
+				GameObject go = new GameObject("Analytics");
 				DontDestroyOnLoad(go);
 				s_instance = go.AddComponent<LittleRaidersAnalytics>();
 			}
