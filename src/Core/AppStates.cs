@@ -137,8 +137,9 @@ public class TreeState : AppSceneState, ISavable
 			app.PlayerGiftManager.ConsumeCurrentGift();
 		}
 		// A reward won in the last fight, or still pending when the game was saved, is handed over;
-		// the first reminder prompt (rate me, like me) whose time has come shows before it.
-		ReminderPopup reminder = tree.ReminderPopups.Find(x => x.ShouldShowPrompt());
+		// in the player's own town, the first reminder prompt (rate me, like me) whose time has come
+		// shows before it.
+		ReminderPopup reminder = SocialManager.Instance.IsSpectatorMode ? null : tree.ReminderPopups.Find(x => x.ShouldShowPrompt());
 		if (reminder != null)
 		{
 			reminder.ShowPrompt(app.MissionRewardsManager.AwardLastMissionRewardIfNecessary);
