@@ -188,25 +188,24 @@ public class CombatTests
 
 		GameObject button = PlayerHUD.Instance.ReviveButton.gameObject;
 		GameObject heal = PlayerHUD.Instance.ReviveButton.HealButton;
+		// Short of amber: the store opens, the game waits; closed, the raider still waits.
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, 0);
-		button.SendMessage("OnClick");
+		Tap(button);
 		Assert.True(heal.activeInHierarchy, "the heal button did not open");
-		heal.SendMessage("OnClick");
-		Engine.RunFrames(3);
+		Tap(heal);
+		Engine.RunFrames(2);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eIAPMenu), "the store did not open");
 		MenuManager.Instance.Exit();
 		Engine.RunFrames(2);
 		Assert.True(raider.WaitingForRevival);
 		Assert.False(app.GameTimer.IsPaused);
 
+		// With the amber for one raider, the heal button revives him.
 		int cost = combat.GetCostToReviveRaiders(1);
 		Assert.True(cost > 0);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, cost);
-		if (!heal.activeInHierarchy)
-		{
-			button.SendMessage("OnClick");
-		}
-		heal.SendMessage("OnClick");
+		Assert.True(heal.activeInHierarchy);
+		Tap(heal);
 		Assert.True(raider.IsAlive, "the raider was not revived");
 		Assert.False(raider.WaitingForRevival);
 		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
@@ -247,6 +246,13 @@ public class CombatTests
 		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
 		UICamera.Notify(null, "OnClick", null);
+		Engine.Step();
+	}
+
+	// A tap on a button of the HUD (the HUD hears of every tap too).
+	private static void Tap(GameObject button)
+	{
+		UICamera.Notify(button, "OnClick", null);
 		Engine.Step();
 	}
 
