@@ -36,6 +36,12 @@ public class Campfire : Building
 	{
 		return false;
 	}
+
+	public override bool IsRadialVisible(eMenuItemFunction radialfunction)
+	{
+		// It stands at a special position, where the graph moves hero houses only.
+		return radialfunction != eMenuItemFunction.MoveBuilding && base.IsRadialVisible(radialfunction);
+	}
 	protected override void ReferenceChildrenObjects( eState state )
 	{
 		base.ReferenceChildrenObjects( state ); 

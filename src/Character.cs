@@ -344,7 +344,9 @@ public class Character : ISavable, IComparable<Character>
     Avatar.Controller.SetCustomisation(CharacterData.Customisation);
     m_Avatar.PlayDebugMarkerParticleEffect();
 
-    m_StateMachine.GotoSaluteCameraState();
+    // The salute pops itself: it goes over the town life the villager goes back to.
+    m_StateMachine.GotoRoamingIdleState();
+    m_StateMachine.PushSaluteCameraState();
     mTrainingBuilding = null;
     if (Character.OnLevelChanged != null)
     {

@@ -25,4 +25,10 @@ public class TownSquare : Building
 	protected override void LoadOverlyingPrefabs()
 	{
 	}
+
+	public override bool IsRadialVisible(eMenuItemFunction radialfunction)
+	{
+		// It stands at a special position, where the graph moves hero houses only.
+		return radialfunction != eMenuItemFunction.MoveBuilding && base.IsRadialVisible(radialfunction);
+	}
 }

@@ -77,13 +77,82 @@ public class TownTests
 		return villager;
 	}
 
+	/// <summary>
+	/// A new villager from the camp, moved into a new house from the house's radial menu once the
+	/// town has run a while: a tap on the house, its primary button, the villager's item in the
+	/// panel.
+	/// </summary>
 	static Character HousedVillager(App app)
 	{
 		House house = (House)BuildAndOpen("FlatVillagerHouse_00");
+		Engine.RunFor(5f);
 		Character villager = NewVillager(app);
-		new CmdMoveInCharacter { Character = villager, House = house }.Execute();
-		Engine.RunFrames(2);
+
+		List<string> exceptions = WatchExceptions();
+		Tap(house);
+		TapRadial("BuildingPrimaryFunction");
+		VillagerSelectPanelContent panel = ActivePanel<VillagerSelectPanelContent>();
+		panel.CharacterItems.Single(i => i.Character == villager).SendMessage("OnClick");
+		Engine.RunFor(5f);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Assert.False(MenuManager.Instance.HasMenuActive);
 		return villager;
+	}
+
+	// The exceptions that the game logs from now on (Unity logs what a message or a frame throws
+	// and goes on).
+	static List<string> WatchExceptions()
+	{
+		List<string> exceptions = new List<string>();
+		Application.RegisterLogCallback((condition, stackTrace, type) =>
+		{
+			if (type == LogType.Exception)
+			{
+				exceptions.Add(condition + "\n" + stackTrace);
+			}
+		});
+		return exceptions;
+	}
+
+	/// <summary>
+	/// Trains the villager in the academy as the player does: a tap on the academy, its primary
+	/// button, the class's item and its train button, the villager's item in the panel it opens.
+	/// </summary>
+	static void TrainFromTheAcademy(TrainingBuilding academy, Character villager, ECharacterClass characterClass)
+	{
+		Tap(academy);
+		TapRadial("BuildingPrimaryFunction");
+		TrainingPanelContent panel = ActivePanel<TrainingPanelContent>();
+		AcademyItemController item = panel.GetComponentsInChildren<AcademyItemController>(true).Single(i => i.Data.characterClass == characterClass);
+		item.SendMessage("OnClick");
+		item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(5);
+		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == villager).SendMessage("OnClick");
+		Engine.RunFrames(5);
+	}
+
+	static void Tap(Building building)
+	{
+		building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+	}
+
+	// The button of that function on the radial menu that is up.
+	static void TapRadial(string function)
+	{
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		Assert.NotNull(radial);
+		Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).Single(b => b.name == function).SendMessage("OnClick");
+		Engine.RunFrames(5);
+	}
+
+	static T ActivePanel<T>() where T : PanelContent
+	{
+		PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
+		Assert.NotNull(menu);
+		T panel = menu.Content as T;
+		Assert.NotNull(panel);
+		return panel;
 	}
 
 	// Job 3: the purchase charges the price, the placement ends with CmdMoveBuildingEnd, and the
@@ -151,23 +220,53 @@ public class TownTests
 		Assert.Equal(next.UpgradeLevel, house.Desc.UpgradeLevel);
 	}
 
-	// Job 4: CmdMoveBuilding picks a building up; CmdMoveBuildingEnd puts it down elsewhere.
+	// Job 4: the radial menu's Move picks a building up; the tick under it puts it down elsewhere.
 	[Fact]
 	public void MoveABuilding()
 	{
 		App app = StartTown();
 		Building house = BuildAndOpen("FlatVillagerHouse_00");
-		uint from = house.Location;
-		uint to = Graph.GetFreeBuildingPosition(house.Desc.DimensionX, house.Desc.DimensionY);
+		MoveFromTheRadial(house);
+	}
 
-		new CmdMoveBuilding { Building = house }.Execute();
+	// Job 4: Move is offered where the graph can move the building: not on the buildings that
+	// stand at special positions (the town square, the builders' yard, ...); after a look at
+	// them the storehouse and the bakery move.
+	[Fact]
+	public void MoveIsOfferedWhereTheBuildingCanMove()
+	{
+		App app = StartTown();
+		Building storehouse = BuildAndOpen("Storehouse_00");
+		Building bakery = BuildAndOpen("Bakery_00");
+		Building[] special = { Graph.GetBuildingsFromType(Building.eBuildingType.eTownSquare).Single(), Graph.BuildersYard, Graph.Campfire, Graph.TradingPost, Graph.WishingWell, Graph.GetPlayerHouse() };
+
+		foreach (Building building in special)
+		{
+			Tap(building);
+			RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+			Assert.True(radial == null || Enumerable.Range(0, radial.ButtonCount).All(i => radial.GetRadialButton(i).name != "MoveBuilding"), building.Desc.name);
+			MenuManager.Instance.Exit();
+			Engine.RunFrames(2);
+		}
+
+		MoveFromTheRadial(storehouse);
+		MoveFromTheRadial(bakery);
+	}
+
+	static void MoveFromTheRadial(Building building)
+	{
+		uint from = building.Location;
+		uint to = Graph.GetFreeBuildingPosition(building.Desc.DimensionX, building.Desc.DimensionY);
+
+		Tap(building);
+		TapRadial("MoveBuilding");
 		Draggable.Instance.MoveToPosition(to, false);
-		new CmdMoveBuildingEnd { Draggable = Draggable.Instance, ResetToInitialPosition = false }.Execute();
+		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
 
-		Assert.NotEqual(from, house.Location);
-		Assert.Equal(to, house.Location);
-		Assert.Same(house, Graph.GetBuildingFromPos(to));
+		Assert.NotEqual(from, building.Location);
+		Assert.Equal(to, building.Location);
+		Assert.Same(building, Graph.GetBuildingFromPos(to));
 	}
 
 	// Job 5: a production building fills as time passes and a tap collects into the currencies.
@@ -301,6 +400,32 @@ public class TownTests
 		Assert.False(villager.IsCriticallyInjured());
 	}
 
+	// Job 7: a villager knocked out stays in a coma when the player comes back to the game (which
+	// enters the town again), comes out of it and rests back to full health in its house as time
+	// passes.
+	[Fact]
+	public void AKnockedOutVillagerRestsBackToHealth()
+	{
+		App app = StartTown();
+		Character villager = HousedVillager(app);
+		villager.CharacterData.CurrentHealth = 0;
+		villager.PutInComa();
+		Engine.RunFrames(2);
+
+		List<string> exceptions = WatchExceptions();
+		Engine.Pause(true);
+		Engine.Pause(false);
+		Engine.RunUntil(() => Scenes.InTree(), 60f);
+		Engine.RunFor(2f);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Assert.True(villager.IsCriticallyInjured());
+		PassMinutes(villager.GetTotalRecoveryTimeRemaining() + 1);
+		Engine.RunFor(2f);
+
+		Assert.False(villager.IsCriticallyInjured());
+		Assert.True(villager.IsAtFullHealth());
+	}
+
 	// Job 7: the villager's states run as time passes, and CmdSelectVillager selects it.
 	[Fact]
 	public void AVillagerLivesInTheTown()
@@ -316,46 +441,66 @@ public class TownTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
 	}
 
-	// Job 8: CmdTrainCharacter, then after the training time and a tap the villager has the class.
+	// Job 8: a villager trained from the academy's panel, in the second class it offers, has the
+	// class once the training time has passed and the academy is tapped, and goes on with its
+	// town life.
 	[Fact]
 	public void TrainAVillager()
 	{
 		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
 		Character villager = HousedVillager(app);
-		TrainingItem archer = (TrainingItem)academy.AvailableCraftingItems.Values.First()[0];
 		int silver = Purse.Silver;
 
-		academy.SetTrainingType(archer);
-		new CmdTrainCharacter { Character = villager, TrainingBuilding = academy }.Execute();
+		TrainFromTheAcademy(academy, villager, ECharacterClass.Swordsman);
+		TrainingItem training = academy.CurrentTraining;
 		Assert.True(villager.IsTraining());
-		Assert.Equal(silver - archer.craftingCost, Purse.Silver);
+		Assert.Equal(ECharacterClass.Swordsman, training.characterClass);
+		Assert.Equal(silver - training.craftingCost, Purse.Silver);
 
-		PassMinutes(archer.craftingTime);
-		new CmdSelectBuilding { Building = academy }.Execute();
-		Engine.RunFrames(2);
+		PassMinutes(training.craftingTime);
+		Tap(academy);
+		Engine.RunFor(10f);
 
-		Assert.Equal(ECharacterClass.Archer, villager.GetCharacterClassType());
-		Assert.Equal(archer.amount, villager.CharacterData.Level);
+		Assert.Equal(ECharacterClass.Swordsman, villager.GetCharacterClassType());
+		Assert.Equal(training.amount, villager.CharacterData.Level);
+		Assert.False(villager.m_StateMachine.IsStateless());
 	}
 
-	// Job 8: CmdHurryTraining ends the training at once for amber.
+	// Job 8: while a villager trains, a tap on the academy offers to hurry it; its Hurry button
+	// and the hurry panel's button end the training at once for amber.
 	[Fact]
 	public void HurryTraining()
 	{
 		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
 		Character villager = HousedVillager(app);
-		academy.SetTrainingType((TrainingItem)academy.AvailableCraftingItems.Values.First()[0]);
-		new CmdTrainCharacter { Character = villager, TrainingBuilding = academy }.Execute();
+		TrainFromTheAcademy(academy, villager, ECharacterClass.Archer);
 		int amber = Purse.Amber;
 
-		new CmdHurryTraining { Building = academy }.Execute();
-		new CmdSelectBuilding { Building = academy }.Execute();
-		Engine.RunFrames(2);
+		Tap(academy);
+		TapRadial("Hurry");
+		ActivePanel<HurryTrainingContent>().hurryButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Tap(academy);
 
 		Assert.True(Purse.Amber < amber);
 		Assert.Equal(ECharacterClass.Archer, villager.GetCharacterClassType());
+	}
+
+	// The academy's panel shows each class it trains in its own item.
+	[Fact]
+	public void TheAcademyOffersEachClass()
+	{
+		App app = StartTown();
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
+
+		Tap(academy);
+		TapRadial("BuildingPrimaryFunction");
+		AcademyItemController[] items = ActivePanel<TrainingPanelContent>().GetComponentsInChildren<AcademyItemController>(true);
+
+		Assert.Equal(academy.CraftableItems.Values.Sum(x => x.Count), items.Length);
+		Assert.Equal(items.Length, items.Select(i => i.Data.characterClass).Distinct().Count());
 	}
 
 	// Job 9: CmdCraftEquipment makes the item after its time; CmdEquipCharacter equips it and

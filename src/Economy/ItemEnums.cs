@@ -24,6 +24,10 @@ public enum EItemType
 	SawmillWood,
 	StonemasonStone,
 	ResearchItem,
+	TrainingSwordsman,
+	TrainingRogue,
+	TrainingHeavy,
+	TrainingAlchemist,
 }
 
 public enum EItemCategory

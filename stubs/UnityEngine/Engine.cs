@@ -530,10 +530,12 @@ namespace UnityEngine
 		}
 
 		// The player leaves the game (paused: true) or comes back to it: Unity sends
-		// OnApplicationPause to every script.
+		// OnApplicationPause to every script at the end of a frame, so what the scripts destroy
+		// then is gone before the next frame's Update.
 		public static void Pause(bool paused)
 		{
 			SendToAll("OnApplicationPause", paused);
+			RunDestroys();
 		}
 
 		internal static void SendToAll(string message, object arg)

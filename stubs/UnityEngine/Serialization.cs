@@ -182,7 +182,7 @@ namespace UnityEngine
 				return null;
 			string name = PlaceholderName(fieldName);
 			if (t == typeof(GameObject))
-				return NewPlaceholder(owner, name);
+				return NewAssetPlaceholder(name);
 			if (t == typeof(Transform))
 				return NewPlaceholder(owner, name).transform;
 			if (typeof(Component).IsAssignableFrom(t))
@@ -225,6 +225,24 @@ namespace UnityEngine
 			GameObject go = new GameObject(name);
 			go.m_isPlaceholder = true;
 			go.m_transform.SetParent(owner.transform, false);
+			return go;
+		}
+
+		// A blank prefab: an asset outside the scene, as a referenced prefab is in Unity; it runs
+		// nothing, only the copies Instantiate makes of it do.
+		private static GameObject NewAssetPlaceholder(string name)
+		{
+			Engine.BuildContext ctx = Engine.BeginBuild(true, false);
+			GameObject go;
+			try
+			{
+				go = new GameObject(name);
+				go.m_isPlaceholder = true;
+			}
+			finally
+			{
+				Engine.EndBuild(ctx);
+			}
 			return go;
 		}
 
