@@ -2,7 +2,8 @@ using System.Reflection;
 using UnityEngine;
 
 // The economy's part of the host: the game database asset's inspector data that no table of the
-// database file holds, the tutorial's prefabs and the rows of the economy panels.
+// database file holds, the tutorial's prefabs, the rows of the economy panels and the top bar's
+// objective lines.
 public static partial class Scenes
 {
 	// The economy panels' rows, in place of the plain rows the menus register: their buttons send
@@ -20,6 +21,25 @@ public static partial class Scenes
 		});
 		// The wish's reward panel, with its button that sends the item to the storehouse.
 		RegisterPanel<MainPanelWishingWellReward>("WishingWellRewardPanel", go => MenuButton(go, "StorehouseButton", go, "OnSendToStoreHouse"));
+	}
+
+	// The top bar's objective title and step caption, which fade and slide in and out; the caption
+	// pulses as its objective completes.
+	static void BuildObjectiveLines(GUIObjectivesLabel objectives)
+	{
+		GameObject line = null;
+		foreach (string name in new string[] { "m_objective", "m_subObjective" })
+		{
+			line = MenuChild(objectives.gameObject, name.Substring(2));
+			line.AddComponent<UILabel>();
+			line.AddComponent<TweenColor>();
+			line.AddComponent<TweenPosition>();
+			SetMenuField(objectives, name, line);
+		}
+		AnimationClip pulse = new AnimationClip();
+		pulse.name = "ObjectivePulsing";
+		pulse.length = 0.5f;
+		line.AddComponent<Animation>().AddClip(pulse, "ObjectivePulsing");
 	}
 
 	private static void BuildGoalItem(GameObject go, Component item)
