@@ -29,11 +29,24 @@ public class CombatTests
 		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Count > 0, 60f), "no enemy came");
 		Assert.NotEmpty(combat.GetActiveEntities(CombatAlliance.Ally));
 
-		// The hero's special power charges; the player taps the hero's button, then the power button.
+		// Once the battle is on, the player taps the hero's button, then the ground ahead: the squad
+		// walks there.
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled, 60f), "the battle did not begin");
 		CombatEntity hero = combat.GetHero(0);
+		HeroButton(hero).SendMessage("OnClick");
+		Assert.True(combat.IsSelected(hero), "the hero's button did not select the squad");
+		Vector3 spot = hero.transform.position + new Vector3(100f, 0f, 150f);
+		TapInFight(spot);
+		Assert.True(Engine.RunUntil(() => Vector3.Distance(hero.transform.position, spot) < 30f, 20f), "the squad did not go where it was sent, it is at " + hero.transform.position);
+
+		// A tap on an enemy sends the squad at it.
+		CombatEntity enemy = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable);
+		TapInFight(enemy.transform.position);
+		Assert.True(Engine.RunUntil(() => hero.CurrentTarget == enemy || !enemy.IsAlive, 10f), "the squad did not attack the enemy tapped");
+
+		// The hero's special power charges; the player taps the power button.
 		SpecialPower power = hero.GetPower(0);
 		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
-		PlayerHUD.Instance.SelectHeroExclusive(hero);
 		PlayerHUD.Instance.UseSpecialPower();
 		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), "the power was not used");
 		Assert.Same(power, hero.ActivePower);
@@ -155,6 +168,55 @@ public class CombatTests
 		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
 	}
 
+	// Once the quest has passed its ninth mission, a raider knocked out in a fight waits to be
+	// revived: the player taps the revive button, then the heal button over it, which revives him
+	// for amber; short of amber, the tap opens the store instead.
+	[Fact]
+	public void AKnockedOutRaiderIsRevivedForAmberFromTheReviveButton()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("10");
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		try
+		{
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && PlayerHUD.Instance.ReviveButton != null, 60f), "no revive button");
+		CombatEntity raider = combat.GetHero(0);
+		raider.InflictDamage(raider.CurrentData.CurrentHealth * 10, null, false);
+		Engine.RunFrames(2);
+		Assert.True(raider.WaitingForRevival, "the raider was not knocked out");
+
+		GameObject button = PlayerHUD.Instance.ReviveButton.gameObject;
+		GameObject heal = PlayerHUD.Instance.ReviveButton.HealButton;
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, 0);
+		button.SendMessage("OnClick");
+		Assert.True(heal.activeInHierarchy, "the heal button did not open");
+		heal.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eIAPMenu), "the store did not open");
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Assert.True(raider.WaitingForRevival);
+		Assert.False(app.GameTimer.IsPaused);
+
+		int cost = combat.GetCostToReviveRaiders(1);
+		Assert.True(cost > 0);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, cost);
+		if (!heal.activeInHierarchy)
+		{
+			button.SendMessage("OnClick");
+		}
+		heal.SendMessage("OnClick");
+		Assert.True(raider.IsAlive, "the raider was not revived");
+		Assert.False(raider.WaitingForRevival);
+		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
+		}
+		finally
+		{
+			Retreat(combat);
+		}
+	}
+
 	// The player's side of the map: the mission chosen, the squads filled as the troop selection
 	// does, and the mission started; then frames run until the battle has begun.
 	private static Mission StartFight(App app)
@@ -176,6 +238,28 @@ public class CombatTests
 			combat.SetNextStage(BattleStage.RETREAT);
 		}
 		Engine.RunUntil(() => combat.GetBattleStage() == BattleStage.RESULTPANEL, 30f);
+	}
+
+	// A tap in the fight at a world position: the touch lands where the camera shows it, and goes
+	// to the combat controller (UICamera's fall-through).
+	private static void TapInFight(Vector3 worldPosition)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		UICamera.Notify(null, "OnClick", null);
+		Engine.Step();
+	}
+
+	private static GameObject HeroButton(CombatEntity hero)
+	{
+		for (int i = 0; i < PlayerHUD.Instance.HeroButtonsCount; i++)
+		{
+			if (PlayerHUD.Instance.GetHeroButtonLogic(i).Hero == hero)
+			{
+				return PlayerHUD.Instance.GetHeroButton(i);
+			}
+		}
+		return null;
 	}
 
 	private static CombatResultPanel FindResultPanel()
