@@ -112,7 +112,7 @@ public static partial class Scenes
 		new GameObject("TrunkSection").transform.position = Vector3.zero;
 		Tagged("TreeScene_RootGround", "RootGround", new Vector3(0f, -200f, 0f));
 		Tagged("TreeScene_TrunkTop", "TrunkTop", new Vector3(0f, 200f, 0f));
-		Tagged("TreeScene_Canopy", "Canopy_04", new Vector3(0f, 400f, 0f));
+		GameObject canopy = Tagged("TreeScene_Canopy", "Canopy_04", new Vector3(0f, 400f, 0f));
 		Tagged("TreeScene_ScrollLimitUpper", "ScrollLimitUpper", new Vector3(0f, 800f, 0f));
 		Tagged("TreeScene_ScrollLimitLower", "ScrollLimitLower", new Vector3(0f, -400f, 0f));
 		Tagged("Camp", "Camp", new Vector3(-300f, -250f, 0f));
@@ -127,6 +127,8 @@ public static partial class Scenes
 		for (uint loc = (uint)BuildingGraph.SpecialLocation.HeroHouse_A0; loc <= (uint)BuildingGraph.SpecialLocation.HeroHouse_F1; ++loc)
 		{
 			Location(((BuildingGraph.SpecialLocation)loc).ToString(), new Vector3(-300f + 50f * (loc - 2), 500f, 0f));
+			// Where the canopy puts the bridge to a hero house there.
+			TreeChild(canopy, ((BuildingGraph.SpecialLocation)loc).ToString().Replace("House", "Bridge"), new Vector3(-300f + 50f * (loc - 2), 80f, 0f));
 		}
 
 		for (int i = 0; i < kNumTreeCollectables; ++i)

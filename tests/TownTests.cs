@@ -567,6 +567,56 @@ public class TownTests
 		Assert.False(lab.IsAnythingReadyToCollect());
 	}
 
+	// Every building type of the data that the builders' yard sells is bought, placed and built;
+	// what a production or weapon building makes is made and collected; each is upgraded where
+	// the data says.
+	[Fact]
+	public void EveryBuildingTypeIsBuiltWorkedAndUpgraded()
+	{
+		App app = StartTown();
+		BuildAndOpen("Storehouse_00");
+		List<string> exceptions = WatchExceptions();
+		for (Building.eBuildingType type = Building.eBuildingType.eDwelling; type < Building.eBuildingType.NumBuildingTypes; ++type)
+		{
+			List<BuildingDescription> levels = app.GameDB.GetBuildingsOfType(type);
+			foreach (BuildingDescription desc in levels.Where(d => d.BuildCost > 0 && !levels.Any(l => l.NextUpgrade == d.name)))
+			{
+				Purse.SetCurrency(Currencies.Type.Silver, Purse.MaxSilver);
+				Purse.SetCurrency(Currencies.Type.Wood, Purse.MaxWood);
+				Purse.SetCurrency(Currencies.Type.Stone, Purse.MaxStone);
+				// The tree grows a floor when the trunk is full, as an acorn given to it does.
+				for (int floors = 0; floors < 5 && (BuildingFactory.CheckConstructionPossible(desc) & Building.BuildingFailType.NoSpace) != 0; floors++)
+				{
+					TreeManager.Instance.TreeStructure.GrowTree();
+					Engine.RunFor(30f);
+				}
+				Building building = type == Building.eBuildingType.eStorehouse ? Graph.GetBuildingsFromType(type).Single() : BuildAndOpen(desc.name);
+
+				CraftBuilding crafts = building as CraftBuilding;
+				if (crafts is ResourceProductionBuilding || crafts is WeaponCraftBuilding)
+				{
+					GameItem item = crafts.AvailableCraftingItems.Values.First()[0];
+					new CmdCraftEquipment { Building = crafts, Item = item }.Execute();
+					PassMinutes(item.craftingTime);
+					Assert.True(crafts.IsAnythingReadyToCollect(), desc.name);
+					Tap(building);
+					MenuManager.Instance.Exit();
+					Engine.RunFrames(2);
+				}
+
+				BuildingDescription next = desc.UpgradesTo;
+				if (next != null)
+				{
+					new CmdUpgradeBuilding { Building = building, Instant = false }.Execute();
+					PassMinutes(next.BuildTime);
+					Tap(building);
+					Assert.Equal(next.name, building.Desc.name);
+				}
+			}
+		}
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
 	// The commands go nowhere while they are disabled, and to the hook alone while one is set.
 	[Fact]
 	public void CommandsCanBeDisabledOrHooked()
