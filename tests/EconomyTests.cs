@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -248,6 +249,19 @@ public class EconomyTests
 		Engine.RunFor(3f);
 		Assert.Equal(before + reward, app.LRPlayer.Currencies.GetCurrency(currency));
 		Assert.True(request.hasBeenSubmitted);
+
+		// At the last map section too, the next requests ask for what the town makes.
+		MenuManager.Instance.Exit();
+		app.MissionManager.Debug_SetQuestMission(app.GameDB.GetMapLocationCount().ToString());
+		TradeRequest[] earlier = (TradeRequest[])post.GetCurrentTradeRequests().Clone();
+		app.GameTimer.SkipTime(TimeSpan.FromDays(1));
+		Engine.RunFrames(2);
+		foreach (TradeRequest next in post.GetCurrentTradeRequests())
+		{
+			Assert.DoesNotContain(next, earlier);
+			Assert.NotEmpty(next.requestItems);
+			Assert.All(next.requestItems, x => Assert.Contains(x.itemID, ((CraftBuilding)fletcher).CraftableItems.Values.SelectMany(l => l).Select(i => i.id)));
+		}
 	}
 
 	private static void currenciesForBuilding(App app)
