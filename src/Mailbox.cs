@@ -313,6 +313,7 @@ public class Mailbox : MonoBehaviour, ISavable
         switch (type)
         {
             case MailType.None:
+            case MailType.TreeVisit:
             {
                 return new Mail(id, from, to, time, type, body);
             }

@@ -70,8 +70,9 @@ public class ServicesTests
 
 	// Job 23: a friend's gift mail reaches the mailbox; the player builds the tavern, taps a
 	// friend's marker on the map and the visit button, taps the villager holding the gift in the
-	// friend's town and leaves it: back home the gift is paid and the friend thanked by mail. The
-	// player's progress reaches the server with the save, for the friends' markers.
+	// friend's town and leaves it: back home (the tavern still standing) the gift is paid and the
+	// friend thanked by mail, and a friend's visit mail gives a token at the tavern. The player's
+	// progress reaches the server with the save, for the friends' markers.
 	[Fact]
 	public void AFriendsTownIsVisitedAndItsGiftCollected()
 	{
@@ -86,6 +87,11 @@ public class ServicesTests
 		Assert.Empty(LocalGameServer.Instance.GetMails("FB_" + kPlayerFacebookId));
 
 		UiTests.Build(app, "Tavern_00");
+		Dictionary<Currencies.Type, int> purse = new Dictionary<Currencies.Type, int>();
+		foreach (Currencies.Type type in new[] { Currencies.Type.Amber, Currencies.Type.Silver, Currencies.Type.Food, Currencies.Type.Wood, Currencies.Type.Stone, Currencies.Type.Tokens })
+		{
+			purse[type] = app.LRPlayer.Currencies.GetCurrency(type);
+		}
 		Assert.Equal(1, SocialManager.Instance.TavernLevel);
 		// The map button (a second tap when the first showed an offer).
 		app.LRPlayer.NoteReadyToLeaveTree(true);
@@ -122,7 +128,19 @@ public class ServicesTests
 		Assert.Equal(1, app.Gamestats.GetStat(Gamestats.StatTotal.GiftCollected));
 		Assert.False(app.PlayerGiftManager.IsGiftAvailableForPlayer(kFriendId));
 		Assert.Equal(MailType.TreeVisit.ToString(), Assert.Single(LocalGameServer.Instance.GetMails(kFriendId)).Type);
+		Currencies.Type paid = gift.reward == RewardType.Token ? Currencies.Type.Tokens : (Currencies.Type)Enum.Parse(typeof(Currencies.Type), gift.reward.ToString());
 		Assert.True(gift.amount > 0);
+		Assert.Equal(purse[paid] + gift.amount, app.LRPlayer.Currencies.GetCurrency(paid));
+
+		// A friend who visited the town mails it: a token at the tavern, once the wishing well is open.
+		TreeManager.Instance.BuildingGraph.WishingWell.WishingEnabled = true;
+		LocalGameServer.Instance.SendMail(kFriendId, "FB_" + kPlayerFacebookId, MailType.TreeVisit.ToString(), new Hashtable());
+		app.MailBox.CheckMails();
+		int tokens = app.LRPlayer.Currencies.Tokens;
+		new CmdSelectBuilding { Building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern).Single() }.Execute();
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<ToastPanel>().gameObject);
+		Assert.Equal(tokens + app.GameDB.TreeCollectableData.tokenGiftAmount, app.LRPlayer.Currencies.Tokens);
 	}
 
 	// Job 24: the top bar's wanted level button opens its panel, whose leaderboard button opens

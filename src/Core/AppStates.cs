@@ -163,7 +163,13 @@ public class TreeState : AppSceneState, ISavable
 	protected override void OnSceneExit()
 	{
 		App app = App.Instance;
-		WriteTreeData();
+		// The scene is no longer ready here (WriteTreeData would skip it): the tree is written as
+		// it is left, unless the whole game is being torn down.
+		if (TreeManager.Instance != null)
+		{
+			ResetSaveKeys();
+			WriteSaveData(Key, 0);
+		}
 		app.SavegameManager.Unregister(this);
 		app.LRPlayer.NoteReadyToLeaveTree(false);
 		app.CharacterManager.FinaliseCharacters();
