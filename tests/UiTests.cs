@@ -89,9 +89,9 @@ public class UiTests
 		Assert.Equal(amber + app.GameDB.QueryRateMeData("RateMe_Data").RewardQuantity, app.LRPlayer.Currencies.Amber);
 	}
 
-	// Job 29, the town: the top bar's panels (villager search, objectives, fame level, store), a
-	// building's radial menu and its main panel, and a villager's equipment open from their
-	// buttons and close again.
+	// Job 29, the town: the top bar's panels (villager search, objectives, fame and wanted levels,
+	// store), a building's radial menu and its main panel, and a villager's equipment open from
+	// their buttons and close again.
 	[Fact]
 	public void TownPanelsOpenFromTheirButtonsAndClose()
 	{
@@ -112,6 +112,10 @@ public class UiTests
 		OpenFromButton("Button_Fame");
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu));
 		Assert.NotNull(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<FameLevelInfoPanel>());
+		CancelAndCheckClosed();
+
+		OpenFromButton("Button_Wanted");
+		Assert.NotNull(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<WantedLevelInfoPanel>());
 		CancelAndCheckClosed();
 
 		OpenFromButton("Button_IAP");
