@@ -68,6 +68,7 @@ public class UiTests
 		likeMe = TreeManager.Instance.ReminderPopups.OfType<LikeMe>().Single();
 		LikeMePanel likePanel = Object.FindObjectOfType<LikeMePanel>();
 		Assert.NotNull(likePanel);
+		Assert.False(MenuManager.Instance.m_mapPanel.activeSelf);
 		Assert.True(app.MissionRewardsManager.HasPendingMissionReward());
 		Click(likePanel.transform.Find("ConfirmButton").gameObject);
 		Engine.RunFor(1f);
