@@ -68,6 +68,7 @@ public class UiTests
 		likeMe = TreeManager.Instance.ReminderPopups.OfType<LikeMe>().Single();
 		LikeMePanel likePanel = Object.FindObjectOfType<LikeMePanel>();
 		Assert.NotNull(likePanel);
+		Assert.False(MenuManager.Instance.m_mapPanel.activeSelf);
 		Assert.True(app.MissionRewardsManager.HasPendingMissionReward());
 		Click(likePanel.transform.Find("ConfirmButton").gameObject);
 		Engine.RunFor(1f);
@@ -89,9 +90,9 @@ public class UiTests
 		Assert.Equal(amber + app.GameDB.QueryRateMeData("RateMe_Data").RewardQuantity, app.LRPlayer.Currencies.Amber);
 	}
 
-	// Job 29, the town: the top bar's panels (villager search, objectives, fame level, store), a
-	// building's radial menu and its main panel, and a villager's equipment open from their
-	// buttons and close again.
+	// Job 29, the town: the top bar's panels (villager search, objectives, fame and wanted levels,
+	// store), a building's radial menu and its main panel, and a villager's equipment open from
+	// their buttons and close again.
 	[Fact]
 	public void TownPanelsOpenFromTheirButtonsAndClose()
 	{
@@ -112,6 +113,10 @@ public class UiTests
 		OpenFromButton("Button_Fame");
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu));
 		Assert.NotNull(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<FameLevelInfoPanel>());
+		CancelAndCheckClosed();
+
+		OpenFromButton("Button_Wanted");
+		Assert.NotNull(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<WantedLevelInfoPanel>());
 		CancelAndCheckClosed();
 
 		OpenFromButton("Button_IAP");
