@@ -2,9 +2,52 @@ using System.Reflection;
 using UnityEngine;
 
 // The economy's part of the host: the game database asset's inspector data that no table of the
-// database file holds, and the tutorial's prefabs.
+// database file holds, the tutorial's prefabs, the rows of the economy panels and the top bar's
+// objective lines.
 public static partial class Scenes
 {
+	// The economy panels' rows, in place of the plain rows the menus register: their buttons send
+	// what the rows' prefabs send, and the goal rows zoom out as their reward is collected.
+	static partial void RegisterEconomy()
+	{
+		RegisterItem("TraderPanel", typeof(TraderGridItem), go =>
+			SetMenuField(go.GetComponent<TraderGridItem>(), "actionBtn", MenuButton(go, "BuyButton", go, "OnBuy")));
+		RegisterItem("ObjectivesPanel", typeof(AchievementGridItem), go => BuildGoalItem(go, go.GetComponent<AchievementGridItem>()));
+		RegisterItem("ObjectivesPanel", typeof(ObjectiveGridItem), go => BuildGoalItem(go, go.GetComponent<ObjectiveGridItem>()));
+		RegisterItem("TradingPostPanel", typeof(TradingPostItemController), go =>
+		{
+			BuildTradingPostItem(go);
+			SetMenuField(go.GetComponent<TradingPostItemController>(), "m_mainButtonOBJ", MenuButton(go, "SendButton", go, "MainButtonPressed"));
+		});
+		// The wish's reward panel, with its button that sends the item to the storehouse.
+		RegisterPanel<MainPanelWishingWellReward>("WishingWellRewardPanel", go => MenuButton(go, "StorehouseButton", go, "OnSendToStoreHouse"));
+	}
+
+	// The top bar's objective title and step caption, which fade and slide in and out; the caption
+	// pulses as its objective completes.
+	static void BuildObjectiveLines(GUIObjectivesLabel objectives)
+	{
+		GameObject line = null;
+		foreach (string name in new string[] { "m_objective", "m_subObjective" })
+		{
+			line = MenuChild(objectives.gameObject, name.Substring(2));
+			line.AddComponent<UILabel>();
+			line.AddComponent<TweenColor>();
+			line.AddComponent<TweenPosition>();
+			SetMenuField(objectives, name, line);
+		}
+		AnimationClip pulse = new AnimationClip();
+		pulse.name = "ObjectivePulsing";
+		pulse.length = 0.5f;
+		line.AddComponent<Animation>().AddClip(pulse, "ObjectivePulsing");
+	}
+
+	private static void BuildGoalItem(GameObject go, Component item)
+	{
+		go.AddComponent<TweenScale>();
+		SetMenuField(item, "m_rewardButton", MenuButton(go, "CollectButton", go, "CollectReward"));
+	}
+
 	static partial void AddEconomyToMaster(GameObject master)
 	{
 		AddTutorialPrefabs(master);

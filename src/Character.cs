@@ -344,7 +344,9 @@ public class Character : ISavable, IComparable<Character>
     Avatar.Controller.SetCustomisation(CharacterData.Customisation);
     m_Avatar.PlayDebugMarkerParticleEffect();
 
-    m_StateMachine.GotoSaluteCameraState();
+    // The salute pops itself: it goes over the town life the villager goes back to.
+    m_StateMachine.GotoRoamingIdleState();
+    m_StateMachine.PushSaluteCameraState();
     mTrainingBuilding = null;
     if (Character.OnLevelChanged != null)
     {
@@ -1192,9 +1194,7 @@ public class Character : ISavable, IComparable<Character>
 
   public void ShowCharacterCollectBubble(CollectFxType type)
   {
-    // Dynamic-mission bubbles are never shown from here. CreateAvatar has already removed that
-    // type from the queue front before it calls this.
-    if (type == CollectFxType.None || type == CollectFxType.CharacterDynamicMissionBubble)
+    if (type == CollectFxType.None)
     {
       return;
     }
