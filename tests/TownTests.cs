@@ -38,15 +38,30 @@ public class TownTests
 	}
 
 	/// <summary>
-	/// Buys a building from the builders' yard and confirms the placement the preview offers, as
-	/// the tick under the preview does.
+	/// Buys a building from the builders' yard as the player does (a tap on the yard, its primary
+	/// button, the building's tab, item and buy button) and confirms the placement with the tick
+	/// under the preview.
 	/// </summary>
 	static Building PlaceNewBuilding(string name)
 	{
 		BuildingDescription desc = App.Instance.GameDB.GetBuildingDescription(name);
 		List<Building> before = Graph.GetBuildingsFromType(desc.Type);
 
-		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
+		// The blueprint that a quest gives for it.
+		string blueprint = App.Instance.GameDB.QueryBlueprintForBuilding(name);
+		if (blueprint != string.Empty && App.Instance.PlayerInventory.GetConsumedBlueprint(blueprint) == null)
+		{
+			App.Instance.PlayerInventory.ConsumeBlueprint(blueprint);
+		}
+		Tap(Graph.BuildersYard);
+		TapRadial("BuildingPrimaryFunction");
+		BuildersYardPanelContent panel = ActivePanel<BuildersYardPanelContent>();
+		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == desc.Category.ToString()).SendMessage("OnClick");
+		Engine.RunFrames(2);
+		BuildingItemController item = panel.GetComponentsInChildren<BuildingItemController>(true).Single(i => i.Data == desc);
+		item.SendMessage("OnClick");
+		item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
 		Draggable preview = Draggable.Instance;
 		Assert.NotNull(preview);
 		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
@@ -203,7 +218,8 @@ public class TownTests
 		Assert.Equal(Building.BuildingFailType.NoProblem, failWhenAffordable & Building.BuildingFailType.CantAfford);
 	}
 
-	// Job 4: CmdUpgradeBuilding raises the level once the upgrade time has passed.
+	// Job 4: the upgrade panel's button, from the radial menu, raises the level once the upgrade
+	// time has passed and the building is tapped.
 	[Fact]
 	public void UpgradeAHouse()
 	{
@@ -211,11 +227,13 @@ public class TownTests
 		Building house = BuildAndOpen("FlatVillagerHouse_00");
 		BuildingDescription next = house.Desc.UpgradesTo;
 
-		new CmdUpgradeBuilding { Building = house, Instant = false }.Execute();
+		Tap(house);
+		TapRadial("Upgrade");
+		ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
 		Assert.True(house.IsUpgrading());
 		PassMinutes(next.BuildTime);
-		new CmdSelectBuilding { Building = house }.Execute();
-		Engine.RunFrames(2);
+		Tap(house);
 
 		Assert.Equal(next.UpgradeLevel, house.Desc.UpgradeLevel);
 	}
@@ -269,7 +287,8 @@ public class TownTests
 		Assert.Same(building, Graph.GetBuildingFromPos(to));
 	}
 
-	// Job 5: a production building fills as time passes and a tap collects into the currencies.
+	// Job 5: what the craft panel's button starts is made as time passes, and a tap on the building
+	// collects it into the currencies.
 	[Fact]
 	public void ProduceAndCollectFood()
 	{
@@ -279,10 +298,14 @@ public class TownTests
 		ResourcesItem bread = (ResourcesItem)bakery.AvailableCraftingItems.Values.First()[0];
 		int food = Purse.Food;
 
-		bakery.EnqueueItemForCrafting(bread, false);
+		Tap(bakery);
+		TapRadial("BuildingPrimaryFunction");
+		ActivePanel<FoodCraftPanelContent>().GetComponentsInChildren<BakeryItemController>(true).First(i => i.Data.id == bread.id).m_buttonCraftOBJ.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		MenuManager.Instance.Exit();
 		PassMinutes(bread.craftingTime);
 		Assert.True(bakery.IsAnythingReadyToCollect());
-		new CmdSelectBuilding { Building = bakery }.Execute();
+		Tap(bakery);
 
 		Assert.Equal(food + bread.amount, Purse.Food);
 		Assert.False(bakery.IsAnythingReadyToCollect());
@@ -503,8 +526,8 @@ public class TownTests
 		Assert.Equal(items.Length, items.Select(i => i.Data.characterClass).Distinct().Count());
 	}
 
-	// Job 9: CmdCraftEquipment makes the item after its time; CmdEquipCharacter equips it and
-	// the villager's attack changes.
+	// Job 9: the weapon panel's craft button makes the item after its time; CmdEquipCharacter
+	// equips it and the villager's attack changes.
 	[Fact]
 	public void CraftAndEquipABow()
 	{
@@ -515,7 +538,15 @@ public class TownTests
 		int silver = Purse.Silver;
 		float attack = robin.CharacterData.GetStat(StatType.Damage);
 
-		new CmdCraftEquipment { Building = fletcher, Item = bow }.Execute();
+		Tap(fletcher);
+		TapRadial("BuildingPrimaryFunction");
+		WeaponCraftPanelContent panel = ActivePanel<WeaponCraftPanelContent>();
+		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == bow.type.ToString()).SendMessage("OnClick");
+		Engine.RunFrames(2);
+		panel.GetComponentsInChildren<WeaponCraftItemController>(true).First(i => i.Data != null && i.Data.id == bow.id).GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
 		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
 		PassMinutes(bow.craftingTime);
 		Assert.Single(fletcher.CompletedItems);
@@ -544,7 +575,8 @@ public class TownTests
 		Assert.Single(fletcher.CompletedItems);
 	}
 
-	// Job 10: a research item completes over time and, once collected, raises its stat.
+	// Job 10: a research started from the lab's panel completes over time and, once a tap on the
+	// lab collects it, raises its stat.
 	[Fact]
 	public void ResearchRaisesAStat()
 	{
@@ -553,12 +585,20 @@ public class TownTests
 		ResearchItem research = (ResearchItem)lab.AvailableCraftingItems.Values.First()[0];
 		float before = app.PlayerInventory.GetResearchStatValue(research.statModified, research.classId);
 
-		Purse.SpendCurrency(research.currency, research.craftingCost, Currencies.ExpenditureContext.ResearchItem, research.SwrveID, research.craftLevel);
-		lab.StartResearch(research);
+		Tap(lab);
+		TapRadial("BuildingPrimaryFunction");
+		ResearchPanelContent panel = ActivePanel<ResearchPanelContent>();
+		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == research.classId.ToString()).SendMessage("OnClick");
+		Engine.RunFrames(2);
+		ResearchGridItem item = panel.GetComponentsInChildren<ResearchGridItem>(true).First(i => i.data != null && i.data.id == research.id);
+		item.SendMessage("OnClick");
+		item.ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
 		PassMinutes(research.craftingTime);
 		Assert.True(lab.IsAnythingReadyToCollect());
-		new CmdSelectBuilding { Building = lab }.Execute();
-		Engine.RunFrames(2);
+		Tap(lab);
 		ToastPanel toast = UnityEngine.Object.FindObjectOfType(typeof(ToastPanel)) as ToastPanel;
 		toast.Dismiss();
 		Engine.RunFrames(2);
