@@ -134,7 +134,7 @@ public static partial class Scenes
 			GameObject collectable = new GameObject("TreeCollectable" + i);
 			collectable.transform.position = new Vector3(-100f + 60f * i, 50f * i, -1f);
 			collectable.AddComponent<CommandClick>();
-			collectable.AddComponent<TreeCollectable>();
+			collectable.AddComponent<TreeCollectable>().Type = ECollectableType.Mushroom;
 		}
 
 		// The town's top bar (ui part).
@@ -167,6 +167,8 @@ public static partial class Scenes
 			sprite.AddComponent<BoxCollider>();
 		}
 		GameObject gloss = TreeChild(go.transform.Find("Tick").gameObject, "TickButtonGloss", Vector3.zero);
+		// The tick pulses when the tutorial asks for the placement to be confirmed.
+		go.transform.Find("Tick").gameObject.AddComponent<TweenScale>().enabled = false;
 		TreeChild(gloss, "Gloss", Vector3.zero).AddComponent<UISprite>();
 	}
 

@@ -987,8 +987,27 @@ public class TutorialManager : StateMachine, ISavable
 			CurrentStep.ExecuteCommand(command);
     }
 
+	/// <summary>
+	/// The scene the player was last seen entering, empty once it is left.
+	/// </summary>
+	public string SceneEntered { get; private set; }
+
+	/// <summary>
+	/// The guided step running in the scene being left is left with it, while what it works on is
+	/// still there; it starts again when the player comes back.
+	/// </summary>
+	public void OnSceneExit(string sceneName)
+	{
+		SceneEntered = string.Empty;
+		if (CurrentStep != null && CurrentStep.SceneName == sceneName && GetCurrentState() != null && GetCurrentState().name == CurrentStep.Name)
+		{
+			ClearActiveStates();
+		}
+	}
+
 	public void OnSceneEnter(string sceneName)
 	{
+		SceneEntered = sceneName;
 		if (SocialManager.Instance.IsSpectatorMode) {
             return;
         }

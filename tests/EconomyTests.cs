@@ -386,27 +386,6 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void NewGameWalksTheTutorialStepsInOrder()
-	{
-		App app = GameFixture.StartNewGame();
-		TutorialManager tutorial = app.TutorialManager;
-		Assert.Equal("DialogIntro", tutorial.CurrentStep.Name);
-		Assert.False(tutorial.IsTutorialCompleted());
-
-		// The player reads the intro dialogs, one tap each; the next step asks for the storehouse.
-		for (int i = 0; i < 60 && tutorial.CurrentStep.Name == "DialogIntro"; i++)
-		{
-			Engine.RunFor(0.5f);
-			if (MenuManager.Instance.DialogBoxActive)
-			{
-				MenuManager.Instance.CloseDialogBox();
-			}
-		}
-		Assert.Equal("BuildStorehouse", tutorial.CurrentStep.Name);
-		Assert.Equal("BuildStorehouse", tutorial.currentTutorialStep);
-	}
-
-	[Fact]
 	public void FirstStartOfADayGivesThatDaysReward()
 	{
 		App app = GameFixture.StartNewGame();

@@ -119,13 +119,13 @@ public class UiTests
 		Assert.Equal(app.GameDB.GetAllIAPPackages().Count, ActivePanel<InAppPurchasePanelContent>().GetComponentsInChildren<IAPItemController>().Length);
 		CancelAndCheckClosed();
 
-		// A building: its radial menu, then its main panel from the radial's first button.
+		// A building: its radial menu, then its main panel from the radial's button of its function.
 		Building yard = TreeManager.Instance.BuildingGraph.BuildersYard;
 		MenuManager.Instance.ShowBuildingMenu(yard);
 		Engine.RunFrames(3);
 		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
 		Assert.NotNull(radial);
-		Click(radial.GetRadialButton(0));
+		Click(Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).First(b => b.name == "BuildingPrimaryFunction"));
 		Engine.RunFrames(3);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eBuildingPrimaryMenu));
 		Assert.NotEmpty(ActivePanel<BuildersYardPanelContent>().GetComponentsInChildren<BuildingItemController>(true));

@@ -163,6 +163,7 @@ public class TreeState : AppSceneState, ISavable
 	protected override void OnSceneExit()
 	{
 		App app = App.Instance;
+		app.TutorialManager.OnSceneExit(name);
 		WriteTreeData();
 		app.SavegameManager.Unregister(this);
 		app.LRPlayer.NoteReadyToLeaveTree(false);
@@ -246,8 +247,22 @@ public class InGameState : AppSceneState
 		{
 			Application.LoadLevelAdditive(m_levelScene);
 		}
-		App.Instance.TutorialManager.OnSceneEnter(name);
+		// The tutorial's fight steps work on the mission, which the combat controller has once the
+		// battle starts.
+		CombatController.OnMissionStarted += OnMissionStarted;
 		App.Instance.ObjectiveManager.OnSceneEnter(name);
+	}
+
+	private void OnMissionStarted()
+	{
+		CombatController.OnMissionStarted -= OnMissionStarted;
+		App.Instance.TutorialManager.OnSceneEnter(name);
+	}
+
+	protected override void OnSceneExit()
+	{
+		CombatController.OnMissionStarted -= OnMissionStarted;
+		App.Instance.TutorialManager.OnSceneExit(name);
 	}
 }
 

@@ -6,6 +6,7 @@ public class TutorialActionSelectBuilding : TutorialAction {
     private string m_textToDisplay;
     private bool m_completeAfterSelect;
     private Building m_building;
+    private bool m_lookUpBuilding;
 
     /// <summary>
     /// Chains to the type-only constructor, so the highlight text stays null and only the
@@ -44,9 +45,12 @@ public class TutorialActionSelectBuilding : TutorialAction {
     /// throws here.
     /// </summary>
     public override void OnStart() {
-      if(m_building == null) {
+      // A building found by type is found again at each start: the town's buildings are made anew
+      // each time the player comes back to it.
+      if(m_building == null || m_lookUpBuilding) {
         List<Building> buildings = MonoSingleton<TreeManager>.Instance.BuildingGraph.GetBuildingsFromType(m_buildingToSelect);
         m_building = buildings[0];
+        m_lookUpBuilding = true;
       }
       
       // Pushes a camera limit mode that must be popped when the step ends; both select branches

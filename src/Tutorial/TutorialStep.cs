@@ -85,12 +85,14 @@ namespace Tutorial
 			m_actionList.Add(action);
 		}
 
+		/// <summary>
+		/// Lets go of the actions of a step that is done; the step is still left as a started one.
+		/// </summary>
 		public void ClearActions()
 		{
 			m_actionList.Clear();
 			m_currentActionIndex = 0;
 			m_isComplete = false;
-			m_hasStarted = false;
 		}
 
 		/// <summary>
@@ -156,7 +158,8 @@ namespace Tutorial
 		}
 
 		/// <summary>
-		/// The step waits while the player is away from its start scene.
+		/// The step waits while the player is away from its start scene, until the tutorial has
+		/// heard of the entry into it.
 		/// </summary>
 		protected virtual bool PendingStart()
 		{
@@ -164,7 +167,7 @@ namespace Tutorial
 			{
 				return false;
 			}
-			return !MonoSingleton<App>.Instance.IsInState(m_startScene);
+			return !MonoSingleton<App>.Instance.IsInState(m_startScene) || MonoSingleton<App>.Instance.TutorialManager.SceneEntered != m_startScene;
 		}
 
 		protected virtual void BeginStep()

@@ -12,7 +12,8 @@ public class PanelMenu : EntityMenu
 	public const string PanelResourcesFolder = "Menus/Panels/";
 
 	/// <summary>
-	/// Called when the content object has just been made, before it is loaded.
+	/// Called when the content object has been made or taken up again for this menu, before it is
+	/// loaded.
 	/// </summary>
 	public Action<PanelContent> onPanelContentCreated;
 
@@ -55,7 +56,7 @@ public class PanelMenu : EntityMenu
 		m_content.AttachToMenu(this);
 		m_content.gameObject.SetActive(true);
 
-		if (created && onPanelContentCreated != null)
+		if (onPanelContentCreated != null)
 		{
 			onPanelContentCreated(m_content);
 		}

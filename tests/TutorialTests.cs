@@ -1,0 +1,236 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The guided tutorial (job 20): a new game, played by doing what each step's prompt asks, walks
+/// every step in order to the last.
+/// </summary>
+public class TutorialTests
+{
+	// Game seconds the player may take over one action of a step (a fight included).
+	private const float kActionTimeout = 300f;
+
+	private static readonly string[] kSteps = {
+		"DialogIntro", "BuildStorehouse", "CollectStorehouse", "CongratsStorehouse", "Pickup1", "SelectRobin", "GoToMap_01",
+		"FirstMission", "FirstCombat", "CampfireStep", "BuildHouse", "HurryHouse", "CollectHouse", "MoveInHouse", "BuildAcademy",
+		"CollectAcademy", "TrainVillager", "CollectTrainning", "FeedRobin", "GoToMap_02", "SecondMission", "SecondCombat",
+		"SelectRobinLevelUp", "NewWeapon", "BuildFletchery", "HurryFletchery", "CollectFletchery", "CraftBow", "HurryCraftBow",
+		"EquipBow", "EquipCongrats", "Rent", "EndTuto" };
+
+	// The steps played so far, up to the house's move-in: its villager panel is not in the host yet.
+	private const string kNotPlayedFrom = "MoveInHouse";
+
+	[Fact]
+	public void NewGameWalksTheTutorialStepsInOrder()
+	{
+		App app = GameFixture.StartNewGame();
+
+		List<string> walked = PlayTutorial(app.TutorialManager, kNotPlayedFrom);
+
+		Assert.Equal(kSteps.TakeWhile(s => s != kNotPlayedFrom), walked);
+	}
+
+	// A step left with its scene (the player goes to the map from the builders' yard step) starts
+	// again when the player comes back, and leaves the storehouse its building time when it is
+	// done.
+	[Fact]
+	public void AStepLeftWithItsSceneStartsAgainOnReturn()
+	{
+		App app = GameFixture.StartNewGame();
+		BuildingDescription storehouse = app.GameDB.GetBuildingDescription("Storehouse_00");
+		float buildTime = storehouse.BuildTime;
+		PlayTutorial(app.TutorialManager, "BuildStorehouse");
+		Engine.RunUntil(() => app.TutorialManager.CurrentStep.CurrentAction is Tutorial.TutorialActionSelectBuilding, 10f);
+
+		// Away to the map and back, as its tree button goes.
+		app.SwitchScene("Map");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map"), 60f), "the map did not open");
+		app.SwitchScene("Tree");
+		Assert.True(Engine.RunUntil(() => app.IsInState("Tree"), 60f), "the town did not open");
+
+		Assert.Equal(new string[] { "BuildStorehouse" }, PlayTutorial(app.TutorialManager, "CollectStorehouse"));
+		Assert.Equal(buildTime, storehouse.BuildTime);
+	}
+
+	// Plays the tutorial as the player does, from its current step to the given one (or to its
+	// end); the steps walked.
+	private static List<string> PlayTutorial(TutorialManager tutorial, string until)
+	{
+		List<string> walked = new List<string>();
+		while (!tutorial.IsTutorialCompleted() && tutorial.CurrentStep.Name != until)
+		{
+			Tutorial.TutorialStep step = tutorial.CurrentStep;
+			if (walked.Count == 0 || walked[walked.Count - 1] != step.Name)
+			{
+				walked.Add(step.Name);
+			}
+			Tutorial.TutorialAction action = step.CurrentAction;
+			bool done = Engine.RunUntil(() => Play(action) || tutorial.CurrentStep != step || step.CurrentAction != action, kActionTimeout);
+			Assert.True(done, "stuck at " + step.Name + " " + (action != null ? action.GetType().Name : "-"));
+		}
+		return walked;
+	}
+
+	// Does, once, what the running action asks of the player (taps the dialog away, the highlighted
+	// building, villager or button, ...); false while the action is not over.
+	private static bool Play(Tutorial.TutorialAction action)
+	{
+		TapDialog();
+		// A fight that the steps are done with is played to its end, and its result panel closed.
+		CombatResultPanel result = Object.FindObjectOfType<CombatResultPanel>();
+		if (result != null && result.gameObject.activeInHierarchy)
+		{
+			result.SendMessage("Dismiss");
+			return false;
+		}
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		switch (action != null ? action.GetType().Name : "")
+		{
+			case "TutorialActionSelectBuilding":
+				Building building = HighlightedBuilding();
+				string prompt = App.Instance.TutorialManager.HighlightItem.GetComponentInChildren<UILabel>().text;
+				if (building != null && building.IsHavingWorkDone() && prompt == StringLocalisation.Localise("STRING_TUTORIAL_TAP_TO_UNVEIL"))
+				{
+					// The player waits for the builders to finish what is to be unveiled.
+					App.Instance.GameTimer.SkipTime(System.TimeSpan.FromMinutes(1));
+				}
+				else if (building != null && !MenuManager.Instance.HasMenuActive)
+				{
+					new CmdSelectBuilding { Building = building }.Execute();
+				}
+				break;
+			case "TutorialActionSelectVillager":
+				GameObject arrow = App.Instance.TutorialManager.HighlightItem;
+				if (arrow != null && arrow.activeInHierarchy && arrow.transform.parent != null && !MenuManager.Instance.HasMenuActive)
+				{
+					GameObject tapped = arrow.transform.parent.gameObject;
+					new CmdSelectVillager { Character = App.Instance.CharacterManager.GetAllTreeInhabitants(true).Single(c => c.GetController().gameObject == tapped) }.Execute();
+				}
+				break;
+			case "TutorialActionSelectRadial":
+			case "TutorialActionFeedVillager":
+				// The one button the step leaves usable.
+				if (radial != null)
+				{
+					Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).Single(b => b.collider.enabled).SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionPurchaseBuilding":
+				// The item the step keeps selected, then its buy button.
+				GridItem item = Object.FindObjectsOfType<GridItem>().FirstOrDefault(i => i.IsSelected && i.GetComponent<BuildingItemController>() != null);
+				if (item != null)
+				{
+					item.SendMessage("BuyItem");
+				}
+				break;
+			case "TutorialActionPlaceBuilding":
+				if (Draggable.Instance != null)
+				{
+					Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionPickupCollectable":
+				TreeCollectable collectable = TreeManager.Instance.TreeStructure.Collectables.FirstOrDefault(c => c.gameObject.activeInHierarchy);
+				if (collectable != null)
+				{
+					new CmdPickupTreeCollectable { Collectable = collectable }.Execute();
+				}
+				break;
+			case "TutorialActionSelectMapButton":
+				GameObject mapButton = GameObject.Find("MapButtonRoot");
+				if (mapButton != null && !App.Instance.LRPlayer.IsReadyToLeaveTree())
+				{
+					mapButton.SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionSelectMapMission":
+				// The marker under the step's arrow.
+				GameObject marker = App.Instance.TutorialManager.HighlightItem;
+				if (marker != null && marker.activeInHierarchy && marker.transform.parent != null)
+				{
+					Vector3 screen = Camera.main.WorldToScreenPoint(marker.transform.parent.position);
+					UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+					UICamera.Notify(null, "OnClick", null);
+				}
+				break;
+			case "TutorialActionSelectRaidButton":
+				MapMissionInfoPanel info = Object.FindObjectOfType<MapMissionInfoPanel>();
+				if (info != null)
+				{
+					info.RaidButtonTransform.gameObject.SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionHurryBuilding":
+				// The button under the step's arrow.
+				GameObject button = HighlightedUIElement();
+				if (button != null && button.GetComponent<RadialButton>() == null)
+				{
+					button.SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionShowCombatMovement":
+				TapArrowInFight("STRING_TUTORIAL_TAP_TO_MAP");
+				break;
+			case "TutorialActionKillEnemy":
+				TapArrowInFight("STRING_TUTORIAL_TAP_TO_ATTACK");
+				break;
+			case "TutorialActionLootObject":
+				TapArrowInFight("STRING_TUTORIAL_MOVE_TO_LOOT");
+				break;
+		}
+		return false;
+	}
+
+	// In a fight, the player taps the ground where the arrow with the given prompt stands, if one
+	// shows.
+	private static void TapArrowInFight(string prompt)
+	{
+		string text = StringLocalisation.Localise(prompt);
+		UILabel label = Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == text && l.gameObject.activeInHierarchy);
+		if (label == null || CombatController.GetInstance() == null || !CombatController.GetInstance().InputEnabled)
+		{
+			return;
+		}
+		Transform arrow = label.transform;
+		while (arrow.parent != null && arrow.parent.GetComponentInChildren<UILabel>() == label && arrow.parent.GetComponent<CombatEntity>() == null && arrow.parent.GetComponent<LootObject>() == null)
+		{
+			arrow = arrow.parent;
+		}
+		Vector3 at = arrow.parent != null ? arrow.parent.position : arrow.position;
+		Vector3 screen = Camera.main.WorldToScreenPoint(at);
+		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
+		CombatController.GetInstance().OnClick();
+	}
+
+	// The element of a menu that the step's arrow is on, if one is shown.
+	private static GameObject HighlightedUIElement()
+	{
+		string name = App.Instance.TutorialManager.HighlightUIPrefab.name;
+		Transform arrow = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name.StartsWith(name) && t.gameObject.activeInHierarchy && t.parent != null && t.parent.GetComponent<Collider>() != null);
+		return arrow != null ? arrow.parent.gameObject : null;
+	}
+
+	// The building under the step's arrow, if one is shown.
+	private static Building HighlightedBuilding()
+	{
+		GameObject arrow = App.Instance.TutorialManager.HighlightItem;
+		if (arrow == null || !arrow.activeInHierarchy)
+		{
+			return null;
+		}
+		Vector3 at = arrow.transform.position;
+		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
+		return graph.GetAllBuildings().Concat(new Building[] { graph.BuildersYard }).OrderBy(b => (new Vector2(b.UnityObject.transform.position.x, b.UnityObject.transform.position.y) - new Vector2(at.x, at.y)).sqrMagnitude).First();
+	}
+
+	// The player taps away the dialog on screen, if any.
+	private static void TapDialog()
+	{
+		if (MenuManager.Instance != null && MenuManager.Instance.DialogBoxActive)
+		{
+			MenuManager.Instance.CloseDialogBox();
+		}
+	}
+}
