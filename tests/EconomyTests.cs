@@ -208,7 +208,7 @@ public class EconomyTests
 		currenciesForBuilding(app);
 
 		// A weapon workshop makes the goods the customers ask for.
-		BuildingDescription desc = app.GameDB.GetBuildingDescription("Fletcher_00");
+		BuildingDescription desc = app.GameDB.GetBuildingDescription("FletcherHouse_00");
 		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
 		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
@@ -465,9 +465,9 @@ public class EconomyTests
 			Build(app, "Bakery_00");
 			Assert.False(YardOffers("Bakery_00"));
 			int points = player.FamePoints;
-			Build(app, "Academy_00");
-			Assert.Equal(points + app.GameDB.GetBuildingDescription("Academy_00").famePoints, player.FamePoints);
-			Build(app, "Fletcher_00");
+			Build(app, "ArcheryTraining_00");
+			Assert.Equal(points + app.GameDB.GetBuildingDescription("ArcheryTraining_00").famePoints, player.FamePoints);
+			Build(app, "FletcherHouse_00");
 			Assert.Equal(2, player.FameLevel);
 			Assert.Equal(2, newLevel);
 			Assert.Contains(app.GameDB.ListBuildingUnlockedByFameLevel(2), d => d.Type == Building.eBuildingType.eBakery);

@@ -242,7 +242,7 @@ public class ServicesTests
 		// A building under construction calls for a reminder when its works end.
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
-		BuildingDescription desc = app.GameDB.GetBuildingDescription("Fletcher_00");
+		BuildingDescription desc = app.GameDB.GetBuildingDescription("FletcherHouse_00");
 		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
 		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);

@@ -12,22 +12,32 @@ public class TutorialTests
 	// Game seconds the player may take over one action of a step (a fight included).
 	private const float kActionTimeout = 300f;
 
+	// The guided steps in their order. FeedRobin passes at once: Robin is fed in SelectRobin.
 	private static readonly string[] kSteps = {
 		"DialogIntro", "BuildStorehouse", "CollectStorehouse", "CongratsStorehouse", "Pickup1", "SelectRobin", "GoToMap_01",
 		"FirstMission", "FirstCombat", "CampfireStep", "BuildHouse", "HurryHouse", "CollectHouse", "MoveInHouse", "BuildAcademy",
-		"CollectAcademy", "TrainVillager", "CollectTrainning", "FeedRobin", "GoToMap_02", "SecondMission", "SecondCombat",
+		"CollectAcademy", "TrainVillager", "CollectTrainning", "GoToMap_02", "SecondMission", "SecondCombat",
 		"SelectRobinLevelUp", "NewWeapon", "BuildFletchery", "HurryFletchery", "CollectFletchery", "CraftBow", "HurryCraftBow",
 		"EquipBow", "EquipCongrats", "Rent", "EndTuto" };
 
-	// The steps played so far, up to the house's move-in: its villager panel is not in the host yet.
-	private const string kNotPlayedFrom = "MoveInHouse";
+	// The steps are played up to the second fight: its step works on the quest behind the second
+	// marker as the mission around the rock, which the quest data has ninth.
+	private const string kNotPlayedFrom = "SecondCombat";
 
 	[Fact]
 	public void NewGameWalksTheTutorialStepsInOrder()
 	{
 		App app = GameFixture.StartNewGame();
 
-		List<string> walked = PlayTutorial(app.TutorialManager, kNotPlayedFrom);
+		List<string> walked = PlayTutorial(app.TutorialManager, "GoToMap_02");
+		// The town as the steps leave it before the second fight: the house with its villager, the
+		// academy and the archer it trained; the first quest won.
+		List<Building> town = TreeManager.Instance.BuildingGraph.GetAllBuildings();
+		Assert.Contains(town.OfType<House>(), h => h.Desc.Type == Building.eBuildingType.eDwelling && h.IsOccupied);
+		Assert.True(town.Single(b => b.Desc.name == "ArcheryTraining_00").IsOperational());
+		Assert.NotEmpty(app.CharacterManager.ListCharactersOfClass(ECharacterClass.Archer, false).Where(c => c.CharacterData.CharId != "Robin"));
+		Assert.Equal(2, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+		walked.AddRange(PlayTutorial(app.TutorialManager, kNotPlayedFrom));
 
 		Assert.Equal(kSteps.TakeWhile(s => s != kNotPlayedFrom), walked);
 	}
@@ -86,19 +96,26 @@ public class TutorialTests
 			return false;
 		}
 		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		if (radial != null && !(action is Tutorial.TutorialActionSelectRadial))
+		{
+			// A menu that the step does not ask for is closed.
+			radial.GetComponent<Menu>().InfoPanel.cancelBtnMsg.SendMessage("OnClick");
+			return false;
+		}
 		switch (action != null ? action.GetType().Name : "")
 		{
 			case "TutorialActionSelectBuilding":
 				Building building = HighlightedBuilding();
-				string prompt = App.Instance.TutorialManager.HighlightItem.GetComponentInChildren<UILabel>().text;
-				if (building != null && building.IsHavingWorkDone() && prompt == StringLocalisation.Localise("STRING_TUTORIAL_TAP_TO_UNVEIL"))
+				if (building != null && !(App.Instance.TutorialManager.CurrentStep is Tutorial.TutorialHurryBuildingStep)
+					&& (building.IsHavingWorkDone() || (building is TrainingBuilding && ((TrainingBuilding)building).IsTraining() && !((TrainingBuilding)building).IsAnythingReadyToCollect())))
 				{
-					// The player waits for the builders to finish what is to be unveiled.
+					// The player waits for the builders or the trainers to finish what is to be
+					// collected.
 					App.Instance.GameTimer.SkipTime(System.TimeSpan.FromMinutes(1));
 				}
 				else if (building != null && !MenuManager.Instance.HasMenuActive)
 				{
-					new CmdSelectBuilding { Building = building }.Execute();
+					building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionSelectVillager":
@@ -135,7 +152,7 @@ public class TutorialTests
 				TreeCollectable collectable = TreeManager.Instance.TreeStructure.Collectables.FirstOrDefault(c => c.gameObject.activeInHierarchy);
 				if (collectable != null)
 				{
-					new CmdPickupTreeCollectable { Collectable = collectable }.Execute();
+					collectable.GetComponent<CommandClick>().SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionSelectMapButton":
@@ -160,6 +177,23 @@ public class TutorialTests
 				if (info != null)
 				{
 					info.RaidButtonTransform.gameObject.SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionSelectPanelVillager":
+				// The first villager of the panel, which the step's arrow points at.
+				PanelMenu villagers = MenuManager.Instance.ActiveMenu as PanelMenu;
+				if (villagers != null && villagers.Content is VillagerSelectPanelContent && villagers.Content.gameObject.activeInHierarchy && ((VillagerSelectPanelContent)villagers.Content).CharacterItems.Count > 0)
+				{
+					((VillagerSelectPanelContent)villagers.Content).CharacterItems[0].SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionSelectTrainingType":
+				// The class under the step's arrow, then its train button.
+				GameObject training = HighlightedUIElement();
+				if (training != null && training.GetComponent<AcademyItemController>() != null)
+				{
+					training.SendMessage("OnClick");
+					training.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionHurryBuilding":

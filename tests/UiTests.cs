@@ -197,9 +197,9 @@ public class UiTests
 		CloseWhatTheStartOpened();
 		app.CommandManager.HookCommands(null);
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
-		TrainingBuilding academy = (TrainingBuilding)Build(app, "Academy_00");
+		TrainingBuilding academy = (TrainingBuilding)Build(app, "ArcheryTraining_00");
 		CraftBuilding bakery = (CraftBuilding)Build(app, "Bakery_00");
-		CraftBuilding fletcher = (CraftBuilding)Build(app, "Fletcher_00");
+		CraftBuilding fletcher = (CraftBuilding)Build(app, "FletcherHouse_00");
 		Building lab = Build(app, "Research_00");
 		graph.TradingPost.Unlock();
 		graph.WishingWell.WishingEnabled = true;
