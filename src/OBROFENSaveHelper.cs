@@ -46,7 +46,8 @@ public class OBROFENSaveHelper
     {
         TimeSpan plus = MonoSingleton<App>.Instance.GameTimer.GetTime() - startDate;
 
-        OBROFENSaveData.Dico.SetValue(key, startDate.Ticks > 0 ? plus.TotalSeconds : 0.0);
+        // 0 is read back as no date, so a start at this very moment is written as a millisecond ago.
+        OBROFENSaveData.Dico.SetValue(key, startDate.Ticks > 0 ? (plus.Ticks != 0 ? plus.TotalSeconds : 0.001) : 0.0);
     }
 
     private static DateTime ReadLegacyTimeData(long savedTicks)

@@ -315,12 +315,6 @@ public class WantedLevelSystem : ISavable
         {
             m_wantedPointDecreaseTimerStartTime = date;
         }
-        else
-        {
-            // A timer saved the moment it started (0 elapsed) reads back as no date; left at
-            // year 1 it would take every point away on the first update.
-            ResetAndStartWantedPointsDecreaseTimer();
-        }
 
         OBROFENSaveData.Dico.Pop();
     }
