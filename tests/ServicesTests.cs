@@ -24,10 +24,13 @@ public class ServicesTests
 	/// </summary>
 	internal static App StartFacebookGame()
 	{
-		LocalGameServer.Reset();
-		FacebookSignIn.Reset();
-		FacebookSignIn.SignInForTest(kPlayerFacebookId, "Player", "public_profile", "user_friends");
+		SeedServer();
+		return StartFacebookGame(kPlayerFacebookId, "Player");
+	}
 
+	private static void SeedServer()
+	{
+		LocalGameServer.Reset();
 		LocalGameServer server = LocalGameServer.Instance;
 		server.CreatePlayer("FB_" + kPlayerFacebookId, "FB_" + kPlayerFacebookId, "Player");
 		server.CreatePlayer(kFriendId, kFriendId, "Friend");
@@ -36,6 +39,20 @@ public class ServicesTests
 		server.AddFriends("FB_" + kPlayerFacebookId, kSecondFriendId);
 		server.SetGameInfo(kFriendId, 3, 2);
 		server.SetGameInfo(kSecondFriendId, 5, 7);
+	}
+
+	/// <summary>
+	/// A new game in a new player folder, signed in with Facebook as the given user.
+	/// </summary>
+	private static App StartFacebookGame(string facebookId, string name)
+	{
+		FacebookSignIn.Reset();
+		FacebookSignIn.SignInForTest(facebookId, name, "public_profile", "user_friends");
+		// The town of the game before lets go of the game's static events.
+		if (TreeManager.Instance != null)
+		{
+			TreeManager.Instance.Finalise();
+		}
 
 		string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);
@@ -68,15 +85,21 @@ public class ServicesTests
 		return App.Instance;
 	}
 
-	// Job 23: a friend's gift mail reaches the mailbox; the player builds the tavern, taps a
-	// friend's marker on the map and the visit button, taps the villager holding the gift in the
-	// friend's town and leaves it: back home (the tavern still standing) the gift is paid and the
-	// friend thanked by mail, and a friend's visit mail gives a token at the tavern. The player's
-	// progress reaches the server with the save, for the friends' markers.
+	// Job 23: the friend plays first (going to the map sends the friend's town and progress to the
+	// server). A friend's gift mail reaches the player's mailbox; the player builds the tavern, sees
+	// the friend's marker where the friend's game is, taps it and the visit button, taps the
+	// villager holding the gift in the friend's town and leaves it: back home (the tavern still
+	// standing) the gift is paid and the friend thanked by mail, and a friend's visit mail gives a
+	// token at the tavern.
 	[Fact]
 	public void AFriendsTownIsVisitedAndItsGiftCollected()
 	{
-		App app = ReturningPlayer.Start(StartFacebookGame);
+		SeedServer();
+		App friendGame = StartFacebookGame(kFriendId.Substring("FB_".Length), "Friend");
+		int friendProgress = friendGame.MissionManager.CurrentQuestMission.MissionData.MissionID;
+		GoToMap(friendGame);
+
+		App app = ReturningPlayer.Start(() => StartFacebookGame(kPlayerFacebookId, "Player"));
 		UiTests.CloseWhatTheStartOpened();
 		Assert.True(RaidersServer.instance.Connected);
 
@@ -87,32 +110,25 @@ public class ServicesTests
 		Assert.Empty(LocalGameServer.Instance.GetMails("FB_" + kPlayerFacebookId));
 
 		UiTests.Build(app, "Tavern_00");
+		Assert.Equal(1, SocialManager.Instance.TavernLevel);
 		Dictionary<Currencies.Type, int> purse = new Dictionary<Currencies.Type, int>();
 		foreach (Currencies.Type type in new[] { Currencies.Type.Amber, Currencies.Type.Silver, Currencies.Type.Food, Currencies.Type.Wood, Currencies.Type.Stone, Currencies.Type.Tokens })
 		{
 			purse[type] = app.LRPlayer.Currencies.GetCurrency(type);
 		}
-		Assert.Equal(1, SocialManager.Instance.TavernLevel);
-		// The map button (a second tap when the first showed an offer).
-		app.LRPlayer.NoteReadyToLeaveTree(true);
-		if (!app.LRPlayer.IsReadyToLeaveTree())
-		{
-			Engine.Step();
-			app.LRPlayer.NoteReadyToLeaveTree(true);
-		}
-		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f), "the map did not open");
+		GoToMap(app);
 		Assert.Equal(app.MissionManager.CurrentQuestMission.MissionData.MissionID, LocalGameServer.Instance.GetPlayer("FB_" + kPlayerFacebookId).QuestProgress);
-		// The friend's town on the server (a copy of the player's).
-		LocalGameServer.Instance.UploadSave(kFriendId, LocalGameServer.Instance.DownloadSave("FB_" + kPlayerFacebookId));
 
 		MapFriendMarker marker = Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId);
+		Assert.Equal(friendProgress, marker.SelectedFriend.QuestProgress);
 		UiTests.Click(marker.gameObject);
 		Engine.RunFrames(2);
 		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the friend's town did not open");
 		Assert.Equal(kFriendId, SocialManager.Instance.FriendToBeVisited.UserId);
-
 		app = App.Instance;
+		Assert.Empty(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern));
+
 		Character giver = app.CharacterManager.ListRaiders(false).Single(c => c.GetActiveCollectPopupType() == CollectFxType.CharacterGift);
 		new CmdSelectVillager { Character = giver }.Execute();
 		Engine.RunFrames(2);
@@ -168,6 +184,18 @@ public class ServicesTests
 			rows[int.Parse(Label(row, "m_rankLabel"))] = Label(row, "m_nameLabel");
 		}
 		Assert.Equal(new[] { "Second friend", "Friend", "Player" }, new List<string>(rows.Values).ToArray());
+	}
+
+	// The map button (a second tap when the first showed an offer).
+	private static void GoToMap(App app)
+	{
+		app.LRPlayer.NoteReadyToLeaveTree(true);
+		if (!app.LRPlayer.IsReadyToLeaveTree())
+		{
+			Engine.Step();
+			app.LRPlayer.NoteReadyToLeaveTree(true);
+		}
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f), "the map did not open");
 	}
 
 	private static string Label(LeaderboardGridItem row, string field)
