@@ -10,12 +10,13 @@ using UnityEngine;
 // the scenes, loads "Bootstrap" and runs frames. On a first start it plays as a guest when the
 // connection screen asks, and taps away the dialogs of the intro fight that a new game opens on,
 // which then leads through the story scene to the Tree. It stops by itself after SECONDS of game
-// time (60 by default), quitting the game as the player would, which saves it.
+// time (120 by default: a new game's intro fight takes about 80), quitting the game as the
+// player would, which saves it.
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		float seconds = 60f;
+		float seconds = 120f;
 		string dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-host");
 		for (int i = 0; i < args.Length; i++)
 		{
