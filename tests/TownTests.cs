@@ -5,9 +5,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The town's jobs (3 to 10), each from a new game, driven as the player does: through the
-/// commands, the building's own actions that its panel calls, and taps. Game time is moved on
-/// with the game timer's time skip and a few frames.
+/// The town's jobs (3 to 10), each from a new game, driven as the player does: taps on the
+/// buildings, their radial buttons and their panels' buttons, and the commands where no button
+/// is laid out. Game time is moved on with the game timer's time skip and a few frames.
 /// </summary>
 public class TownTests
 {
@@ -47,6 +47,20 @@ public class TownTests
 		BuildingDescription desc = App.Instance.GameDB.GetBuildingDescription(name);
 		List<Building> before = Graph.GetBuildingsFromType(desc.Type);
 
+		BuyFromTheYard(desc);
+		Draggable preview = Draggable.Instance;
+		Assert.NotNull(preview);
+		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+
+		Building building = Graph.GetBuildingsFromType(desc.Type).Except(before).Single();
+		return building;
+	}
+
+	// A tap on the yard, its primary button, the building's tab, item and buy button.
+	static void BuyFromTheYard(BuildingDescription desc)
+	{
+		string name = desc.name;
 		// The blueprint that a quest gives for it.
 		string blueprint = App.Instance.GameDB.QueryBlueprintForBuilding(name);
 		if (blueprint != string.Empty && App.Instance.PlayerInventory.GetConsumedBlueprint(blueprint) == null)
@@ -62,13 +76,6 @@ public class TownTests
 		item.SendMessage("OnClick");
 		item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
-		Draggable preview = Draggable.Instance;
-		Assert.NotNull(preview);
-		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
-		Engine.RunFrames(2);
-
-		Building building = Graph.GetBuildingsFromType(desc.Type).Except(before).Single();
-		return building;
 	}
 
 	/// <summary>
@@ -170,8 +177,8 @@ public class TownTests
 		return panel;
 	}
 
-	// Job 3: the purchase charges the price, the placement ends with CmdMoveBuildingEnd, and the
-	// builders finish the building as game time passes.
+	// Job 3: the purchase from the yard's panel charges the price, the tick under the preview
+	// places it, and the builders finish the building as game time passes.
 	[Fact]
 	public void BuildABuilding()
 	{
@@ -202,7 +209,7 @@ public class TownTests
 		Assert.Equal(amber - cost, Purse.Amber);
 	}
 
-	// Job 3: a building the player can't pay for is refused.
+	// Job 3: a building the player can't pay for is not placed from the yard's buy button.
 	[Fact]
 	public void ABuildingTooDearIsRefused()
 	{
@@ -210,12 +217,11 @@ public class TownTests
 		BuildingDescription desc = app.GameDB.GetBuildingDescription("Bakery_00");
 		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost - 1);
 
-		Building.BuildingFailType fail = BuildingFactory.CheckConstructionPossible(desc);
-		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost);
-		Building.BuildingFailType failWhenAffordable = BuildingFactory.CheckConstructionPossible(desc);
+		BuyFromTheYard(desc);
 
-		Assert.NotEqual(Building.BuildingFailType.NoProblem, fail & Building.BuildingFailType.CantAfford);
-		Assert.Equal(Building.BuildingFailType.NoProblem, failWhenAffordable & Building.BuildingFailType.CantAfford);
+		Assert.Null(Draggable.Instance);
+		Assert.Equal(desc.BuildCost - 1, Purse.Silver);
+		Assert.Empty(Graph.GetBuildingsFromType(desc.Type));
 	}
 
 	// Job 4: the upgrade panel's button, from the radial menu, raises the level once the upgrade
