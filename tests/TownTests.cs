@@ -396,7 +396,7 @@ public class TownTests
 		Assert.True(villager.IsInTree());
 	}
 
-	// Job 7: CmdFeedVillager heals a villager with the stored food.
+	// Job 7: the feed button of a villager's radial menu heals it with the stored food.
 	[Fact]
 	public void FeedAVillager()
 	{
@@ -406,7 +406,9 @@ public class TownTests
 		int missing = villager.GetMissingHealth();
 		Purse.SetCurrency(Currencies.Type.Food, missing + 10);
 
-		new CmdFeedVillager { Character = villager }.Execute();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TapRadial("FeedCharacter");
 
 		Assert.Equal(0, villager.GetMissingHealth());
 		Assert.Equal(10, Purse.Food);
@@ -455,7 +457,7 @@ public class TownTests
 		Assert.True(villager.IsAtFullHealth());
 	}
 
-	// Job 7: the villager's states run as time passes, and CmdSelectVillager selects it.
+	// Job 7: the villager's states run as time passes, and a tap on it selects it.
 	[Fact]
 	public void AVillagerLivesInTheTown()
 	{
@@ -465,7 +467,7 @@ public class TownTests
 		Engine.RunFor(20f);
 		Assert.False(villager.m_StateMachine.IsStateless());
 
-		new CmdSelectVillager { Character = villager }.Execute();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
 	}
