@@ -534,8 +534,8 @@ public class TownTests
 		Assert.Equal(items.Length, items.Select(i => i.Data.characterClass).Distinct().Count());
 	}
 
-	// Job 9: the weapon panel's craft button makes the item after its time; CmdEquipCharacter
-	// equips it and the villager's attack changes.
+	// Job 9: the weapon panel's craft button makes the item after its time; a tap on the workshop
+	// collects it, and its equip button and the villager's item equip it: the attack changes.
 	[Fact]
 	public void CraftAndEquipABow()
 	{
@@ -558,11 +558,17 @@ public class TownTests
 		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
 		PassMinutes(bow.craftingTime);
 		Assert.Single(fletcher.CompletedItems);
-		fletcher.SendCompletedItemsToStorehouse();
 
-		InventoryItem item = app.PlayerInventory.EquipmentItems.Single(i => i.m_itemData.id == bow.id);
-		new CmdEquipCharacter { Character = robin, Item = item }.Execute();
+		List<string> exceptions = WatchExceptions();
+		Tap(fletcher);
+		StorehouseItemController made = ActivePanel<WeaponCollectPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data != null && i.Data.m_itemData.id == bow.id);
+		made.SendMessage("OnClick");
+		made.ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == robin).SendMessage("OnClick");
+		Engine.RunFor(6f);
 
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
 		Assert.NotEqual(attack, robin.CharacterData.GetStat(StatType.Damage));
 	}
