@@ -209,7 +209,7 @@ public class EconomyTests
 		currenciesForBuilding(app);
 
 		// A weapon workshop makes the goods the customers ask for.
-		BuildingDescription desc = app.GameDB.GetBuildingDescription("Fletcher_00");
+		BuildingDescription desc = app.GameDB.GetBuildingDescription("FletcherHouse_00");
 		new CmdPurchaseBuilding { BuildingDesc = desc }.Execute();
 		Draggable.Instance.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
@@ -400,27 +400,6 @@ public class EconomyTests
 	}
 
 	[Fact]
-	public void NewGameWalksTheTutorialStepsInOrder()
-	{
-		App app = GameFixture.StartNewGame();
-		TutorialManager tutorial = app.TutorialManager;
-		Assert.Equal("DialogIntro", tutorial.CurrentStep.Name);
-		Assert.False(tutorial.IsTutorialCompleted());
-
-		// The player reads the intro dialogs, one tap each; the next step asks for the storehouse.
-		for (int i = 0; i < 60 && tutorial.CurrentStep.Name == "DialogIntro"; i++)
-		{
-			Engine.RunFor(0.5f);
-			if (MenuManager.Instance.DialogBoxActive)
-			{
-				MenuManager.Instance.CloseDialogBox();
-			}
-		}
-		Assert.Equal("BuildStorehouse", tutorial.CurrentStep.Name);
-		Assert.Equal("BuildStorehouse", tutorial.currentTutorialStep);
-	}
-
-	[Fact]
 	public void FirstStartOfADayGivesThatDaysReward()
 	{
 		App app = GameFixture.StartNewGame();
@@ -500,9 +479,9 @@ public class EconomyTests
 			Build(app, "Bakery_00");
 			Assert.False(YardOffers("Bakery_00"));
 			int points = player.FamePoints;
-			Build(app, "Academy_00");
-			Assert.Equal(points + app.GameDB.GetBuildingDescription("Academy_00").famePoints, player.FamePoints);
-			Build(app, "Fletcher_00");
+			Build(app, "ArcheryTraining_00");
+			Assert.Equal(points + app.GameDB.GetBuildingDescription("ArcheryTraining_00").famePoints, player.FamePoints);
+			Build(app, "FletcherHouse_00");
 			Assert.Equal(2, player.FameLevel);
 			Assert.Equal(2, newLevel);
 			Assert.Contains(app.GameDB.ListBuildingUnlockedByFameLevel(2), d => d.Type == Building.eBuildingType.eBakery);

@@ -479,7 +479,7 @@ public class TownTests
 	public void TrainAVillager()
 	{
 		App app = StartTown();
-		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
 		Character villager = HousedVillager(app);
 		int silver = Purse.Silver;
 
@@ -504,7 +504,7 @@ public class TownTests
 	public void HurryTraining()
 	{
 		App app = StartTown();
-		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
 		Character villager = HousedVillager(app);
 		TrainFromTheAcademy(academy, villager, ECharacterClass.Archer);
 		int amber = Purse.Amber;
@@ -524,7 +524,7 @@ public class TownTests
 	public void TheAcademyOffersEachClass()
 	{
 		App app = StartTown();
-		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
 
 		Tap(academy);
 		TapRadial("BuildingPrimaryFunction");
@@ -541,7 +541,7 @@ public class TownTests
 	{
 		App app = StartTown();
 		Character robin = app.CharacterManager.GetCharacter("Robin");
-		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("Fletcher_00");
+		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
 		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
 		int silver = Purse.Silver;
 		float attack = robin.CharacterData.GetStat(StatType.Damage);
@@ -578,7 +578,7 @@ public class TownTests
 	public void HurryCrafting()
 	{
 		App app = StartTown();
-		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("Fletcher_00");
+		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
 		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
 		new CmdCraftEquipment { Building = fletcher, Item = bow }.Execute();
 		int amber = Purse.Amber;
@@ -723,7 +723,7 @@ public class TownTests
 	public void TrainingTooDearIsNotStarted()
 	{
 		App app = StartTown();
-		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("Academy_00");
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
 		Character villager = HousedVillager(app);
 		TrainingItem archer = (TrainingItem)academy.AvailableCraftingItems.Values.First()[0];
 		Purse.SetCurrency(Currencies.Type.Silver, archer.craftingCost - 1);

@@ -163,6 +163,7 @@ public class TreeState : AppSceneState, ISavable
 	protected override void OnSceneExit()
 	{
 		App app = App.Instance;
+		app.TutorialManager.OnSceneExit(name);
 		// The scene is no longer ready here (WriteTreeData would skip it): the tree is written as
 		// it is left, unless the whole game is being torn down.
 		if (TreeManager.Instance != null)
@@ -252,8 +253,22 @@ public class InGameState : AppSceneState
 		{
 			Application.LoadLevelAdditive(m_levelScene);
 		}
-		App.Instance.TutorialManager.OnSceneEnter(name);
+		// The tutorial's fight steps work on the mission, which the combat controller has once the
+		// battle starts.
+		CombatController.OnMissionStarted += OnMissionStarted;
 		App.Instance.ObjectiveManager.OnSceneEnter(name);
+	}
+
+	private void OnMissionStarted()
+	{
+		CombatController.OnMissionStarted -= OnMissionStarted;
+		App.Instance.TutorialManager.OnSceneEnter(name);
+	}
+
+	protected override void OnSceneExit()
+	{
+		CombatController.OnMissionStarted -= OnMissionStarted;
+		App.Instance.TutorialManager.OnSceneExit(name);
 	}
 }
 
