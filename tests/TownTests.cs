@@ -5,9 +5,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The town's jobs (3 to 10), each from a new game, driven as the player does: through the
-/// commands, the building's own actions that its panel calls, and taps. Game time is moved on
-/// with the game timer's time skip and a few frames.
+/// The town's jobs (3 to 10), each from a new game, driven as the player does: taps on the
+/// buildings, their radial buttons and their panels' buttons, and the commands where no button
+/// is laid out. Game time is moved on with the game timer's time skip and a few frames.
 /// </summary>
 public class TownTests
 {
@@ -47,6 +47,20 @@ public class TownTests
 		BuildingDescription desc = App.Instance.GameDB.GetBuildingDescription(name);
 		List<Building> before = Graph.GetBuildingsFromType(desc.Type);
 
+		BuyFromTheYard(desc);
+		Draggable preview = Draggable.Instance;
+		Assert.NotNull(preview);
+		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+
+		Building building = Graph.GetBuildingsFromType(desc.Type).Except(before).Single();
+		return building;
+	}
+
+	// A tap on the yard, its primary button, the building's tab, item and buy button.
+	static void BuyFromTheYard(BuildingDescription desc)
+	{
+		string name = desc.name;
 		// The blueprint that a quest gives for it.
 		string blueprint = App.Instance.GameDB.QueryBlueprintForBuilding(name);
 		if (blueprint != string.Empty && App.Instance.PlayerInventory.GetConsumedBlueprint(blueprint) == null)
@@ -62,13 +76,6 @@ public class TownTests
 		item.SendMessage("OnClick");
 		item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
-		Draggable preview = Draggable.Instance;
-		Assert.NotNull(preview);
-		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
-		Engine.RunFrames(2);
-
-		Building building = Graph.GetBuildingsFromType(desc.Type).Except(before).Single();
-		return building;
 	}
 
 	/// <summary>
@@ -170,8 +177,8 @@ public class TownTests
 		return panel;
 	}
 
-	// Job 3: the purchase charges the price, the placement ends with CmdMoveBuildingEnd, and the
-	// builders finish the building as game time passes.
+	// Job 3: the purchase from the yard's panel charges the price, the tick under the preview
+	// places it, and the builders finish the building as game time passes.
 	[Fact]
 	public void BuildABuilding()
 	{
@@ -202,7 +209,7 @@ public class TownTests
 		Assert.Equal(amber - cost, Purse.Amber);
 	}
 
-	// Job 3: a building the player can't pay for is refused.
+	// Job 3: a building the player can't pay for is not placed from the yard's buy button.
 	[Fact]
 	public void ABuildingTooDearIsRefused()
 	{
@@ -210,12 +217,11 @@ public class TownTests
 		BuildingDescription desc = app.GameDB.GetBuildingDescription("Bakery_00");
 		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost - 1);
 
-		Building.BuildingFailType fail = BuildingFactory.CheckConstructionPossible(desc);
-		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost);
-		Building.BuildingFailType failWhenAffordable = BuildingFactory.CheckConstructionPossible(desc);
+		BuyFromTheYard(desc);
 
-		Assert.NotEqual(Building.BuildingFailType.NoProblem, fail & Building.BuildingFailType.CantAfford);
-		Assert.Equal(Building.BuildingFailType.NoProblem, failWhenAffordable & Building.BuildingFailType.CantAfford);
+		Assert.Null(Draggable.Instance);
+		Assert.Equal(desc.BuildCost - 1, Purse.Silver);
+		Assert.Empty(Graph.GetBuildingsFromType(desc.Type));
 	}
 
 	// Job 4: the upgrade panel's button, from the radial menu, raises the level once the upgrade
@@ -390,7 +396,7 @@ public class TownTests
 		Assert.True(villager.IsInTree());
 	}
 
-	// Job 7: CmdFeedVillager heals a villager with the stored food.
+	// Job 7: the feed button of a villager's radial menu heals it with the stored food.
 	[Fact]
 	public void FeedAVillager()
 	{
@@ -400,7 +406,9 @@ public class TownTests
 		int missing = villager.GetMissingHealth();
 		Purse.SetCurrency(Currencies.Type.Food, missing + 10);
 
-		new CmdFeedVillager { Character = villager }.Execute();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TapRadial("FeedCharacter");
 
 		Assert.Equal(0, villager.GetMissingHealth());
 		Assert.Equal(10, Purse.Food);
@@ -449,7 +457,7 @@ public class TownTests
 		Assert.True(villager.IsAtFullHealth());
 	}
 
-	// Job 7: the villager's states run as time passes, and CmdSelectVillager selects it.
+	// Job 7: the villager's states run as time passes, and a tap on it selects it.
 	[Fact]
 	public void AVillagerLivesInTheTown()
 	{
@@ -459,7 +467,7 @@ public class TownTests
 		Engine.RunFor(20f);
 		Assert.False(villager.m_StateMachine.IsStateless());
 
-		new CmdSelectVillager { Character = villager }.Execute();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
 	}
@@ -526,8 +534,8 @@ public class TownTests
 		Assert.Equal(items.Length, items.Select(i => i.Data.characterClass).Distinct().Count());
 	}
 
-	// Job 9: the weapon panel's craft button makes the item after its time; CmdEquipCharacter
-	// equips it and the villager's attack changes.
+	// Job 9: the weapon panel's craft button makes the item after its time; a tap on the workshop
+	// collects it, and its equip button and the villager's item equip it: the attack changes.
 	[Fact]
 	public void CraftAndEquipABow()
 	{
@@ -550,11 +558,17 @@ public class TownTests
 		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
 		PassMinutes(bow.craftingTime);
 		Assert.Single(fletcher.CompletedItems);
-		fletcher.SendCompletedItemsToStorehouse();
 
-		InventoryItem item = app.PlayerInventory.EquipmentItems.Single(i => i.m_itemData.id == bow.id);
-		new CmdEquipCharacter { Character = robin, Item = item }.Execute();
+		List<string> exceptions = WatchExceptions();
+		Tap(fletcher);
+		StorehouseItemController made = ActivePanel<WeaponCollectPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data != null && i.Data.m_itemData.id == bow.id);
+		made.SendMessage("OnClick");
+		made.ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == robin).SendMessage("OnClick");
+		Engine.RunFor(6f);
 
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
 		Assert.NotEqual(attack, robin.CharacterData.GetStat(StatType.Damage));
 	}
