@@ -144,6 +144,10 @@ public class QuestMissionDawnGate03 : EmptyMission
         }
     }
 
+    public override void OnEntityDestroyed(CombatEntity entity)
+    {
+        Guards.Remove(entity);
+    }
     
 
     protected virtual void Update()
