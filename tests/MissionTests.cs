@@ -12,6 +12,8 @@ public class MissionTests
 	private const float kPlaySeconds = 3f;
 	// Game seconds from a mission's setup to the fight (camera pan and objectives).
 	private const float kStartTimeout = 30f;
+	// Game seconds the squads strike down the enemies of a page to be won.
+	private const float kStrikeSeconds = 10f;
 
 	// Job 14: the map shows the regions and the quest and dynamic mission markers; choosing a mission
 	// and raiding starts it through CmdGoToCombat.
@@ -382,8 +384,9 @@ public class MissionTests
 	}
 
 	// Once the page's cutscenes are over, the player's squads strike down the enemies they can tap
-	// (the script's own characters, always shown, are left to it); if that does not end the page, its objective is met: the script completes the page as it
-	// does when the player wins it.
+	// (the script's own characters, always shown, are left to it), one a frame as a fight goes (none
+	// while a cutscene plays), until none is left; if that does not end the page, its objective is
+	// met: the script completes the page as it does when the player wins it.
 	private static void WinPage()
 	{
 		CombatController combat = CombatController.GetInstance();
@@ -391,13 +394,23 @@ public class MissionTests
 		App app = MonoSingleton<App>.Instance;
 		Engine.RunUntil(() => TapDialog() || (!app.GameTimer.IsPaused && combat.GetBattleStage() != BattleStage.CUTSCENE) || combat.IsGameOver(), kStartTimeout);
 		CombatEntity hero = combat.GetActiveEntities(CombatAlliance.Ally).FirstOrDefault();
-		foreach (CombatEntity enemy in combat.GetActiveEntities(CombatAlliance.Enemy).ToList())
+		Engine.RunUntil(() =>
 		{
-			if (enemy.IsAlive && !enemy.IsNeutralObject && !enemy.TapDisabled && !enemy.AlwaysVisible)
+			if (TapDialog() || page == null || !page.enabled || combat.IsGameOver())
+			{
+				return true;
+			}
+			if (app.GameTimer.IsPaused || combat.GetBattleStage() == BattleStage.CUTSCENE)
+			{
+				return false;
+			}
+			CombatEntity enemy = combat.GetActiveEntities(CombatAlliance.Enemy).FirstOrDefault(e => e.IsAlive && !e.IsNeutralObject && !e.TapDisabled && !e.AlwaysVisible);
+			if (enemy != null)
 			{
 				enemy.InflictDamage(1000000, hero, false);
 			}
-		}
+			return enemy == null;
+		}, kStrikeSeconds);
 		// The knocked-out raiders are revived, as the HUD's revive button does.
 		combat.ReviveKnockedOutRaiders();
 		Engine.RunUntil(() => TapDialog() || page == null || !page.enabled || combat.IsGameOver(), 2f);
