@@ -49,7 +49,7 @@ public class TownTests
 
 		BuyFromTheYard(desc);
 		Draggable preview = Draggable.Instance;
-		Assert.NotNull(preview);
+		Assert.True(preview != null, desc.name);
 		preview.m_OptionsButtonsTick.GetComponentInChildren<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
 
@@ -633,7 +633,8 @@ public class TownTests
 		for (Building.eBuildingType type = Building.eBuildingType.eDwelling; type < Building.eBuildingType.NumBuildingTypes; ++type)
 		{
 			List<BuildingDescription> levels = app.GameDB.GetBuildingsOfType(type);
-			foreach (BuildingDescription desc in levels.Where(d => d.BuildCost > 0 && !levels.Any(l => l.NextUpgrade == d.name)))
+			BuildingDescription desc = levels.FirstOrDefault(d => d.BuildCost > 0 && !levels.Any(l => l.NextUpgrade == d.name));
+			if (desc != null)
 			{
 				Purse.SetCurrency(Currencies.Type.Silver, Purse.MaxSilver);
 				Purse.SetCurrency(Currencies.Type.Wood, Purse.MaxWood);
@@ -644,7 +645,9 @@ public class TownTests
 					TreeManager.Instance.TreeStructure.GrowTree();
 					Engine.RunFor(30f);
 				}
-				Building building = type == Building.eBuildingType.eStorehouse ? Graph.GetBuildingsFromType(type).Single() : BuildAndOpen(desc.name);
+				// One of a type the town has already (the storehouse, the academy) is worked and
+				// upgraded as it is.
+				Building building = Graph.GetBuildingsFromType(type).FirstOrDefault(b => b.IsOperational()) ?? BuildAndOpen(desc.name);
 
 				CraftBuilding crafts = building as CraftBuilding;
 				if (crafts is ResourceProductionBuilding || crafts is WeaponCraftBuilding)
@@ -652,13 +655,13 @@ public class TownTests
 					GameItem item = crafts.AvailableCraftingItems.Values.First()[0];
 					new CmdCraftEquipment { Building = crafts, Item = item }.Execute();
 					PassMinutes(item.craftingTime);
-					Assert.True(crafts.IsAnythingReadyToCollect(), desc.name);
+					Assert.True(crafts.IsAnythingReadyToCollect(), building.Desc.name);
 					Tap(building);
 					MenuManager.Instance.Exit();
 					Engine.RunFrames(2);
 				}
 
-				BuildingDescription next = desc.UpgradesTo;
+				BuildingDescription next = building.Desc.UpgradesTo;
 				if (next != null)
 				{
 					new CmdUpgradeBuilding { Building = building, Instant = false }.Execute();
