@@ -1,8 +1,9 @@
 // Stand-in for Unity's engine (UnityEngine): what Unity's serializer does to scripts' inspector fields.
 // Filler: Unity never leaves a serialized string, array, list or [Serializable] object null; objects
 // that a scene load or prefab creates also get their object references filled (a blank placeholder
-// object carrying the field's type). Cloner: Instantiate, a deep copy of a hierarchy whose references
-// into the copied hierarchy point at the copies.
+// object carrying the field's type; for a GameObject field, a blank prefab asset). Cloner:
+// Instantiate, a deep copy of a hierarchy whose references into the copied hierarchy point at the
+// copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
