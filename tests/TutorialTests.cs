@@ -30,9 +30,10 @@ public class TutorialTests
 		App app = GameFixture.StartNewGame();
 
 		List<string> walked = PlayTutorial(app.TutorialManager, "GoToMap_02");
-		// The town as the steps leave it before the second fight: the house with its villager, the
-		// academy and the archer it trained; the first quest won.
+		// The town as the steps leave it before the second fight: the storehouse, the house with
+		// its villager, the academy and the archer it trained; the first quest won.
 		List<Building> town = TreeManager.Instance.BuildingGraph.GetAllBuildings();
+		Assert.True(town.Single(b => b.Desc.name == "Storehouse_00").IsOperational());
 		Assert.Contains(town.OfType<House>(), h => h.Desc.Type == Building.eBuildingType.eDwelling && h.IsOccupied);
 		Assert.True(town.Single(b => b.Desc.name == "ArcheryTraining_00").IsOperational());
 		Assert.NotEmpty(app.CharacterManager.ListCharactersOfClass(ECharacterClass.Archer, false).Where(c => c.CharacterData.CharId != "Robin"));
