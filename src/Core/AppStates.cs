@@ -240,6 +240,7 @@ public class MapState : AppSceneState
 public class InGameState : AppSceneState
 {
 	private string m_levelScene;
+	private bool m_tutorialEntered;
 
 	public override void OnEnter(OBROFENState previousState, params object[] args)
 	{
@@ -253,21 +254,23 @@ public class InGameState : AppSceneState
 		{
 			Application.LoadLevelAdditive(m_levelScene);
 		}
-		// The tutorial's fight steps work on the mission, which the combat controller has once the
-		// battle starts.
-		CombatController.OnMissionStarted += OnMissionStarted;
+		m_tutorialEntered = false;
 		App.Instance.ObjectiveManager.OnSceneEnter(name);
 	}
 
-	private void OnMissionStarted()
+	protected override void OnSceneUpdate()
 	{
-		CombatController.OnMissionStarted -= OnMissionStarted;
-		App.Instance.TutorialManager.OnSceneEnter(name);
+		// The tutorial's fight steps work on the mission, which the combat controller has once the
+		// battle starts.
+		if (!m_tutorialEntered && CombatController.GetInstance() != null && CombatController.GetInstance().CurrentMission != null)
+		{
+			m_tutorialEntered = true;
+			App.Instance.TutorialManager.OnSceneEnter(name);
+		}
 	}
 
 	protected override void OnSceneExit()
 	{
-		CombatController.OnMissionStarted -= OnMissionStarted;
 		App.Instance.TutorialManager.OnSceneExit(name);
 	}
 }
