@@ -115,6 +115,8 @@ public static class GameFixture
 			TreeManager.Instance.Finalise();
 		}
 		Engine.Reset();
+		// The chances of each game are drawn from one seed, so that a run plays as the last one did.
+		UnityEngine.Random.seed = 1;
 		string baseDir = AppContext.BaseDirectory;
 		Engine.Configure(Path.Combine(baseDir, "StreamingAssets"), Path.Combine(baseDir, "Resources"), folder);
 		Scenes.Register();
