@@ -24,7 +24,12 @@ public class MissionTests
 		app.CommandManager.HookCommands(null);
 		Mission dynamic = SpawnActiveDynamicMission(app, app.GameDB.GetAllDynamicMissions()[0], "2");
 
+		// The villagers roam the town as the player leaves it: none is moved once its avatar is gone.
+		Engine.RunFor(10f);
+		ExceptionCounter counter = ExceptionCounter.Start();
 		GoToTheMap(app);
+		counter.Stop();
+		Assert.True(counter.Count == 0, counter.First);
 
 		LevelMarkerQuest completed = Marker(2);
 		LevelMarkerQuest current = Marker(3);

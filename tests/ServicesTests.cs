@@ -139,7 +139,11 @@ public class ServicesTests
 		FriendGiftData gift = SocialManager.Instance.PendingFriendGiftData;
 
 		app.LRPlayer.NoteReadyToLeaveTree(true);
-		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the player's town did not open again");
+		// The player's town opens as a return from a friend's (its mission timers and trader see it),
+		// once.
+		bool returning = false;
+		Assert.True(Engine.RunUntil(() => (returning |= App.Instance != app && TreeManager.Instance != null && SocialManager.Instance.ReturningFromVisitingFriend) && Scenes.InTree(), 60f), "the player's town did not open again as a return from a friend's");
+		Assert.False(SocialManager.Instance.ReturningFromVisitingFriend);
 		app = App.Instance;
 		Assert.False(SocialManager.Instance.IsSpectatorMode);
 		Assert.Equal(1, app.Gamestats.GetStat(Gamestats.StatTotal.GiftCollected));

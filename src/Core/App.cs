@@ -265,7 +265,6 @@ public class App : MonoSingleton<App>
 		else
 		{
 			m_savegameManager.Load();
-			SocialManager.Instance.ReturningFromVisitingFriend = false;
 		}
 	}
 
@@ -293,6 +292,7 @@ public class App : MonoSingleton<App>
 		m_tutorialManager.Initialise();
 		m_player.CheckForAmberCheat();
 		m_player.OnPlayerReadyToLeaveTree += OnPlayerReadyToLeaveTree;
+		TreeState.OnTreeEntered += OnTreeEntered;
 
 		m_ready = true;
 		if (intro != null)
@@ -338,6 +338,7 @@ public class App : MonoSingleton<App>
 		{
 			m_player.OnPlayerReadyToLeaveTree -= OnPlayerReadyToLeaveTree;
 		}
+		TreeState.OnTreeEntered -= OnTreeEntered;
 		ServerProcess.SetProcessFinishCallback(null);
 	}
 	#endregion
@@ -375,6 +376,13 @@ public class App : MonoSingleton<App>
 		}
 		Debug.Log("App: going to " + stateName + (sceneName != stateName ? " (" + sceneName + ")" : ""));
 		m_states.SwapState(stateName, sceneName, showTips, requireUserInputToStart);
+	}
+
+	// Back from a friend's town, the player's own town is entered: what skips or resets on the
+	// return (the mission timers, the trader) has run, and the return is over.
+	private void OnTreeEntered()
+	{
+		SocialManager.Instance.ReturningFromVisitingFriend = false;
 	}
 
 	private void OnPlayerReadyToLeaveTree()

@@ -89,6 +89,9 @@ namespace UnityEngine
 			s_inFrame = true;
 			try
 			{
+				// What was destroyed between frames (a test's tap stands for input handled at the end
+				// of the last frame) is gone before this frame's Update, as in Unity.
+				RunDestroys();
 				Time.Advance(FrameTime);
 				RunStarts();
 				Triggers.Step();
