@@ -20,9 +20,10 @@ public class TutorialTests
 		"SelectRobinLevelUp", "NewWeapon", "BuildFletchery", "HurryFletchery", "CollectFletchery", "CraftBow", "HurryCraftBow",
 		"EquipBow", "EquipCongrats", "Rent", "EndTuto" };
 
-	// The steps are played up to the second fight: its step works on the quest behind the second
-	// marker as the mission around the rock, which the quest data has ninth.
-	private const string kNotPlayedFrom = "SecondCombat";
+	// The steps are played up to hurrying the fletchery: the hurry menu of a building being built
+	// shows the main panel of the building's menu, for the fletchery its crafts, where the step
+	// looks for the hurry panel's button.
+	private const string kNotPlayedFrom = "HurryFletchery";
 
 	[Fact]
 	public void NewGameWalksTheTutorialStepsInOrder()
@@ -39,6 +40,9 @@ public class TutorialTests
 		Assert.NotEmpty(app.CharacterManager.ListCharactersOfClass(ECharacterClass.Archer, false).Where(c => c.CharacterData.CharId != "Robin"));
 		Assert.Equal(2, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 		walked.AddRange(PlayTutorial(app.TutorialManager, kNotPlayedFrom));
+		// The second quest won, around the rock, and the fletchery being built.
+		Assert.Equal(3, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+		Assert.True(TreeManager.Instance.BuildingGraph.GetAllBuildings().Single(b => b.Desc.name == "FletcherHouse_00").IsHavingWorkDone());
 
 		Assert.Equal(kSteps.TakeWhile(s => s != kNotPlayedFrom), walked);
 	}
@@ -117,6 +121,11 @@ public class TutorialTests
 				else if (building != null && !MenuManager.Instance.HasMenuActive)
 				{
 					building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
+				}
+				else if (building != null && MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu))
+				{
+					// The villager's panel that the last step left open is closed.
+					MenuManager.Instance.ActiveMenu.GetComponent<Menu>().InfoPanel.cancelBtnMsg.SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionSelectVillager":
@@ -214,6 +223,27 @@ public class TutorialTests
 			case "TutorialActionLootObject":
 				TapArrowInFight("STRING_TUTORIAL_MOVE_TO_LOOT");
 				break;
+			case "TutorialActionDragCamera":
+				// The player walks the party to the middle of the area, then drags the view as the
+				// hand shows.
+				string hand = App.Instance.TutorialManager.m_handUIPrefab.name;
+				if (Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith(hand) && t.gameObject.activeInHierarchy))
+				{
+					UICamera.Notify(null, "OnDrag", new Vector2(0f, -40f));
+				}
+				else if (GameObject.Find("Middle") != null && Time.frameCount % 30 == 0)
+				{
+					TapInFight(GameObject.Find("Middle").transform.position);
+				}
+				break;
+			case "TutorialActionCompleteMission":
+				// The player taps the cage to break it.
+				CombatEntity cage = Object.FindObjectsOfType<CombatEntity>().FirstOrDefault(e => e.IsAlive && !e.IsPlayerAlly && !e.IsMobile);
+				if (cage != null && Time.frameCount % 30 == 0)
+				{
+					TapInFight(cage.transform.position);
+				}
+				break;
 		}
 		return false;
 	}
@@ -233,7 +263,16 @@ public class TutorialTests
 		{
 			arrow = arrow.parent;
 		}
-		Vector3 at = arrow.parent != null ? arrow.parent.position : arrow.position;
+		TapInFight(arrow.parent != null ? arrow.parent.position : arrow.position);
+	}
+
+	// In a fight, the player taps the ground at the given point.
+	private static void TapInFight(Vector3 at)
+	{
+		if (CombatController.GetInstance() == null || !CombatController.GetInstance().InputEnabled)
+		{
+			return;
+		}
 		Vector3 screen = Camera.main.WorldToScreenPoint(at);
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
 		CombatController.GetInstance().OnClick();
