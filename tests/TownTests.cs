@@ -498,8 +498,9 @@ public class TownTests
 		Assert.False(villager.m_StateMachine.IsStateless());
 	}
 
-	// Job 8: while a villager trains, a tap on the academy offers to hurry it; its Hurry button
-	// and the hurry panel's button end the training at once for amber.
+	// Job 8: while a villager trains, a tap on the academy offers to hurry it; its hurry button (the
+	// academy's own function in that menu) and the hurry panel's button end the training at once
+	// for amber.
 	[Fact]
 	public void HurryTraining()
 	{
@@ -510,7 +511,7 @@ public class TownTests
 		int amber = Purse.Amber;
 
 		Tap(academy);
-		TapRadial("Hurry");
+		TapRadial("BuildingPrimaryFunction");
 		ActivePanel<HurryTrainingContent>().hurryButton.SendMessage("OnClick");
 		Engine.RunFrames(3);
 		Tap(academy);

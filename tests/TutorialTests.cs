@@ -12,18 +12,14 @@ public class TutorialTests
 	// Game seconds the player may take over one action of a step (a fight included).
 	private const float kActionTimeout = 300f;
 
-	// The guided steps in their order. FeedRobin passes at once: Robin is fed in SelectRobin.
+	// The guided steps in their order. FeedRobin passes at once: Robin is fed in SelectRobin;
+	// HurryCraftBow too: the bow is hurried and collected in CraftBow; and Rent, which asks nothing.
 	private static readonly string[] kSteps = {
 		"DialogIntro", "BuildStorehouse", "CollectStorehouse", "CongratsStorehouse", "Pickup1", "SelectRobin", "GoToMap_01",
 		"FirstMission", "FirstCombat", "CampfireStep", "BuildHouse", "HurryHouse", "CollectHouse", "MoveInHouse", "BuildAcademy",
 		"CollectAcademy", "TrainVillager", "CollectTrainning", "GoToMap_02", "SecondMission", "SecondCombat",
-		"SelectRobinLevelUp", "NewWeapon", "BuildFletchery", "HurryFletchery", "CollectFletchery", "CraftBow", "HurryCraftBow",
-		"EquipBow", "EquipCongrats", "Rent", "EndTuto" };
-
-	// The steps are played up to hurrying the fletchery: the hurry menu of a building being built
-	// shows the main panel of the building's menu, for the fletchery its crafts, where the step
-	// looks for the hurry panel's button.
-	private const string kNotPlayedFrom = "HurryFletchery";
+		"SelectRobinLevelUp", "NewWeapon", "BuildFletchery", "HurryFletchery", "CollectFletchery", "CraftBow",
+		"EquipBow", "EquipCongrats", "EndTuto" };
 
 	[Fact]
 	public void NewGameWalksTheTutorialStepsInOrder()
@@ -39,12 +35,17 @@ public class TutorialTests
 		Assert.True(town.Single(b => b.Desc.name == "ArcheryTraining_00").IsOperational());
 		Assert.NotEmpty(app.CharacterManager.ListCharactersOfClass(ECharacterClass.Archer, false).Where(c => c.CharacterData.CharId != "Robin"));
 		Assert.Equal(2, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
-		walked.AddRange(PlayTutorial(app.TutorialManager, kNotPlayedFrom));
+		walked.AddRange(PlayTutorial(app.TutorialManager, "HurryFletchery"));
 		// The second quest won, around the rock, and the fletchery being built.
 		Assert.Equal(3, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 		Assert.True(TreeManager.Instance.BuildingGraph.GetAllBuildings().Single(b => b.Desc.name == "FletcherHouse_00").IsHavingWorkDone());
+		walked.AddRange(PlayTutorial(app.TutorialManager, null));
 
-		Assert.Equal(kSteps.TakeWhile(s => s != kNotPlayedFrom), walked);
+		Assert.Equal(kSteps, walked);
+		Assert.True(app.TutorialManager.IsTutorialCompleted());
+		// Robin carries the bow made in the fletchery, and the objectives run.
+		Assert.Equal("CableBack", app.CharacterManager.GetCharacter("Robin").CharacterData.GetPrimaryEquipment().id);
+		Assert.True(app.ObjectiveManager.ObjectivesActive);
 	}
 
 	// A step left with its scene (the player goes to the map from the builders' yard step) starts
@@ -212,6 +213,32 @@ public class TutorialTests
 				if (button != null && button.GetComponent<RadialButton>() == null)
 				{
 					button.SendMessage("OnClick");
+				}
+				break;
+			case "TutorialActionCraftItem":
+				// Robin's suggestion, which the step's arrow points at, then the hurry button of the
+				// item being made, and the same button to collect it.
+				PanelMenu craft = MenuManager.Instance.ActiveMenu as PanelMenu;
+				if (craft != null && craft.Content is WeaponCraftPanelContent && Time.frameCount % 10 == 0)
+				{
+					CraftBuilding fletcher = (CraftBuilding)craft.Content.DataObject;
+					if (fletcher.CraftQueue.Count > 0 || fletcher.IsAnythingReadyToCollect())
+					{
+						craft.Content.GetComponentInChildren<UISlotControl>().m_currentItemOBJ.transform.Find("HurryButton").SendMessage("OnClick");
+					}
+					else
+					{
+						craft.Content.GetComponentsInChildren<CharacterCraftItemController>().Single(i => i.Character != null && i.Character.CharacterData.CharId == "Robin").ActionButton.SendMessage("OnClick");
+					}
+				}
+				break;
+			case "TutorialActionEquipFromCraftBuilding":
+				// The bow under the step's arrow, then its equip button.
+				GameObject bow = HighlightedUIElement();
+				if (bow != null && bow.GetComponent<StorehouseItemController>() != null)
+				{
+					bow.SendMessage("OnClick");
+					bow.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionShowCombatMovement":

@@ -129,7 +129,7 @@ public class WeaponCraftBuilding : CraftBuilding
 		menuData.TriggerGameObject = UnityObject;
 		menuData.Title = InfoPanel.GetBuildingNameString(this);
 		menuData.MenuDesc = GUIMenuDatabase.Instance.GUIWeaponCraftingCollectMenu;
-		MenuManager.Instance.ShowMenu(MenuManager.eMenus.ePopupMenu, menuData);
+		MenuManager.Instance.ShowMenu(MenuManager.eMenus.eBuildingPrimaryMenu, menuData);
 	}
 
 	protected override CollectFxType GetCollectFxType()
