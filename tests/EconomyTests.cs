@@ -335,11 +335,11 @@ public class EconomyTests
 		Currencies currencies = app.LRPlayer.Currencies;
 		ObjectiveManager objectives = app.ObjectiveManager;
 		objectives.Activate();
-		Assert.False(objectives.IsObjectiveComplete(1));
+		Assert.False(objectives.IsObjectiveComplete(133));
 
 		// Liking the game's page completes the objective that asks for it.
 		SocialManager.Instance.LikeFacebook();
-		Assert.True(objectives.IsObjectiveComplete(1));
+		Assert.True(objectives.IsObjectiveComplete(133));
 		Assert.Equal(1, objectives.GetNumberOfRewardsToCollect());
 
 		// Collecting amber counts toward the amber achievement, whose first tier then unlocks.
@@ -357,10 +357,10 @@ public class EconomyTests
 		app.LRPlayer.GUIStatusBar.transform.Find("Goals").gameObject.SendMessage("OnClick");
 		Engine.RunFrames(3);
 		ObjectivePanelContent panel = (ObjectivePanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
-		ObjectiveGridItem objectiveRow = Array.Find(panel.GetComponentsInChildren<ObjectiveGridItem>(true), x => Field<Objective>(x, "m_objective").ID == 1);
+		ObjectiveGridItem objectiveRow = Array.Find(panel.GetComponentsInChildren<ObjectiveGridItem>(true), x => Field<Objective>(x, "m_objective").ID == 133);
 		objectiveRow.transform.Find("CollectButton").gameObject.SendMessage("OnClick");
 		Engine.RunFor(2f);
-		Assert.Equal(amber + app.GameDB.QueryMainObjectiveReward(1).RewardAmount, currencies.Amber);
+		Assert.Equal(amber + app.GameDB.QueryMainObjectiveReward(133).RewardAmount, currencies.Amber);
 		Assert.Equal(0, objectives.GetNumberOfRewardsToCollect());
 
 		// The achievements' tab: the first tier's reward is collected with the row's button, and the

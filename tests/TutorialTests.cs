@@ -43,9 +43,12 @@ public class TutorialTests
 
 		Assert.Equal(kSteps, walked);
 		Assert.True(app.TutorialManager.IsTutorialCompleted());
-		// Robin carries the bow made in the fletchery, and the objectives run.
+		// Robin carries the bow made in the fletchery. The objectives run from the first, the next
+		// quest; the dynamic missions wait for the one after it.
 		Assert.Equal("CableBack", app.CharacterManager.GetCharacter("Robin").CharacterData.GetPrimaryEquipment().id);
 		Assert.True(app.ObjectiveManager.ObjectivesActive);
+		Assert.Equal(0, app.ObjectiveManager.CurrentObjective.ID);
+		Assert.False(app.MissionManager.EnableDynamicMissions);
 	}
 
 	// A step left with its scene (the player goes to the map from the builders' yard step) starts
@@ -264,9 +267,20 @@ public class TutorialTests
 				}
 				break;
 			case "TutorialActionCompleteMission":
-				// The player taps the cage to break it.
+				// The player taps the special power that the step's arrow points at, and the cage to
+				// break it.
+				string pointer = App.Instance.TutorialManager.m_arrowUIPrefab.name;
+				GameObject power = GameObject.Find("SpecialPower");
 				CombatEntity cage = Object.FindObjectsOfType<CombatEntity>().FirstOrDefault(e => e.IsAlive && !e.IsPlayerAlly && !e.IsMobile);
-				if (cage != null && Time.frameCount % 30 == 0)
+				if (Time.frameCount % 30 != 0)
+				{
+					break;
+				}
+				if (power != null && Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith(pointer) && t.gameObject.activeInHierarchy))
+				{
+					power.SendMessage("OnClick");
+				}
+				else if (cage != null)
 				{
 					TapInFight(cage.transform.position);
 				}
