@@ -203,11 +203,12 @@ public class CombatEvent
 	}
 	
 	/// <summary>
-	/// Receivers check this before handling an event; the base accepts every entity.
+	/// Receivers check this before handling an event; the base accepts every entity, unless the
+	/// unit that the event names is gone from the field (destroyed while a delayed event waited).
 	/// </summary>
 	public virtual bool ShouldProcessEvent (CombatEntity entity)
 	{
-		return true;
+		return ReferenceEquals(m_entity, null) || m_entity != null;
 	}
 }
 #region target lost
@@ -302,6 +303,14 @@ public class CombatEventEnemySpotted : CombatEvent
 		{
 			return m_propagateEvent;
 		}
+	}
+
+	/// <summary>
+	/// A sighting passed on after a delay is dropped once the spotted unit is gone.
+	/// </summary>
+	public override bool ShouldProcessEvent (CombatEntity entity)
+	{
+		return m_spottedEnemy != null;
 	}
 }
 #endregion

@@ -105,6 +105,37 @@ public class CombatTests
 		}
 	}
 
+	// A sighting or an acquisition passed on half a second late (CombatDelayedEvent) may name a unit
+	// that has left the field by then (fled off it, or walked to its path's end): it is dropped.
+	[Fact]
+	public void ASightingOfAUnitGoneFromTheFieldIsDropped()
+	{
+		App app = GameFixture.StartNewGame();
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => combat.GetActiveEnemies(CombatAlliance.Ally).Exists(e => e.IsAlive && e.IsEnable), 60f), "no enemy came");
+
+		try
+		{
+		// A unit leaves the field; then an enemy on its way hears of it.
+		List<CombatEntity> enemies = combat.GetActiveEnemies(CombatAlliance.Ally).FindAll(e => e.IsAlive && e.IsEnable);
+		CombatEntity enemy = enemies[0];
+		CombatEntity gone = enemies[enemies.Count - 1];
+		combat.RegisterForDelete(gone);
+		Assert.True(Engine.RunUntil(() => gone == null, 5f), "the unit did not leave");
+		CombatState state = enemy.CurrentState;
+
+		enemy.ProcessEvent(new CombatEventEnemySpotted(gone, false));
+		enemy.ProcessEvent(new CombatEvent(CombatEventType.EnemyAcquired, gone, 0));
+		Engine.RunFrames(2);
+		Assert.Equal(state, enemy.CurrentState);
+		}
+		finally
+		{
+			Retreat(combat);
+		}
+	}
+
 	[Fact]
 	public void AGroupFleesOnceTooManyOfItAreDead()
 	{
