@@ -153,6 +153,22 @@ public class TownTests
 		Engine.RunFrames(5);
 	}
 
+	/// <summary>
+	/// Crafts the item in the workshop as the player does: a tap on the workshop, its primary
+	/// button, the item's tab and its craft button. The workshop's panel stays open.
+	/// </summary>
+	static WeaponCraftPanelContent CraftFromTheWorkshop(WeaponCraftBuilding workshop, GameItem item)
+	{
+		Tap(workshop);
+		TapRadial("BuildingPrimaryFunction");
+		WeaponCraftPanelContent panel = ActivePanel<WeaponCraftPanelContent>();
+		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == item.type.ToString()).SendMessage("OnClick");
+		Engine.RunFrames(2);
+		panel.GetComponentsInChildren<WeaponCraftItemController>(true).First(i => i.Data != null && i.Data.id == item.id).GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		return panel;
+	}
+
 	static void Tap(Building building)
 	{
 		building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
@@ -193,19 +209,22 @@ public class TownTests
 		Assert.False(bakery.IsHavingWorkDone());
 	}
 
-	// Job 3: CmdHurryBuilding finishes the construction at once for amber.
+	// Job 3: the hurry button of a building being built and the hurry panel's button finish the
+	// construction at once for amber.
 	[Fact]
 	public void HurryABuildingForAmber()
 	{
 		App app = StartTown();
-		Building bakery = PlaceNewBuilding("Bakery_00");
+		Building house = PlaceNewBuilding("FlatVillagerHouse_00");
 		int amber = Purse.Amber;
-		int cost = app.GameDB.ConvertMinutesToAmber(bakery.GetBuildingWorkRemainingTime());
+		int cost = app.GameDB.ConvertMinutesToAmber(house.GetBuildingWorkRemainingTime());
 
-		new CmdHurryBuilding { Building = bakery }.Execute();
+		Tap(house);
+		TapRadial("Hurry");
+		ActivePanel<HurryBuildingContent>().hurryButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
 
-		Assert.False(bakery.IsHavingWorkDone());
+		Assert.False(house.IsHavingWorkDone());
 		Assert.Equal(amber - cost, Purse.Amber);
 	}
 
@@ -414,7 +433,8 @@ public class TownTests
 		Assert.Equal(10, Purse.Food);
 	}
 
-	// Job 7: a villager in a coma is healed at once with CmdHurryComa, for amber.
+	// Job 7: the feed button of a villager in a coma opens the coma's hurry panel, whose button
+	// heals it at once for amber.
 	[Fact]
 	public void HurryAVillagerOutOfAComa()
 	{
@@ -424,11 +444,16 @@ public class TownTests
 		villager.PutInComa();
 		Engine.RunFrames(2);
 		Assert.True(villager.IsCriticallyInjured());
+		int amber = Purse.Amber;
 
-		new CmdHurryComa { character = villager }.Execute();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TapRadial("FeedCharacter");
+		ActivePanel<HurryComaContent>().hurryButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
 
 		Assert.False(villager.IsCriticallyInjured());
+		Assert.True(Purse.Amber < amber);
 	}
 
 	// Job 7: a villager knocked out stays in a coma when the player comes back to the game (which
@@ -547,13 +572,7 @@ public class TownTests
 		int silver = Purse.Silver;
 		float attack = robin.CharacterData.GetStat(StatType.Damage);
 
-		Tap(fletcher);
-		TapRadial("BuildingPrimaryFunction");
-		WeaponCraftPanelContent panel = ActivePanel<WeaponCraftPanelContent>();
-		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == bow.type.ToString()).SendMessage("OnClick");
-		Engine.RunFrames(2);
-		panel.GetComponentsInChildren<WeaponCraftItemController>(true).First(i => i.Data != null && i.Data.id == bow.id).GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
-		Engine.RunFrames(2);
+		CraftFromTheWorkshop(fletcher, bow);
 		MenuManager.Instance.Exit();
 		Engine.RunFrames(2);
 		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
@@ -574,20 +593,29 @@ public class TownTests
 		Assert.NotEqual(attack, robin.CharacterData.GetStat(StatType.Damage));
 	}
 
-	// Job 9: CmdHurryCrafting finishes the item in production for amber.
+	// Job 9: the hurry button of the item being made, in the workshop's panel, finishes it at once
+	// for amber.
 	[Fact]
 	public void HurryCrafting()
 	{
 		App app = StartTown();
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
 		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
-		new CmdCraftEquipment { Building = fletcher, Item = bow }.Execute();
+		WeaponCraftPanelContent panel = CraftFromTheWorkshop(fletcher, bow);
 		int amber = Purse.Amber;
+		GameObject hurry = panel.GetComponentInChildren<UISlotControl>().m_currentItemOBJ.transform.Find("HurryButton").gameObject;
 
-		new CmdHurryCrafting { Building = fletcher, CollectImmediate = false }.Execute();
-
+		hurry.SendMessage("OnClick");
+		Engine.RunFrames(2);
 		Assert.True(Purse.Amber < amber);
 		Assert.Single(fletcher.CompletedItems);
+
+		// The same button then collects it: the workshop's collect panel shows it.
+		hurry.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.Contains(ActivePanel<WeaponCollectPanelContent>().GetComponentsInChildren<StorehouseItemController>(true), i => i.Data != null && i.Data.m_itemData.id == bow.id);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
 	}
 
 	// Job 10: a research started from the lab's panel completes over time and, once a tap on the

@@ -260,6 +260,15 @@ public class RadialMenu : EntityMenu
 	{
 		OnButtonPressed("FeedCharacter");
 		Character character = Character;
+
+		// A villager in a coma is healed out of it in the coma's hurry menu, as from the troops'
+		// panel.
+		if (character.IsCriticallyInjured())
+		{
+			OpenMenu(MenuManager.eMenus.eHurryComaRecoveryMenu);
+			return;
+		}
+
 		MenuManager.Instance.Exit();
 
 		CmdFeedVillager cmd = new CmdFeedVillager();
