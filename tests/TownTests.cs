@@ -721,21 +721,26 @@ public class TownTests
 		Assert.NotEqual(Building.BuildingFailType.NoProblem, fail & Building.BuildingFailType.NoBuilder);
 	}
 
-	// Training is not started when the silver for it is missing.
+	// Training is not started when the silver for it is missing: the class's train button in the
+	// academy's panel offers the gold exchange instead of the villagers.
 	[Fact]
 	public void TrainingTooDearIsNotStarted()
 	{
 		App app = StartTown();
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
-		Character villager = HousedVillager(app);
 		TrainingItem archer = (TrainingItem)academy.AvailableCraftingItems.Values.First()[0];
 		Purse.SetCurrency(Currencies.Type.Silver, archer.craftingCost - 1);
 
-		academy.SetTrainingType(archer);
-		new CmdTrainCharacter { Character = villager, TrainingBuilding = academy }.Execute();
+		Tap(academy);
+		TapRadial("BuildingPrimaryFunction");
+		AcademyItemController item = ActivePanel<TrainingPanelContent>().GetComponentsInChildren<AcademyItemController>(true).Single(i => i.Data.characterClass == archer.characterClass);
+		item.SendMessage("OnClick");
+		item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(5);
 
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<GoldExchangePopupContent>());
+		Assert.False(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.ePopupMenu));
 		Assert.False(academy.IsTraining());
-		Assert.False(villager.IsTraining());
 		Assert.Equal(archer.craftingCost - 1, Purse.Silver);
 	}
 }
