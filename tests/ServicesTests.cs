@@ -158,10 +158,23 @@ public class ServicesTests
 		LocalGameServer.Instance.SendMail(kFriendId, "FB_" + kPlayerFacebookId, MailType.TreeVisit.ToString(), new Hashtable());
 		app.MailBox.CheckMails();
 		int tokens = app.LRPlayer.Currencies.Tokens;
-		new CmdSelectBuilding { Building = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern).Single() }.Execute();
+		Building tavern = TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern).Single();
+		new CmdSelectBuilding { Building = tavern }.Execute();
 		Engine.RunFrames(2);
 		UiTests.Click(Object.FindObjectOfType<ToastPanel>().gameObject);
 		Assert.Equal(tokens + app.GameDB.TreeCollectableData.tokenGiftAmount, app.LRPlayer.Currencies.Tokens);
+
+		// A tap on the tavern and its own radial button invite the player's friends: Facebook's
+		// invite dialog comes up and the radial closes.
+		int posts = FacebookSignIn.Posts.Count;
+		UiTests.Click(tavern.UnityObject.GetComponent<CommandClick>().gameObject);
+		Engine.RunFrames(3);
+		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
+		UiTests.Click(Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).Single(b => b.name == "BuildingPrimaryFunction"));
+		Engine.RunFrames(2);
+		Assert.Equal(posts + 1, FacebookSignIn.Posts.Count);
+		Assert.Equal("invite", FacebookSignIn.Posts.Last());
+		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
 
 	// Job 24: the top bar's wanted level button opens its panel, whose leaderboard button opens

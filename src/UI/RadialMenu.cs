@@ -215,9 +215,18 @@ public class RadialMenu : EntityMenu
 		MenuManager.Instance.ShowMenu(menuId, data, false);
 	}
 
+	/// <summary>
+	/// A building that does its own function on the tap (the tavern's invite or sign-in) opens no
+	/// panel: the radial closes.
+	/// </summary>
 	void BuildingPrimaryFunction()
 	{
 		OnButtonPressed("BuildingPrimaryFunction");
+		if (Building != null && Building.OnPrimaryFunction())
+		{
+			MenuManager.Instance.Exit();
+			return;
+		}
 		OpenMenu((Character != null && Character.CharacterData.CharId == "Trader") ? MenuManager.eMenus.eTraderMenu : MenuManager.eMenus.eBuildingPrimaryMenu);
 	}
 
