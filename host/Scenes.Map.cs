@@ -1,8 +1,8 @@
 // The world map scene ("Map"): what MapController finds in it. One quest marker per map location of
 // the database, named "LevelMarker<id>" under "/Levels" (the tutorial finds them by that name), the
-// first path, the cloud markers, the fog of each region, the region names and their anchors, the
-// vignette, the ground that taps are cast onto, the main camera, the top bar and the map's panels. Positions lay
-// the markers out along the map.
+// first path, the cloud markers (the trading post, the colosseum), the fog of each region, the region
+// names and their anchors, the vignette, the ground that taps are cast onto, the main camera, the top
+// bar and the map's panels. Positions lay the markers out along the map.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,6 +37,8 @@ public static partial class Scenes
 		Set(tradingPostMarker, "mapRegion", db.GetMapLocation("1").mapRegion);
 		Set(tradingPostMarker, "displayName", "STRING_TRADINGPOST_NAME");
 		Set(tradingPostMarker, "infoPanelDescription", "STRING_TRADINGPOST_DESCRIPTION");
+		// The colosseum's marker: its name is its map location.
+		Child(clouds, "Colosseum").AddComponent<LevelMarkerColosseum>().transform.position = new Vector3(450f, 0f, 300f);
 
 		new GameObject("Vignette").AddComponent<exSprite>();
 

@@ -710,7 +710,9 @@ public class MapController : MonoBehaviour
 
                 if (m_currentlySelected != null)
                 {
-					int index = int.Parse( (m_currentlySelected.GetMapLocation () as MapLocation).id );
+					// The colosseum's location id is no number: it is no coming-soon quest.
+					int index = 0;
+					int.TryParse( (m_currentlySelected.GetMapLocation () as MapLocation).id, out index );
 
                     // The coming-soon location shows its panel as a locked quest, with no raid
                     // button.

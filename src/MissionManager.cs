@@ -591,7 +591,8 @@ public class MissionManager : MonoBehaviour, ISavable
 
         if(mapLocationID == "Colosseum")
         {
-            Mission colosseumMission = new Mission(false, mapLocationID, DateTime.MaxValue, 0,new MissionReward(-1, RewardType.None, DifficultyLevel.Undefined, false));
+            // The reward's section is the current quest's: the map's info panel reads it, as for a dynamic mission.
+            Mission colosseumMission = new Mission(false, mapLocationID, DateTime.MaxValue, 0,new MissionReward(m_currentQuestMission.GetMapSection(), RewardType.None, DifficultyLevel.Undefined, false));
             colosseumMission.MissionStartPage = 1;
             colosseumMission.MissionData = new MissionData();
             colosseumMission.MissionData.ScriptName = "ColosseumTest";

@@ -252,16 +252,23 @@ public class MissionTests
 		Assert.True(failures.Count == 0, string.Join("\n", failures));
 	}
 
-	// Job 18: the colosseum plays its waves in order, each with the script of its row.
+	// Job 18: the player taps the colosseum's marker on the map, then the raid button of its info
+	// panel; the arena plays its waves in order, each with the script of its row.
 	[Fact]
-	public void TheColosseumRunsItsWavesInOrder()
+	public void TheColosseumIsOpenedFromTheMapAndRunsItsWavesInOrder()
 	{
 		App app = GameFixture.StartNewGame();
-		// The player picks the troops for the arena, then starts it.
-		Mission colosseum = app.MissionManager.GetMissionAtMapLocation("Colosseum");
-		app.ArmyManager.AutoFillArmy(colosseum.MissionData);
-		app.MissionManager.StartMission(colosseum);
-		Assert.Same(colosseum, app.MissionManager.LastStartedMission);
+		app.MissionManager.Debug_SetQuestMission("3");
+		app.CommandManager.HookCommands(null);
+		GoToTheMap(app);
+		LevelMarker marker = GameObject.Find("Colosseum").GetComponent<LevelMarker>();
+		TapOnMap(marker.transform.position);
+		Assert.Same(marker, MapController.GetInstance().SelectedLevel);
+		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
+		Assert.True(raidButton.activeInHierarchy);
+		raidButton.SendMessage("OnClick");
+		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the colosseum did not start");
+		Mission colosseum = app.MissionManager.LastStartedMission;
 		Assert.True(colosseum.IsColosseum);
 
 		for (int wave = 1; wave <= 3; wave++)
