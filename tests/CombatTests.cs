@@ -47,7 +47,7 @@ public class CombatTests
 		// The hero's special power charges; the player taps the power button.
 		SpecialPower power = hero.GetPower(0);
 		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
-		PlayerHUD.Instance.UseSpecialPower();
+		Tap(GameObject.Find("SpecialPower"));
 		Assert.True(Engine.RunUntil(() => power.IsActive, 5f), "the power was not used");
 		Assert.Same(power, hero.ActivePower);
 
