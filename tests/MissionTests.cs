@@ -68,6 +68,37 @@ public class MissionTests
 		Retreat();
 	}
 
+	// Jobs 14 and 7: this far on the map the raid button opens the troop selection; the player picks
+	// the squad's hero, who lies in a coma, taps heal and hurries the hero out of it there.
+	[Fact]
+	public void AHeroInAComaIsHealedAtTheTroopSelection()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("4");
+		app.CommandManager.HookCommands(null);
+		GoToTheMap(app);
+		MenuManager.Instance.CloseDialogBox(true);
+		TapOnMap(Marker(4).transform.position);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TroopsSelectionPanel troops = Object.FindObjectOfType<TroopsSelectionPanel>();
+		Character hero = app.ArmyManager.Army.GetHero(0);
+		hero.CharacterData.CurrentHealth = 0;
+		hero.PutInComa();
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, 1000);
+
+		troops.GetHeroSquadSlot(0).gameObject.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		troops.GetComponentsInChildren<UIButtonMessage>().First(b => b.functionName == "HealSelectedVillager").SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Object.FindObjectOfType<HurryComaContent>().hurryButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+
+		Assert.False(hero.IsCriticallyInjured());
+		Assert.True(app.LRPlayer.Currencies.Amber < 1000);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu), "the hurry did not go back to the troop selection");
+	}
+
 	// Job 16: the fight a new game opens with plays through to the story scene that follows it,
 	// then the town with its tutorial at the first step. No error is logged on the way (Brunel, who
 	// joins the first squad for the guided fight, shares its XP).
