@@ -99,6 +99,16 @@ public class TownTests
 		return villager;
 	}
 
+	// A housed villager knocked out: in a coma.
+	static Character VillagerInAComa(App app)
+	{
+		Character villager = HousedVillager(app);
+		villager.CharacterData.CurrentHealth = 0;
+		villager.PutInComa();
+		Engine.RunFrames(2);
+		return villager;
+	}
+
 	/// <summary>
 	/// A new villager from the camp, moved into a new house from the house's radial menu once the
 	/// town has run a while: a tap on the house, its primary button, the villager's item in the
@@ -439,10 +449,7 @@ public class TownTests
 	public void HurryAVillagerOutOfAComa()
 	{
 		App app = StartTown();
-		Character villager = HousedVillager(app);
-		villager.CharacterData.CurrentHealth = 0;
-		villager.PutInComa();
-		Engine.RunFrames(2);
+		Character villager = VillagerInAComa(app);
 		Assert.True(villager.IsCriticallyInjured());
 		int amber = Purse.Amber;
 
@@ -463,10 +470,7 @@ public class TownTests
 	public void AKnockedOutVillagerRestsBackToHealth()
 	{
 		App app = StartTown();
-		Character villager = HousedVillager(app);
-		villager.CharacterData.CurrentHealth = 0;
-		villager.PutInComa();
-		Engine.RunFrames(2);
+		Character villager = VillagerInAComa(app);
 
 		List<string> exceptions = WatchExceptions();
 		Engine.Pause(true);

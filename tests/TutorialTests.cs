@@ -203,12 +203,7 @@ public class TutorialTests
 				break;
 			case "TutorialActionSelectTrainingType":
 				// The class under the step's arrow, then its train button.
-				GameObject training = HighlightedUIElement();
-				if (training != null && training.GetComponent<AcademyItemController>() != null)
-				{
-					training.SendMessage("OnClick");
-					training.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
-				}
+				TapHighlightedItem<AcademyItemController>();
 				break;
 			case "TutorialActionHurryBuilding":
 				// The button under the step's arrow.
@@ -237,12 +232,7 @@ public class TutorialTests
 				break;
 			case "TutorialActionEquipFromCraftBuilding":
 				// The bow under the step's arrow, then its equip button.
-				GameObject bow = HighlightedUIElement();
-				if (bow != null && bow.GetComponent<StorehouseItemController>() != null)
-				{
-					bow.SendMessage("OnClick");
-					bow.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
-				}
+				TapHighlightedItem<StorehouseItemController>();
 				break;
 			case "TutorialActionShowCombatMovement":
 				TapArrowInFight("STRING_TUTORIAL_TAP_TO_MAP");
@@ -287,6 +277,18 @@ public class TutorialTests
 				break;
 		}
 		return false;
+	}
+
+	// The player taps the panel's item of the given kind under the step's arrow, if one shows, then
+	// its action button.
+	private static void TapHighlightedItem<T>() where T : Component
+	{
+		GameObject item = HighlightedUIElement();
+		if (item != null && item.GetComponent<T>() != null)
+		{
+			item.SendMessage("OnClick");
+			item.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		}
 	}
 
 	// In a fight, the player taps the ground where the arrow with the given prompt stands, if one
