@@ -452,6 +452,20 @@ public class GUIStatusBar : MonoBehaviour
 
 	void ShowFameLevelMenu()
 	{
+		ShowTopBarInfoMenu(GUIMenuDatabase.Instance.GUIFameLevel);
+	}
+
+	/// <summary>
+	/// The wanted level's info, with its button to the friends' leaderboard; opened and closed as
+	/// the fame level's.
+	/// </summary>
+	void ShowWantedLevelMenu()
+	{
+		ShowTopBarInfoMenu(GUIMenuDatabase.Instance.GUIWantedLevel);
+	}
+
+	void ShowTopBarInfoMenu(GUIMenuDescription menuDesc)
+	{
 		if (!m_Enable)
 		{
 			return ;
@@ -459,9 +473,9 @@ public class GUIStatusBar : MonoBehaviour
 
 		if (MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu))
 		{
-			// Only closes if the open info menu holds the fame content; another info menu stays
+			// Only closes if the open info menu holds this content; another info menu stays
 			// open and nothing new opens.
-			if (MenuManager.Instance.ActiveMenu.MenuData.MenuDesc.infoPanelContentPrefab == GUIMenuDatabase.Instance.GUIFameLevel.infoPanelContentPrefab)
+			if (MenuManager.Instance.ActiveMenu.MenuData.MenuDesc.infoPanelContentPrefab == menuDesc.infoPanelContentPrefab)
 			{
 				MenuManager.Instance.Exit(false);
 			}
@@ -474,45 +488,12 @@ public class GUIStatusBar : MonoBehaviour
 			// attach more data onto this
 			MenuManager.Instance.Exit(true);
 			
-			MenuData fameLevelMenuData = new MenuData();
-			fameLevelMenuData.MenuDesc = GUIMenuDatabase.Instance.GUIFameLevel;
-			fameLevelMenuData.TriggerGameObject = gameObject;
-			fameLevelMenuData.DataObject = this;
+			MenuData menuData = new MenuData();
+			menuData.MenuDesc = menuDesc;
+			menuData.TriggerGameObject = gameObject;
+			menuData.DataObject = this;
 			
-			MenuManager.Instance.ShowMenu(MenuManager.eMenus.eInfoMenu, fameLevelMenuData, false);
-			m_pendingTopBarMenu = false;
-		}
-	}
-
-	/// <summary>
-	/// The wanted level's info, with its button to the friends' leaderboard; opened and closed as
-	/// the fame level's.
-	/// </summary>
-	void ShowWantedLevelMenu()
-	{
-		if (!m_Enable)
-		{
-			return ;
-		}
-
-		if (MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu))
-		{
-			if (MenuManager.Instance.ActiveMenu.MenuData.MenuDesc.infoPanelContentPrefab == GUIMenuDatabase.Instance.GUIWantedLevel.infoPanelContentPrefab)
-			{
-				MenuManager.Instance.Exit(false);
-			}
-		}
-		else
-		{
-			m_pendingTopBarMenu = true;
-			MenuManager.Instance.Exit(true);
-
-			MenuData wantedLevelMenuData = new MenuData();
-			wantedLevelMenuData.MenuDesc = GUIMenuDatabase.Instance.GUIWantedLevel;
-			wantedLevelMenuData.TriggerGameObject = gameObject;
-			wantedLevelMenuData.DataObject = this;
-
-			MenuManager.Instance.ShowMenu(MenuManager.eMenus.eInfoMenu, wantedLevelMenuData, false);
+			MenuManager.Instance.ShowMenu(MenuManager.eMenus.eInfoMenu, menuData, false);
 			m_pendingTopBarMenu = false;
 		}
 	}
