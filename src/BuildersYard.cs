@@ -168,6 +168,12 @@ public class BuildersYard : Building
 		return false;
 	}
 
+	public override bool IsRadialVisible(eMenuItemFunction radialfunction)
+	{
+		// It stands at a special position, where the graph moves hero houses only.
+		return radialfunction != eMenuItemFunction.MoveBuilding && base.IsRadialVisible(radialfunction);
+	}
+
 	protected override CollectFxType GetIdlingFxType()
 	{
 		return CollectFxType.BuildersYardIdle;

@@ -2080,6 +2080,9 @@ public abstract class Building : ISavable
 		case eMenuItemFunction.BuildingPrimaryFunction:
 			isVisible = IsBuildingPrimaryFunctionRadialVisible();
 			break;
+		case eMenuItemFunction.Hurry:
+			isVisible = CanHurryConstruction();
+			break;
 		}
 		
 		return isVisible;

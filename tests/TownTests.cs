@@ -133,7 +133,7 @@ public class TownTests
 
 	// The exceptions that the game logs from now on (Unity logs what a message or a frame throws
 	// and goes on).
-	static List<string> WatchExceptions()
+	internal static List<string> WatchExceptions()
 	{
 		List<string> exceptions = new List<string>();
 		Application.RegisterLogCallback((condition, stackTrace, type) =>
@@ -297,7 +297,7 @@ public class TownTests
 		{
 			Tap(building);
 			RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
-			Assert.True(radial == null || Enumerable.Range(0, radial.ButtonCount).All(i => radial.GetRadialButton(i).name != "MoveBuilding"), building.Desc.name);
+			Assert.True(radial == null || Enumerable.Range(0, radial.ButtonCount).All(i => !radial.GetRadialButton(i).activeSelf || radial.GetRadialButton(i).name != "MoveBuilding"), building.Desc.name);
 			MenuManager.Instance.Exit();
 			Engine.RunFrames(2);
 		}

@@ -194,7 +194,7 @@ public class UiTests
 	// Job 29, the buildings of jobs 8 to 13: the main panel of the academy, a bakery, a weapon
 	// workshop, the research lab, the trading post and the wishing well opens from the button of
 	// the radial menu that a tap on the building opens, shows the building's items, and its cancel
-	// button closes it; the trader's stall opens as its button opens it.
+	// button closes it; the trader's stall opens as its button opens it; finished buildings' radials.
 	[Fact]
 	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
 	{
@@ -247,6 +247,28 @@ public class UiTests
 		Engine.RunFrames(5);
 		Assert.NotEmpty(ActivePanel<TraderPanelContent>().GetComponentsInChildren<TraderGridItem>(true).Where(x => x.Data != null));
 		CancelAndCheckClosed();
+
+		// The yard's, the academy's, the town square's and the player's house's radials: no Hurry
+		// with nothing to hurry, and each button shown (but Move, which picks the building up) opens
+		// the menu it names, which closes again, with no error.
+		System.Collections.Generic.List<string> exceptions = TownTests.WatchExceptions();
+		var named = new System.Collections.Generic.Dictionary<string, MenuManager.eMenus> { { "BuildingPrimaryFunction", MenuManager.eMenus.eBuildingPrimaryMenu }, { "Upgrade", MenuManager.eMenus.eUpgradeMenu }, { "UpgradeBuilder", MenuManager.eMenus.eBuildersYardUpgrade } };
+		foreach (Building building in new[] { graph.BuildersYard, academy, graph.GetBuildingsFromType(Building.eBuildingType.eTownSquare).Single(), graph.GetPlayerHouse() })
+		{
+			new CmdSelectBuilding { Building = building }.Execute();
+			Engine.RunFrames(3);
+			RadialMenu radial = (RadialMenu)MenuManager.Instance.ActiveMenu;
+			string[] shown = Enumerable.Range(0, radial.ButtonCount).Select(radial.GetRadialButton).Where(b => b.activeSelf && b.name != "MoveBuilding").Select(b => b.name).ToArray();
+			Assert.DoesNotContain("Hurry", shown);
+			CancelAndCheckClosed();
+			foreach (string function in shown)
+			{
+				OpenFromRadial<PanelContent>(building, function);
+				Assert.True(MenuManager.Instance.IsCurrentActiveMenu(named[function]), building.Desc.name + " " + function);
+				CancelAndCheckClosed();
+			}
+		}
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
 	// A menu opened over another one freezes it; going back resumes it, and leaving closes both.

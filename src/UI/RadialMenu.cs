@@ -63,16 +63,19 @@ public class RadialMenu : EntityMenu
 			}
 		}
 
-		for (int i = 0; i < buttons.Count; i++)
+		// Every button of the description keeps its place in the menu, as the tutorial picks them by
+		// place; one that the entity does not show stays there hidden.
+		foreach (ButtonData data in mData.MenuDesc.radialButtons)
 		{
-			ButtonData data = buttons[i];
+			int i = buttons.IndexOf(data);
 			GameObject go = Instantiate(prefab) as GameObject;
 			go.name = data.function.ToString();
 			go.transform.parent = m_buttonsAnchor;
 			go.transform.localScale = Vector3.one;
+			go.SetActive(i >= 0);
 
-			// Buttons are spread evenly around the circle, the first one on top.
-			float angle = Mathf.PI * 0.5f - i * 2f * Mathf.PI / buttons.Count;
+			// The shown buttons are spread evenly around the circle, the first one on top.
+			float angle = Mathf.PI * 0.5f - i * 2f * Mathf.PI / Mathf.Max(buttons.Count, 1);
 			go.transform.localPosition = new Vector3(Mathf.Cos(angle) * m_radius, Mathf.Sin(angle) * m_radius, 0f);
 
 			RadialButton button = go.GetComponent<RadialButton>();
