@@ -10,8 +10,14 @@ public static partial class Scenes
 	// what the rows' prefabs send, and the goal rows zoom out as their reward is collected.
 	static partial void RegisterEconomy()
 	{
+		// A tap on a trader's row selects it; its button buys the goods, or compares the equipment on
+		// the villagers who can use it, each villager's row with its buy button.
 		RegisterItem("TraderPanel", typeof(TraderGridItem), go =>
-			SetMenuField(go.GetComponent<TraderGridItem>(), "actionBtn", MenuButton(go, "BuyButton", go, "OnBuy")));
+		{
+			go.AddComponent<UIButtonMessage>().functionName = "SelectItem";
+			SetMenuField(go.GetComponent<TraderGridItem>(), "actionBtn", MenuButton(go, "BuyButton", go, "OnBuy"));
+		});
+		RegisterItem("EquipComparePanel", typeof(EquipCompareMenuItem), go => MenuButton(go, "BuyButton", go, "OnBuyItem"));
 		RegisterItem("ObjectivesPanel", typeof(AchievementGridItem), go => BuildGoalItem(go, go.GetComponent<AchievementGridItem>()));
 		RegisterItem("ObjectivesPanel", typeof(ObjectiveGridItem), go => BuildGoalItem(go, go.GetComponent<ObjectiveGridItem>()));
 		RegisterItem("TradingPostPanel", typeof(TradingPostItemController), go =>
@@ -58,7 +64,8 @@ public static partial class Scenes
 			return;
 		}
 
-		// The trading post's customers: one from each region, those of the first region always there.
+		// The trading post's customers, of the first region and always there: a renewed request's
+		// customer is drawn from those not holding one of the three requests.
 		FieldInfo clients = typeof(GameDatabase).GetField("m_tradingPostClients", BindingFlags.Instance | BindingFlags.NonPublic);
 		TradingPostCustomerData[] current = clients.GetValue(db) as TradingPostCustomerData[];
 		if (current == null || current.Length == 0)
@@ -68,7 +75,7 @@ public static partial class Scenes
 				Customer("STRING_TRADINGPOST_CUSTOMER_FARMER", "Darkwood", false),
 				Customer("STRING_TRADINGPOST_CUSTOMER_HUNTER", "Darkwood", false),
 				Customer("STRING_TRADINGPOST_CUSTOMER_MERCHANT", "Darkwood", false),
-				Customer("STRING_TRADINGPOST_CUSTOMER_KNIGHT", "Snowbourne", true),
+				Customer("STRING_TRADINGPOST_CUSTOMER_KNIGHT", "Darkwood", false),
 			});
 		}
 	}

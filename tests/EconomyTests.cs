@@ -126,11 +126,12 @@ public class EconomyTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eTraderMenu));
 		TraderGridItem[] stall = (TraderGridItem[])UnityEngine.Object.FindObjectsOfType<TraderGridItem>();
 
-		// The acorn (the first row, selected as the stall opens) is in stock and bought with its
-		// buy button for amber; it is sold out until the next restock.
+		// The acorn, in stock, is tapped and bought with its buy button for amber; it is sold out
+		// until the next restock.
 		TraderGridItem acorn = Array.Find(stall, x => x.Data != null && x.Data.itemType == TraderItemType.Acorn);
 		Assert.NotNull(acorn);
 		Assert.True(acorn.IsInStock);
+		acorn.SendMessage("OnClick");
 		Assert.True(acorn.ActionButton.activeInHierarchy);
 		int price = acorn.Price;
 		Assert.Equal(app.GameDB.TraderAcornPrice(0), price);
@@ -139,6 +140,20 @@ public class EconomyTests
 		Assert.Equal(100 - price, currencies.Amber);
 		Assert.True(acorn.Data.purchased);
 		Assert.False(trader.ItemInStock(acorn.Data));
+
+		// A master bow is in stock too: its button compares it on the villagers who can use it, and
+		// the buy button of the hero's row equips him for silver.
+		TraderGridItem bow = Array.Find(stall, x => x.Data != null && x.Data.itemType == TraderItemType.Master);
+		EquipmentItem item = (EquipmentItem)bow.Data.gameItem;
+		currencies.SetCurrency(Currencies.Type.Silver, bow.Price);
+		bow.SendMessage("OnClick");
+		bow.ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		EquipCompareMenuItem hero = Array.Find(UnityEngine.Object.FindObjectsOfType<EquipCompareMenuItem>(), x => x.Character.IsHero());
+		hero.transform.Find("BuyButton").gameObject.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Assert.Equal(0, currencies.Silver);
+		Assert.Same(item, hero.Character.CharacterData.GetPrimaryEquipment());
 
 		trader.ForceRestock();
 		trader.CheckStock();
@@ -250,17 +265,21 @@ public class EconomyTests
 		Assert.Equal(before + reward, app.LRPlayer.Currencies.GetCurrency(currency));
 		Assert.True(request.hasBeenSubmitted);
 
-		// At the last map section too, the next requests ask for what the town makes.
+		// Expired requests are renewed, before the last region is reached as at the last map
+		// section, and ask for what the town makes.
 		MenuManager.Instance.Exit();
-		app.MissionManager.Debug_SetQuestMission(app.GameDB.GetMapLocationCount().ToString());
-		TradeRequest[] earlier = (TradeRequest[])post.GetCurrentTradeRequests().Clone();
-		app.GameTimer.SkipTime(TimeSpan.FromDays(1));
-		Engine.RunFrames(2);
-		foreach (TradeRequest next in post.GetCurrentTradeRequests())
+		foreach (string quest in new[] { "14", app.GameDB.GetMapLocationCount().ToString() })
 		{
-			Assert.DoesNotContain(next, earlier);
-			Assert.NotEmpty(next.requestItems);
-			Assert.All(next.requestItems, x => Assert.Contains(x.itemID, ((CraftBuilding)fletcher).CraftableItems.Values.SelectMany(l => l).Select(i => i.id)));
+			app.MissionManager.Debug_SetQuestMission(quest);
+			TradeRequest[] earlier = (TradeRequest[])post.GetCurrentTradeRequests().Clone();
+			app.GameTimer.SkipTime(TimeSpan.FromDays(1));
+			Engine.RunFrames(2);
+			foreach (TradeRequest next in post.GetCurrentTradeRequests())
+			{
+				Assert.DoesNotContain(next, earlier);
+				Assert.NotEmpty(next.requestItems);
+				Assert.All(next.requestItems, x => Assert.Contains(x.itemID, ((CraftBuilding)fletcher).CraftableItems.Values.SelectMany(l => l).Select(i => i.id)));
+			}
 		}
 	}
 
@@ -352,6 +371,10 @@ public class EconomyTests
 		Assert.True(amberAchievement.HasNewAchievementCompleted);
 		Assert.Equal(1, app.LRAchievementManager.GetNumberOfAchievementsToCollect(AchievementCategory.Combat));
 
+		// A wish made reaches the first tier of the wish achievement.
+		LRAchievement wishAchievement = app.LRAchievementManager.GetAchievement(1);
+		app.Gamestats.IncrementStat(Gamestats.StatTotal.WishAmberCompleted, wishAchievement.StepTarget(0));
+
 		// The goals panel, from the top bar: the objective's reward is collected with its button.
 		int amber = currencies.Amber;
 		app.LRPlayer.GUIStatusBar.transform.Find("Goals").gameObject.SendMessage("OnClick");
@@ -377,6 +400,15 @@ public class EconomyTests
 		Assert.Equal(1, amberAchievement.StepCollected);
 		Assert.False(amberAchievement.HasNewAchievementCompleted);
 		Assert.EndsWith("/" + amberAchievement.StepTarget(1), Field<UILabel>(achievementRow, "m_progressLabel").text);
+
+		// The map achievements' tab: the wish achievement's reward is paid too.
+		Array.Find(panel.GetComponentsInChildren<UITabButton>(true), t => t.TabId == "Achievements1").SendMessage("OnClick");
+		Engine.RunFrames(2);
+		reward += wishAchievement.RewardAmount;
+		Array.Find(panel.GetComponentsInChildren<AchievementGridItem>(true), x => x.AchievementID == 1).transform.Find("CollectButton").gameObject.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Assert.Equal(reward, currencies.Silver);
+		Assert.Equal(1, wishAchievement.StepCollected);
 	}
 
 	[Fact]
