@@ -2,7 +2,7 @@
 // the database, named "LevelMarker<id>" under "/Levels" (the tutorial finds them by that name), the
 // first path, the cloud markers (the trading post, the colosseum), the fog of each region, the region
 // names and their anchors, the vignette, the ground that taps are cast onto, the main camera, the top
-// bar and the map's panels. Positions lay the markers out along the map.
+// bar, the map's panels and the button back to the town. Positions lay the markers out along the map.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -108,6 +108,11 @@ public static partial class Scenes
 		Set(controller, "m_FriendInfoPanel", friendInfoPanel);
 		Set(controller, "m_friendMarkerPrefab", Resources.Load("Map/MapFriendMarker") as GameObject);
 		Set(controller, "m_friendMarkerAnchorsRoot", friendAnchors.transform);
+		// The button back to the town, with the wanted level gauge it shows once the system is on.
+		GameObject treeButton = Button(controllerObject, "MapTreeButton", null, "GoBackToTree");
+		MapTreeButton mapTreeButton = treeButton.AddComponent<MapTreeButton>();
+		Set(mapTreeButton, "m_wantedBar", Child(treeButton, "WantedLevelBar"));
+		Set(controller, "mapTreeButton", mapTreeButton);
 	}
 
 	// The quest path winds up the map, 150 units between markers.

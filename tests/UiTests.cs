@@ -159,7 +159,7 @@ public class UiTests
 	}
 
 	// Job 29, the map: the raid button of a quest marker far enough on the map opens the troop
-	// selection, and its cancel button closes it.
+	// selection, and its cancel button closes it; the map's tree button leads back to the town.
 	[Fact]
 	public void MapTroopSelectionOpensFromTheRaidButtonAndCloses()
 	{
@@ -189,6 +189,8 @@ public class UiTests
 		Assert.NotNull(ActivePanel<TroopsSelectionPanel>());
 		Cancel();
 		Assert.False(MenuManager.Instance.HasMenuActive);
+		Click(MapController.GetInstance().transform.Find("MapTreeButton").gameObject);
+		Assert.True(Engine.RunUntil(() => Scenes.InTree(), 60f), "the town did not open again");
 	}
 
 	// Job 29, the buildings of jobs 8 to 13: the main panel of the academy, a bakery, a weapon
