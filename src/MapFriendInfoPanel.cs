@@ -75,6 +75,7 @@ public class MapFriendInfoPanel : InfoContent
 	                if (MonoSingleton<App>.Instance.PlayerGiftManager.IsGiftAvailableForPlayer(friend.UserId))
 	                    MonoSingleton<App>.Instance.PlayerGiftManager.GenerateGiftForPlayer(friend.UserId);
 	                
+	                m_serverProcess.ClosePopup();
 	                MonoSingleton<App>.Instance.GoBackToConnectionScreen();
 	            }
 	            else

@@ -91,7 +91,8 @@ public class ServicesTests
 	// the friend's marker where the friend's game is, taps it and the visit button, taps the
 	// villager holding the gift in the friend's town and leaves it: back home (the tavern still
 	// standing) the gift is paid and the friend thanked by mail, and a friend's visit mail gives a
-	// token at the tavern.
+	// token at the tavern. Visited again, the friend has no gift left: the player goes home by the
+	// map button, with no error logged.
 	[Fact]
 	public void AFriendsTownIsVisitedAndItsGiftCollected()
 	{
@@ -119,15 +120,9 @@ public class ServicesTests
 		}
 		GoToMap(app);
 		Assert.Equal(app.MissionManager.CurrentQuestMission.MissionData.MissionID, LocalGameServer.Instance.GetPlayer("FB_" + kPlayerFacebookId).QuestProgress);
-
-		MapFriendMarker marker = Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId);
-		Assert.Equal(friendProgress, marker.SelectedFriend.QuestProgress);
-		UiTests.Click(marker.gameObject);
-		Engine.RunFrames(2);
-		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
-		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the friend's town did not open");
-		Assert.Equal(kFriendId, SocialManager.Instance.FriendToBeVisited.UserId);
-		app = App.Instance;
+		Assert.Equal(friendProgress, Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).SelectedFriend.QuestProgress);
+		List<string> exceptions = TownTests.WatchExceptions();
+		app = VisitFriend(app);
 		Assert.Empty(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern));
 
 		Character giver = app.CharacterManager.ListRaiders(false).Single(c => c.GetActiveCollectPopupType() == CollectFxType.CharacterGift);
@@ -175,6 +170,29 @@ public class ServicesTests
 		Assert.Equal(posts + 1, FacebookSignIn.Posts.Count);
 		Assert.Equal("invite", FacebookSignIn.Posts.Last());
 		Assert.False(MenuManager.Instance.HasMenuActive);
+
+		// The friend has no gift left for the player: the friend's town shows its map button, which
+		// leads back home.
+		GoToMap(app);
+		app = VisitFriend(app);
+		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
+		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
+		Assert.Empty(exceptions);
+	}
+
+	// Taps the friend's marker on the map and its visit button: the friend's town opens, the
+	// download popup gone and the map button shown.
+	private static App VisitFriend(App app)
+	{
+		UiTests.Click(Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).gameObject);
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the friend's town did not open");
+		Assert.Equal(kFriendId, SocialManager.Instance.FriendToBeVisited.UserId);
+		Assert.Null(ConfirmPopup.ActivePopup);
+		Assert.True(MenuManager.Instance.MapPanelVisible);
+		return App.Instance;
 	}
 
 	// Job 24: the top bar's wanted level button opens its panel, whose leaderboard button opens
@@ -204,13 +222,17 @@ public class ServicesTests
 		Assert.Equal(new[] { "Second friend", "Friend", "Player" }, new List<string>(rows.Values).ToArray());
 	}
 
-	// The map button (a second tap when the first showed an offer).
+	// The map button, once the radial menu left open is closed (the button shows only without a
+	// menu); a special offer shown first is declined and the button tapped again.
 	private static void GoToMap(App app)
 	{
+		MenuManager.Instance.Exit();
 		app.LRPlayer.NoteReadyToLeaveTree(true);
-		if (!app.LRPlayer.IsReadyToLeaveTree())
+		SpecialOfferPopup offer = Object.FindObjectOfType<SpecialOfferPopup>();
+		if (offer != null)
 		{
-			Engine.Step();
+			Engine.RunFrames(2);
+			UiTests.Click(offer.transform.Find("CancelButton").gameObject);
 			app.LRPlayer.NoteReadyToLeaveTree(true);
 		}
 		Assert.True(Engine.RunUntil(() => app.IsInState("Map") && MapController.GetInstance() != null, 60f), "the map did not open");

@@ -133,7 +133,7 @@ public class TownTests
 
 	// The exceptions that the game logs from now on (Unity logs what a message or a frame throws
 	// and goes on).
-	static List<string> WatchExceptions()
+	internal static List<string> WatchExceptions()
 	{
 		List<string> exceptions = new List<string>();
 		Application.RegisterLogCallback((condition, stackTrace, type) =>

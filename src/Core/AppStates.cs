@@ -127,6 +127,9 @@ public class TreeState : AppSceneState, ISavable
 
 		app.SavegameManager.Register(this);
 
+		// The map panel shows on entering a town (a friend's marker tapped on the map hid it), unless
+		// the tutorial hides it again.
+		MenuManager.Instance.ShowMapPanel(true);
 		app.TutorialManager.OnSceneEnter(name);
 		app.ObjectiveManager.OnSceneEnter(name);
 		app.ObjectiveManager.PostOnSceneEnter(name);
