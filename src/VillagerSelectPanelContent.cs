@@ -93,6 +93,12 @@ public class VillagerSelectPanelContent : PanelContent
 	protected override void OnMenuExit()
 	{
 		base.OnMenuExit();
+		// The rows are made again on the next load, so that villagers who joined since are listed.
+		m_createTabPanelContent = true;
+		while (m_grid.transform.childCount > 0)
+		{
+			DestroyImmediate(m_grid.transform.GetChild(0).gameObject);
+		}
 	}
 	
 	protected override void OnMenuOpened()
@@ -625,7 +631,7 @@ public class VillagerSelectPanelContent : PanelContent
 			else
 			{
 				// Items are never destroyed here. Those not in the current candidate list are only
-				// hidden, so each context reuses the items made once in OnMenuLoaded.
+				// hidden, so each context reuses the items made in OnMenuLoaded.
 				bool active = characterList.Contains(vsi.Character);
 				vsi.gameObject.SetActive(active);
 				m_characterItems.Add(vsi);

@@ -124,7 +124,7 @@ public class TownTests
 		Tap(house);
 		TapRadial("BuildingPrimaryFunction");
 		VillagerSelectPanelContent panel = ActivePanel<VillagerSelectPanelContent>();
-		panel.CharacterItems.Single(i => i.Character == villager).SendMessage("OnClick");
+		panel.CharacterItems.Single(i => i.Character == villager && i.gameObject.activeSelf).SendMessage("OnClick");
 		Engine.RunFor(5f);
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		Assert.False(MenuManager.Instance.HasMenuActive);
@@ -413,16 +413,19 @@ public class TownTests
 		Assert.Equal(floors + 1, Graph.GetNumFloors());
 	}
 
-	// Job 7: CmdMoveInCharacter houses a villager from the camp.
+	// Job 7: CmdMoveInCharacter houses a villager from the camp; a villager who joins after the
+	// move-in panel was first opened is listed in the next house's.
 	[Fact]
 	public void AVillagerMovesIntoAHouse()
 	{
 		App app = StartTown();
 		Character villager = HousedVillager(app);
+		Character later = HousedVillager(app);
 
 		Assert.NotNull(villager.GetHouse());
 		Assert.True(villager.GetHouse().IsOccupied);
 		Assert.True(villager.IsInTree());
+		Assert.NotEqual(villager.GetHouse(), later.GetHouse());
 	}
 
 	// Job 7: the feed button of a villager's radial menu heals it with the stored food.
