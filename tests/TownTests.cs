@@ -625,14 +625,20 @@ public class TownTests
 		Engine.RunFrames(2);
 	}
 
-	// Job 10: a research started from the lab's panel completes over time and, once a tap on the
-	// lab collects it, raises its stat.
+	// Job 10: a research started from the lab's panel, for a Heavy trained at the academy,
+	// completes over time and, once a tap on the lab collects it, raises its stat.
 	[Fact]
 	public void ResearchRaisesAStat()
 	{
 		App app = StartTown();
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
+		Character heavy = HousedVillager(app);
+		TrainFromTheAcademy(academy, heavy, ECharacterClass.Heavy);
+		PassMinutes(academy.CurrentTraining.craftingTime);
+		Tap(academy);
+		Assert.Equal(ECharacterClass.Heavy, heavy.GetCharacterClassType());
 		ResearchCraftBuilding lab = (ResearchCraftBuilding)BuildAndOpen("Research_00");
-		ResearchItem research = (ResearchItem)lab.AvailableCraftingItems.Values.First()[0];
+		ResearchItem research = lab.AvailableCraftingItems.Values.First().Cast<ResearchItem>().Single(r => r.classId == ECharacterClass.Heavy);
 		float before = app.PlayerInventory.GetResearchStatValue(research.statModified, research.classId);
 
 		Tap(lab);
