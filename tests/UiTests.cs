@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -253,8 +254,8 @@ public class UiTests
 		// The yard's, the academy's, the town square's and the player's house's radials: no Hurry
 		// with nothing to hurry, and each button shown (but Move, which picks the building up) opens
 		// the menu it names, which closes again, with no error.
-		System.Collections.Generic.List<string> exceptions = TownTests.WatchExceptions();
-		var named = new System.Collections.Generic.Dictionary<string, MenuManager.eMenus> { { "BuildingPrimaryFunction", MenuManager.eMenus.eBuildingPrimaryMenu }, { "Upgrade", MenuManager.eMenus.eUpgradeMenu }, { "UpgradeBuilder", MenuManager.eMenus.eBuildersYardUpgrade } };
+		List<string> exceptions = TownTests.WatchExceptions();
+		var named = new Dictionary<string, MenuManager.eMenus> { { "BuildingPrimaryFunction", MenuManager.eMenus.eBuildingPrimaryMenu }, { "Upgrade", MenuManager.eMenus.eUpgradeMenu }, { "UpgradeBuilder", MenuManager.eMenus.eBuildersYardUpgrade } };
 		foreach (Building building in new[] { graph.BuildersYard, academy, graph.GetBuildingsFromType(Building.eBuildingType.eTownSquare).Single(), graph.GetPlayerHouse() })
 		{
 			new CmdSelectBuilding { Building = building }.Execute();
