@@ -568,36 +568,55 @@ public class TownTests
 	}
 
 	// Job 9: the weapon panel's craft button makes the item after its time; a tap on the workshop
-	// collects it, and its equip button and the villager's item equip it: the attack changes.
+	// collects it, and its equip button and the villager's item equip it: the attack changes. A
+	// hammer from the heavy weaponsmith replaces the primary of a Heavy trained at the academy.
 	[Fact]
 	public void CraftAndEquipABow()
 	{
 		App app = StartTown();
 		Character robin = app.CharacterManager.GetCharacter("Robin");
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
-		GameItem bow = fletcher.AvailableCraftingItems.Values.First()[0];
-		int silver = Purse.Silver;
-		float attack = robin.CharacterData.GetStat(StatType.Damage);
+		GameItem bow = CraftAndEquip(fletcher, robin);
+		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
 
-		CraftFromTheWorkshop(fletcher, bow);
+		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
+		Character heavy = HousedVillager(app);
+		TrainFromTheAcademy(academy, heavy, ECharacterClass.Heavy);
+		PassMinutes(academy.CurrentTraining.craftingTime);
+		Tap(academy);
+		string hands = heavy.CharacterData.GetSecondaryEquipment().id;
+		GameItem hammer = CraftAndEquip((WeaponCraftBuilding)BuildAndOpen("HeavyWeaponsmith_00"), heavy);
+		Assert.Equal(hammer.id, heavy.CharacterData.GetPrimaryEquipment().id);
+		Assert.Equal(hands, heavy.CharacterData.GetSecondaryEquipment().id);
+	}
+
+	// The workshop's first item, crafted, collected and equipped on the villager from the
+	// workshop's panels; the villager's attack changes.
+	static GameItem CraftAndEquip(WeaponCraftBuilding workshop, Character villager)
+	{
+		GameItem weapon = workshop.AvailableCraftingItems.Values.First()[0];
+		int silver = Purse.Silver;
+		float attack = villager.CharacterData.GetStat(StatType.Damage);
+
+		CraftFromTheWorkshop(workshop, weapon);
 		MenuManager.Instance.Exit();
 		Engine.RunFrames(2);
-		Assert.Equal(silver - bow.craftingCost, Purse.Silver);
-		PassMinutes(bow.craftingTime);
-		Assert.Single(fletcher.CompletedItems);
+		Assert.Equal(silver - weapon.craftingCost, Purse.Silver);
+		PassMinutes(weapon.craftingTime);
+		Assert.Single(workshop.CompletedItems);
 
 		List<string> exceptions = WatchExceptions();
-		Tap(fletcher);
-		StorehouseItemController made = ActivePanel<WeaponCollectPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data != null && i.Data.m_itemData.id == bow.id);
+		Tap(workshop);
+		StorehouseItemController made = ActivePanel<WeaponCollectPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data != null && i.Data.m_itemData.id == weapon.id);
 		made.SendMessage("OnClick");
 		made.ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(3);
-		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == robin).SendMessage("OnClick");
+		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == villager && i.gameObject.activeSelf).SendMessage("OnClick");
 		Engine.RunFor(6f);
 
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
-		Assert.NotEqual(attack, robin.CharacterData.GetStat(StatType.Damage));
+		Assert.NotEqual(attack, villager.CharacterData.GetStat(StatType.Damage));
+		return weapon;
 	}
 
 	// Job 9: the hurry button of the item being made, in the workshop's panel, finishes it at once
