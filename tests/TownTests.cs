@@ -579,15 +579,23 @@ public class TownTests
 		GameItem bow = CraftAndEquip(fletcher, robin);
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
 
+		Character heavy = HeavyFromTheAcademy(app);
+		string hands = heavy.CharacterData.GetSecondaryEquipment().id;
+		GameItem hammer = CraftAndEquip((WeaponCraftBuilding)BuildAndOpen("HeavyWeaponsmith_00"), heavy);
+		Assert.Equal(hammer.id, heavy.CharacterData.GetPrimaryEquipment().id);
+		Assert.Equal(hands, heavy.CharacterData.GetSecondaryEquipment().id);
+	}
+
+	// A villager housed and trained as a Heavy at a new academy, collected with a tap on it.
+	static Character HeavyFromTheAcademy(App app)
+	{
 		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
 		Character heavy = HousedVillager(app);
 		TrainFromTheAcademy(academy, heavy, ECharacterClass.Heavy);
 		PassMinutes(academy.CurrentTraining.craftingTime);
 		Tap(academy);
-		string hands = heavy.CharacterData.GetSecondaryEquipment().id;
-		GameItem hammer = CraftAndEquip((WeaponCraftBuilding)BuildAndOpen("HeavyWeaponsmith_00"), heavy);
-		Assert.Equal(hammer.id, heavy.CharacterData.GetPrimaryEquipment().id);
-		Assert.Equal(hands, heavy.CharacterData.GetSecondaryEquipment().id);
+		Assert.Equal(ECharacterClass.Heavy, heavy.GetCharacterClassType());
+		return heavy;
 	}
 
 	// The workshop's first item, crafted, collected and equipped on the villager from the
@@ -650,12 +658,7 @@ public class TownTests
 	public void ResearchRaisesAStat()
 	{
 		App app = StartTown();
-		TrainingBuilding academy = (TrainingBuilding)BuildAndOpen("ArcheryTraining_00");
-		Character heavy = HousedVillager(app);
-		TrainFromTheAcademy(academy, heavy, ECharacterClass.Heavy);
-		PassMinutes(academy.CurrentTraining.craftingTime);
-		Tap(academy);
-		Assert.Equal(ECharacterClass.Heavy, heavy.GetCharacterClassType());
+		Character heavy = HeavyFromTheAcademy(app);
 		ResearchCraftBuilding lab = (ResearchCraftBuilding)BuildAndOpen("Research_00");
 		ResearchItem research = lab.AvailableCraftingItems.Values.First().Cast<ResearchItem>().Single(r => r.classId == ECharacterClass.Heavy);
 		float before = app.PlayerInventory.GetResearchStatValue(research.statModified, research.classId);
