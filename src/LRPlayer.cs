@@ -462,8 +462,9 @@ public class LRPlayer : MonoBehaviour, ISavable
         foreach (Character c in raiders)
         {
             // Untrained raiders count only if they previously had a class, so a demoted raider
-            // still contributes fame.
-            if (!c.IsUntrained() || c.PreviousClass != ECharacterClass.Untrained)	
+            // still contributes fame. A builder is listed only while at work (housed in the
+            // building he builds) and earns none.
+            if (!c.IsBuilder() && (!c.IsUntrained() || c.PreviousClass != ECharacterClass.Untrained))	
             {
                 // Recalculate fame points without taking level ups into account (in case of downgrading)
                 // This means that fame points is usually lower than it should be later on in the game, but
@@ -491,13 +492,14 @@ public class LRPlayer : MonoBehaviour, ISavable
         foreach (Building building in buildings)
         {
             // An upgrading building already counts at its new level; a waiting building above
-            // level 0 counts at its previous description's value.
+            // level 0 counts at its previous description's value, unless it waits for its first
+            // collection (its previous description is then its own).
             if (building.IsOperational() || building.IsUpgrading())
             {
                 m_famePoints += building.Desc.famePoints;
             }
             else
-                if (building.IsWaiting() && building.Desc.UpgradeLevel > 0)
+                if (building.IsWaiting() && building.Desc.UpgradeLevel > 0 && building.PreviousBuildingDescription != building.Desc)
                 {
                     m_famePoints += building.PreviousBuildingDescription.famePoints;
                 }

@@ -34,14 +34,20 @@ public class CoreTests
 	}
 
 	// Job 2: the game saves when the player quits; the next start restores currencies, buildings,
-	// villagers and mission progress.
+	// villagers, mission progress and fame, which a building still being built or waiting for its
+	// collection doesn't raise.
 	[Fact]
 	public void QuitAndStartAgainRestoresTheGame()
 	{
 		App app = GameFixture.StartNewGame();
-		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Silver, 123, Currencies.IncomeContext.TreeCollectable, "Silver_Test");
+		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Silver, 723, Currencies.IncomeContext.TreeCollectable, "Silver_Test");
 		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Amber, 7, Currencies.IncomeContext.TreeCollectable, "Amber_Test");
+		// A bakery built and waiting for its collection, a stonemason's still being built.
+		app.CommandManager.HookCommands(null);
+		TownTests.PassMinutes(TownTests.PlaceNewBuilding("Bakery_00").Desc.BuildTime);
+		TownTests.PlaceNewBuilding("Stonemason_00");
 		Engine.RunFor(1f);
+		int fame = app.LRPlayer.FamePoints;
 
 		int amber = app.LRPlayer.Currencies.Amber;
 		int silver = app.LRPlayer.Currencies.Silver;
@@ -59,6 +65,9 @@ public class CoreTests
 		Assert.Equal(buildings, TreeManager.Instance.BuildingGraph.GetAllBuildings().Select(b => b.Desc.name).OrderBy(n => n).ToList());
 		Assert.Equal(villagers, app.CharacterManager.Characters.Values.Select(c => c.CharacterData.Data.charId).OrderBy(n => n).ToList());
 		Assert.Equal(questLocation, app.MissionManager.CurrentQuestMission.MapLocationID);
+		Assert.True(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eBakery).Single().IsWaiting());
+		Assert.True(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eStonemason).Single().IsUnderConstruction());
+		Assert.Equal(fame, app.LRPlayer.FamePoints);
 	}
 
 	// A save that can't be read (damaged, or written under another key) leaves a new game: it

@@ -31,7 +31,7 @@ public class TownTests
 	/// <summary>
 	/// Lets the given game minutes pass.
 	/// </summary>
-	static void PassMinutes(float minutes)
+	internal static void PassMinutes(float minutes)
 	{
 		App.Instance.GameTimer.SkipTime(TimeSpan.FromMinutes(minutes));
 		Engine.RunFrames(3);
@@ -42,7 +42,7 @@ public class TownTests
 	/// button, the building's tab, item and buy button) and confirms the placement with the tick
 	/// under the preview.
 	/// </summary>
-	static Building PlaceNewBuilding(string name)
+	internal static Building PlaceNewBuilding(string name)
 	{
 		BuildingDescription desc = App.Instance.GameDB.GetBuildingDescription(name);
 		List<Building> before = Graph.GetBuildingsFromType(desc.Type);
