@@ -93,8 +93,13 @@ public class VillagerSelectPanelContent : PanelContent
 	protected override void OnMenuExit()
 	{
 		base.OnMenuExit();
-		// The rows are made again on the next load, so that villagers who joined since are listed.
+		// The rows are made again on the next load, so that villagers who joined since are listed;
+		// an equip's burst still playing, and the row queued to shrink after it, go with them.
 		m_createTabPanelContent = true;
+		CancelInvoke();
+		m_villagerItemsQueuedToDisappear.Clear();
+		Destroy(m_equipFx);
+		m_equipFx = null;
 		while (m_grid.transform.childCount > 0)
 		{
 			DestroyImmediate(m_grid.transform.GetChild(0).gameObject);

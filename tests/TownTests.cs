@@ -576,7 +576,7 @@ public class TownTests
 		App app = StartTown();
 		Character robin = app.CharacterManager.GetCharacter("Robin");
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
-		GameItem bow = CraftAndEquip(fletcher, robin);
+		GameItem bow = CraftAndEquip(fletcher, robin, true);
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
 
 		Character heavy = HeavyFromTheAcademy(app);
@@ -599,8 +599,9 @@ public class TownTests
 	}
 
 	// The workshop's first item, crafted, collected and equipped on the villager from the
-	// workshop's panels; the villager's attack changes.
-	static GameItem CraftAndEquip(WeaponCraftBuilding workshop, Character villager)
+	// workshop's panels, the villagers' panel closed at once or left to close itself; the
+	// villager's attack changes.
+	static GameItem CraftAndEquip(WeaponCraftBuilding workshop, Character villager, bool closeAtOnce = false)
 	{
 		GameItem weapon = workshop.AvailableCraftingItems.Values.First()[0];
 		int silver = Purse.Silver;
@@ -620,6 +621,10 @@ public class TownTests
 		made.ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(3);
 		ActivePanel<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == villager && i.gameObject.activeSelf).SendMessage("OnClick");
+		if (closeAtOnce)
+		{
+			MenuManager.Instance.Exit();
+		}
 		Engine.RunFor(6f);
 
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
