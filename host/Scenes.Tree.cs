@@ -219,6 +219,12 @@ public static partial class Scenes
 	{
 		TreeChild(go, "ConstructionA", Vector3.zero).AddComponent<exSprite>();
 		TreeChild(go, "ConstructionB", Vector3.zero).AddComponent<exSprite>();
+		// Where the builders' yard, while it is upgraded, seats its builders.
+		GameObject pathPoints = TreeChild(go, "PathPoints", Vector3.zero);
+		for (int seat = 1; seat <= 3; ++seat)
+		{
+			TreeChild(pathPoints, "Seat0" + seat, new Vector3(20f * seat, -20f, -1f));
+		}
 		AddPaths(go, s_constructionPaths);
 	}
 

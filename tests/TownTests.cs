@@ -204,7 +204,8 @@ public class TownTests
 	}
 
 	// Job 3: the purchase from the yard's panel charges the price, the tick under the preview
-	// places it, and the builders finish the building as game time passes.
+	// places it, and the builders finish the building as game time passes. The yard's own upgrade,
+	// from its radial, is charged and runs.
 	[Fact]
 	public void BuildABuilding()
 	{
@@ -217,6 +218,20 @@ public class TownTests
 		Assert.True(bakery.IsUnderConstruction());
 		PassMinutes(bakery.Desc.BuildTime);
 		Assert.False(bakery.IsHavingWorkDone());
+
+		BuildingDescription next = Graph.BuildersYard.Desc.UpgradesTo;
+		Purse.SetCurrency(Currencies.Type.Silver, next.BuildCost);
+		List<string> exceptions = WatchExceptions();
+		Tap(Graph.BuildersYard);
+		TapRadial("UpgradeBuilder");
+		ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.True(Graph.BuildersYard.IsUpgrading());
+		Assert.Equal(0, Purse.Silver);
+		PassMinutes(next.BuildTime);
+		Tap(Graph.BuildersYard);
+		Assert.Same(next, Graph.BuildersYard.Desc);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
 	// Job 3: the hurry button of a building being built and the hurry panel's button finish the
