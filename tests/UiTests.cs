@@ -197,7 +197,8 @@ public class UiTests
 	// Job 29, the buildings of jobs 8 to 13: the main panel of the academy, a bakery, a weapon
 	// workshop, the research lab, the trading post and the wishing well opens from the button of
 	// the radial menu that a tap on the building opens, shows the building's items, and its cancel
-	// button closes it; the trader's stall opens as its button opens it; finished buildings' radials.
+	// button closes it; the trader's stall opens as its button opens it; finished buildings' radials,
+	// a crafting house's Hurry while it is built, a villager's house button.
 	[Fact]
 	public void BuildingPanelsOpenFromTheirRadialMenusAndClose()
 	{
@@ -271,6 +272,26 @@ public class UiTests
 				CancelAndCheckClosed();
 			}
 		}
+
+		// A crafting house being built is hurried from its radial.
+		Building sawmill = TownTests.PlaceNewBuilding("Sawmill_00");
+		Click(OpenFromRadial<HurryBuildingContent>(sawmill, "Hurry").hurryButton.gameObject);
+		Engine.RunFrames(2);
+		Assert.False(sawmill.IsHavingWorkDone());
+
+		// A villager's house button sends him home, where the camera turns.
+		Character robin = app.CharacterManager.GetCharacter("Robin");
+		TreeCamera camera = Camera.main.GetComponent<TreeCamera>();
+		Assert.False(camera.IsZoomedIn);
+		robin.Avatar.Controller.GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		RadialMenu villager = (RadialMenu)MenuManager.Instance.ActiveMenu;
+		Click(Enumerable.Range(0, villager.ButtonCount).Select(villager.GetRadialButton).Single(b => b.name == "MoveCharacterIntoHouse"));
+		Engine.RunFor(2f);
+		Assert.Same(robin.GetHouse(), robin.Avatar.GetCurrentBuilding());
+		Assert.True(camera.IsZoomedIn);
+		Assert.Equal(robin.GetHouse().UnityObject.transform.position.y, camera.transform.position.y);
+		Assert.False(MenuManager.Instance.HasMenuActive);
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 

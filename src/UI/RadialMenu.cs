@@ -288,6 +288,21 @@ public class RadialMenu : EntityMenu
 		cmd.Execute();
 	}
 
+	/// <summary>
+	/// Sends the villager back to his house, where the camera turns.
+	/// </summary>
+	void MoveCharacterIntoHouse()
+	{
+		OnButtonPressed("MoveCharacterIntoHouse");
+		Character character = Character;
+		MenuManager.Instance.Exit();
+
+		CmdMoveInCharacter cmd = new CmdMoveInCharacter();
+		cmd.Character = character;
+		cmd.House = character.GetHouse();
+		cmd.Execute();
+	}
+
 	void EquipCharacter()
 	{
 		OnButtonPressed("EquipCharacter");
