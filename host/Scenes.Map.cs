@@ -1,8 +1,9 @@
 // The world map scene ("Map"): what MapController finds in it. One quest marker per map location of
 // the database, named "LevelMarker<id>" under "/Levels" (the tutorial finds them by that name), the
 // first path, the cloud markers (the trading post, the colosseum), the fog of each region, the region
-// names and their anchors, the vignette, the ground that taps are cast onto, the main camera, the top
-// bar, the map's panels and the button back to the town. Positions lay the markers out along the map.
+// names and their anchors, the wanted level step's camera anchors, the vignette, the ground that taps
+// are cast onto, the main camera, the top bar, the map's panels and the button back to the town.
+// Positions lay the markers out along the map.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,6 +30,11 @@ public static partial class Scenes
 			marker.transform.position = MapMarkerPosition(numLocations);
 			marker.AddComponent<LevelMarkerQuest>();
 		}
+
+		// Where the wanted level's step points the camera: the sheriff's castle past the quest
+		// path's end, and Darkwood, where the path starts.
+		new GameObject("CameraZoomAnchor_Castle").transform.position = MapMarkerPosition(numLocations + 1);
+		new GameObject("CameraZoomAnchor_Darkwood").transform.position = MapMarkerPosition(1);
 
 		GameObject clouds = new GameObject("CloudMarkers");
 		GameObject tradingPost = Child(clouds, "TradingPost");
@@ -110,8 +116,14 @@ public static partial class Scenes
 		Set(controller, "m_friendMarkerAnchorsRoot", friendAnchors.transform);
 		// The button back to the town, with the wanted level gauge it shows once the system is on.
 		GameObject treeButton = Button(controllerObject, "MapTreeButton", null, "GoBackToTree");
+		// The gauge goes by the name that the wanted level's step highlights.
+		GameObject wanted = Child(treeButton, "wantedBar");
+		wanted.SetActive(false);
+		WantedLevelBar bar = wanted.AddComponent<WantedLevelBar>();
+		Set(bar, "m_fill", Child(wanted, "Fill").AddComponent<UISprite>());
+		Set(bar, "m_levelLabel", Child(wanted, "Level").AddComponent<UILabel>());
 		MapTreeButton mapTreeButton = treeButton.AddComponent<MapTreeButton>();
-		Set(mapTreeButton, "m_wantedBar", Child(treeButton, "WantedLevelBar"));
+		Set(mapTreeButton, "m_wantedBar", wanted);
 		Set(controller, "mapTreeButton", mapTreeButton);
 	}
 

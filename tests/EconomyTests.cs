@@ -8,11 +8,11 @@ using Xunit;
 
 /// <summary>
 /// Starts the game of a returning player who is past the guided tutorial and its reminders (while
-/// the tutorial runs, it takes every command for itself).
+/// the tutorial runs, it takes every command for itself), but the one named stepToCome.
 /// </summary>
 internal static class ReturningPlayer
 {
-	public static App Start(Func<App> newGame = null)
+	public static App Start(Func<App> newGame = null, string stepToCome = null)
 	{
 		App app = newGame != null ? newGame() : GameFixture.StartNewGame();
 		TutorialManager tutorial = app.TutorialManager;
@@ -21,7 +21,7 @@ internal static class ReturningPlayer
 		typeof(TutorialManager).GetField("m_currentStepIndex", flags).SetValue(tutorial, steps.Count);
 		foreach (Tutorial.TutorialDynamicStep step in (IList)typeof(TutorialManager).GetField("m_dynamicTutorialSteps", flags).GetValue(tutorial))
 		{
-			step.Consumed = true;
+			step.Consumed = step.Name != stepToCome;
 		}
 		app = GameFixture.Restart();
 		Assert.True(app.TutorialManager.IsTutorialCompleted());
@@ -528,13 +528,37 @@ public class EconomyTests
 	[Fact]
 	public void WantedLevelRisesWithWinsAndFallsWithTime()
 	{
-		App app = GameFixture.StartNewGame();
-		// A player past the quest that unlocks the wanted level.
-		app.MissionManager.Debug_SetQuestMission("10");
+		App app = ReturningPlayer.Start(null, "wantedLevelSystemUnlock");
+		// The quest that unlocks the wanted level won: the map opens on its unlock step, whose
+		// dialogs are tapped away, and which gives the first point; the map's tree button leads home.
 		WantedLevelSystem wanted = app.MissionManager.WantedLevelSystem;
-		wanted.Unlock();
+		app.MissionManager.Debug_SetQuestMission("9");
+		wanted.OnMissionFinished(app.MissionManager.CurrentQuestMission, true);
+		app.MissionManager.Debug_SetQuestMission("10");
+		List<string> exceptions = TownTests.WatchExceptions();
+		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
+		// A special offer shown first is declined, and the button tapped again.
+		SpecialOfferPopup offer = UnityEngine.Object.FindObjectOfType<SpecialOfferPopup>();
+		if (offer != null)
+		{
+			Engine.RunFrames(2);
+			UiTests.Click(offer.transform.Find("CancelButton").gameObject);
+			UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
+		}
+		Assert.True(Engine.RunUntil(() =>
+		{
+			// The step waits on the game's clock, which runs on a device: here it follows the frames.
+			app.GameTimer.SkipTime(TimeSpan.FromSeconds(Time.deltaTime));
+			MenuManager.Instance.CloseDialogBox();
+			return app.TutorialManager.IsDynamicTutorialCompleted("wantedLevelSystemUnlock");
+		}, 60f), "the wanted level's step did not end");
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Assert.True(wanted.IsEnabled);
+		Assert.Equal(1, wanted.WantedPoints);
+		UiTests.Click(MapController.GetInstance().transform.Find("MapTreeButton").gameObject);
+		Assert.True(Engine.RunUntil(() => Scenes.InTree(), 60f), "the town did not open again");
 		Mission mission = app.MissionManager.CurrentQuestMission;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 3; i++)
 		{
 			wanted.OnMissionFinished(mission, true);
 		}
