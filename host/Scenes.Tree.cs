@@ -139,8 +139,9 @@ public static partial class Scenes
 			collectable.AddComponent<TreeCollectable>().Type = ECollectableType.Mushroom;
 		}
 
-		// The town's top bar (ui part).
+		// The town's top bar and map panel (ui part).
 		BuildStatusBar();
+		BuildMapPanel();
 	}
 
 	static GameObject Tagged(string tag, string name, Vector3 position)

@@ -171,11 +171,12 @@ public class ServicesTests
 		Assert.Equal("invite", FacebookSignIn.Posts.Last());
 		Assert.False(MenuManager.Instance.HasMenuActive);
 
-		// The friend has no gift left for the player: the friend's town shows its map button, which
-		// leads back home.
+		// The friend has no gift left for the player: the friend's town shows its map button,
+		// labelled Back, which leads back home.
 		GoToMap(app);
 		app = VisitFriend(app);
 		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
+		Assert.Equal(StringLocalisation.Localise("STRING_BACK"), MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot/Label").GetComponent<UILabel>().text);
 		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
 		Assert.Empty(exceptions);

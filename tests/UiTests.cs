@@ -159,8 +159,9 @@ public class UiTests
 		Assert.False(MenuManager.Instance.HasMenuActive);
 	}
 
-	// Job 29, the map: the raid button of a quest marker far enough on the map opens the troop
-	// selection, and its cancel button closes it; the map's tree button leads back to the town.
+	// Job 29, the map: the town's map button is not on it; the raid button of a quest marker far
+	// enough on the map opens the troop selection, and its cancel button closes it; the map's tree
+	// button leads back to the town.
 	[Fact]
 	public void MapTroopSelectionOpensFromTheRaidButtonAndCloses()
 	{
@@ -178,6 +179,8 @@ public class UiTests
 		// The map plays the step from the last completed quest marker to the current one.
 		Engine.RunFor(1f);
 		Assert.True(Engine.RunUntil(() => !MapController.GetInstance().HasMapAnimationRunning(), 60f), "the map's animations did not end");
+		// The town's map button stayed in the town.
+		Assert.Null(GameObject.Find("MapButtonRoot"));
 		MenuManager.Instance.CloseDialogBox(true);
 		LevelMarkerQuest marker = Object.FindObjectsOfType<LevelMarkerQuest>().First(m => m.name == "LevelMarker4");
 		Vector3 screen = Camera.main.WorldToScreenPoint(marker.transform.position);
