@@ -223,6 +223,29 @@ public class ServicesTests
 		Assert.Equal(new[] { "Second friend", "Friend", "Player" }, new List<string>(rows.Values).ToArray());
 	}
 
+	// Jobs 1 and 23: the wanted level's leaderboard button, tapped offline, reconnects; the server
+	// asks for a newer version, whose popup's button leaves for the connection screen. The game
+	// starts again with none of the last one's menus and popups open, and nothing thrown.
+	[Fact]
+	public void LeavingForTheConnectionScreenTakesTheOpenMenusAway()
+	{
+		App app = StartFacebookGame();
+		UiTests.CloseWhatTheStartOpened();
+		RaidersServer.instance.Connected = false;
+		LocalGameServer.Instance.MinimumClientVersion = "999.0.0";
+		UiTests.Click(UiTests.StatusBarButton("Button_Wanted"));
+		Engine.RunFrames(3);
+		UiTests.Click(MenuManager.Instance.ActiveMenu.InfoPanel.Content.transform.Find("LeaderboardButton").gameObject);
+		Engine.RunFrames(3);
+		List<string> exceptions = TownTests.WatchExceptions();
+		LocalGameServer.Instance.MinimumClientVersion = "0.0.0";
+		UiTests.Click(ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the game did not start again");
+		Assert.True(ConfirmPopup.ActivePopup == null);
+		Assert.False(MenuManager.Instance.HasMenuActive);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
 	// The map button, once the radial menu left open is closed (the button shows only without a
 	// menu); a special offer shown first is declined and the button tapped again.
 	private static void GoToMap(App app)
