@@ -222,6 +222,13 @@ public class MissionTests
 		}
 		Assert.True(mission != null, "no dynamic mission spawned");
 		Assert.False(mission.IsActive);
+		// The player looks at the map first, and comes back by its tree button.
+		GoToTheMap(app);
+		UiTests.Click(GameObject.Find("MapTreeButton"));
+		Assert.True(Engine.RunUntil(Scenes.InTree, kLoadTimeout), "the town did not open again");
+		// The tutorial, which this new game still runs, takes the player's commands again in the
+		// town: played as after it.
+		app.CommandManager.HookCommands(null);
 		BringDynamicMission(app, mission);
 
 		GoToTheMap(app);
