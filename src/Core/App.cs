@@ -412,6 +412,9 @@ public class App : MonoSingleton<App>
 		m_leaving = true;
 		m_states.ClearActiveStates();
 		m_processQueue.Clear();
+		// The open menus are left while their scene is still there; the UI with its popups goes
+		// with the App.
+		MenuManager.Instance.Exit();
 		Destroy(gameObject);
 		Application.LoadLevel("ConnectionScreen");
 	}

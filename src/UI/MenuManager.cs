@@ -114,7 +114,7 @@ public class MenuManager : MonoBehaviour
 
 	/// <summary>
 	/// The open menus are left with the UI, so that their panels let go of the static events they
-	/// listen to; they are not hidden first, as the UI (its camera too) goes with them.
+	/// listen to.
 	/// </summary>
 	void OnDestroy()
 	{
@@ -122,6 +122,11 @@ public class MenuManager : MonoBehaviour
 		{
 			EntityMenu menu = m_menuStack[m_menuStack.Count - 1];
 			m_menuStack.Remove(menu);
+
+			if (!IsStopped(menu))
+			{
+				menu.OnStop();
+			}
 			menu.OnExit();
 		}
 
