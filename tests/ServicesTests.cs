@@ -171,11 +171,12 @@ public class ServicesTests
 		Assert.Equal("invite", FacebookSignIn.Posts.Last());
 		Assert.False(MenuManager.Instance.HasMenuActive);
 
-		// The friend has no gift left for the player: the friend's town shows its map button, which
-		// leads back home.
+		// The friend has no gift left for the player: the friend's town shows its map button,
+		// labelled Back, which leads back home.
 		GoToMap(app);
 		app = VisitFriend(app);
 		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
+		Assert.Equal(StringLocalisation.Localise("STRING_BACK"), MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot/Label").GetComponent<UILabel>().text);
 		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
 		Assert.Empty(exceptions);
@@ -220,6 +221,29 @@ public class ServicesTests
 			rows[int.Parse(Label(row, "m_rankLabel"))] = Label(row, "m_nameLabel");
 		}
 		Assert.Equal(new[] { "Second friend", "Friend", "Player" }, new List<string>(rows.Values).ToArray());
+	}
+
+	// Jobs 1 and 23: the wanted level's leaderboard button, tapped offline, reconnects; the server
+	// asks for a newer version, whose popup's button leaves for the connection screen. The game
+	// starts again with none of the last one's menus and popups open, and nothing thrown.
+	[Fact]
+	public void LeavingForTheConnectionScreenTakesTheOpenMenusAway()
+	{
+		App app = StartFacebookGame();
+		UiTests.CloseWhatTheStartOpened();
+		RaidersServer.instance.Connected = false;
+		LocalGameServer.Instance.MinimumClientVersion = "999.0.0";
+		UiTests.Click(UiTests.StatusBarButton("Button_Wanted"));
+		Engine.RunFrames(3);
+		UiTests.Click(MenuManager.Instance.ActiveMenu.InfoPanel.Content.transform.Find("LeaderboardButton").gameObject);
+		Engine.RunFrames(3);
+		List<string> exceptions = TownTests.WatchExceptions();
+		LocalGameServer.Instance.MinimumClientVersion = "0.0.0";
+		UiTests.Click(ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject);
+		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the game did not start again");
+		Assert.True(ConfirmPopup.ActivePopup == null);
+		Assert.False(MenuManager.Instance.HasMenuActive);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
 	// The map button, once the radial menu left open is closed (the button shows only without a
