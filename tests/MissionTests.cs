@@ -99,6 +99,78 @@ public class MissionTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu), "the hurry did not go back to the troop selection");
 	}
 
+	// Jobs 14, 16 and 7: quest 4, raided from its marker with Robin alone, frees Lucius from its
+	// cell; he joins the town with his weapons, moves into his house, and the next quest's troop
+	// selection takes him as its second squad's hero, its raid button shown.
+	[Fact]
+	public void LuciusFreedOnQuest4LeadsASquadOfTheNextQuest()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("4");
+		app.CommandManager.HookCommands(null);
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
+		Assert.Same(app.LRPlayer.MainCharacter, troops.GetHeroSquadSlot(0).Character);
+		GameObject raid = troops.transform.Find("RaidButton").gameObject;
+		Assert.True(raid.activeInHierarchy);
+		UiTests.Click(raid);
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			if (page != "QuestMissionBigTrunk02")
+			{
+				WinPage();
+			}
+		}
+		// The squad breaks the cell open.
+		Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
+		CombatResultPanel result = null;
+		Assert.True(Engine.RunUntil(() => TapDialog() || (result = Object.FindObjectOfType<CombatResultPanel>()) != null && result.gameObject.activeInHierarchy, kLoadTimeout), "no result panel");
+		result.SendMessage("Dismiss");
+		Assert.True(Engine.RunUntil(() => TapDialog() || Scenes.InTree(), kLoadTimeout), "not back in the town");
+		// The like-me prompt, due at this point of the map, is answered first.
+		Object.FindObjectOfType<LikeMePanel>().transform.Find("CancelButton").SendMessage("OnClick");
+		ToastPanel toast = null;
+		Assert.True(Engine.RunUntil(() => TapDialog() || (toast = Object.FindObjectOfType<ToastPanel>()) != null, 10f), "no reward shown");
+		toast.Dismiss();
+		// Lucius tells how he came to the cell.
+		Engine.RunUntil(() => TapDialog(), 5f);
+
+		Character lucius = app.CharacterManager.GetCharacter("Lucius");
+		Assert.Equal("LuciusShortSword", lucius.CharacterData.GetPrimaryEquipment().id);
+		Assert.Equal("LuciusOakShield", lucius.CharacterData.GetSecondaryEquipment().id);
+		Assert.Equal(5, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+
+		// The player builds his house and moves him in from its radial menu (played as after the
+		// tutorial, which holds the player's commands again in the town).
+		app.CommandManager.HookCommands(null);
+		Building house = UiTests.Build(app, "HeroHouse_Lucius_00");
+		MenuManager.Instance.Exit();
+		house.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		RadialMenu radial = (RadialMenu)MenuManager.Instance.ActiveMenu;
+		Enumerable.Range(0, radial.ButtonCount).Select(i => radial.GetRadialButton(i)).Single(b => b.name == "BuildingPrimaryFunction").SendMessage("OnClick");
+		Engine.RunFrames(5);
+		Object.FindObjectOfType<VillagerSelectPanelContent>().CharacterItems.Single(i => i.Character == lucius && i.gameObject.activeSelf).SendMessage("OnClick");
+		Engine.RunFor(5f);
+		Assert.Same(house, lucius.GetHouse());
+
+		troops = OpenTroopSelection(app, 5);
+		Assert.Same(lucius, troops.GetHeroSquadSlot(1).Character);
+		Assert.True(troops.transform.Find("RaidButton").gameObject.activeInHierarchy);
+	}
+
+	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
+	private static TroopsSelectionPanel OpenTroopSelection(App app, int location)
+	{
+		GoToTheMap(app);
+		MenuManager.Instance.CloseDialogBox(true);
+		TapOnMap(Marker(location).transform.position);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		return Object.FindObjectOfType<TroopsSelectionPanel>();
+	}
+
 	// Job 16: the fight a new game opens with plays through to the story scene that follows it,
 	// then the town with its tutorial at the first step. No error is logged on the way (Brunel, who
 	// joins the first squad for the guided fight, shares its XP).
