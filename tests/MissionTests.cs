@@ -76,12 +76,7 @@ public class MissionTests
 		App app = GameFixture.StartNewGame();
 		app.MissionManager.Debug_SetQuestMission("4");
 		app.CommandManager.HookCommands(null);
-		GoToTheMap(app);
-		MenuManager.Instance.CloseDialogBox(true);
-		TapOnMap(Marker(4).transform.position);
-		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
-		Engine.RunFrames(3);
-		TroopsSelectionPanel troops = Object.FindObjectOfType<TroopsSelectionPanel>();
+		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
 		Character hero = app.ArmyManager.Army.GetHero(0);
 		hero.CharacterData.CurrentHealth = 0;
 		hero.PutInComa();
