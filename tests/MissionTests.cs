@@ -235,6 +235,55 @@ public class MissionTests
 		Retreat();
 	}
 
+	// Job 17: from the fifth location on, the easy slot gets a location of its own; there a mission
+	// that rescues a villager comes by itself as time passes. Won, its villager waits at the camp
+	// once the reward's panel is closed, and moves into a new house. An acorn mission won grows the
+	// tree.
+	[Fact]
+	public void DynamicMissionsBringVillagersAndAcorns()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("5");
+		app.CommandManager.HookCommands(null);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		TownTests.BuildAndOpen("Storehouse_00");
+		MenuManager.Instance.Exit();
+		app.MissionManager.EnableDynamicMissions = true;
+		// The player taps each villager who brings a mission, until one brings a refugee's.
+		Mission rescue = null;
+		for (int minutes = 0; minutes < 24 * 60 && rescue == null; minutes += 5)
+		{
+			app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(5));
+			Engine.RunFrames(3);
+			foreach (Mission brought in Enumerable.Range(0, 3).Select(i => app.MissionManager.GetDynamicMissionAtSlot((MissionSlot)i))
+				.Where(m => m != null && !m.IsActive && app.CharacterManager.GetCharacter(m.AssociatedCharacterID) != null).ToList())
+			{
+				BringDynamicMission(app, brought);
+				rescue = brought.Reward.type == RewardType.Refugee ? brought : rescue;
+			}
+		}
+		Assert.True(rescue != null, "no refugee mission spawned");
+		Assert.Empty(app.CharacterManager.ListVillagersInCamp());
+		RaidFromTheMap(app, rescue);
+		BreakTheObjects();
+		WinPage();
+		BackToTheTown(app);
+		Character refugee = Assert.Single(app.CharacterManager.ListVillagersInCamp());
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
+		House home = (House)TownTests.BuildAndOpen("FlatVillagerHouse_00");
+		MenuManager.Instance.Exit();
+		new CmdMoveInCharacter { Character = refugee, House = home }.Execute();
+		Engine.RunFor(5f);
+		Assert.Same(home, refugee.GetHouse());
+
+		// An acorn mission won grows the tree.
+		int sections = TreeManager.Instance.TreeStructure.NumTrunkSections;
+		RaidFromTheMap(app, SpawnActiveDynamicMission(app, app.GameDB.GetAllDynamicMissions()[0], "4", RewardType.Acorn));
+		WinPage();
+		BackToTheTown(app);
+		Assert.Equal(sections + 1, TreeManager.Instance.TreeStructure.NumTrunkSections);
+	}
+
 	// Job 17: each dynamic mission, spawned in a slot and brought by a villager, becomes active at
 	// its map location with its script.
 	[Fact]
@@ -331,6 +380,68 @@ public class MissionTests
 		Retreat();
 	}
 
+	// The player picks the mission on the map: its marker, then the raid button.
+	private static void RaidFromTheMap(App app, Mission mission)
+	{
+		GoToTheMap(app);
+		TapOnMap(Marker(int.Parse(mission.MapLocationID)).dynamicMissionDot.transform.position);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		// From the fifth location on, the troop selection comes first, with the squad picked.
+		TroopsSelectionPanel troops = Object.FindObjectOfType<TroopsSelectionPanel>();
+		if (troops != null && troops.gameObject.activeInHierarchy)
+		{
+			troops.transform.Find("RaidButton").gameObject.SendMessage("OnClick");
+		}
+		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the mission did not start");
+		Assert.Same(mission, app.MissionManager.LastStartedMission);
+	}
+
+	// Once the fight is on, the player breaks the objects on the field (a cage, a cart, a chest),
+	// one a frame.
+	private static void BreakTheObjects()
+	{
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => TapDialog() || combat.IsGameInProgress(), kStartTimeout), "the fight did not begin");
+		CombatEntity hero = combat.GetActiveEntities(CombatAlliance.Ally).FirstOrDefault();
+		Engine.RunUntil(() =>
+		{
+			CombatEntity thing = combat.GetActiveEntities(CombatAlliance.Neutral).FirstOrDefault(e => e.IsAlive && e.IsNeutralObject && !e.TapDisabled);
+			if (TapDialog() || thing == null || combat.IsGameOver())
+			{
+				return true;
+			}
+			thing.InflictDamage(1000000, hero, false);
+			return false;
+		}, kStrikeSeconds);
+	}
+
+	// The player closes the fight's result panel; back in the town, a won mission's reward is
+	// handed over, the panel that shows it closed.
+	private static void BackToTheTown(App app)
+	{
+		CombatResultPanel panel = null;
+		Assert.True(Engine.RunUntil(() => TapDialog() || (panel = Object.FindObjectOfType<CombatResultPanel>()) != null && panel.gameObject.activeInHierarchy, kLoadTimeout), "no result panel, stage " + CombatController.GetInstance().GetBattleStage());
+		panel.SendMessage("Dismiss");
+		Assert.True(Engine.RunUntil(() =>
+		{
+			// The like-me prompt that may come first is answered no.
+			LikeMePanel likeMe = Object.FindObjectOfType<LikeMePanel>();
+			ToastPanel toast = Object.FindObjectOfType<ToastPanel>();
+			if (likeMe != null)
+			{
+				likeMe.transform.Find("CancelButton").gameObject.SendMessage("OnClick");
+			}
+			else if (Scenes.InTree() && toast != null && !MenuManager.Instance.DialogBoxActive)
+			{
+				toast.Dismiss();
+			}
+			return TapDialog() || Scenes.InTree() && !app.MissionRewardsManager.PendingRewardPresent;
+		}, kLoadTimeout), "the town did not open, its reward handed over");
+		// As after the tutorial, which holds the player's commands again in the town.
+		app.CommandManager.HookCommands(null);
+	}
+
 	// The squad leaves the field as the HUD's retreat button has it, which ends the mission and
 	// lets go of its script; then the result panel comes.
 	private static void Retreat()
@@ -368,12 +479,13 @@ public class MissionTests
 		Engine.Step();
 	}
 
-	// Spawns the row's mission in the first slot with a small reward, as the tutorial does, and has
-	// its villager bring it to the player. (A row for villagers that a new game lacks, a female
-	// villager, Wakaba, gets no villager: Robin is given its bubble, as a loaded game restores it.)
-	private static Mission SpawnActiveDynamicMission(App app, MissionData row, string location)
+	// Spawns the row's mission in the first slot with a small reward (wood, or the type given), as
+	// the tutorial does, and has its villager bring it to the player. (A row for villagers that a
+	// new game lacks, a female villager, Wakaba, gets no villager: Robin is given its bubble, as a
+	// loaded game restores it.)
+	private static Mission SpawnActiveDynamicMission(App app, MissionData row, string location, RewardType type = RewardType.Wood)
 	{
-		MissionReward reward = new MissionReward(app.MissionManager.CurrentQuestMission.GetMapSection(), RewardType.Wood, DifficultyLevel.Easy, false, 5);
+		MissionReward reward = new MissionReward(app.MissionManager.CurrentQuestMission.GetMapSection(), type, DifficultyLevel.Easy, false, 5);
 		Mission mission = new Mission(false, location, app.GameTimer.GetTime(), row.MissionID, reward, -1, true);
 		app.MissionManager.SetDynamicMission(mission, MissionSlot.One);
 		if (app.CharacterManager.GetCharacter(mission.AssociatedCharacterID) == null)

@@ -81,7 +81,7 @@ public class TownTests
 	/// <summary>
 	/// A new building, built to the end and its ribbon collected with a tap.
 	/// </summary>
-	static Building BuildAndOpen(string name)
+	internal static Building BuildAndOpen(string name)
 	{
 		Building building = PlaceNewBuilding(name);
 		PassMinutes(building.Desc.BuildTime);
