@@ -91,11 +91,12 @@ public static partial class Scenes
 		GameObject controllerObject = new GameObject("MapController");
 		GameObject infoPanel = Child(controllerObject, "MapMissionInfoPanel");
 		MapMissionInfoPanel missionInfo = infoPanel.AddComponent<MapMissionInfoPanel>();
-		// The raid button shows once a marker with a mission is selected.
+		// The panel and its raid button show once a marker with a mission is selected.
 		GameObject raidButton = Child(infoPanel, "RaidButton");
 		raidButton.AddComponent<UIButtonMessage>();
 		raidButton.SetActive(false);
 		Set(missionInfo, "raidButton", raidButton);
+		infoPanel.SetActive(false);
 		GameObject cloudInfoPanel = Child(controllerObject, "CloudMarkerInfoPanel");
 		cloudInfoPanel.AddComponent<InfoContent>();
 		GameObject friendInfoPanel = Child(controllerObject, "MapFriendInfoPanel");

@@ -47,17 +47,17 @@ public class MissionTests
 		Assert.DoesNotContain(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == region);
 		Assert.Contains(Object.FindObjectsOfType<FogMarker>(), f => f.mapRegion == app.GameDB.GetMapLocation(app.GameDB.MissionsGlobal.comingSoonQuestLocationID).mapRegion);
 
-		// A tap on a finished quest's marker (its dynamic mission aside) selects nothing and shows
-		// no raid button.
-		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
+		// A tap on a finished quest's marker (its dynamic mission aside), as on a dot with no mission
+		// brought, selects nothing and shows no info panel.
 		TapOnMap(Marker(1).transform.position);
 		Assert.Null(MapController.GetInstance().SelectedLevel);
-		Assert.False(raidButton.activeInHierarchy);
+		Assert.Null(Object.FindObjectOfType<MapMissionInfoPanel>());
 
 		// The player taps the quest marker, then the raid button of its info panel.
 		TapOnMap(current.transform.position);
 		Assert.Same(current, MapController.GetInstance().SelectedLevel);
 		Assert.Same(app.MissionManager.CurrentQuestMission, MapController.GetInstance().SelectedLevel.GetActiveMission());
+		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
 		Assert.True(raidButton.activeInHierarchy);
 		raidButton.SendMessage("OnClick");
 
