@@ -339,7 +339,8 @@ namespace UnityEngine
 			return clip != null && Play(clip.name);
 		}
 
-		// Stops the other clips of its layer.
+		// Stops the other clips of its layer; the clip plays on from its time (set there to play
+		// it backwards from its end).
 		public bool Play(string animation)
 		{
 			AnimationState s = Find(animation);
@@ -351,7 +352,6 @@ namespace UnityEngine
 					other.m_playing = false;
 			}
 			s.m_playing = true;
-			s.time = 0f;
 			return true;
 		}
 
@@ -410,7 +410,7 @@ namespace UnityEngine
 				WrapMode mode = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
 				if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever)
 					continue;
-				if (s.time >= s.length)
+				if (s.speed < 0f ? s.time <= 0f : s.time >= s.length)
 				{
 					s.m_playing = false;
 					s.time = 0f;
