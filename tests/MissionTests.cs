@@ -119,15 +119,7 @@ public class MissionTests
 		}
 		// The squad breaks the cell open.
 		Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
-		CombatResultPanel result = null;
-		Assert.True(Engine.RunUntil(() => TapDialog() || (result = Object.FindObjectOfType<CombatResultPanel>()) != null && result.gameObject.activeInHierarchy, kLoadTimeout), "no result panel");
-		result.SendMessage("Dismiss");
-		Assert.True(Engine.RunUntil(() => TapDialog() || Scenes.InTree(), kLoadTimeout), "not back in the town");
-		// The like-me prompt, due at this point of the map, is answered first.
-		Object.FindObjectOfType<LikeMePanel>().transform.Find("CancelButton").SendMessage("OnClick");
-		ToastPanel toast = null;
-		Assert.True(Engine.RunUntil(() => TapDialog() || (toast = Object.FindObjectOfType<ToastPanel>()) != null, 10f), "no reward shown");
-		toast.Dismiss();
+		BackToTheTown(app);
 		// Lucius tells how he came to the cell.
 		Engine.RunUntil(() => TapDialog(), 5f);
 
