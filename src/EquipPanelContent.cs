@@ -104,12 +104,18 @@ public class EquipPanelContent : GridPanelContent
         InventoryItem invItem = new InventoryItem();
         invItem.m_itemData = m_character.CharacterData.ClassData.defaultPrimaryWeapon;
         item = CreateItem(tabPanelItemPrefab, invItem);
-        m_tabPanel.AddItem("uniqueId", item);
+        if (item != null)
+        {
+            m_tabPanel.AddItem("uniqueId", item);
+        }
 
         invItem = new InventoryItem();
         invItem.m_itemData = m_character.CharacterData.ClassData.defaultSecondaryWeapon;
         item = CreateItem(tabPanelItemPrefab, invItem);
-        m_tabPanel.AddItem("uniqueId", item);
+        if (item != null)
+        {
+            m_tabPanel.AddItem("uniqueId", item);
+        }
 
         //Setting Equipment Slots
         m_primaryEquipmentSlot.Setup(m_character.CharacterData.GetPrimaryEquipment());

@@ -261,12 +261,18 @@ public class StorehousePanelContent : GridPanelContent
             InventoryItem invItem = new InventoryItem();
             invItem.m_itemData = hero.CharacterData.ClassData.defaultPrimaryWeapon;
             GameObject itemObj = CreateItem(tabPanelItemPrefab, invItem);
-            m_tabPanel.AddItem("weapons", itemObj);
+            if (itemObj != null)
+            {
+                m_tabPanel.AddItem("weapons", itemObj);
+            }
 
             invItem = new InventoryItem();
             invItem.m_itemData = hero.CharacterData.ClassData.defaultSecondaryWeapon;
             itemObj = CreateItem(tabPanelItemPrefab, invItem);
-            m_tabPanel.AddItem("weapons", itemObj);
+            if (itemObj != null)
+            {
+                m_tabPanel.AddItem("weapons", itemObj);
+            }
         }
 
         // Sorting relies on item names built in CreateItem, which place higher level requirements

@@ -91,9 +91,10 @@ public class TownTests
 		return building;
 	}
 
-	static Character NewVillager(App app)
+	// A new villager, or the hero of that name as the story brings him.
+	static Character NewVillager(App app, string hero = null)
 	{
-		Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
+		Character villager = hero == null ? app.CharacterManager.GenerateVillager("Darkwood", 1, true) : app.CharacterManager.GenerateCharacter(hero);
 		app.CharacterManager.AddCharacter(villager);
 		villager.CreateAvatar(new HumanAvatar(villager));
 		return villager;
@@ -110,15 +111,15 @@ public class TownTests
 	}
 
 	/// <summary>
-	/// A new villager from the camp, moved into a new house from the house's radial menu once the
-	/// town has run a while: a tap on the house, its primary button, the villager's item in the
-	/// panel.
+	/// A new villager from the camp (or the given hero, into his own house), moved into a new house
+	/// from the house's radial menu once the town has run a while: a tap on the house, its primary
+	/// button, the villager's item in the panel.
 	/// </summary>
-	static Character HousedVillager(App app)
+	static Character HousedVillager(App app, string hero = null)
 	{
-		House house = (House)BuildAndOpen("FlatVillagerHouse_00");
+		House house = (House)BuildAndOpen(hero == null ? "FlatVillagerHouse_00" : "HeroHouse_" + hero + "_00");
 		Engine.RunFor(5f);
-		Character villager = NewVillager(app);
+		Character villager = NewVillager(app, hero);
 
 		List<string> exceptions = WatchExceptions();
 		Tap(house);
@@ -583,8 +584,10 @@ public class TownTests
 	}
 
 	// Job 9: the weapon panel's craft button makes the item after its time; a tap on the workshop
-	// collects it, and its equip button and the villager's item equip it: the attack changes. A
-	// hammer from the heavy weaponsmith replaces the primary of a Heavy trained at the academy.
+	// collects it, and its equip button and the villager's item equip it: the attack changes. The
+	// storehouse lists the default it replaced, and the equip button of Robin's own equip panel
+	// gives it back. A hammer from the heavy weaponsmith replaces the primary of a Heavy trained at
+	// the academy.
 	[Fact]
 	public void CraftAndEquipABow()
 	{
@@ -593,6 +596,41 @@ public class TownTests
 		WeaponCraftBuilding fletcher = (WeaponCraftBuilding)BuildAndOpen("FletcherHouse_00");
 		GameItem bow = CraftAndEquip(fletcher, robin, true);
 		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
+
+		// His default bow went to the store. The storehouse's weapons list it once, beside the
+		// defaults of the heroes in the town (Lucius and Turk share their Hands); its equip button
+		// offers it to the villagers.
+		HousedVillager(app, "Lucius");
+		HousedVillager(app, "Turk");
+		List<string> exceptions = WatchExceptions();
+		Tap(BuildAndOpen("Storehouse_00"));
+		TapRadial("BuildingPrimaryFunction");
+		StorehousePanelContent store = ActivePanel<StorehousePanelContent>();
+		store.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == "weapons").SendMessage("OnClick");
+		Engine.RunFrames(2);
+		StorehouseItemController[] stored = store.GetComponentsInChildren<StorehouseItemController>(true);
+		Assert.Single(stored, i => i.Data.m_itemData.id == "Hands");
+		StorehouseItemController defaultBow = stored.Single(i => i.Data.m_itemData.id == "Bow_Default");
+		defaultBow.SendMessage("OnClick");
+		defaultBow.ActionButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.Contains(ActivePanel<VillagerSelectPanelContent>().CharacterItems, i => i.Character == robin && i.gameObject.activeSelf);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+
+		// Robin's own equip panel, from his radial menu: the default bow's equip button gives it
+		// back to him.
+		robin.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TapRadial("EquipCharacter");
+		StorehouseItemController own = ActivePanel<EquipPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data.m_itemData.id == "Bow_Default");
+		own.SendMessage("OnClick");
+		own.ActionButton.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Assert.Equal("Bow_Default", robin.CharacterData.GetPrimaryEquipment().id);
 
 		Character heavy = HeavyFromTheAcademy(app);
 		string hands = heavy.CharacterData.GetSecondaryEquipment().id;
