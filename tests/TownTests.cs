@@ -505,7 +505,8 @@ public class TownTests
 		Assert.True(villager.IsAtFullHealth());
 	}
 
-	// Job 7: the villager's states run as time passes, and a tap on it selects it.
+	// Job 7: the villager's states run as time passes, and a tap on it selects it; levelled up, a
+	// tap shows his level-up once, and the next his radial menu.
 	[Fact]
 	public void AVillagerLivesInTheTown()
 	{
@@ -518,6 +519,23 @@ public class TownTests
 		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(2);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+
+		// Levelled up (the cheats' level-up, as a fight leaves him), a tap shows his level-up once;
+		// the next tap opens his radial menu.
+		List<string> exceptions = WatchExceptions();
+		villager.Debug_LevelUp();
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eInfoMenu));
+		Assert.True(MenuManager.Instance.ActiveMenu.InfoPanel.Content.GetComponent<CharacterStatsBox>().upgradeStats.activeSelf);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		villager.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu));
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
 	// Job 8: a villager trained from the academy's panel, in the second class it offers, has the

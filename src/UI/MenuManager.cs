@@ -469,7 +469,9 @@ public class MenuManager : MonoBehaviour
 	/// </summary>
 	public void ShowVillagerLevelUpMenu(Character character, GameObject triggerObject)
 	{
-		ShowMenu(eMenus.eInfoMenu, GetCharacterMenuData(character, triggerObject), false);
+		MenuData data = GetCharacterMenuData(character, triggerObject);
+		data.DataObject = new CharacterLevelupStatsData { character = character, levelUps = character.LevelUps };
+		ShowMenu(eMenus.eInfoMenu, data, false);
 	}
 
 	#endregion
