@@ -273,13 +273,17 @@ namespace UnityEngine
 		}
 	}
 
-	// Plays clips by name: a state plays for its clip's length (looping ones until stopped).
+	// Plays clips by name: a state plays for its clip's length (looping ones until stopped). With
+	// playAutomatically set, the default clip plays on its own from the first frame the object is
+	// active. The flag starts off here: the host's layouts stand for prefabs whose clips the code
+	// plays.
 	public class Animation : Behaviour, IEnumerable, ITicking
 	{
 		private readonly List<AnimationState> m_states = new List<AnimationState>();
+		private bool m_autoPlayed;
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
+		public bool playAutomatically { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public AnimationState this[string name]
 		{
@@ -400,6 +404,12 @@ namespace UnityEngine
 		{
 			if (!enabled || !gameObject.activeInHierarchy)
 				return;
+			if (!m_autoPlayed)
+			{
+				m_autoPlayed = true;
+				if (playAutomatically)
+					Play();
+			}
 			foreach (AnimationState s in m_states)
 			{
 				if (!s.m_playing)

@@ -50,7 +50,21 @@ public class FxManager : MonoSingleton<FxManager>
 		Prepare(ref m_villagerHappyFX, "VillagerHappyFX", typeof(VillagerHappyFX));
 		Prepare(ref m_wakabaEatCoinsFX, "WakabaEatCoinsFX");
 		Prepare(ref m_wakabaWishingWellAnimFX, "WakabaWishingWellAnimFX", typeof(WakabaWishingWellFX));
-		Prepare(ref m_wishinWellOpeningAnimFX, "WishingWellOpeningAnimFX");
+		Prepare(ref m_wishinWellOpeningAnimFX, "WishingWellOpeningAnimFX", typeof(WishingWellAnimationEvents), typeof(Animation));
+		// The well's opening plays on its own and tells its end, which opens the well.
+		Animation opening = m_wishinWellOpeningAnimFX.animation;
+		if (opening.clip == null)
+		{
+			AnimationClip clip = new AnimationClip();
+			clip.name = "WishingWellOpening";
+			clip.length = 2f;
+			AnimationEvent end = new AnimationEvent();
+			end.time = clip.length;
+			end.functionName = "WishingWellAnimEndEvent";
+			clip.AddEvent(end);
+			opening.AddClip(clip, clip.name);
+			opening.playAutomatically = true;
+		}
 		return true;
 	}
 
