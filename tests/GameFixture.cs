@@ -108,12 +108,6 @@ public static class GameFixture
 	public static App Launch(string folder)
 	{
 		DataFolder = folder;
-		// The town of the game before is taken down as leaving it does: its buildings let go of
-		// the game's static events, which outlive the engine's objects in this process.
-		if (TreeManager.Instance != null)
-		{
-			TreeManager.Instance.Finalise();
-		}
 		Engine.Reset();
 		// The chances of each game are drawn from one seed, so that a run plays as the last one did.
 		UnityEngine.Random.seed = 1;
