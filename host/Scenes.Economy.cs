@@ -19,7 +19,15 @@ public static partial class Scenes
 		});
 		RegisterItem("EquipComparePanel", typeof(EquipCompareMenuItem), go => MenuButton(go, "BuyButton", go, "OnBuyItem"));
 		RegisterItem("ObjectivesPanel", typeof(AchievementGridItem), go => BuildGoalItem(go, go.GetComponent<AchievementGridItem>()));
-		RegisterItem("ObjectivesPanel", typeof(ObjectiveGridItem), go => BuildGoalItem(go, go.GetComponent<ObjectiveGridItem>()));
+		// An objective's row shows its step, ticked once met, in a checkbox with its label: each
+		// objective of the data has one step.
+		RegisterItem("ObjectivesPanel", typeof(ObjectiveGridItem), go =>
+		{
+			BuildGoalItem(go, go.GetComponent<ObjectiveGridItem>());
+			GameObject step = MenuChild(go, "Step");
+			MenuChild(step, "Label").AddComponent<UILabel>();
+			SetMenuField(go.GetComponent<ObjectiveGridItem>(), "m_steps", new UICheckbox[] { step.AddComponent<UICheckbox>() });
+		});
 		RegisterItem("TradingPostPanel", typeof(TradingPostItemController), go =>
 		{
 			BuildTradingPostItem(go);
