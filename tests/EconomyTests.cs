@@ -350,16 +350,40 @@ public class EconomyTests
 	[Fact]
 	public void ObjectiveStepsTrackThePlayerAndAchievementsUnlock()
 	{
-		App app = ReturningPlayer.Start();
+		// Past the guided tutorial and the third quest, which the first objective asks for; the
+		// next, a dynamic mission's, comes with the tutorial's step that brings the first one.
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("4");
+			newGame.ObjectiveManager.Activate();
+			return newGame;
+		}, "ExplainDynamicMission");
 		Currencies currencies = app.LRPlayer.Currencies;
 		ObjectiveManager objectives = app.ObjectiveManager;
-		objectives.Activate();
+		Assert.Equal(1, objectives.CurrentObjective.ID);
 		Assert.False(objectives.IsObjectiveComplete(133));
+
+		// The tutorial's Wood mission, brought by its villager and won from the map (its wood kept
+		// in a storehouse), completes it.
+		Engine.RunUntil(() => MissionTests.TapDialog() || app.TutorialManager.IsDynamicTutorialCompleted("ExplainDynamicMission"), 10f);
+		Mission wood = app.MissionManager.GetDynamicMissionAtSlot(MissionSlot.One);
+		Assert.Equal(RewardType.Wood, wood.Reward.type);
+		currenciesForBuilding(app);
+		TownTests.BuildAndOpen("Storehouse_00");
+		MenuManager.Instance.Exit();
+		Assert.False(objectives.IsObjectiveComplete(1));
+		MissionTests.BringDynamicMission(app, wood);
+		MissionTests.RaidFromTheMap(app, wood);
+		MissionTests.WinPage();
+		MissionTests.BackToTheTown(app);
+		Assert.True(objectives.IsObjectiveComplete(1));
+		int toCollect = objectives.GetNumberOfRewardsToCollect();
 
 		// Liking the game's page completes the objective that asks for it.
 		SocialManager.Instance.LikeFacebook();
 		Assert.True(objectives.IsObjectiveComplete(133));
-		Assert.Equal(1, objectives.GetNumberOfRewardsToCollect());
+		Assert.Equal(toCollect + 1, objectives.GetNumberOfRewardsToCollect());
 
 		// Collecting amber counts toward the amber achievement, whose first tier then unlocks.
 		LRAchievement amberAchievement = app.LRAchievementManager.GetAchievement(0);
@@ -375,16 +399,24 @@ public class EconomyTests
 		LRAchievement wishAchievement = app.LRAchievementManager.GetAchievement(1);
 		app.Gamestats.IncrementStat(Gamestats.StatTotal.WishAmberCompleted, wishAchievement.StepTarget(0));
 
-		// The goals panel, from the top bar: the objective's reward is collected with its button.
+		// The goals panel, from the top bar: the mission's objective shows its step ticked; each
+		// objective's reward is collected with its row's button.
 		int amber = currencies.Amber;
 		app.LRPlayer.GUIStatusBar.transform.Find("Goals").gameObject.SendMessage("OnClick");
 		Engine.RunFrames(3);
 		ObjectivePanelContent panel = (ObjectivePanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
-		ObjectiveGridItem objectiveRow = Array.Find(panel.GetComponentsInChildren<ObjectiveGridItem>(true), x => Field<Objective>(x, "m_objective").ID == 133);
-		objectiveRow.transform.Find("CollectButton").gameObject.SendMessage("OnClick");
-		Engine.RunFor(2f);
-		Assert.Equal(amber + app.GameDB.QueryMainObjectiveReward(133).RewardAmount, currencies.Amber);
-		Assert.Equal(0, objectives.GetNumberOfRewardsToCollect());
+		foreach (int id in new[] { 1, 133 })
+		{
+			ObjectiveGridItem objectiveRow = Array.Find(panel.GetComponentsInChildren<ObjectiveGridItem>(true), x => Field<Objective>(x, "m_objective").ID == id);
+			UICheckbox step = Field<UICheckbox[]>(objectiveRow, "m_steps")[0];
+			Assert.True(step.isChecked);
+			Assert.Equal(Field<Objective>(objectiveRow, "m_objective").Steps[0].Description, step.transform.Find("Label").GetComponent<UILabel>().text);
+			objectiveRow.transform.Find("CollectButton").gameObject.SendMessage("OnClick");
+			Engine.RunFor(2f);
+			amber += app.GameDB.QueryMainObjectiveReward(id).RewardAmount;
+			Assert.Equal(amber, currencies.Amber);
+		}
+		Assert.Equal(toCollect - 1, objectives.GetNumberOfRewardsToCollect());
 
 		// The achievements' tab: the first tier's reward is collected with the row's button, and the
 		// row moves on to the next tier.
@@ -434,25 +466,55 @@ public class EconomyTests
 	[Fact]
 	public void FirstStartOfADayGivesThatDaysReward()
 	{
-		App app = GameFixture.StartNewGame();
-		// A player far enough on the map to have the wishing well, last rewarded yesterday.
-		app.MissionManager.Debug_SetQuestMission("8");
-		DailyRewardsManager daily = TreeManager.Instance.DailyRewardManager;
-		SetField(daily, "m_firstDailyRewardGiven", true);
-		SetField(daily, "m_lastDailyRewardTime", app.GameTimer.GetUserLocalTime().AddDays(-1));
-		int tokens = app.LRPlayer.Currencies.Tokens;
+		// Past the guided tutorial, with its step of the first daily reward to come.
+		App app = ReturningPlayer.Start(null, "FirstDailyReward");
+		Currencies currencies = app.LRPlayer.Currencies;
+		int tokens = currencies.Tokens;
 		int given = 0;
 		Action onReward = () => given++;
 		DailyRewardsManager.OnDailyReward += onReward;
 		try
 		{
-			app = GameFixture.Restart();
+			// The first daily reward comes home with the first dynamic mission won past the eighth
+			// location.
+			app.MissionManager.Debug_SetQuestMission("9");
+			Mission mission = MissionTests.SpawnActiveDynamicMission(app, app.GameDB.GetAllDynamicMissions()[0], "2");
+			MissionTests.RaidFromTheMap(app, mission);
+			MissionTests.WinPage();
+			MissionTests.BackToTheTown(app);
 			Assert.Equal(1, given);
-			Assert.Equal(tokens + app.GameDB.DailyRewardTokens(), app.LRPlayer.Currencies.Tokens);
+			Assert.True(TreeManager.Instance.DailyRewardManager.FirstDailyRewardGiven);
 
-			// Another start on the same day gives nothing more.
+			// The tutorial's step: the well opens. The player quits there and comes back, to the step
+			// again: the well opens, the player taps it, then its token wish; the item wished goes
+			// to the storehouse.
+			WishingWell well = TreeManager.Instance.BuildingGraph.WishingWell;
+			Assert.True(Engine.RunUntil(() => well.WishingEnabled, 30f), "the well did not open");
+			List<string> exceptions = TownTests.WatchExceptions();
+			app = GameFixture.Restart();
+			Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+			currencies = app.LRPlayer.Currencies;
+			Tutorial.TutorialStep step = app.TutorialManager.GetDynamicTutorialStep("FirstDailyReward");
+			Assert.True(Engine.RunUntil(() => TutorialTests.Play(step.CurrentAction) || app.TutorialManager.IsDynamicTutorialCompleted("FirstDailyReward"), 60f),
+				"stuck at " + (step.CurrentAction != null ? step.CurrentAction.GetType().Name : "-"));
+			well = TreeManager.Instance.BuildingGraph.WishingWell;
+			Assert.True(well.WishingEnabled);
+			Assert.Equal(tokens + app.GameDB.DailyRewardTokens() - app.GameDB.WishWithTokensCost(), currencies.Tokens);
+			Assert.Null(well.PendingWishItem);
+			// The commands and the panels are back: the well's radial opens its wish panel.
+			Assert.True(MenuManager.Instance.MapPanelVisible);
+			Assert.True(app.LRPlayer.GUIStatusBar.gameObject.activeSelf);
+			OpenFromRadial<MainPanelWishingWellContent>(well, "BuildingSecondaryFunction");
+
+			// A day later, the first start gives that day's reward; another start on the same day
+			// gives nothing more.
+			tokens = currencies.Tokens;
+			SetField(TreeManager.Instance.DailyRewardManager, "m_lastDailyRewardTime", app.GameTimer.GetUserLocalTime().AddDays(-1));
+			app = GameFixture.Restart();
+			Assert.Equal(2, given);
+			Assert.Equal(tokens + app.GameDB.DailyRewardTokens(), app.LRPlayer.Currencies.Tokens);
 			TreeManager.Instance.DailyRewardManager.Initialise();
-			Assert.Equal(1, given);
+			Assert.Equal(2, given);
 		}
 		finally
 		{

@@ -447,7 +447,7 @@ public class MissionTests
 	}
 
 	// The player picks the mission on the map: its marker, then the raid button.
-	private static void RaidFromTheMap(App app, Mission mission)
+	internal static void RaidFromTheMap(App app, Mission mission)
 	{
 		GoToTheMap(app);
 		TapOnMap(Marker(int.Parse(mission.MapLocationID)).dynamicMissionDot.transform.position);
@@ -484,7 +484,7 @@ public class MissionTests
 
 	// The player closes the fight's result panel; back in the town, a won mission's reward is
 	// handed over, the panel that shows it closed.
-	private static void BackToTheTown(App app)
+	internal static void BackToTheTown(App app)
 	{
 		CombatResultPanel panel = null;
 		Assert.True(Engine.RunUntil(() => TapDialog() || (panel = Object.FindObjectOfType<CombatResultPanel>()) != null && panel.gameObject.activeInHierarchy, kLoadTimeout), "no result panel, stage " + CombatController.GetInstance().GetBattleStage());
@@ -504,8 +504,12 @@ public class MissionTests
 			}
 			return TapDialog() || Scenes.InTree() && !app.MissionRewardsManager.PendingRewardPresent;
 		}, kLoadTimeout), "the town did not open, its reward handed over");
-		// As after the tutorial, which holds the player's commands again in the town.
-		app.CommandManager.HookCommands(null);
+		// As after the tutorial, which holds the player's commands again in the town (a game past it
+		// leaves them to the step that holds them).
+		if (!app.TutorialManager.IsTutorialCompleted())
+		{
+			app.CommandManager.HookCommands(null);
+		}
 	}
 
 	// The squad leaves the field as the HUD's retreat button has it, which ends the mission and
@@ -549,7 +553,7 @@ public class MissionTests
 	// the tutorial does, and has its villager bring it to the player. (A row for villagers that a
 	// new game lacks, a female villager, Wakaba, gets no villager: Robin is given its bubble, as a
 	// loaded game restores it.)
-	private static Mission SpawnActiveDynamicMission(App app, MissionData row, string location, RewardType type = RewardType.Wood)
+	internal static Mission SpawnActiveDynamicMission(App app, MissionData row, string location, RewardType type = RewardType.Wood)
 	{
 		MissionReward reward = new MissionReward(app.MissionManager.CurrentQuestMission.GetMapSection(), type, DifficultyLevel.Easy, false, 5);
 		Mission mission = new Mission(false, location, app.GameTimer.GetTime(), row.MissionID, reward, -1, true);
@@ -565,7 +569,7 @@ public class MissionTests
 
 	// The player taps the villager with the mission's bubble and closes the brief that he tells;
 	// the mission becomes active on the map.
-	private static void BringDynamicMission(App app, Mission mission)
+	internal static void BringDynamicMission(App app, Mission mission)
 	{
 		Character villager = app.CharacterManager.GetCharacter(mission.AssociatedCharacterID);
 		Assert.Equal(CollectFxType.CharacterDynamicMissionBubble, villager.GetActiveCollectPopupType());
@@ -608,7 +612,7 @@ public class MissionTests
 	// (the script's own characters, always shown, are left to it), one a frame as a fight goes (none
 	// while a cutscene plays), until none is left; if that does not end the page, its objective is
 	// met: the script completes the page as it does when the player wins it.
-	private static void WinPage()
+	internal static void WinPage()
 	{
 		CombatController combat = CombatController.GetInstance();
 		ScriptableMission page = CurrentScript();
@@ -644,7 +648,7 @@ public class MissionTests
 	}
 
 	// The player taps away the dialog on screen, if any (a condition of RunUntil that never ends it).
-	private static bool TapDialog()
+	internal static bool TapDialog()
 	{
 		if (MenuManager.Instance != null && MenuManager.Instance.DialogBoxActive)
 		{

@@ -94,7 +94,7 @@ public class TutorialTests
 
 	// Does, once, what the running action asks of the player (taps the dialog away, the highlighted
 	// building, villager or button, ...); false while the action is not over.
-	private static bool Play(Tutorial.TutorialAction action)
+	internal static bool Play(Tutorial.TutorialAction action)
 	{
 		TapDialog();
 		// A fight that the steps are done with is played to its end, and its result panel closed.
@@ -206,6 +206,7 @@ public class TutorialTests
 				TapHighlightedItem<AcademyItemController>();
 				break;
 			case "TutorialActionHurryBuilding":
+			case "TutorialActionHighlightUIElement":
 				// The button under the step's arrow.
 				GameObject button = HighlightedUIElement();
 				if (button != null && button.GetComponent<RadialButton>() == null)
@@ -228,6 +229,14 @@ public class TutorialTests
 					{
 						craft.Content.GetComponentsInChildren<CharacterCraftItemController>().Single(i => i.Character != null && i.Character.CharacterData.CharId == "Robin").ActionButton.SendMessage("OnClick");
 					}
+				}
+				break;
+			case "TutorialActionWaitForWishingWellRewardPanelExit":
+				// The wish's reward panel sends the item to the storehouse.
+				MainPanelWishingWellReward reward = Object.FindObjectOfType<MainPanelWishingWellReward>();
+				if (reward != null && reward.gameObject.activeInHierarchy)
+				{
+					reward.transform.Find("StorehouseButton").SendMessage("OnClick");
 				}
 				break;
 			case "TutorialActionEquipFromCraftBuilding":
@@ -339,7 +348,7 @@ public class TutorialTests
 		}
 		Vector3 at = arrow.transform.position;
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
-		return graph.GetAllBuildings().Concat(new Building[] { graph.BuildersYard }).OrderBy(b => (new Vector2(b.UnityObject.transform.position.x, b.UnityObject.transform.position.y) - new Vector2(at.x, at.y)).sqrMagnitude).First();
+		return graph.GetAllBuildings().Concat(new Building[] { graph.BuildersYard, graph.WishingWell }).OrderBy(b => (new Vector2(b.UnityObject.transform.position.x, b.UnityObject.transform.position.y) - new Vector2(at.x, at.y)).sqrMagnitude).First();
 	}
 
 	// The player taps away the dialog on screen, if any.
