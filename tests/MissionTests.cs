@@ -94,18 +94,37 @@ public class MissionTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu), "the hurry did not go back to the troop selection");
 	}
 
-	// Jobs 14, 16 and 7: quest 4, raided from its marker with Robin alone, frees Lucius from its
-	// cell; he joins the town with his weapons, moves into his house, and the next quest's troop
-	// selection takes him as its second squad's hero, its raid button shown.
+	// Jobs 14, 16, 8 and 7: at quest 4, Robin's squad asks for two archers: with one trained, the
+	// tutorial's step stops the raid; with a second, the troop selection fills the squad with both,
+	// and the raid frees Lucius from the cell. He joins the town with his weapons, moves into his
+	// house, and the next quest's troop selection takes him, with a swordsman trained, as its
+	// second squad's hero, its raid button shown.
 	[Fact]
 	public void LuciusFreedOnQuest4LeadsASquadOfTheNextQuest()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("4");
-		app.CommandManager.HookCommands(null);
-		Mission quest = app.MissionManager.CurrentQuestMission;
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("4");
+			return newGame;
+		}, "TutorialNeedSecondArcher");
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		TownTests.BuildAndOpen("ArcheryTraining_00");
+		// One archer trained: the raid button stops at the tutorial's word of a second one.
+		Character first = TownTests.TrainedVillager(app, ECharacterClass.Archer);
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
+		Assert.False(troops != null && troops.gameObject.activeInHierarchy, "the raid went on with one archer");
+		Assert.True(MenuManager.Instance.DialogBoxActive, "the tutorial did not tell of the second archer");
+		Engine.RunUntil(() => TapDialog(), 5f);
+		UiTests.Click(GameObject.Find("MapTreeButton"));
+		Assert.True(Engine.RunUntil(Scenes.InTree, kLoadTimeout), "the town did not open again");
+		// Two: the troop selection takes both with Robin.
+		Character second = TownTests.TrainedVillager(app, ECharacterClass.Archer);
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		troops = OpenTroopSelection(app, 4);
 		Assert.Same(app.LRPlayer.MainCharacter, troops.GetHeroSquadSlot(0).Character);
+		Assert.Equal(new[] { first, second }.OrderBy(c => c.ID), app.ArmyManager.Army.GetFollowers(0).OrderBy(c => c.ID));
 		GameObject raid = troops.transform.Find("RaidButton").gameObject;
 		Assert.True(raid.activeInHierarchy);
 		UiTests.Click(raid);
@@ -128,9 +147,7 @@ public class MissionTests
 		Assert.Equal("LuciusOakShield", lucius.CharacterData.GetSecondaryEquipment().id);
 		Assert.Equal(5, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 
-		// The player builds his house and moves him in from its radial menu (played as after the
-		// tutorial, which holds the player's commands again in the town).
-		app.CommandManager.HookCommands(null);
+		// The player builds his house and moves him in from its radial menu.
 		Building house = UiTests.Build(app, "HeroHouse_Lucius_00");
 		MenuManager.Instance.Exit();
 		house.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
@@ -142,8 +159,10 @@ public class MissionTests
 		Engine.RunFor(5f);
 		Assert.Same(house, lucius.GetHouse());
 
+		Character swordsman = TownTests.TrainedVillager(app, ECharacterClass.Swordsman);
 		troops = OpenTroopSelection(app, 5);
 		Assert.Same(lucius, troops.GetHeroSquadSlot(1).Character);
+		Assert.Equal(new[] { swordsman }, app.ArmyManager.Army.GetFollowers(1));
 		Assert.True(troops.transform.Find("RaidButton").gameObject.activeInHierarchy);
 	}
 

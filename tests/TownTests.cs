@@ -164,6 +164,22 @@ public class TownTests
 	}
 
 	/// <summary>
+	/// A new villager from the camp, housed, trained in the town's academy into the class and
+	/// collected from it with a tap once the training time has passed; the academy's menu closed.
+	/// </summary>
+	internal static Character TrainedVillager(App app, ECharacterClass characterClass)
+	{
+		TrainingBuilding academy = (TrainingBuilding)Graph.GetBuildingsFromCategory(BuildingCategory.Academy)[0];
+		Character villager = HousedVillager(app);
+		TrainFromTheAcademy(academy, villager, characterClass);
+		PassMinutes(academy.CurrentTraining.craftingTime);
+		Tap(academy);
+		Engine.RunFor(10f);
+		MenuManager.Instance.Exit();
+		return villager;
+	}
+
+	/// <summary>
 	/// Crafts the item in the workshop as the player does: a tap on the workshop, its primary
 	/// button, the item's tab and its craft button. The workshop's panel stays open.
 	/// </summary>

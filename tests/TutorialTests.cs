@@ -244,16 +244,17 @@ public class TutorialTests
 				TapArrowInFight("STRING_TUTORIAL_MOVE_TO_LOOT");
 				break;
 			case "TutorialActionDragCamera":
-				// The player walks the party to the middle of the area, then drags the view as the
-				// hand shows.
+				// The player walks the party to the middle of the area fought in, then drags the view
+				// as the hand shows.
 				string hand = App.Instance.TutorialManager.m_handUIPrefab.name;
+				Transform middle = CombatController.GetInstance() != null && CombatController.GetInstance().CurrentPage != null ? CombatController.GetInstance().CurrentPage.transform.Find("Middle") : null;
 				if (Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith(hand) && t.gameObject.activeInHierarchy))
 				{
 					UICamera.Notify(null, "OnDrag", new Vector2(0f, -40f));
 				}
-				else if (GameObject.Find("Middle") != null && Time.frameCount % 30 == 0)
+				else if (middle != null && Time.frameCount % 30 == 0)
 				{
-					TapInFight(GameObject.Find("Middle").transform.position);
+					TapInFight(middle.position);
 				}
 				break;
 			case "TutorialActionCompleteMission":
