@@ -13,7 +13,7 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	// Roads, entries, attackers, reinforcements and spawns: from above the play area down into it.
+	// Roads, entries, attackers, chasers, reinforcements and spawns: from above the play area down into it.
 	static readonly string[] kLevelArrivals = {
 		"_BogRoad", "_crankUser_entry1", "_crankUser_entry2", "_DarkKnightEntryNorth", "_DM_DeepBurn_Road1",
 		"_DM_DeepBurn_Road2", "_DM_TreasureChest_Road1", "_DM_TreasureChest_Road2", "_DM_TreasureChest_Road3",
@@ -37,7 +37,8 @@ public static partial class Scenes
 		"QuestCartAttackers1", "QuestGateAttacker1", "QuestGateAttackers1", "QuestGateAttackers2", "QuestReinforce1",
 		"QuestReinforce2", "QuestReinforce3", "QuestReinforce4", "QuestReinforceAlly1", "QuestReinforceAlly2",
 		"QuestReinforceAlly3", "QuestReinforceAlly4", "QuestReinforcements1", "QuestReinforcements2", "QuestSentryEntry1",
-		"QuestSentryEntry2", "QuestSentryEntry3", "QuestTraderRunIn", "RoadQuest", "RoadQuest1", "RoadQuest2" };
+		"QuestSentryEntry2", "QuestSentryEntry3", "QuestTraderChase1", "QuestTraderChase2", "QuestTraderRunIn", "RoadQuest",
+		"RoadQuest1", "RoadQuest2" };
 
 	// Squad entries from above the play area, left, middle and right (a squad that comes down on
 	// what it defends at the area's lower end).
@@ -62,8 +63,7 @@ public static partial class Scenes
 		"_TribePatrol01", "_TribePatrol02", "_TribePatrol03", "DM_TowerDefence_Patrol1", "DMDestroyTowerPatrol1",
 		"DMDestroyTowerPatrol2", "DMReachWaypointPatrol1", "PatrolQuest3", "QuestBurrowerPatrol1", "QuestBurrowerPatrol2",
 		"QuestBurrowerPatrol3", "QuestPatrol1", "QuestPatrol1Left", "QuestPatrol1Right", "QuestPatrol2", "QuestPatrol2A",
-		"QuestPatrol3", "QuestPatrol3A", "QuestPatrol4A", "QuestPatrol4B", "QuestPatrol5A", "QuestPatrol5B",
-		"QuestTraderChase1", "QuestTraderChase2" };
+		"QuestPatrol3", "QuestPatrol3A", "QuestPatrol4A", "QuestPatrol4B", "QuestPatrol5A", "QuestPatrol5B" };
 
 	// Sentries, guards, lookouts, hostages and the people a script places: one-node points.
 	static readonly string[] kLevelSentries = {
