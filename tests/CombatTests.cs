@@ -272,7 +272,7 @@ public class CombatTests
 
 	// A tap in the fight at a world position: the touch lands where the camera shows it, and goes
 	// to the combat controller (UICamera's fall-through).
-	private static void TapInFight(Vector3 worldPosition)
+	internal static void TapInFight(Vector3 worldPosition)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
@@ -287,7 +287,7 @@ public class CombatTests
 		Engine.Step();
 	}
 
-	private static GameObject HeroButton(CombatEntity hero)
+	internal static GameObject HeroButton(CombatEntity hero)
 	{
 		for (int i = 0; i < PlayerHUD.Instance.HeroButtonsCount; i++)
 		{

@@ -147,6 +147,86 @@ public class MissionTests
 		Assert.True(troops.transform.Find("RaidButton").gameObject.activeInHierarchy);
 	}
 
+	// Jobs 14, 15 and 16: quest 6 raided from its marker by Robin's and Lucius's squads, each with
+	// followers of its hero's class; its first pages won, the third played by taps: once the combat
+	// trader runs in, chased, each squad is sent at the enemy nearest to him until the page is won.
+	// Back in the town, the trader joins it.
+	[Fact]
+	public void TheCombatTraderRescuedOnQuest6JoinsTheTown()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("6");
+		app.CommandManager.HookCommands(null);
+		// The town as the story has it by then: Lucius, freed on quest 4, and villagers trained as
+		// archers and swordsmen, each with a home (the troop selection takes only those who have one).
+		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
+		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman, ECharacterClass.Swordsman })
+		{
+			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
+			villager.CharacterData.SetNewClass(trained, 1);
+			joined.Add(villager);
+		}
+		foreach (Character character in joined)
+		{
+			app.CharacterManager.AddCharacter(character);
+			character.HouseId = app.LRPlayer.MainCharacter.HouseId;
+		}
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		TroopsSelectionPanel troops = OpenTroopSelection(app, 6);
+		// Each hero leads two followers of his class, as the troop selection fills the squads.
+		CharacterArmy army = app.ArmyManager.Army;
+		for (int squad = 0; squad < 2; squad++)
+		{
+			foreach (Character follower in app.ArmyManager.GetUnusedFollowersOfType(army.GetHero(squad).GetCharacterClassType()).Take(3 - army.GetSquad(squad).Count))
+			{
+				army.AddCharacter(squad, follower);
+			}
+		}
+		UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			if (page != "QuestMissionLittleBridge03")
+			{
+				WinPage();
+			}
+		}
+
+		// The player taps each hero's button, then the enemy nearest to the trader (before he comes,
+		// to the hero), again when the squad strikes at another; with no enemy left before he comes,
+		// the ground at the top of the page, where he is met.
+		CombatController combat = CombatController.GetInstance();
+		float lastTap = 0f;
+		Assert.True(Engine.RunUntil(() =>
+		{
+			if (TapDialog() || combat.IsGameOver())
+			{
+				return true;
+			}
+			if (app.GameTimer.IsPaused || !combat.InputEnabled || Time.time < lastTap + 0.5f)
+			{
+				return false;
+			}
+			lastTap = Time.time;
+			CombatEntity trader = combat.GetActiveEntities(CombatAlliance.Ally).FirstOrDefault(e => e.CurrentData.CharId == "TraderCombat");
+			foreach (CombatEntity hero in combat.GetActiveEntities(CombatAlliance.Ally).Where(e => e.IsHero && e.IsAlive).ToList())
+			{
+				Vector3 guarded = (trader != null ? trader : hero).transform.position;
+				CombatEntity enemy = combat.GetActiveEnemies(CombatAlliance.Ally).Where(e => e.IsAlive && e.IsTappable && !e.IsNeutralObject)
+					.OrderBy(e => Vector3.Distance(e.transform.position, guarded)).FirstOrDefault();
+				if (enemy != null ? hero.CurrentTarget != enemy : trader == null)
+				{
+					CombatTests.HeroButton(hero).SendMessage("OnClick");
+					CombatTests.TapInFight(enemy != null ? enemy.transform.position : new Vector3(hero.transform.position.x, 0f, combat.CurrentPage.m_limitPAZEnd - 100f));
+				}
+			}
+			return false;
+		}, 180f), "the page did not end");
+		Assert.Equal(BattleStage.VICTORY, combat.GetBattleStage());
+		BackToTheTown(app);
+		Assert.NotNull(app.CharacterManager.GetCharacter("Trader"));
+	}
+
 	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
 	private static TroopsSelectionPanel OpenTroopSelection(App app, int location)
 	{
