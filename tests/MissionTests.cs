@@ -179,7 +179,7 @@ public class MissionTests
 		// The town as the story has it by then: Lucius, freed on quest 4, and villagers trained as
 		// archers and swordsmen, each with a home (the troop selection takes only those who have one).
 		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
-		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman, ECharacterClass.Swordsman })
+		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman })
 		{
 			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
 			villager.CharacterData.SetNewClass(trained, 1);
@@ -192,15 +192,8 @@ public class MissionTests
 		}
 		Mission quest = app.MissionManager.CurrentQuestMission;
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 6);
-		// Each hero leads two followers of his class, as the troop selection fills the squads.
-		CharacterArmy army = app.ArmyManager.Army;
-		for (int squad = 0; squad < 2; squad++)
-		{
-			foreach (Character follower in app.ArmyManager.GetUnusedFollowersOfType(army.GetHero(squad).GetCharacterClassType()).Take(3 - army.GetSquad(squad).Count))
-			{
-				army.AddCharacter(squad, follower);
-			}
-		}
+		// The troop selection gives each hero the followers of his class that the quest asks for.
+		Assert.Equal(new[] { 3, 2 }, new[] { app.ArmyManager.Army.GetSquad(0).Count, app.ArmyManager.Army.GetSquad(1).Count });
 		UiTests.Click(troops.transform.Find("RaidButton").gameObject);
 		foreach (string page in quest.GetMissionScript())
 		{
