@@ -96,7 +96,7 @@ public class TutorialTests
 	// building, villager or button, ...); false while the action is not over.
 	internal static bool Play(Tutorial.TutorialAction action)
 	{
-		TapDialog();
+		MissionTests.TapDialog();
 		// A fight that the steps are done with is played to its end, and its result panel closed.
 		CombatResultPanel result = Object.FindObjectOfType<CombatResultPanel>();
 		if (result != null && result.gameObject.activeInHierarchy)
@@ -350,14 +350,5 @@ public class TutorialTests
 		Vector3 at = arrow.transform.position;
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
 		return graph.GetAllBuildings().Concat(new Building[] { graph.BuildersYard, graph.WishingWell }).OrderBy(b => (new Vector2(b.UnityObject.transform.position.x, b.UnityObject.transform.position.y) - new Vector2(at.x, at.y)).sqrMagnitude).First();
-	}
-
-	// The player taps away the dialog on screen, if any.
-	private static void TapDialog()
-	{
-		if (MenuManager.Instance != null && MenuManager.Instance.DialogBoxActive)
-		{
-			MenuManager.Instance.CloseDialogBox();
-		}
 	}
 }
