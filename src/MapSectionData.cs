@@ -392,9 +392,9 @@ public class MapSectionData : ISavable
     }
 
     /// <summary>
-    /// Weapons, refugees and acorns are counted amounts, so they are capped by the amount in the db
-    /// record. An add is accepted while the stored total is below that cap and is then added in
-    /// full, so one add can go past the cap. Every other type is stored by id.
+    /// Weapons, refugees and acorns are counted, one a mission, so they are capped by the amount in
+    /// the db record. An add is accepted while the stored count is below that cap. Every other type
+    /// is stored by id.
     /// </summary>
     public bool AddReward(MissionReward reward, MapSectionData dbRecord) {
         switch (reward.type) {
@@ -404,7 +404,7 @@ public class MapSectionData : ISavable
                 int existingAmount = GetRewardAmount(reward.type, reward.level);
                 int dbAmount = dbRecord.GetRewardAmount(reward.type, reward.level);
                 if (existingAmount < dbAmount) {
-                    AddRewardAmount(reward.type, reward.level, reward.amount);
+                    AddRewardAmount(reward.type, reward.level, 1);
                     return true;
                 } else {
                     return false;
