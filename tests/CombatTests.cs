@@ -304,4 +304,99 @@ public class CombatTests
 		CombatResultPanel panel = UnityEngine.Object.FindObjectOfType(typeof(CombatResultPanel)) as CombatResultPanel;
 		return (panel != null && panel.gameObject.activeInHierarchy) ? panel : null;
 	}
+
+	// Job 30: Robin's second power is locked in his powers panel (his radial's first button); with
+	// too little amber its unlock button opens the store, with enough it is bought, then equipped
+	// from its equip button. In a fight the hero's power button rains arrows on his target.
+	[Fact]
+	public void AHerosSecondPowerIsBoughtInThePowersPanelEquippedAndUsedInAFight()
+	{
+		App app = GameFixture.StartNewGame();
+		app.CommandManager.HookCommands(null);
+		Character robin = app.CharacterManager.GetCharacter("Robin");
+		Assert.Equal(new[] { "BattleCry", "ArrowRain" }, robin.CharacterData.Data.SpecialPowers);
+		SpecialPowerItemController arrowRain = OpenPowersPanel(robin, "ArrowRain");
+		Assert.Null(app.PlayerInventory.GetSpecialPower("ArrowRain"));
+		Assert.True(arrowRain.UnlockButton.activeInHierarchy, "the second power is not for sale");
+
+		int price = arrowRain.Data.buyAmber;
+		Assert.True(app.LRPlayer.Currencies.Amber < price);
+		arrowRain.UnlockButton.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eIAPMenu), "the store did not open");
+		Assert.Null(app.PlayerInventory.GetSpecialPower("ArrowRain"));
+		MenuManager.Instance.Exit();
+
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, price);
+		arrowRain = OpenPowersPanel(robin, "ArrowRain");
+		arrowRain.UnlockButton.SendMessage("OnClick");
+		ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.NotNull(app.PlayerInventory.GetSpecialPower("ArrowRain"));
+		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
+
+		arrowRain = OpenPowersPanel(robin, "ArrowRain");
+		arrowRain.gameObject.SendMessage("OnClick");
+		arrowRain.EquipButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.Equal("ArrowRain", robin.CharacterData.CurrentSpecialPower.powerName);
+		MenuManager.Instance.Exit();
+
+		StartFight(app);
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled && combat.GetActiveEnemies(CombatAlliance.Ally).Exists(e => e.IsAlive && e.IsTappable), 60f), "no enemy came");
+		CombatEntity hero = combat.GetHero(0);
+		SpecialPower power = hero.GetPower(0);
+		Assert.Equal("ArrowRain", power.Data.powerName);
+		HeroButton(hero).SendMessage("OnClick");
+		TapInFight(combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable).transform.position);
+		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
+		CombatEntity target = hero.CurrentTarget;
+		int health = target.CurrentData.CurrentHealth;
+		Tap(GameObject.Find("SpecialPower"));
+		Assert.True(power.IsActive, "the power was not used");
+		AreaOfEffect rain = UnityEngine.Object.FindObjectOfType<AreaOfEffect>();
+		Assert.True(rain != null, "no arrows rained");
+		Assert.True(Vector3.Distance(rain.transform.position, target.transform.position) < 10f, "the arrows fell " + Vector3.Distance(rain.transform.position, target.transform.position) + " away");
+		Assert.True(target.CurrentData.CurrentHealth < health, "the arrows did not hurt the target");
+		Retreat(combat);
+	}
+
+	// Job 30: quest 13 pays Lucius's second power; its pages won, the power is unlocked once the
+	// player is back in the town.
+	[Fact]
+	public void APowerPaidAsAMissionsRewardIsUnlocked()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("13");
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		Assert.Equal(RewardType.SpecialPower, quest.Reward.type);
+		string power = quest.Reward.rewardID;
+		Assert.Contains(power, app.GameDB.QuerySpecialPowersForClass(ECharacterClass.Swordsman));
+		Assert.Null(app.PlayerInventory.GetSpecialPower(power));
+
+		app.ArmyManager.AutoFillArmy(quest.MissionData);
+		app.MissionManager.StartMission(quest, false, false);
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => MissionTests.TapDialog() || (CombatController.GetInstance() != null && CombatController.GetInstance().CurrentMission != null
+				&& CombatController.GetInstance().CurrentMission.GetType().Name == page && CombatController.GetInstance().CurrentMission.enabled
+				&& CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			MissionTests.WinPage();
+		}
+		MissionTests.BackToTheTown(app);
+		Assert.NotNull(app.PlayerInventory.GetSpecialPower(power));
+	}
+
+	// The player taps the hero in the town, then his radial's powers button: the item of the power
+	// named in the panel that opens.
+	private static SpecialPowerItemController OpenPowersPanel(Character hero, string power)
+	{
+		new CmdSelectVillager { Character = hero }.Execute();
+		Engine.RunFrames(3);
+		((RadialMenu)MenuManager.Instance.ActiveMenu).GetRadialButton(0).SendMessage("OnClick");
+		Engine.RunFrames(3);
+		SpecialPowersPanelContent panel = (SpecialPowersPanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
+		return Array.Find(panel.GetComponentsInChildren<SpecialPowerItemController>(true), i => i.Data.powerName == power);
+	}
 }
