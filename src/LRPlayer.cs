@@ -245,6 +245,10 @@ public class LRPlayer : MonoBehaviour, ISavable
                 m_bReadyToLeaveTree = bReady;
                 if (bReady && OnPlayerReadyToLeaveTree != null)
 	                OnPlayerReadyToLeaveTree();
+                // The town is left for the map once every handler has run: a tutorial step takes
+                // the readiness back to keep the player in the town.
+                if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))
+                    App.Instance.SwitchScene("Map");
             }
         }
 	}

@@ -203,7 +203,7 @@ public class TownTests
 	}
 
 	// The button of that function on the radial menu that is up.
-	static void TapRadial(string function)
+	internal static void TapRadial(string function)
 	{
 		RadialMenu radial = MenuManager.Instance.ActiveMenu as RadialMenu;
 		Assert.NotNull(radial);

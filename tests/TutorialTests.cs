@@ -351,4 +351,47 @@ public class TutorialTests
 		BuildingGraph graph = TreeManager.Instance.BuildingGraph;
 		return graph.GetAllBuildings().Concat(new Building[] { graph.BuildersYard, graph.WishingWell }).OrderBy(b => (new Vector2(b.UnityObject.transform.position.x, b.UnityObject.transform.position.y) - new Vector2(at.x, at.y)).sqrMagnitude).First();
 	}
+
+	// At quest 3 with Robin hurt, the map button keeps the player in the town while Wakaba reminds
+	// him to feed his raiders; once he is fed from his radial, the button leads to the map.
+	[Fact]
+	public void TheHealthReminderKeepsThePlayerInTheTownUntilTheRaidersAreFed()
+	{
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("3");
+			return newGame;
+		}, "CheckVillagersHealth");
+		Character robin = app.LRPlayer.MainCharacter;
+		robin.CharacterData.CurrentHealth = robin.CharacterData.MaxHealth / 2;
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Food, robin.GetMissingHealth());
+		GameObject mapButton = MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject;
+		List<string> exceptions = TownTests.WatchExceptions();
+
+		UiTests.Click(mapButton);
+		// A special offer shown first is declined, and the button tapped again.
+		SpecialOfferPopup offer = Object.FindObjectOfType<SpecialOfferPopup>();
+		if (offer != null)
+		{
+			Engine.RunFrames(2);
+			UiTests.Click(offer.transform.Find("CancelButton").gameObject);
+			UiTests.Click(mapButton);
+		}
+		Engine.RunFrames(3);
+		Assert.True(app.IsInState("Tree"), "the map button left the town");
+		Assert.True(MenuManager.Instance.DialogBoxActive, "no reminder");
+		Assert.Equal(StringLocalisation.Localise("STRING_TUTORIAL_WAKABA_EAT_REMINDER1"), Object.FindObjectOfType<DialogBox>().Text);
+		// The reminder tapped away, the camera goes to Robin and the map button comes back.
+		Assert.True(Engine.RunUntil(() => MissionTests.TapDialog() || mapButton.activeInHierarchy, 10f), "the reminder did not end");
+		robin.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TownTests.TapRadial("FeedCharacter");
+		Assert.True(robin.IsAtFullHealth());
+		// The map button comes back once he has eaten.
+		Assert.True(Engine.RunUntil(() => mapButton.activeInHierarchy, 10f), "the map button did not come back");
+		UiTests.Click(mapButton);
+		Assert.True(Engine.RunUntil(() => app.IsInState("Map"), 60f), "the map did not open");
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
 }

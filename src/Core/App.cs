@@ -291,7 +291,6 @@ public class App : MonoSingleton<App>
 		m_mailBox.Initialise();
 		m_tutorialManager.Initialise();
 		m_player.CheckForAmberCheat();
-		m_player.OnPlayerReadyToLeaveTree += OnPlayerReadyToLeaveTree;
 		TreeState.OnTreeEntered += OnTreeEntered;
 
 		m_ready = true;
@@ -333,10 +332,6 @@ public class App : MonoSingleton<App>
 		if (m_states != null)
 		{
 			m_states.ClearActiveStates();
-		}
-		if (m_player != null)
-		{
-			m_player.OnPlayerReadyToLeaveTree -= OnPlayerReadyToLeaveTree;
 		}
 		TreeState.OnTreeEntered -= OnTreeEntered;
 		ServerProcess.SetProcessFinishCallback(null);
@@ -383,14 +378,6 @@ public class App : MonoSingleton<App>
 	private void OnTreeEntered()
 	{
 		SocialManager.Instance.ReturningFromVisitingFriend = false;
-	}
-
-	private void OnPlayerReadyToLeaveTree()
-	{
-		if (IsInState("Tree"))
-		{
-			SwitchScene("Map");
-		}
 	}
 
 	/// <summary>
