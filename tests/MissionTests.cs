@@ -98,7 +98,9 @@ public class MissionTests
 	// tutorial's step stops the raid; with a second, the troop selection fills the squad with both,
 	// and the raid frees Lucius from the cell. He joins the town with his weapons, moves into his
 	// house, and the next quest's troop selection takes him, with a swordsman trained, as its
-	// second squad's hero, its raid button shown.
+	// second squad's hero, its raid button shown. Left with Back, the marker shows its raid button
+	// again; in the colosseum's troop selection, a hero picked in a row's hero slot gets his squad
+	// refilled, and the raid goes.
 	[Fact]
 	public void LuciusFreedOnQuest4LeadsASquadOfTheNextQuest()
 	{
@@ -164,6 +166,35 @@ public class MissionTests
 		Assert.Same(lucius, troops.GetHeroSquadSlot(1).Character);
 		Assert.Equal(new[] { swordsman }, app.ArmyManager.Army.GetFollowers(1));
 		Assert.True(troops.transform.Find("RaidButton").gameObject.activeInHierarchy);
+
+		// Left with its Back button, the quest's marker tapped again shows its raid button.
+		UiTests.Click(MenuManager.Instance.ActiveMenu.GetComponent<Menu>().InfoPanel.cancelBtnMsg.gameObject);
+		Engine.RunFrames(2);
+		TapOnMap(Marker(5).transform.position);
+		Assert.True(Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.activeInHierarchy, "no raid button after Back");
+		// The colosseum's rows ask for no hero: the player drops Robin from his row's hero slot (its
+		// X), then picks, with its add button, a hero that the picker lists; the squad is refilled
+		// with both archers, and the raid goes.
+		TapOnMap(GameObject.Find("Colosseum").transform.position);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		troops = Object.FindObjectOfType<TroopsSelectionPanel>();
+		SquadSlot heroSlot = troops.GetHeroSquadSlot(0);
+		UiTests.Click(heroSlot.gameObject);
+		UiTests.Click(heroSlot.XButton);
+		Engine.RunFrames(2);
+		UiTests.Click(heroSlot.AddButton);
+		Engine.RunFrames(3);
+		List<VillagerSelectItem> listed = Object.FindObjectOfType<VillagerSelectPanelContent>().CharacterItems.Where(i => i.gameObject.activeSelf).ToList();
+		Assert.Equal(new[] { app.LRPlayer.MainCharacter }, listed.Select(i => i.Character));
+		UiTests.Click(listed[0].gameObject);
+		Engine.RunFrames(3);
+		Assert.Same(app.LRPlayer.MainCharacter, heroSlot.Character);
+		Assert.Equal(new[] { first, second }.OrderBy(c => c.ID), app.ArmyManager.Army.GetFollowers(0).OrderBy(c => c.ID));
+		UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the colosseum did not start");
+		Assert.True(app.MissionManager.LastStartedMission.IsColosseum);
+		Retreat();
 	}
 
 	// Jobs 14, 15 and 16: quest 6 raided from its marker by Robin's and Lucius's squads, each with
