@@ -863,4 +863,284 @@ public class MissionTests
 			m_inner.WriteLine(value);
 		}
 	}
+
+	// Jobs 16, 17, 19, 9 and 20: the story from the tutorial's end to quest 5, in one game, played
+	// as the tutorial and the objectives lead. Quest 3 won, objective 1000 asks for a better bow
+	// than Robin's; the first objective's reward is collected from the goals panel that the
+	// tutorial points at. Leaving for the map, the player is kept in the town and sent to the
+	// fletcher: upgraded and its bow crafted (both hurried for amber), the objective is met, and the
+	// next one turns the dynamic missions on with the tutorial's wood mission, won. A refugee comes
+	// by himself, won, housed and trained as the third archer quest 4 asks for; it frees Lucius, who
+	// moves into his house, and Robin, grown to its level, takes the bow. Another refugee, whom the
+	// tutorial has trained as a swordsman, makes Lucius's squad; quest 5 is won.
+	[Fact]
+	public void TheStoryGoesOnFromTheTutorialToQuest5()
+	{
+		App app = GameFixture.StartNewGame();
+		TutorialTests.PlayTutorial(app.TutorialManager, null);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		// No error is logged on the way (the goals panel, opened and closed in the tutorial's step,
+		// threw).
+		ExceptionCounter counter = ExceptionCounter.Start();
+		try
+		{
+			PlayTheStory(app);
+			Assert.True(counter.Count == 0, counter.First);
+		}
+		finally
+		{
+			counter.Stop();
+		}
+	}
+
+	// The story from quest 3 on, as the test above tells it.
+	static void PlayTheStory(App app)
+	{
+		Character robin = app.CharacterManager.GetCharacter("Robin");
+		WinQuest(app);
+		Assert.Equal(4, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+		Assert.Equal(1000, app.ObjectiveManager.CurrentObjective.ID);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		CollectTheObjectives(app);
+
+		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
+		Assert.True(Engine.RunUntil(() => MenuManager.Instance.DialogBoxActive, 10f), "the player was not sent to the fletcher");
+		Assert.True(app.IsInState("Tree"));
+		Assert.Equal(StringLocalisation.Localise("STRING_TUTORIAL_WAKABA_LEVELUP2_REMIND"), Object.FindObjectOfType<DialogBox>().Text);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		WeaponCraftBuilding fletcher = TreeManager.Instance.BuildingGraph.GetAllBuildings<WeaponCraftBuilding>().Single(b => b.Desc.Type == Building.eBuildingType.eFletcher);
+		int amber = app.LRPlayer.Currencies.Amber;
+		TownTests.Tap(fletcher);
+		TownTests.TapRadial("Upgrade");
+		TownTests.ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		TownTests.Tap(fletcher);
+		TownTests.TapRadial("Hurry");
+		TownTests.ActivePanel<HurryBuildingContent>().hurryButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		TownTests.Tap(fletcher);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Assert.Equal("Fletcher_01", fletcher.Desc.name);
+		GameItem bow = fletcher.AvailableCraftingItems[EItemType.Bow].Single(i => i.craftLevel == 2);
+		GameObject hurry = TownTests.CraftFromTheWorkshop(fletcher, bow).GetComponentInChildren<UISlotControl>().m_currentItemOBJ.transform.Find("HurryButton").gameObject;
+		hurry.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		hurry.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+		Assert.True(app.LRPlayer.Currencies.Amber < amber);
+		Assert.True(app.ObjectiveManager.IsObjectiveComplete(1000));
+		Assert.Equal(1, app.ObjectiveManager.CurrentObjective.ID);
+		Assert.True(app.MissionManager.EnableDynamicMissions);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		CollectTheObjectives(app);
+		Assert.Equal(0, app.ObjectiveManager.GetNumberOfRewardsToCollect());
+
+		Mission wood = app.MissionManager.GetDynamicMissionAtSlot(MissionSlot.One);
+		Assert.Equal(RewardType.Wood, wood.Reward.type);
+		BringDynamicMission(app, wood);
+		HealTheRaiders(app);
+		RaidFromTheMap(app, wood);
+		WinPage();
+		BackToTheTown(app);
+		Assert.True(app.ObjectiveManager.IsObjectiveComplete(1));
+
+		Character archer = TownTests.TrainedVillager(app, ECharacterClass.Archer, Rescue(app));
+		Assert.Equal(ECharacterClass.Archer, archer.GetCharacterClassType());
+		WinQuest(app);
+		Assert.Equal(5, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		Character lucius = app.CharacterManager.GetCharacter("Lucius");
+		TownTests.HousedVillager(app, "Lucius", lucius);
+		Assert.NotNull(lucius.GetHouse());
+		Engine.RunUntil(() => TapDialog(), 2f);
+
+		// Robin, grown to the bow's level, takes it from his equip panel (the first taps on him
+		// show his level-up, and the brief of the mission he brings).
+		Assert.True(robin.CharacterData.Level >= ((EquipmentItem)bow).levelRequirement);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			TapDialog();
+			MenuManager.Instance.Exit();
+			robin.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+			Engine.RunFrames(3);
+			return MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eRadialMenu);
+		}, 5f), "Robin's radial menu did not open");
+		TownTests.TapRadial("EquipCharacter");
+		StorehouseItemController stored = TownTests.ActivePanel<EquipPanelContent>().GetComponentsInChildren<StorehouseItemController>(true).Single(i => i.Data.m_itemData.id == bow.id);
+		stored.SendMessage("OnClick");
+		stored.ActionButton.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		MenuManager.Instance.Exit();
+		Assert.Equal(bow.id, robin.CharacterData.GetPrimaryEquipment().id);
+
+		// Lucius asks for the swordsman of his squad once the second refugee has moved in.
+		Character swordsman = TownTests.HousedVillager(app, null, Rescue(app));
+		PlayStep(app, "trainThirdVillager");
+		TrainingBuilding academy = (TrainingBuilding)TreeManager.Instance.BuildingGraph.GetBuildingsFromCategory(BuildingCategory.Academy)[0];
+		TownTests.PassMinutes(academy.CurrentTraining.craftingTime);
+		TownTests.Tap(academy);
+		Engine.RunFor(5f);
+		MenuManager.Instance.Exit();
+		Assert.Equal(ECharacterClass.Swordsman, swordsman.GetCharacterClassType());
+		WinQuest(app);
+		Assert.Equal(6, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
+	}
+
+	// The refugee mission that comes next, won: its villager waits at the camp.
+	static Character Rescue(App app)
+	{
+		Mission rescue = WaitForARefugee(app);
+		HealTheRaiders(app);
+		RaidFromTheMap(app, rescue);
+		WinTheRescue();
+		BackToTheTown(app);
+		Engine.RunUntil(() => TapDialog(), 2f);
+		return Assert.Single(app.CharacterManager.ListVillagersInCamp());
+	}
+
+	// Once the fight is on, the player's squads strike down what they can tap but the bombs (the
+	// enemies, the cage, the tower to be broken), one a frame, until the mission is won as its
+	// script has it: the refugee freed.
+	static void WinTheRescue()
+	{
+		CombatController combat = CombatController.GetInstance();
+		Assert.True(Engine.RunUntil(() => TapDialog() || combat.IsGameInProgress(), kStartTimeout), "the fight did not begin");
+		CombatEntity hero = combat.GetActiveEntities(CombatAlliance.Ally).FirstOrDefault();
+		Assert.True(Engine.RunUntil(() =>
+		{
+			if (TapDialog() || combat.IsGameOver())
+			{
+				return true;
+			}
+			CombatEntity target = combat.GetActiveEnemies(CombatAlliance.Ally).FirstOrDefault(e => e.IsAlive && e.IsTappable && !e.IsExplosive);
+			if (target != null && !MonoSingleton<App>.Instance.GameTimer.IsPaused)
+			{
+				target.InflictDamage(1000000, hero, false);
+			}
+			return false;
+		}, 180f), "the rescue did not end: " + combat.CurrentMission.GetType().Name + " " + combat.GetBattleStage() + " " + string.Join(",", combat.GetActiveEnemies(CombatAlliance.Ally).Select(e => e.CurrentData.CharId + (e.IsAlive ? "" : "(dead)") + (e.IsTappable ? "" : "(untappable)") + e.Alliance))
+			+ " allies " + string.Join(",", combat.GetActiveEntities(CombatAlliance.Ally).Select(e => e.CurrentData.CharId + (e.IsAlive ? "" : "(dead)"))) + " neutral " + string.Join(",", combat.GetActiveEntities(CombatAlliance.Neutral).Select(e => e.CurrentData.CharId + (e.IsAlive ? "" : "(dead)") + (e.IsTappable ? "" : "(untappable)"))));
+		Assert.Equal(BattleStage.VICTORY, combat.GetBattleStage());
+	}
+
+	// As game time passes, the player taps each villager who brings a mission and reads its brief,
+	// until one brings a refugee's (or the one brought already).
+	static Mission WaitForARefugee(App app)
+	{
+		Mission rescue = null;
+		for (int minutes = 0; minutes < 24 * 60 && rescue == null; minutes += 5)
+		{
+			foreach (Mission brought in Enumerable.Range(0, 3).Select(i => app.MissionManager.GetDynamicMissionAtSlot((MissionSlot)i))
+				.Where(m => m != null && !m.IsActive && app.CharacterManager.GetCharacter(m.AssociatedCharacterID) != null).ToList())
+			{
+				BringDynamicMission(app, brought);
+			}
+			rescue = Enumerable.Range(0, 3).Select(i => app.MissionManager.GetDynamicMissionAtSlot((MissionSlot)i)).FirstOrDefault(m => m != null && m.IsActive && m.Reward.type == RewardType.Refugee);
+			if (rescue == null)
+			{
+				app.GameTimer.SkipTime(System.TimeSpan.FromMinutes(5));
+				Engine.RunFrames(3);
+				TapDialog();
+			}
+		}
+		Assert.True(rescue != null, "no refugee mission came");
+		return rescue;
+	}
+
+	// The goals panel, from the top bar: the player taps the collect button of each objective
+	// whose reward waits, then the panel's cancel button.
+	static void CollectTheObjectives(App app)
+	{
+		if (!MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.ePopupObjectives))
+		{
+			UiTests.Click(app.LRPlayer.GUIStatusBar.transform.Find("Goals").gameObject);
+			Engine.RunFrames(3);
+		}
+		ObjectivePanelContent panel = TownTests.ActivePanel<ObjectivePanelContent>();
+		foreach (ObjectiveGridItem row in panel.GetComponentsInChildren<ObjectiveGridItem>(true))
+		{
+			GameObject collect = row.transform.Find("CollectButton").gameObject;
+			if (collect.activeSelf)
+			{
+				UiTests.Click(collect);
+				Engine.RunFor(2f);
+			}
+		}
+		UiTests.Click(MenuManager.Instance.ActiveMenu.GetComponent<Menu>().InfoPanel.cancelBtnMsg.gameObject);
+		Engine.RunFrames(3);
+	}
+
+	// Before leaving for the map, the player picks the mushrooms that grow on the tree, feeds each
+	// raider who is hurt from his radial menu, and lets those the food could not heal rest back to
+	// health.
+	static void HealTheRaiders(App app)
+	{
+		foreach (TreeCollectable collectable in TreeManager.Instance.TreeStructure.Collectables.Where(c => c.gameObject.activeInHierarchy).ToList())
+		{
+			collectable.GetComponent<CommandClick>().SendMessage("OnClick");
+			Engine.RunFrames(2);
+		}
+		foreach (Character raider in app.CharacterManager.ListRaiders(false).Where(c => !c.IsAtFullHealth() && !c.IsCriticallyInjured()))
+		{
+			raider.GetController().GetComponent<CommandClick>().SendMessage("OnClick");
+			Engine.RunFrames(3);
+			TownTests.TapRadial("FeedCharacter");
+		}
+		for (int minutes = 0; minutes < 24 * 60 && app.CharacterManager.ListRaiders(false).Any(c => !c.IsAtFullHealth()); minutes += 10)
+		{
+			TownTests.PassMinutes(10);
+		}
+	}
+
+	// The player heals the hurt raiders, leaves for the map, taps the current quest's marker and
+	// its raid button (then the troop selection's, where it comes), wins each page and comes back
+	// to the town.
+	static void WinQuest(App app)
+	{
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		HealTheRaiders(app);
+		GoToTheMap(app);
+		MenuManager.Instance.CloseDialogBox(true);
+		TapOnMap(Marker(int.Parse(quest.MapLocationID)).transform.position);
+		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		TroopsSelectionPanel troops = Object.FindObjectOfType<TroopsSelectionPanel>();
+		if (troops != null && troops.gameObject.activeInHierarchy)
+		{
+			UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		}
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			if (page != "QuestMissionBigTrunk02")
+			{
+				WinPage();
+			}
+			else
+			{
+				// The squad breaks Lucius's cell open.
+				Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
+			}
+		}
+		BackToTheTown(app);
+	}
+
+	// The player does what the tutorial's step asks (its dialogs, the building, button, item its
+	// arrow is on), until it is over.
+	static void PlayStep(App app, string name)
+	{
+		Assert.True(Engine.RunUntil(() =>
+		{
+			Tutorial.TutorialDynamicStep step = app.TutorialManager.GetActiveTutorialSteps().FirstOrDefault();
+			if (step == null || step.Name != name)
+			{
+				return app.TutorialManager.IsDynamicTutorialCompleted(name);
+			}
+			TutorialTests.Play(step.CurrentAction);
+			return false;
+		}, 60f), name + " did not end");
+	}
 }

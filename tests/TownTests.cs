@@ -111,15 +111,15 @@ public class TownTests
 	}
 
 	/// <summary>
-	/// A new villager from the camp (or the given hero, into his own house), moved into a new house
-	/// from the house's radial menu once the town has run a while: a tap on the house, its primary
-	/// button, the villager's item in the panel.
+	/// A new villager from the camp (or the given hero, into his own house; or the villager given,
+	/// who waits at the camp), moved into a new house from the house's radial menu once the town
+	/// has run a while: a tap on the house, its primary button, the villager's item in the panel.
 	/// </summary>
-	static Character HousedVillager(App app, string hero = null)
+	internal static Character HousedVillager(App app, string hero = null, Character villager = null)
 	{
 		House house = (House)BuildAndOpen(hero == null ? "FlatVillagerHouse_00" : "HeroHouse_" + hero + "_00");
 		Engine.RunFor(5f);
-		Character villager = NewVillager(app, hero);
+		villager = villager ?? NewVillager(app, hero);
 
 		List<string> exceptions = WatchExceptions();
 		Tap(house);
@@ -165,13 +165,14 @@ public class TownTests
 	}
 
 	/// <summary>
-	/// A new villager from the camp, housed, trained in the town's academy into the class and
-	/// collected from it with a tap once the training time has passed; the academy's menu closed.
+	/// A new villager from the camp (or the one given, who waits there), housed, trained in the
+	/// town's academy into the class and collected from it with a tap once the training time has
+	/// passed; the academy's menu closed.
 	/// </summary>
-	internal static Character TrainedVillager(App app, ECharacterClass characterClass)
+	internal static Character TrainedVillager(App app, ECharacterClass characterClass, Character villager = null)
 	{
 		TrainingBuilding academy = (TrainingBuilding)Graph.GetBuildingsFromCategory(BuildingCategory.Academy)[0];
-		Character villager = HousedVillager(app);
+		villager = HousedVillager(app, null, villager);
 		TrainFromTheAcademy(academy, villager, characterClass);
 		PassMinutes(academy.CurrentTraining.craftingTime);
 		Tap(academy);
@@ -182,21 +183,23 @@ public class TownTests
 
 	/// <summary>
 	/// Crafts the item in the workshop as the player does: a tap on the workshop, its primary
-	/// button, the item's tab and its craft button. The workshop's panel stays open.
+	/// button, the item's tab, the item and its craft button. The workshop's panel stays open.
 	/// </summary>
-	static WeaponCraftPanelContent CraftFromTheWorkshop(WeaponCraftBuilding workshop, GameItem item)
+	internal static WeaponCraftPanelContent CraftFromTheWorkshop(WeaponCraftBuilding workshop, GameItem item)
 	{
 		Tap(workshop);
 		TapRadial("BuildingPrimaryFunction");
 		WeaponCraftPanelContent panel = ActivePanel<WeaponCraftPanelContent>();
 		panel.GetComponentsInChildren<UITabButton>(true).Single(t => t.TabId == item.type.ToString()).SendMessage("OnClick");
 		Engine.RunFrames(2);
-		panel.GetComponentsInChildren<WeaponCraftItemController>(true).First(i => i.Data != null && i.Data.id == item.id).GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		WeaponCraftItemController craft = panel.GetComponentsInChildren<WeaponCraftItemController>(true).First(i => i.Data != null && i.Data.id == item.id);
+		craft.SendMessage("OnClick");
+		craft.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
 		return panel;
 	}
 
-	static void Tap(Building building)
+	internal static void Tap(Building building)
 	{
 		building.UnityObject.GetComponent<CommandClick>().SendMessage("OnClick");
 		Engine.RunFrames(3);
@@ -211,7 +214,7 @@ public class TownTests
 		Engine.RunFrames(5);
 	}
 
-	static T ActivePanel<T>() where T : PanelContent
+	internal static T ActivePanel<T>() where T : PanelContent
 	{
 		PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
 		Assert.NotNull(menu);

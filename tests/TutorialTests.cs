@@ -75,7 +75,7 @@ public class TutorialTests
 
 	// Plays the tutorial as the player does, from its current step to the given one (or to its
 	// end); the steps walked.
-	private static List<string> PlayTutorial(TutorialManager tutorial, string until)
+	internal static List<string> PlayTutorial(TutorialManager tutorial, string until)
 	{
 		List<string> walked = new List<string>();
 		while (!tutorial.IsTutorialCompleted() && tutorial.CurrentStep.Name != until)
