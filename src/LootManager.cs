@@ -91,11 +91,10 @@ public class LootManager : MonoBehaviour
 		DropLoot(deadGuy.transform.position, item, autoConsume, allowPicking);
 	}
 
-	// Drops the reward where it lies, for the player to pick up; the reward is handed back.
-	public MissionReward DropLoot(Vector3 dropPosition, MissionReward item)
+	// Drops the reward where it lies, for the player to pick up; the loot object is handed back.
+	public LootObject DropLoot(Vector3 dropPosition, MissionReward item)
 	{
-		DropLoot(dropPosition, item, false, true);
-		return item;
+		return DropLoot(dropPosition, item, false, true);
 	}
 
 	public LootObject DropLoot(Vector3 dropPosition, MissionReward item, bool autoConsume, bool allowPicking)
@@ -398,12 +397,7 @@ public class LootManager : MonoBehaviour
 				{
 					lootObject.amount = deadGuy.CurrentData.Data.lootHealth;
 				}
-			}
-			// Fires for every live loot object, not just the ones from this death, so older drops
-			// are announced again.
-			foreach (LootObject lootObject2 in lootObjects)
-			{
-				FireOnLootDropped(deadGuy, lootObject2);
+				FireOnLootDropped(deadGuy, lootObject);
 			}
 		}
 	}

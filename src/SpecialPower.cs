@@ -630,8 +630,8 @@ public class SpecialPower
                         if (UnityEngine.Random.Range(0f,1f) < m_description.GetParam<float>("hpDropChance"))
                         {
                             MissionReward reward = new MissionReward( 0, RewardType.Health, DifficultyLevel.Easy, true, 0 );
-                            MissionReward mreward = CombatController.GetInstance().LootManager.DropLoot( m_owner.CurrentTarget.transform.position, reward);
-                            // The dropped health reward amount is set after the drop is made.
+                            LootObject mreward = CombatController.GetInstance().LootManager.DropLoot( m_owner.CurrentTarget.transform.position, reward);
+                            // The dropped health pack's heal is set after the drop is made.
                             mreward.amount = m_description.GetParam<int>( "hpDropRegen" );
                         }
 						
