@@ -13,6 +13,11 @@ public class CombatTests
 	// The dynamic mission fought: a drill practice, won by killing its leader.
 	private const int kMissionId = 57;
 
+	// Missions with boxes on the field: the cages' defence (a food box; its enemies come after 20
+	// seconds), the rescue in the city (a health box).
+	private const int kCagesMissionId = 41;
+	private const int kCityRescueMissionId = 101;
+
 	// Game seconds allowed to reach the fight, and for the fight itself.
 	private const float kLoadTimeout = 30f;
 	private const float kFightTimeout = 900f;
@@ -249,9 +254,9 @@ public class CombatTests
 
 	// The player's side of the map: the mission chosen, the squads filled as the troop selection
 	// does, and the mission started; then frames run until the battle has begun.
-	private static Mission StartFight(App app)
+	private static Mission StartFight(App app, int missionId = kMissionId)
 	{
-		Mission mission = new Mission(false, "1", DateTime.Now, kMissionId, new MissionReward(1, RewardType.Silver, DifficultyLevel.Easy, false, 100));
+		Mission mission = new Mission(false, "1", DateTime.Now, missionId, new MissionReward(1, RewardType.Silver, DifficultyLevel.Easy, false, 100));
 		app.ArmyManager.AutoFillArmy(mission.MissionData);
 		app.MissionManager.StartMission(mission);
 
@@ -303,5 +308,51 @@ public class CombatTests
 	{
 		CombatResultPanel panel = UnityEngine.Object.FindObjectOfType(typeof(CombatResultPanel)) as CombatResultPanel;
 		return (panel != null && panel.gameObject.activeInHierarchy) ? panel : null;
+	}
+
+	// A broken box drops what its row holds, and the squad sent over it picks it up. In the cages'
+	// defence, before the enemies come, the player sends the squad at the food box, then over its
+	// food: the food is in the stores once the mission is over. In the city rescue he sends the
+	// squad, hurt, at the health box, then over its pack, which heals it.
+	[Fact]
+	public void ABrokenFoodBoxsFoodIsPaidAndAHealthBoxsPackHealsTheSquad()
+	{
+		App app = GameFixture.StartNewGame();
+		int food = app.LRPlayer.Currencies.Food;
+		StartFight(app, kCagesMissionId);
+		CombatController combat = CombatController.GetInstance();
+		LootObject meat = BreakBox(combat, "FoodBox", RewardType.Food);
+		TapInFight(meat.transform.position);
+		Assert.True(Engine.RunUntil(() => !combat.LootManager.LootObjects.Contains(meat), 30f), "the squad did not pick the food up");
+		Retreat(combat);
+		MissionTests.BackToTheTown(app);
+		Assert.Equal(food + meat.reward.amount, app.LRPlayer.Currencies.Food);
+
+		StartFight(app, kCityRescueMissionId);
+		combat = CombatController.GetInstance();
+		List<CombatEntity> squad = combat.GetPlayerGroup(0).GetMembers();
+		Func<int> health = () => { int sum = 0; squad.ForEach(m => sum += m.IsAlive ? m.CurrentData.CurrentHealth : 0); return sum; };
+		LootObject pack = BreakBox(combat, "HealthBox", RewardType.Health);
+		Assert.True(squad.Exists(m => m.CurrentData.CurrentHealth < m.CurrentData.MaxHealth), "the squad is not hurt");
+		TapInFight(pack.transform.position);
+		int before = 0;
+		Assert.True(Engine.RunUntil(() => { if (combat.LootManager.LootObjects.Contains(pack)) { before = health(); return false; } return true; }, 30f), "the squad did not pick the pack up");
+		Assert.True(health() > before, "the pack did not heal the squad");
+		Retreat(combat);
+		MissionTests.BackToTheTown(app);
+	}
+
+	// Once the battle is on, the player taps the hero's button, then the box of that name; the loot
+	// of that type that the broken box drops is handed back.
+	private static LootObject BreakBox(CombatController combat, string charId, RewardType type)
+	{
+		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled, 60f), "the battle did not begin");
+		CombatEntity box = new List<CombatEntity>(combat.GetEntites(CombatEntityType.DestroyableObject)).Find(e => e.CurrentData.CharId == charId);
+		HeroButton(combat.GetHero(0)).SendMessage("OnClick");
+		TapInFight(box.transform.position);
+		Assert.True(Engine.RunUntil(() => !box.IsAlive, 60f), "the squad did not break the " + charId);
+		LootObject loot = combat.LootManager.LootObjects.Find(l => l.rewardType == type);
+		Assert.True(loot != null, "the " + charId + " dropped no " + type);
+		return loot;
 	}
 }
