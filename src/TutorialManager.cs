@@ -475,6 +475,9 @@ public class TutorialManager : StateMachine, ISavable
 		Tutorial.TutorialFoodBuildingStep foodBuildingStep = new Tutorial.TutorialFoodBuildingStep("FoodBulding",new string[] { },"Tree", true);
 		m_dynamicTutorialSteps.Add(foodBuildingStep);
 
+		Tutorial.TutorialBlueprintStep blueprintStep = new Tutorial.TutorialBlueprintStep("BlueprintFound",new string[] { },"Tree", true);
+		m_dynamicTutorialSteps.Add(blueprintStep);
+
 		Tutorial.TutorialNewClassStep newClassStep = new Tutorial.TutorialNewClassStep("MoveInLucius",new string[] { }, "Tree", true);
 		m_dynamicTutorialSteps.Add(newClassStep);
 

@@ -42,8 +42,11 @@ public class CoreTests
 		App app = GameFixture.StartNewGame();
 		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Silver, 723, Currencies.IncomeContext.TreeCollectable, "Silver_Test");
 		app.LRPlayer.Currencies.GainCurrency(Currencies.Type.Amber, 7, Currencies.IncomeContext.TreeCollectable, "Amber_Test");
-		// A bakery built and waiting for its collection, a stonemason's still being built.
+		// A bakery (its blueprint paid by quest 3, won by play) built and waiting for its
+		// collection, a stonemason's still being built.
 		app.CommandManager.HookCommands(null);
+		app.MissionManager.Debug_SetQuestMission("3");
+		MissionTests.WinQuest(app);
 		TownTests.PassMinutes(TownTests.PlaceNewBuilding("Bakery_00").Desc.BuildTime);
 		TownTests.PlaceNewBuilding("Stonemason_00");
 		Engine.RunFor(1f);

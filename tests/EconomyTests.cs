@@ -557,7 +557,12 @@ public class EconomyTests
 	[Fact]
 	public void NewBuildingsRaiseTheFameLevelWhichUnlocksBuildings()
 	{
-		App app = ReturningPlayer.Start();
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("3");
+			return newGame;
+		});
 		app.CommandManager.HookCommands(null);
 		LRPlayer player = app.LRPlayer;
 		Assert.Equal(1, player.FameLevel);
@@ -567,9 +572,9 @@ public class EconomyTests
 		LRPlayer.OnFameLevelUp += onLevelUp;
 		try
 		{
-			// A second bakery (its blueprint won on the map) waits for the next fame level, which new
+			// A second bakery (its blueprint won on quest 3) waits for the next fame level, which new
 			// buildings bring.
-			app.PlayerInventory.ConsumeBlueprint("Bakery1BP");
+			MissionTests.WinQuest(app);
 			Build(app, "Bakery_00");
 			Assert.False(YardOffers("Bakery_00"));
 			int points = player.FamePoints;

@@ -176,20 +176,7 @@ public class MissionTests
 		App app = GameFixture.StartNewGame();
 		app.MissionManager.Debug_SetQuestMission("6");
 		app.CommandManager.HookCommands(null);
-		// The town as the story has it by then: Lucius, freed on quest 4, and villagers trained as
-		// archers and swordsmen, each with a home (the troop selection takes only those who have one).
-		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
-		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman })
-		{
-			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
-			villager.CharacterData.SetNewClass(trained, 1);
-			joined.Add(villager);
-		}
-		foreach (Character character in joined)
-		{
-			app.CharacterManager.AddCharacter(character);
-			character.HouseId = app.LRPlayer.MainCharacter.HouseId;
-		}
+		JoinTheStorysTroops(app);
 		Mission quest = app.MissionManager.CurrentQuestMission;
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 6);
 		// The troop selection gives each hero the followers of his class that the quest asks for.
@@ -237,6 +224,43 @@ public class MissionTests
 		Assert.Equal(BattleStage.VICTORY, combat.GetBattleStage());
 		BackToTheTown(app);
 		Assert.NotNull(app.CharacterManager.GetCharacter("Trader"));
+	}
+
+	// The town as the story has it from quest 5: Lucius, freed on quest 4, and villagers trained as
+	// archers and a swordsman, each with a home (the troop selection takes only those who have one).
+	internal static void JoinTheStorysTroops(App app)
+	{
+		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
+		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman })
+		{
+			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
+			villager.CharacterData.SetNewClass(trained, 1);
+			joined.Add(villager);
+		}
+		foreach (Character character in joined)
+		{
+			app.CharacterManager.AddCharacter(character);
+			character.HouseId = app.LRPlayer.MainCharacter.HouseId;
+		}
+	}
+
+	// The player raids the current quest from its marker (from the fourth location on, through the
+	// troop selection, which fills the squads), wins each of its pages and goes back to the town,
+	// where its reward is handed over.
+	internal static void WinQuest(App app)
+	{
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		TroopsSelectionPanel troops = OpenTroopSelection(app, int.Parse(quest.MapLocationID));
+		if (troops != null && troops.gameObject.activeInHierarchy)
+		{
+			UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		}
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			WinPage();
+		}
+		BackToTheTown(app);
 	}
 
 	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
@@ -831,5 +855,38 @@ public class MissionTests
 			}
 			m_inner.WriteLine(value);
 		}
+	}
+
+	// Jobs 16, 20 and 3: quest 5 pays the research lab's blueprint. Raided from its marker by the
+	// squads of the story's town and won, it brings home Brunel's word of the blueprint found, and
+	// the builders' yard then sells the lab, which is built.
+	[Fact]
+	public void TheResearchLabsBlueprintWonOnQuest5LetsTheYardBuildTheLab()
+	{
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("5");
+			return newGame;
+		}, "BlueprintFound");
+		JoinTheStorysTroops(app);
+		Assert.Null(app.PlayerInventory.GetConsumedBlueprint("Research1BP"));
+		WinQuest(app);
+
+		// Brunel tells of the blueprint found, his dialogs tapped away one by one.
+		string[] brunel = Enumerable.Range(1, 3).Select(i => StringLocalisation.Localise("STRING_TUTORIAL_BLUEPRINT_FOUND_BRUNEL" + i)).ToArray();
+		List<string> said = new List<string>();
+		Engine.RunUntil(() =>
+		{
+			said.AddRange(Object.FindObjectsOfType<DialogBox>().Select(b => b.Text).Where(t => !said.Contains(t)).ToList());
+			TapDialog();
+			return brunel.All(said.Contains);
+		}, 10f);
+		Assert.Equal(brunel, said.Intersect(brunel));
+		Assert.NotNull(app.PlayerInventory.GetConsumedBlueprint("Research1BP"));
+
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		Building lab = TownTests.BuildAndOpen("Research_00");
+		Assert.Equal(Building.eBuildingType.eResearch, lab.Desc.Type);
 	}
 }

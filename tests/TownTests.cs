@@ -16,12 +16,23 @@ public class TownTests
 	/// <summary>
 	/// A new game in the town. A new game's tutorial holds the player's commands for its steps and
 	/// hands out the starting silver and wood on the way; the jobs here are played as after it,
-	/// with the commands going to the town.
+	/// with the commands going to the town. The quests given are set in turn and won by play, for
+	/// the blueprints they pay: quest 3 the bakery's, quest 5 the research lab's (raided with the
+	/// troops that the story has brought by then).
 	/// </summary>
-	static App StartTown()
+	static App StartTown(params string[] questsWon)
 	{
 		App app = GameFixture.StartNewGame();
 		app.CommandManager.HookCommands(null);
+		foreach (string quest in questsWon)
+		{
+			app.MissionManager.Debug_SetQuestMission(quest);
+			if (quest == "5")
+			{
+				MissionTests.JoinTheStorysTroops(app);
+			}
+			MissionTests.WinQuest(app);
+		}
 		Purse.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
 		Purse.SetCurrency(Currencies.Type.Wood, app.GameDB.InitialWood());
 		return app;
@@ -61,9 +72,9 @@ public class TownTests
 	static void BuyFromTheYard(BuildingDescription desc)
 	{
 		string name = desc.name;
-		// The blueprint that a quest gives for it.
+		// A hero's house: the blueprint that comes with the hero, whom the tests bring themselves.
 		string blueprint = App.Instance.GameDB.QueryBlueprintForBuilding(name);
-		if (blueprint != string.Empty && App.Instance.PlayerInventory.GetConsumedBlueprint(blueprint) == null)
+		if (desc.Type == Building.eBuildingType.eHeroHouse && App.Instance.PlayerInventory.GetConsumedBlueprint(blueprint) == null)
 		{
 			App.Instance.PlayerInventory.ConsumeBlueprint(blueprint);
 		}
@@ -226,7 +237,7 @@ public class TownTests
 	[Fact]
 	public void BuildABuilding()
 	{
-		App app = StartTown();
+		App app = StartTown("3");
 		int silver = Purse.Silver;
 
 		Building bakery = PlaceNewBuilding("Bakery_00");
@@ -274,7 +285,7 @@ public class TownTests
 	[Fact]
 	public void ABuildingTooDearIsRefused()
 	{
-		App app = StartTown();
+		App app = StartTown("3");
 		BuildingDescription desc = app.GameDB.GetBuildingDescription("Bakery_00");
 		Purse.SetCurrency(Currencies.Type.Silver, desc.BuildCost - 1);
 
@@ -320,7 +331,7 @@ public class TownTests
 	[Fact]
 	public void MoveIsOfferedWhereTheBuildingCanMove()
 	{
-		App app = StartTown();
+		App app = StartTown("3");
 		Building storehouse = BuildAndOpen("Storehouse_00");
 		Building bakery = BuildAndOpen("Bakery_00");
 		Building[] special = { Graph.GetBuildingsFromType(Building.eBuildingType.eTownSquare).Single(), Graph.BuildersYard, Graph.Campfire, Graph.TradingPost, Graph.WishingWell, Graph.GetPlayerHouse() };
@@ -359,7 +370,7 @@ public class TownTests
 	[Fact]
 	public void ProduceAndCollectFood()
 	{
-		App app = StartTown();
+		App app = StartTown("3");
 		BuildAndOpen("Storehouse_00");
 		ResourceProductionBuilding bakery = (ResourceProductionBuilding)BuildAndOpen("Bakery_00");
 		ResourcesItem bread = (ResourcesItem)bakery.AvailableCraftingItems.Values.First()[0];
@@ -382,7 +393,7 @@ public class TownTests
 	[Fact]
 	public void TheStorehouseCapsTheFood()
 	{
-		App app = StartTown();
+		App app = StartTown("3");
 		Building storehouse = BuildAndOpen("Storehouse_00");
 		ResourceProductionBuilding bakery = (ResourceProductionBuilding)BuildAndOpen("Bakery_00");
 		ResourcesItem bread = (ResourcesItem)bakery.AvailableCraftingItems.Values.First()[0];
@@ -749,7 +760,7 @@ public class TownTests
 	[Fact]
 	public void ResearchRaisesAStat()
 	{
-		App app = StartTown();
+		App app = StartTown("5");
 		Character heavy = HeavyFromTheAcademy(app);
 		ResearchCraftBuilding lab = (ResearchCraftBuilding)BuildAndOpen("Research_00");
 		ResearchItem research = lab.AvailableCraftingItems.Values.First().Cast<ResearchItem>().Single(r => r.classId == ECharacterClass.Heavy);
@@ -783,7 +794,7 @@ public class TownTests
 	[Fact]
 	public void EveryBuildingTypeIsBuiltWorkedAndUpgraded()
 	{
-		App app = StartTown();
+		App app = StartTown("3", "5");
 		BuildAndOpen("Storehouse_00");
 		List<string> exceptions = WatchExceptions();
 		for (Building.eBuildingType type = Building.eBuildingType.eDwelling; type < Building.eBuildingType.NumBuildingTypes; ++type)
