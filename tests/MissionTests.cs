@@ -207,20 +207,7 @@ public class MissionTests
 		App app = GameFixture.StartNewGame();
 		app.MissionManager.Debug_SetQuestMission("6");
 		app.CommandManager.HookCommands(null);
-		// The town as the story has it by then: Lucius, freed on quest 4, and villagers trained as
-		// archers and swordsmen, each with a home (the troop selection takes only those who have one).
-		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
-		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman })
-		{
-			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
-			villager.CharacterData.SetNewClass(trained, 1);
-			joined.Add(villager);
-		}
-		foreach (Character character in joined)
-		{
-			app.CharacterManager.AddCharacter(character);
-			character.HouseId = app.LRPlayer.MainCharacter.HouseId;
-		}
+		JoinTheStorysTroops(app);
 		Mission quest = app.MissionManager.CurrentQuestMission;
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 6);
 		// The troop selection gives each hero the followers of his class that the quest asks for.
@@ -268,6 +255,50 @@ public class MissionTests
 		Assert.Equal(BattleStage.VICTORY, combat.GetBattleStage());
 		BackToTheTown(app);
 		Assert.NotNull(app.CharacterManager.GetCharacter("Trader"));
+	}
+
+	// The town as the story has it from quest 5: Lucius, freed on quest 4, and villagers trained as
+	// archers and a swordsman, each with a home (the troop selection takes only those who have one).
+	internal static void JoinTheStorysTroops(App app)
+	{
+		List<Character> joined = new List<Character> { app.CharacterManager.GenerateCharacter(3, "Lucius") };
+		foreach (ECharacterClass trained in new[] { ECharacterClass.Archer, ECharacterClass.Archer, ECharacterClass.Swordsman })
+		{
+			Character villager = app.CharacterManager.GenerateVillager("Darkwood", 1, true);
+			villager.CharacterData.SetNewClass(trained, 1);
+			joined.Add(villager);
+		}
+		foreach (Character character in joined)
+		{
+			app.CharacterManager.AddCharacter(character);
+			character.HouseId = app.LRPlayer.MainCharacter.HouseId;
+		}
+	}
+
+	// The player raids the current quest from its marker (from the fourth location on, through the
+	// troop selection, which fills the squads), wins each of its pages (on quest 4's last, breaks
+	// Lucius's cell open) and goes back to the town, where its reward is handed over.
+	internal static void WinQuest(App app)
+	{
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		TroopsSelectionPanel troops = OpenTroopSelection(app, int.Parse(quest.MapLocationID));
+		if (troops != null && troops.gameObject.activeInHierarchy)
+		{
+			UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		}
+		foreach (string page in quest.GetMissionScript())
+		{
+			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
+			if (page != "QuestMissionBigTrunk02")
+			{
+				WinPage();
+			}
+			else
+			{
+				Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
+			}
+		}
+		BackToTheTown(app);
 	}
 
 	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
@@ -864,6 +895,39 @@ public class MissionTests
 		}
 	}
 
+	// Jobs 16, 20 and 3: quest 5 pays the research lab's blueprint. Raided from its marker by the
+	// squads of the story's town and won, it brings home Brunel's word of the blueprint found, and
+	// the builders' yard then sells the lab, which is built.
+	[Fact]
+	public void TheResearchLabsBlueprintWonOnQuest5LetsTheYardBuildTheLab()
+	{
+		App app = ReturningPlayer.Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission("5");
+			return newGame;
+		}, "BlueprintFound");
+		JoinTheStorysTroops(app);
+		Assert.Null(app.PlayerInventory.GetConsumedBlueprint("Research1BP"));
+		WinQuest(app);
+
+		// Brunel tells of the blueprint found, his dialogs tapped away one by one.
+		string[] brunel = Enumerable.Range(1, 3).Select(i => StringLocalisation.Localise("STRING_TUTORIAL_BLUEPRINT_FOUND_BRUNEL" + i)).ToArray();
+		List<string> said = new List<string>();
+		Engine.RunUntil(() =>
+		{
+			said.AddRange(Object.FindObjectsOfType<DialogBox>().Select(b => b.Text).Where(t => !said.Contains(t)).ToList());
+			TapDialog();
+			return brunel.All(said.Contains);
+		}, 10f);
+		Assert.Equal(brunel, said.Intersect(brunel));
+		Assert.NotNull(app.PlayerInventory.GetConsumedBlueprint("Research1BP"));
+
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		Building lab = TownTests.BuildAndOpen("Research_00");
+		Assert.Equal(Building.eBuildingType.eResearch, lab.Desc.Type);
+	}
+
 	// Jobs 16, 17, 19, 9 and 20: the story from the tutorial's end to quest 5, in one game, played
 	// as the tutorial and the objectives lead. Quest 3 won, objective 1000 asks for a better bow
 	// than Robin's; the first objective's reward is collected from the goals panel that the
@@ -897,16 +961,18 @@ public class MissionTests
 	static void PlayTheStory(App app)
 	{
 		Character robin = app.CharacterManager.GetCharacter("Robin");
+		HealTheRaiders(app);
 		WinQuest(app);
 		Assert.Equal(4, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 		Assert.Equal(1000, app.ObjectiveManager.CurrentObjective.ID);
 		Engine.RunUntil(() => TapDialog(), 2f);
 		CollectTheObjectives(app);
 
+		// The map button: Wakaba sends him to the fletcher (after the dialogs that come first).
 		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
-		Assert.True(Engine.RunUntil(() => MenuManager.Instance.DialogBoxActive, 10f), "the player was not sent to the fletcher");
+		string remind = StringLocalisation.Localise("STRING_TUTORIAL_WAKABA_LEVELUP2_REMIND");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<DialogBox>().Any(b => b.Text == remind) || TapDialog(), 10f), "the player was not sent to the fletcher");
 		Assert.True(app.IsInState("Tree"));
-		Assert.Equal(StringLocalisation.Localise("STRING_TUTORIAL_WAKABA_LEVELUP2_REMIND"), Object.FindObjectOfType<DialogBox>().Text);
 		Engine.RunUntil(() => TapDialog(), 2f);
 		WeaponCraftBuilding fletcher = TreeManager.Instance.BuildingGraph.GetAllBuildings<WeaponCraftBuilding>().Single(b => b.Desc.Type == Building.eBuildingType.eFletcher);
 		int amber = app.LRPlayer.Currencies.Amber;
@@ -949,6 +1015,7 @@ public class MissionTests
 
 		Character archer = TownTests.TrainedVillager(app, ECharacterClass.Archer, Rescue(app));
 		Assert.Equal(ECharacterClass.Archer, archer.GetCharacterClassType());
+		HealTheRaiders(app);
 		WinQuest(app);
 		Assert.Equal(5, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 		Engine.RunUntil(() => TapDialog(), 2f);
@@ -985,6 +1052,7 @@ public class MissionTests
 		Engine.RunFor(5f);
 		MenuManager.Instance.Exit();
 		Assert.Equal(ECharacterClass.Swordsman, swordsman.GetCharacterClassType());
+		HealTheRaiders(app);
 		WinQuest(app);
 		Assert.Equal(6, app.MissionManager.CurrentQuestMission.MissionData.MissionID);
 	}
@@ -1095,39 +1163,6 @@ public class MissionTests
 		}
 	}
 
-	// The player heals the hurt raiders, leaves for the map, taps the current quest's marker and
-	// its raid button (then the troop selection's, where it comes), wins each page and comes back
-	// to the town.
-	static void WinQuest(App app)
-	{
-		Mission quest = app.MissionManager.CurrentQuestMission;
-		HealTheRaiders(app);
-		GoToTheMap(app);
-		MenuManager.Instance.CloseDialogBox(true);
-		TapOnMap(Marker(int.Parse(quest.MapLocationID)).transform.position);
-		Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject.SendMessage("OnClick");
-		Engine.RunFrames(3);
-		TroopsSelectionPanel troops = Object.FindObjectOfType<TroopsSelectionPanel>();
-		if (troops != null && troops.gameObject.activeInHierarchy)
-		{
-			UiTests.Click(troops.transform.Find("RaidButton").gameObject);
-		}
-		foreach (string page in quest.GetMissionScript())
-		{
-			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
-			if (page != "QuestMissionBigTrunk02")
-			{
-				WinPage();
-			}
-			else
-			{
-				// The squad breaks Lucius's cell open.
-				Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
-			}
-		}
-		BackToTheTown(app);
-	}
-
 	// The player does what the tutorial's step asks (its dialogs, the building, button, item its
 	// arrow is on), until it is over.
 	static void PlayStep(App app, string name)
@@ -1143,4 +1178,5 @@ public class MissionTests
 			return false;
 		}, 60f), name + " did not end");
 	}
+
 }
