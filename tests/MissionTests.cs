@@ -1070,8 +1070,8 @@ public class MissionTests
 	}
 
 	// Once the fight is on, the player's squads strike down what they can tap but the bombs (the
-	// enemies, the cage, the tower to be broken), one a frame, until the mission is won as its
-	// script has it: the refugee freed.
+	// enemies shown, the cage, the tower to be broken), one a frame while no cutscene holds the
+	// taps, until the mission is won as its script has it: the refugee freed.
 	static void WinTheRescue()
 	{
 		CombatController combat = CombatController.GetInstance();
@@ -1083,8 +1083,8 @@ public class MissionTests
 			{
 				return true;
 			}
-			CombatEntity target = combat.GetActiveEnemies(CombatAlliance.Ally).FirstOrDefault(e => e.IsAlive && e.IsTappable && !e.IsExplosive);
-			if (target != null && !MonoSingleton<App>.Instance.GameTimer.IsPaused)
+			CombatEntity target = combat.GetActiveEnemies(CombatAlliance.Ally).FirstOrDefault(e => e.IsAlive && e.IsTappable && !e.IsInvisible && !e.IsExplosive);
+			if (target != null && combat.InputEnabled && !MonoSingleton<App>.Instance.GameTimer.IsPaused)
 			{
 				target.InflictDamage(1000000, hero, false);
 			}
@@ -1178,5 +1178,4 @@ public class MissionTests
 			return false;
 		}, 60f), name + " did not end");
 	}
-
 }
