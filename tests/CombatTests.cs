@@ -13,10 +13,11 @@ public class CombatTests
 	// The dynamic mission fought: a drill practice, won by killing its leader.
 	private const int kMissionId = 57;
 
-	// Missions with boxes on the field: the cages' defence (a food box; its enemies come after 20
-	// seconds), the rescue in the city (a health box).
+	// Missions with boxes on the field, within the squad's reach before the enemies come: the cages'
+	// defence (a food box; its enemies come after 20 seconds), the tower's defence (a health box by
+	// the squad's way in; its first enemies come down the roads after 8 and 10 seconds).
 	private const int kCagesMissionId = 41;
-	private const int kCityRescueMissionId = 101;
+	private const int kTowerDefenceMissionId = 46;
 
 	// Game seconds allowed to reach the fight, and for the fight itself.
 	private const float kLoadTimeout = 30f;
@@ -407,8 +408,9 @@ public class CombatTests
 
 	// A broken box drops what its row holds, and the squad sent over it picks it up. In the cages'
 	// defence, before the enemies come, the player sends the squad at the food box, then over its
-	// food: the food is in the stores once the mission is over. In the city rescue he sends the
-	// squad, hurt, at the health box, then over its pack, which heals it.
+	// food: the food is in the stores once the mission is over. In the tower's defence he sends the
+	// squad, hurt (Robin is short of full health since the tutorial's start), at the health box,
+	// then over its pack, which heals it.
 	[Fact]
 	public void ABrokenFoodBoxsFoodIsPaidAndAHealthBoxsPackHealsTheSquad()
 	{
@@ -423,7 +425,7 @@ public class CombatTests
 		MissionTests.BackToTheTown(app);
 		Assert.Equal(food + meat.reward.amount, app.LRPlayer.Currencies.Food);
 
-		StartFight(app, kCityRescueMissionId);
+		StartFight(app, kTowerDefenceMissionId);
 		combat = CombatController.GetInstance();
 		List<CombatEntity> squad = combat.GetPlayerGroup(0).GetMembers();
 		Func<int> health = () => { int sum = 0; squad.ForEach(m => sum += m.IsAlive ? m.CurrentData.CurrentHealth : 0); return sum; };
@@ -437,13 +439,19 @@ public class CombatTests
 		MissionTests.BackToTheTown(app);
 	}
 
-	// Once the battle is on, the player taps the hero's button, then the box of that name; the loot
-	// of that type that the broken box drops is handed back.
+	// Once the battle is on, the player taps the hero's button, then the ground a step short of the
+	// box of that name (a bow's aim falls off with the distance: from its full range one arrow in
+	// five hits) and, the squad there, the box; the loot of that type that the broken box drops is
+	// handed back.
 	private static LootObject BreakBox(CombatController combat, string charId, RewardType type)
 	{
 		Assert.True(Engine.RunUntil(() => combat.IsGameInProgress() && combat.InputEnabled, 60f), "the battle did not begin");
 		CombatEntity box = new List<CombatEntity>(combat.GetEntites(CombatEntityType.DestroyableObject)).Find(e => e.CurrentData.CharId == charId);
-		HeroButton(combat.GetHero(0)).SendMessage("OnClick");
+		CombatEntity hero = combat.GetHero(0);
+		HeroButton(hero).SendMessage("OnClick");
+		Vector3 spot = box.transform.position + (hero.transform.position - box.transform.position).normalized * 60f;
+		TapInFight(spot);
+		Assert.True(Engine.RunUntil(() => Vector3.Distance(hero.transform.position, spot) < 30f, 20f), "the squad did not go up to the " + charId);
 		TapInFight(box.transform.position);
 		Assert.True(Engine.RunUntil(() => !box.IsAlive, 60f), "the squad did not break the " + charId);
 		LootObject loot = combat.LootManager.LootObjects.Find(l => l.rewardType == type);
