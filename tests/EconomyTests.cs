@@ -27,6 +27,17 @@ internal static class ReturningPlayer
 		Assert.True(app.TutorialManager.IsTutorialCompleted());
 		return app;
 	}
+
+	// A returning player's game set at the given quest.
+	public static App StartAtQuest(string quest, string stepToCome = null)
+	{
+		return Start(() =>
+		{
+			App newGame = GameFixture.StartNewGame();
+			newGame.MissionManager.Debug_SetQuestMission(quest);
+			return newGame;
+		}, stepToCome);
+	}
 }
 
 /// <summary>
@@ -557,12 +568,7 @@ public class EconomyTests
 	[Fact]
 	public void NewBuildingsRaiseTheFameLevelWhichUnlocksBuildings()
 	{
-		App app = ReturningPlayer.Start(() =>
-		{
-			App newGame = GameFixture.StartNewGame();
-			newGame.MissionManager.Debug_SetQuestMission("3");
-			return newGame;
-		});
+		App app = ReturningPlayer.StartAtQuest("3");
 		app.CommandManager.HookCommands(null);
 		LRPlayer player = app.LRPlayer;
 		Assert.Equal(1, player.FameLevel);

@@ -104,12 +104,7 @@ public class MissionTests
 	[Fact]
 	public void LuciusFreedOnQuest4LeadsASquadOfTheNextQuest()
 	{
-		App app = ReturningPlayer.Start(() =>
-		{
-			App newGame = GameFixture.StartNewGame();
-			newGame.MissionManager.Debug_SetQuestMission("4");
-			return newGame;
-		}, "TutorialNeedSecondArcher");
+		App app = ReturningPlayer.StartAtQuest("4", "TutorialNeedSecondArcher");
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
 		TownTests.BuildAndOpen("ArcheryTraining_00");
@@ -901,12 +896,7 @@ public class MissionTests
 	[Fact]
 	public void TheResearchLabsBlueprintWonOnQuest5LetsTheYardBuildTheLab()
 	{
-		App app = ReturningPlayer.Start(() =>
-		{
-			App newGame = GameFixture.StartNewGame();
-			newGame.MissionManager.Debug_SetQuestMission("5");
-			return newGame;
-		}, "BlueprintFound");
+		App app = ReturningPlayer.StartAtQuest("5", "BlueprintFound");
 		JoinTheStorysTroops(app);
 		Assert.Null(app.PlayerInventory.GetConsumedBlueprint("Research1BP"));
 		WinQuest(app);

@@ -357,12 +357,7 @@ public class TutorialTests
 	[Fact]
 	public void TheHealthReminderKeepsThePlayerInTheTownUntilTheRaidersAreFed()
 	{
-		App app = ReturningPlayer.Start(() =>
-		{
-			App newGame = GameFixture.StartNewGame();
-			newGame.MissionManager.Debug_SetQuestMission("3");
-			return newGame;
-		}, "CheckVillagersHealth");
+		App app = ReturningPlayer.StartAtQuest("3", "CheckVillagersHealth");
 		Character robin = app.LRPlayer.MainCharacter;
 		robin.CharacterData.CurrentHealth = robin.CharacterData.MaxHealth / 2;
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Food, robin.GetMissingHealth());
