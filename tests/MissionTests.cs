@@ -125,16 +125,8 @@ public class MissionTests
 		GameObject raid = troops.transform.Find("RaidButton").gameObject;
 		Assert.True(raid.activeInHierarchy);
 		UiTests.Click(raid);
-		foreach (string page in quest.GetMissionScript())
-		{
-			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
-			if (page != "QuestMissionBigTrunk02")
-			{
-				WinPage();
-			}
-		}
-		// The squad breaks the cell open.
-		Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
+		// The pages won, the squad breaks the cell open.
+		WinPages(quest);
 		BackToTheTown(app);
 		// Lucius tells how he came to the cell.
 		Engine.RunUntil(() => TapDialog(), 5f);
@@ -281,6 +273,13 @@ public class MissionTests
 		{
 			UiTests.Click(troops.transform.Find("RaidButton").gameObject);
 		}
+		WinPages(quest);
+		BackToTheTown(app);
+	}
+
+	// Each page of the quest raided, won as it starts (on quest 4's last, Lucius's cell broken open).
+	static void WinPages(Mission quest)
+	{
 		foreach (string page in quest.GetMissionScript())
 		{
 			Assert.True(Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout), page + " did not start");
@@ -293,7 +292,6 @@ public class MissionTests
 				Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "ObstacleCell").InflictDamage(1000000, CombatController.GetInstance().GetActiveEntities(CombatAlliance.Ally).First(), false);
 			}
 		}
-		BackToTheTown(app);
 	}
 
 	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
