@@ -295,7 +295,7 @@ public class MissionTests
 	}
 
 	// The map, the quest marker tapped, then its info panel's raid button: the troop selection.
-	private static TroopsSelectionPanel OpenTroopSelection(App app, int location)
+	internal static TroopsSelectionPanel OpenTroopSelection(App app, int location)
 	{
 		GoToTheMap(app);
 		MenuManager.Instance.CloseDialogBox(true);

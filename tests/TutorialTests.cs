@@ -389,4 +389,17 @@ public class TutorialTests
 		Assert.True(Engine.RunUntil(() => app.IsInState("Map"), 60f), "the map did not open");
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
+
+	// Issue 50: the first troop selection opened after the guided steps, quest 4's, plays the
+	// tutorial's TroopSelection step, which hides the menu's Back button while Wakaba speaks.
+	[Fact]
+	public void TheTroopSelectionStepHidesBack()
+	{
+		App app = ReturningPlayer.StartAtQuest("4", "TroopSelection");
+		TroopsSelectionPanel troops = MissionTests.OpenTroopSelection(app, 4);
+		Assert.True(troops != null && troops.gameObject.activeInHierarchy, "no troop selection");
+		Assert.True(Engine.RunUntil(() => MenuManager.Instance.DialogBoxActive, 5f), "the step did not start");
+		Assert.Equal(StringLocalisation.Localise("STRING_TUTORIAL_MISSION_REQUIREMENTS0"), Object.FindObjectOfType<DialogBox>().Text);
+		Assert.False(MenuManager.Instance.ActiveMenu.GetComponent<Menu>().InfoPanel.CancelButton.activeSelf, "Back shows during the step");
+	}
 }
