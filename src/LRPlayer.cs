@@ -246,12 +246,20 @@ public class LRPlayer : MonoBehaviour, ISavable
                 if (bReady && OnPlayerReadyToLeaveTree != null)
 	                OnPlayerReadyToLeaveTree();
                 // The town is left for the map once every handler has run: a tutorial step takes
-                // the readiness back to keep the player in the town.
-                if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))
-                    App.Instance.SwitchScene("Map");
+                // the readiness back to keep the player in the town. It is left at the frame's end,
+                // as Unity loads a level asked for in a frame: the town's objects update until then.
+                if (IsReadyToLeaveTree())
+                    StartCoroutine(LeaveTreeAtFrameEnd());
             }
         }
 	}
+
+    private System.Collections.IEnumerator LeaveTreeAtFrameEnd()
+    {
+        yield return new WaitForEndOfFrame();
+        if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))
+            App.Instance.SwitchScene("Map");
+    }
 	
 	public bool IsReadyToLeaveTree()
 	{

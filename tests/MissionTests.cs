@@ -68,6 +68,58 @@ public class MissionTests
 		Retreat();
 	}
 
+	// Job 14: at quest 4, with villagers roaming the town, the map button tapped within a frame (as
+	// NGUI's UICamera sends a tap, before the villagers' state machines update) opens the map, and
+	// no villager is moved once its avatar is gone.
+	[Fact]
+	public void TheMapButtonTappedWithinAFrameLeavesTheTownWithNoError()
+	{
+		App app = ReturningPlayer.StartAtQuest("4");
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		TownTests.HousedVillager(app);
+		Assert.True(Engine.RunUntil(() => app.CharacterManager.ListVillagersInTree().Any(c => c.IsInState(CharacterStateMachine.eCharacterState.RoamingIdleRoaming)), 30f), "no villager roams");
+		GameObject mapButton = MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject;
+		ExceptionCounter counter = ExceptionCounter.Start();
+		try
+		{
+			TapWithinAFrame(mapButton);
+			// A special offer shown first is declined, and the button tapped again.
+			SpecialOfferPopup offer = Object.FindObjectOfType<SpecialOfferPopup>();
+			if (offer != null)
+			{
+				Engine.RunFrames(2);
+				UiTests.Click(offer.transform.Find("CancelButton").gameObject);
+				TapWithinAFrame(mapButton);
+			}
+			Assert.True(Engine.RunUntil(() => app.IsInState("Map"), kLoadTimeout), "the map did not open");
+			Assert.True(counter.Count == 0, counter.First);
+		}
+		finally
+		{
+			counter.Stop();
+		}
+	}
+
+	// The player taps the button within a frame, as NGUI's UICamera sends a tap from its update:
+	// before the frame's other updates (the villagers' state machines').
+	static void TapWithinAFrame(GameObject button)
+	{
+		new GameObject("Tap").AddComponent<TapOnStart>().button = button;
+		Engine.Step();
+	}
+
+	// Taps its button as it starts, in the frame after it is added, before the frame's updates.
+	private class TapOnStart : MonoBehaviour
+	{
+		public GameObject button;
+
+		private void Start()
+		{
+			UiTests.Click(button);
+		}
+	}
+
 	// Jobs 14 and 7: this far on the map the raid button opens the troop selection; the player picks
 	// the squad's hero, who lies in a coma, taps heal and hurries the hero out of it there.
 	[Fact]
