@@ -636,6 +636,7 @@ public class OptionsCheats : MonoBehaviour
 		if (App.Instance.LRPlayer.GetFreeCampfireSlots() > 0)
 		{
 			Character newVillager = App.Instance.CharacterManager.GenerateVillager("Darkwood", 1, true);
+			App.Instance.CharacterManager.AddCharacter(newVillager);
 			newVillager.CreateAvatar(new HumanAvatar(newVillager));
 			
 			TreeManager.Instance.BuildingGraph.Campfire.AddWaitingCharacter( newVillager, true );
@@ -647,6 +648,7 @@ public class OptionsCheats : MonoBehaviour
 		if (App.Instance.LRPlayer.GetFreeCampfireSlots() > 0)
 		{
 			Character newVillager = App.Instance.CharacterManager.GenerateVillager("Darkwood", 1, false);
+			App.Instance.CharacterManager.AddCharacter(newVillager);
 			newVillager.CreateAvatar(new HumanAvatar(newVillager));
 			
 			TreeManager.Instance.BuildingGraph.Campfire.AddWaitingCharacter( newVillager, true );
@@ -658,6 +660,7 @@ public class OptionsCheats : MonoBehaviour
 		if(App.Instance.LRPlayer.GetFreeCampfireSlots() > 0)
 		{
 			Character NewCharacter = App.Instance.CharacterManager.GenerateCharacter(type);
+			App.Instance.CharacterManager.AddCharacter(NewCharacter);
 			NewCharacter.CreateAvatar(new HumanAvatar(NewCharacter));
 
 			TreeManager.Instance.BuildingGraph.Campfire.AddWaitingCharacter( NewCharacter, true );

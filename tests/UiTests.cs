@@ -50,6 +50,32 @@ public class UiTests
 		Assert.False(options.gameObject.activeSelf);
 	}
 
+	// Job 27: the cheat page's cheats button shows the town's cheats; the villager button seats a
+	// new villager at the camp, the silver button adds silver.
+	[Fact]
+	public void CheatPageButtonsSeatAVillagerAndAddSilver()
+	{
+		App app = GameFixture.StartNewGame();
+		CloseWhatTheStartOpened();
+		Click(StatusBarButton("Button_Pause"));
+		Engine.RunFrames(3);
+		OptionsPanelContent options = ActivePanel<OptionsPanelContent>();
+		OpenTab(options, "Cheats");
+		OptionsCheats cheats = options.GetComponentInChildren<OptionsCheats>();
+		Click(cheats.transform.Find("ShowCheats").gameObject);
+		Transform town = cheats.transform.Find("m_CheatsMenuTree");
+		Assert.True(town.gameObject.activeInHierarchy);
+
+		Campfire camp = TreeManager.Instance.BuildingGraph.Campfire;
+		int waiting = camp.GetNumWaiting();
+		Click(town.Find("ToggleVillager").gameObject);
+		Assert.Equal(waiting + 1, camp.GetNumWaiting());
+
+		int silver = app.LRPlayer.Currencies.Silver;
+		Click(town.Find("Add50Silver").gameObject);
+		Assert.Equal(silver + 50000, app.LRPlayer.Currencies.Silver);
+	}
+
 	// Job 28: back in the town with a won mission's reward still to collect, past the prompt's
 	// mission, the like-me prompt shows; its like button records the answer and the reward is
 	// handed over once it closes. The rate-me prompt records each of its three answers, and gives
