@@ -253,6 +253,95 @@ public class CombatTests
 		}
 	}
 
+	// Job 18: in the colosseum, past the ninth quest (when a raider knocked out waits to be revived,
+	// his followers with him), Robin is knocked out in the first wave by a blow of its first bandit
+	// (the game's own damage call: left to fight, the wave's enemies fell Lucius first), and falls
+	// for good once the revive time has run out; the wave is struck down. His followers, left
+	// without a hero, lead no squad: the next wave begins with Lucius selected, nothing thrown.
+	[Fact]
+	public void AHeroFallenInAColosseumWaveLeavesTheNextWaveWithAHeroStandingSelected()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("10");
+		app.CommandManager.HookCommands(null);
+		MissionTests.JoinTheStorysTroops(app);
+		List<string> exceptions = TownTests.WatchExceptions();
+		CombatController combat = RaidTheColosseum(app, false);
+		CombatEntity robin = combat.GetHero(0);
+		CombatEntity lucius = combat.GetHero(1);
+		robin.InflictDamage(robin.CurrentData.CurrentHealth, combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable), false);
+		Assert.True(Engine.RunUntil(() => robin.WaitingForRevival, 2f), "Robin was not knocked out");
+
+		Mission colosseum = app.MissionManager.LastStartedMission;
+		Assert.True(Engine.RunUntil(() =>
+		{
+			combat.GetActiveEnemies(CombatAlliance.Ally).FindAll(e => e.IsAlive).ForEach(e => e.InflictDamage(1000000, lucius, false));
+			return colosseum.WaveId == 2 && combat.IsGameInProgress();
+		}, 120f), "the next wave did not begin");
+		Engine.RunFor(1f);
+		Assert.False(robin.IsAlive || robin.WaitingForRevival, "Robin did not fall");
+		Assert.True(lucius.IsAlive && combat.IsSelected(lucius), "Lucius is not selected");
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Retreat(combat);
+	}
+
+	// Job 30: Sara's StunMine, bought in her powers panel and equipped. In the colosseum, Robin
+	// dropped from the troop selection, she runs at the first bandit, drops the mine on his way from
+	// the HUD's power button and falls back: the bandit chasing her sets it off (within its trigger's
+	// 40) and its blast (60) dazes him.
+	[Fact]
+	public void AStunMineThatAnEnemyStepsOnDazesHim()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("6");
+		app.CommandManager.HookCommands(null);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		Character sara = TownTests.HousedVillager(app, "Sara");
+		MenuManager.Instance.Exit();
+		BuyAndEquipPower(app, sara, "StunMine");
+		CombatController combat = RaidTheColosseum(app, true);
+		CombatEntity hero = combat.GetHero("Sara");
+		SpecialPower power = hero.GetPower(0);
+		HeroButton(hero).SendMessage("OnClick");
+		TapInFight(combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable).transform.position);
+		Assert.True(Engine.RunUntil(() => power.IsActivable && hero.CurrentTarget != null && Vector3.Distance(hero.transform.position, hero.CurrentTarget.transform.position) < 150f, 30f), "she did not come near the bandit");
+		CombatEntity bandit = hero.CurrentTarget;
+		Tap(GameObject.Find("SpecialPower"));
+		Assert.True(power.IsActive, "the power was not used");
+		Vector3 mine = hero.transform.position;
+		TapInFight(mine + (mine - bandit.transform.position).normalized * 200f);
+
+		CombatEntity trigger = null;
+		Assert.True(Engine.RunUntil(() => (trigger = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => Vector3.Distance(e.transform.position, mine) <= 40f)) != null, 10f), "no enemy stepped on the mine");
+		Assert.True(Engine.RunUntil(() => trigger.CurrentState == CombatState.Dazed, 15f), "the enemy who set the mine off was not dazed");
+		Retreat(combat);
+	}
+
+	// The player taps the colosseum's marker on the map, its raid button, then the raid button of
+	// the troop selection (shown from the fifth location on; the first row's hero dropped first
+	// with his X, if asked); then frames run until the first wave's enemies are in.
+	private static CombatController RaidTheColosseum(App app, bool dropTheFirstHero)
+	{
+		MissionTests.GoToTheMap(app);
+		MissionTests.TapOnMap(GameObject.Find("Colosseum").transform.position);
+		UiTests.Click(UnityEngine.Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject);
+		Engine.RunFrames(3);
+		TroopsSelectionPanel troops = UnityEngine.Object.FindObjectOfType<TroopsSelectionPanel>();
+		if (dropTheFirstHero)
+		{
+			SquadSlot heroSlot = troops.GetHeroSquadSlot(0);
+			UiTests.Click(heroSlot.gameObject);
+			UiTests.Click(heroSlot.XButton);
+			Engine.RunFrames(2);
+		}
+		UiTests.Click(troops.transform.Find("RaidButton").gameObject);
+		CombatController combat = null;
+		Assert.True(Engine.RunUntil(() => (combat = CombatController.GetInstance()) != null && combat.CurrentMission != null && combat.IsGameInProgress() && combat.InputEnabled
+			&& combat.GetActiveEnemies(CombatAlliance.Ally).Exists(e => e.IsAlive && e.IsTappable), 60f), "the first wave did not come");
+		return combat;
+	}
+
 	// The player's side of the map: the mission chosen, the squads filled as the troop selection
 	// does, and the mission started; then frames run until the battle has begun.
 	private static Mission StartFight(App app, int missionId = kMissionId)
@@ -333,20 +422,7 @@ public class CombatTests
 		Assert.Null(app.PlayerInventory.GetSpecialPower("ArrowRain"));
 		MenuManager.Instance.Exit();
 
-		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, price);
-		arrowRain = OpenPowersPanel(robin, "ArrowRain");
-		arrowRain.UnlockButton.SendMessage("OnClick");
-		ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject.SendMessage("OnClick");
-		Engine.RunFrames(3);
-		Assert.NotNull(app.PlayerInventory.GetSpecialPower("ArrowRain"));
-		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
-
-		arrowRain = OpenPowersPanel(robin, "ArrowRain");
-		arrowRain.gameObject.SendMessage("OnClick");
-		arrowRain.EquipButton.SendMessage("OnClick");
-		Engine.RunFrames(2);
-		Assert.Equal("ArrowRain", robin.CharacterData.CurrentSpecialPower.powerName);
-		MenuManager.Instance.Exit();
+		BuyAndEquipPower(app, robin, "ArrowRain");
 
 		StartFight(app);
 		CombatController combat = CombatController.GetInstance();
@@ -392,6 +468,26 @@ public class CombatTests
 		}
 		MissionTests.BackToTheTown(app);
 		Assert.NotNull(app.PlayerInventory.GetSpecialPower(power));
+	}
+
+	// With the amber for it, the power's unlock button in the hero's powers panel buys it (the
+	// purchase confirmed); then the power is selected and equipped from its equip button.
+	private static void BuyAndEquipPower(App app, Character hero, string power)
+	{
+		SpecialPowerItemController item = OpenPowersPanel(hero, power);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Amber, item.Data.buyAmber);
+		item.UnlockButton.SendMessage("OnClick");
+		ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(3);
+		Assert.NotNull(app.PlayerInventory.GetSpecialPower(power));
+		Assert.Equal(0, app.LRPlayer.Currencies.Amber);
+
+		item = OpenPowersPanel(hero, power);
+		item.gameObject.SendMessage("OnClick");
+		item.EquipButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.Equal(power, hero.CharacterData.CurrentSpecialPower.powerName);
+		MenuManager.Instance.Exit();
 	}
 
 	// The player taps the hero in the town, then his radial's powers button: the item of the power

@@ -688,7 +688,7 @@ public class MissionTests
 	}
 
 	// A tap on the map at a world position: the touch lands where the camera shows the position.
-	private static void TapOnMap(Vector3 worldPosition)
+	internal static void TapOnMap(Vector3 worldPosition)
 	{
 		Vector3 screen = Camera.main.WorldToScreenPoint(worldPosition);
 		UICamera.lastTouchPosition = new Vector2(screen.x, screen.y);
@@ -729,7 +729,7 @@ public class MissionTests
 
 	// The leave button; a special offer may show first, and the player taps the button again. Then
 	// the map plays the step from the last completed quest marker to the current one.
-	private static void GoToTheMap(App app)
+	internal static void GoToTheMap(App app)
 	{
 		app.LRPlayer.NoteReadyToLeaveTree(true);
 		if (!app.LRPlayer.IsReadyToLeaveTree())

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A squad or an enemy group: the entities that move, fight and flee together. The first member is
-/// the leader. A group made from enemy group data lists the units still to build (allUnits, their
+/// the leader; a squad is led by its hero only, and has none once he has left it (fallen or fled).
+/// A group made from enemy group data lists the units still to build (allUnits, their
 /// formation offsets in offsets) and is full once Size reaches DesiredSize. Members leave the group
 /// when they are taken out of combat.
 /// </summary>
@@ -156,7 +157,7 @@ public class CombatGroup
 
 	public CombatEntity GetLeader()
 	{
-		return m_members.Count > 0 ? m_members[0] : null;
+		return m_members.Count > 0 && !m_removedCharacters.Exists(c => c.IsHero()) ? m_members[0] : null;
 	}
 
 	public List<Character> GetRemovedCharacters()
