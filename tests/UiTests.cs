@@ -6,8 +6,8 @@ using Xunit;
 public class UiTests
 {
 	// Job 27: the top bar's pause button opens the options; each page opens from its tab and its
-	// switches take effect (music volume, a notification kind, a cheat); the cancel button closes
-	// the menu.
+	// switches take effect (music volume, a notification kind, the cheat page's buttons); the cancel
+	// button closes the menu.
 	[Fact]
 	public void OptionsPagesOpenAndTheirSwitchesTakeEffect()
 	{
@@ -38,42 +38,28 @@ public class UiTests
 		OpenTab(options, "Legal");
 		Assert.NotNull(options.GetComponentInChildren<OptionsLegalPage>());
 
+		// The cheat page's cheats button shows the town's cheats: the villager button seats a new
+		// villager at the camp, the amber and silver buttons add theirs.
 		OpenTab(options, "Cheats");
 		OptionsCheats cheats = options.GetComponentInChildren<OptionsCheats>();
 		Assert.NotNull(cheats);
-		int amber = app.LRPlayer.Currencies.Amber;
-		cheats.SendMessage("Add50Gold");
-		Assert.Equal(amber + 5000, app.LRPlayer.Currencies.Amber);
-
-		Cancel();
-		Assert.False(MenuManager.Instance.HasMenuActive);
-		Assert.False(options.gameObject.activeSelf);
-	}
-
-	// Job 27: the cheat page's cheats button shows the town's cheats; the villager button seats a
-	// new villager at the camp, the silver button adds silver.
-	[Fact]
-	public void CheatPageButtonsSeatAVillagerAndAddSilver()
-	{
-		App app = GameFixture.StartNewGame();
-		CloseWhatTheStartOpened();
-		Click(StatusBarButton("Button_Pause"));
-		Engine.RunFrames(3);
-		OptionsPanelContent options = ActivePanel<OptionsPanelContent>();
-		OpenTab(options, "Cheats");
-		OptionsCheats cheats = options.GetComponentInChildren<OptionsCheats>();
 		Click(cheats.transform.Find("ShowCheats").gameObject);
 		Transform town = cheats.transform.Find("m_CheatsMenuTree");
 		Assert.True(town.gameObject.activeInHierarchy);
-
 		Campfire camp = TreeManager.Instance.BuildingGraph.Campfire;
 		int waiting = camp.GetNumWaiting();
 		Click(town.Find("ToggleVillager").gameObject);
 		Assert.Equal(waiting + 1, camp.GetNumWaiting());
-
+		int amber = app.LRPlayer.Currencies.Amber;
+		Click(town.Find("Add50Gold").gameObject);
+		Assert.Equal(amber + 5000, app.LRPlayer.Currencies.Amber);
 		int silver = app.LRPlayer.Currencies.Silver;
 		Click(town.Find("Add50Silver").gameObject);
 		Assert.Equal(silver + 50000, app.LRPlayer.Currencies.Silver);
+
+		Cancel();
+		Assert.False(MenuManager.Instance.HasMenuActive);
+		Assert.False(options.gameObject.activeSelf);
 	}
 
 	// Job 28: back in the town with a won mission's reward still to collect, past the prompt's
