@@ -1235,6 +1235,11 @@ public class CombatController : MonoBehaviour
 
 		DisableForCombat(dead);
 
+		if (dead.ActivePower != null)
+		{
+			dead.ActivePower.Deactivate();
+		}
+
 		if (dead.IsPlayerKillableUnit)
 		{
 			combatStats.UpdateStat(dead.IsAnimal ? CombatStatType.ANIMALKILLS : CombatStatType.KILLS, 1);

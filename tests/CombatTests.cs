@@ -318,6 +318,40 @@ public class CombatTests
 		Retreat(combat);
 	}
 
+	// Jobs 18 and 30: before the ninth quest (no revive), Emelia raises her BubbleShield from the
+	// HUD's power button in the colosseum and falls under it to a blow of a bandit (the game's own
+	// damage call). Her power leaves the fight with her: once she is gone, the wave's archer shoots
+	// and nothing is thrown.
+	[Fact]
+	public void AHeroFallenUnderHerShieldLeavesNoPowerActiveAndTheArrowsAfterThrowNothing()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("6");
+		app.CommandManager.HookCommands(null);
+		MissionTests.JoinTheStorysTroops(app);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		TownTests.HousedVillager(app, "Emelia");
+		MenuManager.Instance.Exit();
+		CombatController combat = RaidTheColosseum(app, false);
+		CombatEntity hero = combat.GetHero("Emelia");
+		SpecialPower power = hero.GetPower(0);
+		Assert.Equal("BubbleShield", power.Data.powerName);
+		HeroButton(hero).SendMessage("OnClick");
+		Assert.True(Engine.RunUntil(() => power.IsActivable, 10f), "the power did not charge");
+		Tap(GameObject.Find("SpecialPower"));
+		Assert.True(power.IsActive, "the power was not used");
+
+		List<string> exceptions = TownTests.WatchExceptions();
+		hero.InflictDamage(hero.CurrentData.CurrentHealth, combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable), false);
+		Assert.True(Engine.RunUntil(() => hero == null, 10f), "Emelia did not fall");
+		Assert.DoesNotContain(power, combat.ActiveSpecialPowers);
+		Assert.True(Engine.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<MissileLogic>(), m => m.Active && m.ShooterAlliance != CombatAlliance.Ally), 30f), "no enemy shot");
+		Engine.RunFor(1f);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Retreat(combat);
+	}
+
 	// The player taps the colosseum's marker on the map, its raid button, then the raid button of
 	// the troop selection (shown from the fifth location on; the first row's hero dropped first
 	// with his X, if asked); then frames run until the first wave's enemies are in.
