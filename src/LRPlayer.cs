@@ -228,13 +228,11 @@ public class LRPlayer : MonoBehaviour, ISavable
     
     public void NoteReadyToLeaveTree(bool bReady)
 	{
-        // In spectator mode being ready returns straight to the connection screen instead of
-        // setting the ready state.
+        // In spectator mode being ready returns to the connection screen, at the frame's end,
+        // instead of setting the ready state.
         if (bReady && SocialManager.Instance.IsSpectatorMode)
         {
-            SocialManager.Instance.FriendToBeVisited = null;
-            SocialManager.Instance.ReturningFromVisitingFriend = true;
-            App.Instance.GoBackToConnectionScreen();
+            StartCoroutine(LeaveTreeAtFrameEnd());
         }
         else
         {
@@ -257,7 +255,13 @@ public class LRPlayer : MonoBehaviour, ISavable
     private System.Collections.IEnumerator LeaveTreeAtFrameEnd()
     {
         yield return new WaitForEndOfFrame();
-        if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))
+        if (SocialManager.Instance.IsSpectatorMode)
+        {
+            SocialManager.Instance.FriendToBeVisited = null;
+            SocialManager.Instance.ReturningFromVisitingFriend = true;
+            App.Instance.GoBackToConnectionScreen();
+        }
+        else if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))
             App.Instance.SwitchScene("Map");
     }
 	

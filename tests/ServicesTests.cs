@@ -92,7 +92,8 @@ public class ServicesTests
 	// villager holding the gift in the friend's town and leaves it: back home (the tavern still
 	// standing) the gift is paid and the friend thanked by mail, and a friend's visit mail gives a
 	// token at the tavern. Visited again, the friend has no gift left: the player goes home by the
-	// map button, with no error logged.
+	// map button, tapped within the town's first frame as NGUI's UICamera sends a tap from its
+	// update, with no error logged.
 	[Fact]
 	public void AFriendsTownIsVisitedAndItsGiftCollected()
 	{
@@ -177,9 +178,20 @@ public class ServicesTests
 		app = VisitFriend(app);
 		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
 		Assert.Equal(StringLocalisation.Localise("STRING_BACK"), MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot/Label").GetComponent<UILabel>().text);
-		UiTests.Click(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
+		new GameObject("Tap").AddComponent<TapOnStart>().button = MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject;
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
-		Assert.Empty(exceptions);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
+	// Taps its button as it starts, in the frame after it is added, before the frame's updates.
+	private class TapOnStart : MonoBehaviour
+	{
+		public GameObject button;
+
+		private void Start()
+		{
+			UiTests.Click(button);
+		}
 	}
 
 	// Taps the friend's marker on the map and its visit button: the friend's town opens, the
