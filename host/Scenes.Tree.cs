@@ -4,8 +4,8 @@
 // locations BuildingGraph places buildings at, and the tree collectables. The building prefabs are
 // built from the database's descriptions: an exterior and interior (construction stages for the
 // construction prefabs), the anchors of their icons and walkable paths from a centre hub to the
-// spots villagers go to. The Master scene gets the villagers' name lists and the portrait camera;
-// a human skeleton gets its body part bones, health bar and villager state machine.
+// spots villagers go to. The Master scene gets the villagers' name lists, the heroes' names and the
+// portrait camera; a human skeleton gets its body part bones, health bar and villager state machine.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -30,6 +30,9 @@ public static partial class Scenes
 	static readonly string[] s_maleForenames = { "STRING_NAME_MALE_01", "STRING_NAME_MALE_02", "STRING_NAME_MALE_03", "STRING_NAME_MALE_04" };
 	static readonly string[] s_surnames = { "STRING_SURNAME_01", "STRING_SURNAME_02", "STRING_SURNAME_03", "STRING_SURNAME_04" };
 
+	// The heroes (the database's Hero characters), whom their houses and quests' rewards name.
+	static readonly string[] s_heroesNames = { "Robin", "Lucius", "Turk", "Emelia", "Sara" };
+
 	static partial void AddTownToMaster(GameObject master)
 	{
 		CharacterNames names = new CharacterNames();
@@ -37,6 +40,7 @@ public static partial class Scenes
 		names.MaleForenames.AddRange(s_maleForenames);
 		names.Surnames.AddRange(s_surnames);
 		master.GetComponent<CharacterManager>().NamesFromUnity = names;
+		master.GetComponent<CharacterManager>().heroesNames = s_heroesNames;
 
 		// The ribbon a finished building shows until it is tapped.
 		master.GetComponentInChildren<FxManager>().m_buildingRibbonFX = Resources.Load("Fx/BuildingRibbon") as GameObject;

@@ -299,6 +299,26 @@ public class TownTests
 		Assert.Empty(Graph.GetBuildingsFromType(desc.Type));
 	}
 
+	// Job 3: a hero's house is locked (as the builders' yard asks) until the hero has joined:
+	// Lucius's, while quest 4's cell holds him, and open once its raid, with two archers trained,
+	// has freed him.
+	[Fact]
+	public void AHerosHouseIsLockedUntilTheHeroHasJoined()
+	{
+		App app = ReturningPlayer.StartAtQuest("4");
+		BuildingDescription house = app.GameDB.GetBuildingDescription("HeroHouse_Lucius_00");
+		Assert.Equal(Building.BuildingFailType.Locked, BuildingFactory.CheckConstructionPossible(house));
+
+		Purse.SetCurrency(Currencies.Type.Silver, 10000);
+		Purse.SetCurrency(Currencies.Type.Wood, 10000);
+		BuildAndOpen("ArcheryTraining_00");
+		TrainedVillager(app, ECharacterClass.Archer);
+		TrainedVillager(app, ECharacterClass.Archer);
+		MissionTests.WinQuest(app);
+		Assert.NotNull(app.CharacterManager.GetCharacter("Lucius"));
+		Assert.NotEqual(Building.BuildingFailType.Locked, BuildingFactory.CheckConstructionPossible(house));
+	}
+
 	// Job 4: the upgrade panel's button, from the radial menu, raises the level once the upgrade
 	// time has passed and the building is tapped.
 	[Fact]
