@@ -146,6 +146,23 @@ public class MissionTests
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu), "the hurry did not go back to the troop selection");
 	}
 
+	// Job 14: at quest 4, Robin's squad short of its archers, the troop selection's card tells the
+	// player why the raid is refused, the class's name filled in.
+	[Fact]
+	public void TheTroopSelectionTellsWhichClassTheRefusedQuestLacks()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission("4");
+		app.CommandManager.HookCommands(null);
+		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
+
+		UILabel message = troops.transform.Find("CharacterInfo").GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.name == "EmptyMessage");
+		Assert.NotNull(message);
+		string archers = app.CharacterManager.GetCharacterClassString(ECharacterClass.Archer, true);
+		Assert.Contains(archers, message.text);
+		Assert.Equal(string.Format(StringLocalisation.Localise("STRING_TUTORIAL_MISSION_REQUIREMENTS4"), archers), message.text);
+	}
+
 	// Jobs 14, 16, 8 and 7: at quest 4, Robin's squad asks for two archers: with one trained, the
 	// tutorial's step stops the raid; with a second, the troop selection fills the squad with both,
 	// and the raid frees Lucius from the cell. He joins the town with his weapons, moves into his
