@@ -103,7 +103,7 @@ public class MissionTests
 
 	// The player taps the button within a frame, as NGUI's UICamera sends a tap from its update:
 	// before the frame's other updates (the villagers' state machines').
-	static void TapWithinAFrame(GameObject button)
+	internal static void TapWithinAFrame(GameObject button)
 	{
 		new GameObject("Tap").AddComponent<TapOnStart>().button = button;
 		Engine.Step();

@@ -178,20 +178,9 @@ public class ServicesTests
 		app = VisitFriend(app);
 		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
 		Assert.Equal(StringLocalisation.Localise("STRING_BACK"), MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot/Label").GetComponent<UILabel>().text);
-		new GameObject("Tap").AddComponent<TapOnStart>().button = MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject;
+		MissionTests.TapWithinAFrame(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
-	}
-
-	// Taps its button as it starts, in the frame after it is added, before the frame's updates.
-	private class TapOnStart : MonoBehaviour
-	{
-		public GameObject button;
-
-		private void Start()
-		{
-			UiTests.Click(button);
-		}
 	}
 
 	// Taps the friend's marker on the map and its visit button: the friend's town opens, the
