@@ -261,9 +261,7 @@ public class CombatTests
 	[Fact]
 	public void AHeroFallenInAColosseumWaveLeavesTheNextWaveWithAHeroStandingSelected()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("10");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("10");
 		MissionTests.JoinTheStorysTroops(app);
 		List<string> exceptions = TownTests.WatchExceptions();
 		CombatController combat = RaidTheColosseum(app, false);
@@ -292,9 +290,7 @@ public class CombatTests
 	[Fact]
 	public void AStunMineThatAnEnemyStepsOnDazesHim()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("6");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("6");
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
 		Character sara = TownTests.HousedVillager(app, "Sara");
@@ -325,9 +321,7 @@ public class CombatTests
 	[Fact]
 	public void AHeroFallenUnderHerShieldLeavesNoPowerActiveAndTheArrowsAfterThrowNothing()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("6");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("6");
 		MissionTests.JoinTheStorysTroops(app);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);

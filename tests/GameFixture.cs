@@ -33,6 +33,18 @@ public static class GameFixture
 	}
 
 	/// <summary>
+	/// A new game set at the given quest, played as after the tutorial, which holds the player's
+	/// commands for its steps.
+	/// </summary>
+	public static App StartNewGameAtQuest(string quest)
+	{
+		App app = StartNewGame();
+		app.MissionManager.Debug_SetQuestMission(quest);
+		app.CommandManager.HookCommands(null);
+		return app;
+	}
+
+	/// <summary>
 	/// A new guest game in a new empty player folder, run until its intro fight has set up.
 	/// </summary>
 	public static App StartNewGameInTheIntro()

@@ -20,10 +20,7 @@ public class MissionTests
 	[Fact]
 	public void TheMapShowsTheMissionsAndStartsTheChosenOne()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("3");
-		// Played as after the tutorial, which holds the player's commands for its steps.
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("3");
 		Mission dynamic = SpawnActiveDynamicMission(app, app.GameDB.GetAllDynamicMissions()[0], "2");
 
 		// The villagers roam the town as the player leaves it: none is moved once its avatar is gone.
@@ -120,15 +117,21 @@ public class MissionTests
 		}
 	}
 
-	// Jobs 14 and 7: this far on the map the raid button opens the troop selection; the player picks
-	// the squad's hero, who lies in a coma, taps heal and hurries the hero out of it there.
+	// Jobs 14 and 7: this far on the map the raid button opens the troop selection; its card tells
+	// the player why the raid is refused (Robin's squad short of its archers, the class's name
+	// filled in). The player picks the squad's hero, who lies in a coma, taps heal and hurries the
+	// hero out of it there.
 	[Fact]
 	public void AHeroInAComaIsHealedAtTheTroopSelection()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("4");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("4");
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
+		UILabel message = troops.transform.Find("CharacterInfo").GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.name == "EmptyMessage");
+		Assert.NotNull(message);
+		string archers = app.CharacterManager.GetCharacterClassString(ECharacterClass.Archer, true);
+		Assert.Contains(archers, message.text);
+		Assert.Equal(string.Format(StringLocalisation.Localise("STRING_TUTORIAL_MISSION_REQUIREMENTS4"), archers), message.text);
+
 		Character hero = app.ArmyManager.Army.GetHero(0);
 		hero.CharacterData.CurrentHealth = 0;
 		hero.PutInComa();
@@ -144,23 +147,6 @@ public class MissionTests
 		Assert.False(hero.IsCriticallyInjured());
 		Assert.True(app.LRPlayer.Currencies.Amber < 1000);
 		Assert.True(MenuManager.Instance.IsCurrentActiveMenu(MenuManager.eMenus.eMapMenu), "the hurry did not go back to the troop selection");
-	}
-
-	// Job 14: at quest 4, Robin's squad short of its archers, the troop selection's card tells the
-	// player why the raid is refused, the class's name filled in.
-	[Fact]
-	public void TheTroopSelectionTellsWhichClassTheRefusedQuestLacks()
-	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("4");
-		app.CommandManager.HookCommands(null);
-		TroopsSelectionPanel troops = OpenTroopSelection(app, 4);
-
-		UILabel message = troops.transform.Find("CharacterInfo").GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.name == "EmptyMessage");
-		Assert.NotNull(message);
-		string archers = app.CharacterManager.GetCharacterClassString(ECharacterClass.Archer, true);
-		Assert.Contains(archers, message.text);
-		Assert.Equal(string.Format(StringLocalisation.Localise("STRING_TUTORIAL_MISSION_REQUIREMENTS4"), archers), message.text);
 	}
 
 	// Jobs 14, 16, 8 and 7: at quest 4, Robin's squad asks for two archers: with one trained, the
@@ -260,9 +246,7 @@ public class MissionTests
 	[Fact]
 	public void TheCombatTraderRescuedOnQuest6JoinsTheTown()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("6");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("6");
 		JoinTheStorysTroops(app);
 		Mission quest = app.MissionManager.CurrentQuestMission;
 		TroopsSelectionPanel troops = OpenTroopSelection(app, 6);
@@ -471,11 +455,8 @@ public class MissionTests
 	[Fact]
 	public void ADynamicMissionSpawnsAsTimePassesAndIsPlayedFromTheMap()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("3");
-		// Played as after the tutorial, which hands out the silver for the storehouse and holds the
-		// player's commands for its steps.
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("3");
+		// Played as after the tutorial, which hands out the silver for the storehouse.
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
 		BuildingDescription storehouse = app.GameDB.GetBuildingDescription("Storehouse_00");
 		new CmdPurchaseBuilding { BuildingDesc = storehouse }.Execute();
@@ -524,9 +505,7 @@ public class MissionTests
 	[Fact]
 	public void DynamicMissionsBringVillagersAndAcorns()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("5");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("5");
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
 		TownTests.BuildAndOpen("Storehouse_00");
 		MenuManager.Instance.Exit();
@@ -619,9 +598,7 @@ public class MissionTests
 	[Fact]
 	public void TheColosseumIsOpenedFromTheMapAndRunsItsWavesInOrder()
 	{
-		App app = GameFixture.StartNewGame();
-		app.MissionManager.Debug_SetQuestMission("3");
-		app.CommandManager.HookCommands(null);
+		App app = GameFixture.StartNewGameAtQuest("3");
 		GoToTheMap(app);
 		LevelMarker marker = GameObject.Find("Colosseum").GetComponent<LevelMarker>();
 		TapOnMap(marker.transform.position);
