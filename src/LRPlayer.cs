@@ -259,6 +259,9 @@ public class LRPlayer : MonoBehaviour, ISavable
         {
             SocialManager.Instance.FriendToBeVisited = null;
             SocialManager.Instance.ReturningFromVisitingFriend = true;
+            // A gift left in the friend's town is dropped: the next friend's town does not offer it.
+            if (!SocialManager.Instance.ConsumeGiftWhenBackOnTree)
+                SocialManager.Instance.PendingFriendGiftData = null;
             App.Instance.GoBackToConnectionScreen();
         }
         else if (IsReadyToLeaveTree() && App.Instance.IsInState("Tree"))

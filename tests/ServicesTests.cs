@@ -91,8 +91,9 @@ public class ServicesTests
 	// the friend's marker where the friend's game is, taps it and the visit button, taps the
 	// villager holding the gift in the friend's town and leaves it: back home (the tavern still
 	// standing) the gift is paid and the friend thanked by mail, and a friend's visit mail gives a
-	// token at the tavern. Visited again, the friend has no gift left: the player goes home by the
-	// map button, tapped within the town's first frame as NGUI's UICamera sends a tap from its
+	// token at the tavern. The second friend's gift is left in his town: visited again, the first
+	// friend has no gift left and none of the second's is offered there; the player goes home by
+	// the map button, tapped within the town's first frame as NGUI's UICamera sends a tap from its
 	// update, with no error logged.
 	[Fact]
 	public void AFriendsTownIsVisitedAndItsGiftCollected()
@@ -101,6 +102,7 @@ public class ServicesTests
 		App friendGame = StartFacebookGame(kFriendId.Substring("FB_".Length), "Friend");
 		int friendProgress = friendGame.MissionManager.CurrentQuestMission.MissionData.MissionID;
 		GoToMap(friendGame);
+		LocalGameServer.Instance.UploadSave(kSecondFriendId, LocalGameServer.Instance.DownloadSave(kFriendId));
 
 		App app = ReturningPlayer.Start(() => StartFacebookGame(kPlayerFacebookId, "Player"));
 		UiTests.CloseWhatTheStartOpened();
@@ -123,7 +125,7 @@ public class ServicesTests
 		Assert.Equal(app.MissionManager.CurrentQuestMission.MissionData.MissionID, LocalGameServer.Instance.GetPlayer("FB_" + kPlayerFacebookId).QuestProgress);
 		Assert.Equal(friendProgress, Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).SelectedFriend.QuestProgress);
 		List<string> exceptions = TownTests.WatchExceptions();
-		app = VisitFriend(app);
+		app = VisitFriend(app, kFriendId);
 		Assert.Empty(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern));
 
 		Character giver = app.CharacterManager.ListRaiders(false).Single(c => c.GetActiveCollectPopupType() == CollectFxType.CharacterGift);
@@ -172,26 +174,39 @@ public class ServicesTests
 		Assert.Equal("invite", FacebookSignIn.Posts.Last());
 		Assert.False(MenuManager.Instance.HasMenuActive);
 
-		// The friend has no gift left for the player: the friend's town shows its map button,
-		// labelled Back, which leads back home.
+		// The second friend's gift is left in his town. The first friend has no gift left for the
+		// player, and no villager of his offers the second's: the friend's town shows its map
+		// button, labelled Back, which leads back home.
 		GoToMap(app);
-		app = VisitFriend(app);
+		app = VisitFriend(app, kSecondFriendId);
+		Assert.Equal(kSecondFriendId, SocialManager.Instance.PendingFriendGiftData.playerId);
+		app = GoBack(app);
+		GoToMap(app);
+		app = VisitFriend(app, kFriendId);
 		Assert.Null(SocialManager.Instance.PendingFriendGiftData);
+		Assert.DoesNotContain(app.CharacterManager.ListRaiders(false), c => c.GetActiveCollectPopupType() == CollectFxType.CharacterGift);
 		Assert.Equal(StringLocalisation.Localise("STRING_BACK"), MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot/Label").GetComponent<UILabel>().text);
+		GoBack(app);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+	}
+
+	// The friend's town's map button, tapped within the town's first frame: the player's town opens.
+	private static App GoBack(App app)
+	{
 		MissionTests.TapWithinAFrame(MenuManager.Instance.m_mapPanel.transform.Find("MapButtonRoot").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree() && !SocialManager.Instance.IsSpectatorMode, 60f), "the player's town did not open again");
-		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		return App.Instance;
 	}
 
 	// Taps the friend's marker on the map and its visit button: the friend's town opens, the
 	// download popup gone and the map button shown.
-	private static App VisitFriend(App app)
+	private static App VisitFriend(App app, string friendId)
 	{
-		UiTests.Click(Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).gameObject);
+		UiTests.Click(Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == friendId).gameObject);
 		Engine.RunFrames(2);
 		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
 		Assert.True(Engine.RunUntil(() => App.Instance != app && Scenes.InTree(), 60f), "the friend's town did not open");
-		Assert.Equal(kFriendId, SocialManager.Instance.FriendToBeVisited.UserId);
+		Assert.Equal(friendId, SocialManager.Instance.FriendToBeVisited.UserId);
 		Assert.Null(ConfirmPopup.ActivePopup);
 		Assert.True(MenuManager.Instance.MapPanelVisible);
 		return App.Instance;
