@@ -35,8 +35,21 @@ public class UiTests
 
 		OpenTab(options, "Credits");
 		Assert.NotNull(options.GetComponentInChildren<OptionsCreditsPage>());
+		// The Legal page's policy and support buttons open their addresses (the engine stand-in
+		// prints what OpenURL is given); the legal button opens its label's text without a fault.
 		OpenTab(options, "Legal");
-		Assert.NotNull(options.GetComponentInChildren<OptionsLegalPage>());
+		OptionsLegalPage legal = options.GetComponentInChildren<OptionsLegalPage>();
+		Assert.NotNull(legal);
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter opened = new System.IO.StringWriter();
+		System.Console.SetOut(opened);
+		Click(legal.transform.Find("PolicyButton").gameObject);
+		Click(legal.transform.Find("SupportButton").gameObject);
+		Click(legal.transform.Find("LegalButton").gameObject);
+		System.Console.SetOut(console);
+		Assert.Contains("Application.OpenURL: http://policy.example/?a=PrivacyPolicyAU", opened.ToString());
+		Assert.Contains("Application.OpenURL: http://www.studio.example/support/", opened.ToString());
+		Assert.DoesNotContain("Exception", opened.ToString());
 
 		// The cheat page's cheats button shows the town's cheats: the villager button seats a new
 		// villager at the camp, the amber and silver buttons add theirs.
