@@ -330,6 +330,7 @@ public class TownTests
 
 		Tap(house);
 		TapRadial("Upgrade");
+		Assert.EndsWith(" " + app.GameDB.InstantUpgradePrice(next.BuildCost, next.WoodCost, next.StoneCost, next.BuildTime), ActivePanel<UpgradeMainContent>().labelInstant.text);
 		ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");
 		Engine.RunFrames(2);
 		Assert.True(house.IsUpgrading());
