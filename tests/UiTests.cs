@@ -40,6 +40,7 @@ public class UiTests
 		OpenTab(options, "Legal");
 		OptionsLegalPage legal = options.GetComponentInChildren<OptionsLegalPage>();
 		Assert.NotNull(legal);
+		List<string> exceptions = TownTests.WatchExceptions();
 		System.IO.TextWriter console = System.Console.Out;
 		System.IO.StringWriter opened = new System.IO.StringWriter();
 		System.Console.SetOut(opened);
@@ -49,7 +50,7 @@ public class UiTests
 		System.Console.SetOut(console);
 		Assert.Contains("Application.OpenURL: http://policy.example/?a=PrivacyPolicyAU", opened.ToString());
 		Assert.Contains("Application.OpenURL: http://www.studio.example/support/", opened.ToString());
-		Assert.DoesNotContain("Exception", opened.ToString());
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 
 		// The cheat page's cheats button shows the town's cheats: the villager button seats a new
 		// villager at the camp, the amber and silver buttons add theirs.
