@@ -381,6 +381,40 @@ public class ServicesTests
 		Assert.True(scheduled[construction].FireTime <= DateTime.Now.AddMinutes(desc.BuildTime + 1));
 	}
 
+	// Issue 63: the rent reminder, switched on from the options' Notifications page, is scheduled
+	// on the next entry into the town for when the homes' rent is full, and nothing is thrown.
+	[Fact]
+	public void TheRentReminderSwitchedOnIsScheduledOnEnteringTheTown()
+	{
+		App app = ReturningPlayer.Start();
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, app.GameDB.InitialSilver());
+		TownTests.HousedVillager(app);
+		Dictionary<string, AndroidNotificationPlugin.Scheduled> scheduled = Scenes.NotificationPlugin.Notifications;
+		string rent = ((int)NotificationType.CollectRent).ToString();
+		List<string> exceptions = TownTests.WatchExceptions();
+
+		UiTests.Click(UiTests.StatusBarButton("Button_Pause"));
+		Engine.RunFrames(3);
+		OptionsPanelContent options = (OptionsPanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
+		UiTests.Click(options.GetComponentsInChildren<UITabButton>(true).First(t => t.TabId == "Notifications").gameObject);
+		Engine.RunFrames(2);
+		UiTests.Click(options.GetComponentInChildren<OptionsNotificationsPage>().transform.Find("CollectRentCheckbox").gameObject);
+		MenuManager.Instance.Exit();
+		Assert.True(app.NotificationManager.IsNotificationActive(NotificationType.CollectRent));
+
+		// Back from the background, the game enters the town again.
+		scheduled.Clear();
+		app.SendMessage("OnApplicationPause", true);
+		app.SendMessage("OnApplicationPause", false);
+		Assert.True(Engine.RunUntil(Scenes.InTree, 60f));
+		Engine.RunFrames(3);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		BuildingDescription home = app.GameDB.GetBuildingDescription("FlatVillagerHouse_00");
+		Assert.True(scheduled.ContainsKey(rent));
+		Assert.True(scheduled[rent].FireTime > DateTime.Now);
+		Assert.True(scheduled[rent].FireTime <= DateTime.Now.AddMinutes(home.TimeToRent * home.RentCapacity / home.RentAmount + 1));
+	}
+
 	[Fact]
 	public void TheTutorialHoldsTheTownsRemindersBack()
 	{
