@@ -36,7 +36,7 @@ public class UiTests
 		OpenTab(options, "Credits");
 		Assert.NotNull(options.GetComponentInChildren<OptionsCreditsPage>());
 		// The Legal page's policy and support buttons open their addresses (the engine stand-in
-		// prints what OpenURL is given); the legal button opens its label's text without a fault.
+		// prints what OpenURL is given); the legal button opens the address its label shows.
 		OpenTab(options, "Legal");
 		OptionsLegalPage legal = options.GetComponentInChildren<OptionsLegalPage>();
 		Assert.NotNull(legal);
@@ -50,6 +50,10 @@ public class UiTests
 		System.Console.SetOut(console);
 		Assert.Contains("Application.OpenURL: http://policy.example/?a=PrivacyPolicyAU", opened.ToString());
 		Assert.Contains("Application.OpenURL: http://www.studio.example/support/", opened.ToString());
+		UILabel legalLink = legal.transform.Find("LegalButton").GetComponentInChildren<UILabel>();
+		Assert.NotNull(legalLink);
+		Assert.False(string.IsNullOrEmpty(legalLink.text));
+		Assert.Contains("Application.OpenURL: " + legalLink.text, opened.ToString().Split(System.Environment.NewLine));
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 
 		// The cheat page's cheats button shows the town's cheats: the villager button seats a new
