@@ -56,6 +56,8 @@ public class MissionTests
 		Assert.Same(app.MissionManager.CurrentQuestMission, MapController.GetInstance().SelectedLevel.GetActiveMission());
 		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
 		Assert.True(raidButton.activeInHierarchy);
+		// The panel reads the quest's difficulty in words, not its key.
+		Assert.Equal("Mission difficulty quest", ((UILabel)typeof(MapMissionInfoPanel).GetField("missionDifficulty", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<MapMissionInfoPanel>())).text);
 		raidButton.SendMessage("OnClick");
 
 		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the mission did not start");
