@@ -66,6 +66,8 @@ public class CombatTests
 		CombatResultPanel panel = null;
 		Assert.True(Engine.RunUntil(() => (panel = FindResultPanel()) != null, 30f), "no result panel");
 		Assert.Equal(BattleStage.RESULTPANEL, combat.GetBattleStage());
+		Engine.RunFrames(1);
+		Assert.Matches("^(Quest|Mission) (complete|failed)$", panel.transform.Find("Title").GetComponent<UILabel>().text);
 		int silver = app.LRPlayer.Currencies.Silver;
 		panel.SendMessage("Dismiss");
 		Assert.True(Engine.RunUntil(() => Scenes.InTree(), kLoadTimeout), "not back in the town");
