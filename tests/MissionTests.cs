@@ -57,7 +57,7 @@ public class MissionTests
 		GameObject raidButton = Object.FindObjectOfType<MapMissionInfoPanel>().RaidButtonTransform.gameObject;
 		Assert.True(raidButton.activeInHierarchy);
 		// The panel reads the quest's difficulty in words, not its key.
-		Assert.Equal("Mission difficulty quest", ((UILabel)typeof(MapMissionInfoPanel).GetField("missionDifficulty", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<MapMissionInfoPanel>())).text);
+		Assert.Equal("Mission difficulty quest", UiTests.Field<UILabel>(Object.FindObjectOfType<MapMissionInfoPanel>(), "missionDifficulty").text);
 		raidButton.SendMessage("OnClick");
 
 		Assert.True(Engine.RunUntil(() => CurrentScript() != null, kLoadTimeout), "the mission did not start");

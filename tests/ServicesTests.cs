@@ -395,9 +395,8 @@ public class ServicesTests
 
 		UiTests.Click(UiTests.StatusBarButton("Button_Pause"));
 		Engine.RunFrames(3);
-		OptionsPanelContent options = (OptionsPanelContent)((PanelMenu)MenuManager.Instance.ActiveMenu).Content;
-		UiTests.Click(options.GetComponentsInChildren<UITabButton>(true).First(t => t.TabId == "Notifications").gameObject);
-		Engine.RunFrames(2);
+		OptionsPanelContent options = UiTests.ActivePanel<OptionsPanelContent>();
+		UiTests.OpenTab(options, "Notifications");
 		UiTests.Click(options.GetComponentInChildren<OptionsNotificationsPage>().transform.Find("CollectRentCheckbox").gameObject);
 		MenuManager.Instance.Exit();
 		Assert.True(app.NotificationManager.IsNotificationActive(NotificationType.CollectRent));

@@ -416,7 +416,7 @@ public class UiTests
 		Engine.RunFrames(2);
 	}
 
-	static void OpenTab(GridPanelContent panel, string tabId)
+	internal static void OpenTab(GridPanelContent panel, string tabId)
 	{
 		UITabButton tab = panel.GetComponentsInChildren<UITabButton>(true).First(t => t.TabId == tabId);
 		Click(tab.gameObject);
@@ -456,12 +456,12 @@ public class UiTests
 		return ActivePanel<T>();
 	}
 
-	static T Field<T>(object owner, string name)
+	internal static T Field<T>(object owner, string name)
 	{
 		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 	}
 
-	static T ActivePanel<T>() where T : PanelContent
+	internal static T ActivePanel<T>() where T : PanelContent
 	{
 		PanelMenu menu = MenuManager.Instance.ActiveMenu as PanelMenu;
 		Assert.NotNull(menu);
