@@ -292,6 +292,23 @@ public class EconomyTests
 				Assert.All(next.requestItems, x => Assert.Contains(x.itemID, ((CraftBuilding)fletcher).CraftableItems.Values.SelectMany(l => l).Select(i => i.id)));
 			}
 		}
+
+		// With the workshop being upgraded, a requested item's craft button opens the builders-busy
+		// popup, whose message reads its text.
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 100000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 100000);
+		TownTests.Tap(fletcher);
+		TownTests.TapRadial("Upgrade");
+		TownTests.ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		Assert.False(fletcher.IsOperational());
+		panel = OpenFromRadial<TradingPostPanelContent>(post, "BuildingPrimaryFunction");
+		row = Array.Find(panel.GetComponentsInChildren<TradingPostItemController>(true), x => x.TradeRequest != null && x.TradeRequest.requestItems.Count > 0);
+		row.transform.Find("RequestItem0/CraftButton").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(2);
+		BuildersBusyPopupContent busy = UnityEngine.Object.FindObjectsOfType<BuildersBusyPopupContent>().Single(x => x.HurryBuilding == fletcher);
+		Assert.Equal(StringLocalisation.Localise("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT"), Field<UILabel>(busy, "m_messageLabel").text);
+		Assert.NotEqual("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT", Field<UILabel>(busy, "m_messageLabel").text);
 	}
 
 	private static void currenciesForBuilding(App app)

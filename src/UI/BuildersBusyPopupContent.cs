@@ -27,7 +27,7 @@ public class BuildersBusyPopupContent : MonoBehaviour
 		m_popup = popup;
 		HurryBuilding = hurryBuilding;
 
-		m_messageLabel.text = text;
+		m_messageLabel.text = StringLocalisation.Localise(text);
 		m_buildingNameLabel.text = InfoPanel.GetBuildingNameString(hurryBuilding);
 		m_portrait.spriteName = InfoBoxContentFactory.GetPortraitSpriteName(hurryBuilding.Desc.Type);
 
