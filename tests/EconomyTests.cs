@@ -307,8 +307,9 @@ public class EconomyTests
 		row.transform.Find("RequestItem0/CraftButton").gameObject.SendMessage("OnClick");
 		Engine.RunFrames(2);
 		BuildersBusyPopupContent busy = UnityEngine.Object.FindObjectsOfType<BuildersBusyPopupContent>().Single(x => x.HurryBuilding == fletcher);
-		Assert.Equal(StringLocalisation.Localise("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT"), Field<UILabel>(busy, "m_messageLabel").text);
-		Assert.NotEqual("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT", Field<UILabel>(busy, "m_messageLabel").text);
+		string message = Field<UILabel>(busy, "m_messageLabel").text;
+		Assert.Equal(StringLocalisation.Localise("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT"), message);
+		Assert.NotEqual("STRING_BUILDERS_BUSY_DESCRIPTION_CRAFT", message);
 	}
 
 	private static void currenciesForBuilding(App app)
