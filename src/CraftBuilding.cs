@@ -586,7 +586,7 @@ public abstract class CraftBuilding : Building {
 	
 	private void CompleteItemProduction(bool hurry)
 	{
-		// remove the head of the queue and display a collect icon for it
+		// remove the head of the queue and display a collect icon for it, unless it is collected by itself
 		CraftQueueItem item = m_craftQueue[0];
 		m_craftQueue.RemoveAt(0);
 		
@@ -598,7 +598,7 @@ public abstract class CraftBuilding : Building {
 			m_fProductionStartTime = (hurry) ? MonoSingleton<App>.Instance.GameTimer.GetTime() : m_fProductionStartTime.AddMinutes(item.item.craftingTime);
 		}
 		
-		DisplayCollectIcon();
+		if (!item.automaticCollection) DisplayCollectIcon();
 		ProductionComplete(item);
 	}
 

@@ -366,7 +366,7 @@ public class WeaponCraftPanelContent : CraftPanelContent
 		    	!MonoSingleton<TreeManager>.Instance.BuildingGraph.TradingPost.FirstTradeRequestItemCrafted)
 			{
 				//show confirm popup 
-				ConfirmPopup.ShowDefaultOneButtonPopup("STRING_OK", 
+				ConfirmPopup.ShowDefaultOneButtonPopup(StringLocalisation.Localise("STRING_OK"), 
 				                                       StringLocalisation.Localise("STRING_WEAPON_COLLECT_TITLE"), 
 				                                       StringLocalisation.Localise("STRING_TRADINGPOST_COLLECT"),
 				                                      (cp) => 

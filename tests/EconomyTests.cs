@@ -293,10 +293,33 @@ public class EconomyTests
 			}
 		}
 
-		// With the workshop being upgraded, a requested item's craft button opens the builders-busy
-		// popup, whose message reads its text.
+		// With the workshop working, a requested item's craft button opens its craft panel on that
+		// item; the first craft for the post is confirmed, and the item is collected when done, with
+		// no collect icon left on the workshop to take its next tap.
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 100000);
 		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 100000);
+		List<string> exceptions = TownTests.WatchExceptions();
+		CraftBuilding workshop = (CraftBuilding)fletcher;
+		panel = OpenFromRadial<TradingPostPanelContent>(post, "BuildingPrimaryFunction");
+		row = Array.Find(panel.GetComponentsInChildren<TradingPostItemController>(true), x => x.TradeRequest != null && x.TradeRequest.requestItems.Exists(i => workshop.IsItemCraftable(i.GameItem)));
+		int index = row.TradeRequest.requestItems.FindIndex(i => workshop.IsItemCraftable(i.GameItem));
+		GameItem wanted = row.TradeRequest.requestItems[index].GameItem;
+		int count = app.PlayerInventory.GetItemCount(wanted.id);
+		row.transform.Find("RequestItem" + index + "/CraftButton").gameObject.SendMessage("OnClick");
+		Engine.RunFrames(5);
+		WeaponCraftItemController craft = TownTests.ActivePanel<WeaponCraftPanelContent>().GetComponentsInChildren<WeaponCraftItemController>(true).Single(i => i.Data != null && i.Data.id == wanted.id);
+		Assert.True(craft.IsCraftingButtonSelected);
+		craft.GetComponent<GridItem>().ActionButton.SendMessage("OnClick");
+		Assert.Equal(StringLocalisation.Localise("STRING_OK"), ConfirmPopup.ActivePopup.ButtonConfirmText);
+		ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject.SendMessage("OnClick");
+		TownTests.PassMinutes(wanted.craftingTime);
+		Assert.Equal(count + 1, app.PlayerInventory.GetItemCount(wanted.id));
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		MenuManager.Instance.Exit();
+		Engine.RunFrames(2);
+
+		// With the workshop being upgraded, a requested item's craft button opens the builders-busy
+		// popup, whose message reads its text.
 		TownTests.Tap(fletcher);
 		TownTests.TapRadial("Upgrade");
 		TownTests.ActivePanel<UpgradeMainContent>().upgradeButton.SendMessage("OnClick");

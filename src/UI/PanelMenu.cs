@@ -67,8 +67,8 @@ public class PanelMenu : EntityMenu
 		// The info panel holds the description's content (the info box of the building or
 		// villager the menu is about) from the start, as it did under the radial menu: a panel may
 		// keep it and fill it as its items are selected (the academy's), or put its own in its
-		// place.
-		if (mData.MenuDesc != null && mData.DataObject != null)
+		// place. Other menus (the craft panel on a trading post's order) fill it themselves.
+		if (mData.MenuDesc != null && (mData.DataObject is Building || mData.DataObject is Character))
 		{
 			CreateMainInfoPanelContent();
 		}
