@@ -124,6 +124,8 @@ public class ArmyManager : MonoBehaviour {
 
         //sort characters accordingly
         heros.Sort(SortHeroes);
+        if (heros.Remove(mcop))
+            heros.Insert(0, mcop);
         unused.Sort(SortChars);
 
         //find out recommended hero
@@ -170,6 +172,7 @@ public class ArmyManager : MonoBehaviour {
                             Character guy = unused[i];
                             if (guy.GetCharacterClassType() == hero.GetCharacterClassType()) {
                                 m_army.AddCharacter(squadIndex, guy);
+                                unused.RemoveAt(i--);
                                 if (--squadSize == 0)
                                     break;
                             }
