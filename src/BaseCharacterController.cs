@@ -901,7 +901,7 @@ public abstract class BaseCharacterController : MonoBehaviour
 			{
 				if ((Time.time - mDelayStartTime) > mDelay)
 				{
-					if (mDisplayHealthBarAfterDelay && !m_combatEntity.IsPlayerControllable)
+					if (!m_combatEntity.IsPlayerControllable)
 					{
 						healthPanel.gameObject.SetActive(mDisplayHealthBarAfterDelay);
 					}
