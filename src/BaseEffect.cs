@@ -76,9 +76,8 @@ public abstract class BaseEffect
 			if (null != attachTo)
 			{
 				mEffectObject.transform.parent = attachTo.transform;
-				// The local offset is the world difference, which matches world pos only while the
-				// parent has no scale or rotation.
-				mEffectObject.transform.localPosition = pos - attachTo.transform.position;
+				// Keep the effect at world pos, whatever the parent's scale or rotation.
+				mEffectObject.transform.position = pos;
 			}
 			else
 				mEffectObject.transform.parent = s_root.transform;
@@ -94,7 +93,7 @@ public abstract class BaseEffect
 
 	public virtual void Restart()
 	{
-		mTimeToDie = Time.time+m_lifeTime;
+		mTimeToDie = m_lifeTime > 0.0f ? Time.time+m_lifeTime : 0.0f;
 	}
 
 	public virtual void Destroy()
