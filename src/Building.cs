@@ -1236,7 +1236,10 @@ public abstract class Building : ISavable
 			}
 		}
 		
-		m_UpgradeSignMarker.SetActive(false);
+		if (m_UpgradeSignMarker != null)
+		{
+			m_UpgradeSignMarker.SetActive(false);
+		}
 	}
 
 	public void OnMoveOrPlaceEnd(uint PosID)
@@ -1409,6 +1412,7 @@ public abstract class Building : ISavable
 			// path is never picked, and with one valid path the range is 0 to 0.
 			int Found = FGRandom.GetRandomIntExcludingMax(0, validPaths.Count - 1);
 			PathDefinition pdag=validPaths[Found];
+			chosenpath = pdag;
 			chosenloc = pdag.EndLocation	;
 			// Only a path named "ToSaw" gets the saw action; every other construction location
 			// gets a hammer.
@@ -1738,6 +1742,10 @@ public abstract class Building : ISavable
 		}
 		else
 		{
+			if (false == bInstant)
+			{
+				TreeManager.Instance.BuildingGraph.BuildersYard.ReturnBuilderToPool(this);
+			}
 			SetOperational();
 		}
 		
