@@ -948,7 +948,7 @@ public class BuildingGraph : MonoBehaviour, ISavable
 
             // The bridge test runs after the grid is updated, so it sees the new building.
             uint slotWhereBridgeNeeded = f.GetSlotWhereBridgeNeeded();
-            if (slotWhereBridgeNeeded != uint.MaxValue)
+            if (slotWhereBridgeNeeded != uint.MaxValue && f.m_Bridges.Count == 0)
             {
                 Bridge bridgeToAdd = MonoSingleton<TreeManager>.Instance.BuildingFactory.CreateBridge(EncodePosition(floor, slotWhereBridgeNeeded));
                 f.AddBridge(bridgeToAdd);
