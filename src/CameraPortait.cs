@@ -110,6 +110,8 @@ public class CameraPortait : MonoBehaviour
 		// into this one.
 		RenderTexture.active = oldRtex;
 		
+		rtex.Release();
+		Destroy(rtex);
 		Destroy(goRenderer);
     }
 }
