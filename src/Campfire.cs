@@ -102,7 +102,11 @@ public class Campfire : Building
 			placeInCampfire = GetAvailableVillagerSeatId();
 		}
 
-		// If every villager seat is taken, the seat id is -1 and this indexing throws.
+		// If every villager seat is taken, the seat id is -1 and the character is not seated.
+		if (placeInCampfire == -1)
+		{
+			return;
+		}
 		m_WaitingCharacterIDs[placeInCampfire] = characterID;
 		
 		SeatWaitingCharacter( waiter, placeInCampfire );
@@ -132,8 +136,8 @@ public class Campfire : Building
 	// Getters
 	public uint GetCharacterIdAt(int seatIndex)
 	{ 
-		// There might be holes in the waiting characters so check number waiting!
-		if (seatIndex < GetNumWaiting())
+		// There might be holes in the waiting characters; empty seats already hold 0, so check the index range!
+		if (seatIndex >= 0 && seatIndex < kMaxWaiting)
 		{
 			return ( m_WaitingCharacterIDs[seatIndex] );
 		}

@@ -1065,12 +1065,14 @@ public class TutorialManager : StateMachine, ISavable
                 var mapDialog = m_treeQuestDialogs.Find(x => x.questTrigger == MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MissionData.MissionID);
 
                 if (mapDialog != null) {
-                    // Dialog lines marked "Villager" are rewritten to the last character waiting
-                    // at the campfire. With nobody waiting, the whole dialog is skipped.
+                    // Dialog lines marked "Villager" are rewritten to the villager in the last
+                    // taken seat at the campfire. With no villager waiting, the whole dialog is skipped.
                     if (mapDialog.hasVillagerRescued) {
                         var campfire = MonoSingleton<TreeManager>.Instance.BuildingGraph.Campfire;
-                        if (campfire.GetNumWaiting() > 0) {
-                            var charId = campfire.GetCharacterIdAt(campfire.GetNumWaiting() - 1);
+                        int seat = Campfire.kHeroSeatIndex - 1;
+                        while (seat >= 0 && campfire.GetCharacterIdAt(seat) == 0) seat--;
+                        if (seat >= 0) {
+                            var charId = campfire.GetCharacterIdAt(seat);
                             var character = MonoSingleton<App>.Instance.CharacterManager.GetCharacter(charId);
 
                             for (int i = 0;i < mapDialog.dialogs.Length;i++) {
