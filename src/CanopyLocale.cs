@@ -33,8 +33,8 @@ public class CanopyLocale : PathLocale
 	private static int[] s_aNumLeafNodes = {0,1,1,2,1,1,0};
 	
 	/// <summary>
-	/// Hero houses at these spots get no bridge, so ConnectSqaureAndHouses skips their branch
-	/// because Bridges stays empty.
+	/// Hero houses at these spots get no bridge, so ConnectSqaureAndHouses links them straight
+	/// to the square.
 	/// </summary>
 	private static BuildingGraph.SpecialLocation[] s_noBridges = { BuildingGraph.SpecialLocation.HeroHouse_C0, BuildingGraph.SpecialLocation.HeroHouse_E0 };
 
@@ -43,13 +43,13 @@ public class CanopyLocale : PathLocale
 	/// Invalid and leaf spots are never listed as free.
 	/// </summary>
 	private static BuildingGraph.SpecialLocation[,] s_aLocations = new BuildingGraph.SpecialLocation[,] {
-		{BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid		, BuildingGraph.SpecialLocation.Invalid},
 		{BuildingGraph.SpecialLocation.HeroHouse_B0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
 		{BuildingGraph.SpecialLocation.HeroHouse_C0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
 		{BuildingGraph.SpecialLocation.HeroHouse_D0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
 		{BuildingGraph.SpecialLocation.HeroHouse_E0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
 		{BuildingGraph.SpecialLocation.HeroHouse_F0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
-		{BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid		, BuildingGraph.SpecialLocation.Invalid}
+		{BuildingGraph.SpecialLocation.HeroHouse_A0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid},
+		{BuildingGraph.SpecialLocation.HeroHouse_G0, BuildingGraph.SpecialLocation.Invalid	, BuildingGraph.SpecialLocation.Invalid}
 	};
 
 	// Utility funcion
@@ -374,6 +374,7 @@ public class CanopyLocale : PathLocale
 		public BranchCode Code;
 		public Building[] Buildings;
 		public List<Bridge> Bridges = new List<Bridge>();
+		public Bridge[] ElementBridges = new Bridge[kMaxElementsPerBranch];
 		
 		public Branch(BranchCode bcode)
 		{
@@ -387,6 +388,7 @@ public class CanopyLocale : PathLocale
 			for(int i = 0; i < Buildings.Length; ++i)
 			{
 				Buildings[i] = null;
+				ElementBridges[i] = null;
 			}
 			for(int i = 0; i < Bridges.Count; ++i)
 			{
@@ -413,6 +415,7 @@ public class CanopyLocale : PathLocale
 			// Bridges are appended in creation order, ignoring element, so Bridges[j] matches
 			// element j only if houses are added in element order without gaps.
 			Bridges.Add(br);
+			ElementBridges[element] = br;
 		}
 		
 		public bool HasBuilding(Building b)
@@ -650,8 +653,7 @@ public class CanopyLocale : PathLocale
 			}
 			else
 			{
-				// Branches whose element 0 is Invalid (A and G in the table) add nothing to either
-				// list.
+				// A branch whose element 0 is Invalid adds nothing to either list.
 				BuildingGraph.SpecialLocation leaf = GetLocation(i,0);
 				if(leaf != BuildingGraph.SpecialLocation.Invalid)
 				{
@@ -754,20 +756,28 @@ public class CanopyLocale : PathLocale
 		{
 			Branch branch = m_aBranches[i];
 			Building leafhouse = branch.Buildings[0];
-			// Only branches whose house has a bridge connect: square to bridge, bridge to house,
-			// then out to each leaf via its own bridge.
-			if(leafhouse != null && branch.Bridges.Count > 0)
+			// Each branch house connects to the square, via its bridge when it has one, then out
+			// to each leaf via its own bridge.
+			if(leafhouse != null)
 			{
 				uint leafhousepos = leafhouse.Location;
 				PathLocation squareToLeaf = GetConnectionToSquare(leafhousepos);
 				PathLocation squareToLeafFrom = GetConnectionFromSquare(leafhousepos);
-				Bridge br0 = branch.Bridges[0];
-				PathLocation connectionbridgein = GetConnectionBridgeInwards(leafhousepos);
-				PathLocation connectionbridgeout = GetConnectionBridgeOutwards(leafhousepos);
-				LocaleNodeConnection squareToBridge = new LocaleNodeConnection(m_VillageSquare,squareToLeafFrom,br0,connectionbridgein);
-				ConnectNodes(squareToBridge);
-				LocaleNodeConnection bridgeToHouse = new LocaleNodeConnection(br0,connectionbridgeout,leafhouse,squareToLeaf);
-				ConnectNodes(bridgeToHouse);
+				Bridge br0 = branch.ElementBridges[0];
+				if(br0 == null)
+				{
+					LocaleNodeConnection squareToHouse = new LocaleNodeConnection(m_VillageSquare,squareToLeafFrom,leafhouse,squareToLeaf);
+					ConnectNodes(squareToHouse);
+				}
+				else
+				{
+					PathLocation connectionbridgein = GetConnectionBridgeInwards(leafhousepos);
+					PathLocation connectionbridgeout = GetConnectionBridgeOutwards(leafhousepos);
+					LocaleNodeConnection squareToBridge = new LocaleNodeConnection(m_VillageSquare,squareToLeafFrom,br0,connectionbridgein);
+					ConnectNodes(squareToBridge);
+					LocaleNodeConnection bridgeToHouse = new LocaleNodeConnection(br0,connectionbridgeout,leafhouse,squareToLeaf);
+					ConnectNodes(bridgeToHouse);
+				}
 				
 				for(int j = 1; j < kMaxElementsPerBranch; ++j)
 				{
@@ -777,9 +787,8 @@ public class CanopyLocale : PathLocale
 						uint houseLimbPos = houseLimb.Location;
 						PathLocation toHL = GetConnectionToBranch(houseLimbPos);
 						PathLocation fromHL = GetConnectionFromBranch(houseLimbPos);
-						// Assumes a bridge exists for every occupied leaf index; a missing one
-						// throws out of range.
-						Bridge bridgeLimb = branch.Bridges[j];
+						// Leaves without a bridge of their own are linked only by ConnectBranchesAndLeaves.
+						Bridge bridgeLimb = branch.ElementBridges[j];
 						PathLocation connectionBridgeLimbIn = GetConnectionBridgeInwards(houseLimbPos);
 						PathLocation connectionBridgeLimbOut = GetConnectionBridgeOutwards(houseLimbPos);
 						LocaleNodeConnection houseToBridgeLimb = new LocaleNodeConnection(leafhouse,fromHL,bridgeLimb,connectionBridgeLimbIn);
