@@ -38,14 +38,15 @@ public abstract class CartMission : ScriptableMission
 
     public override void OnEntityDestroyed(CombatEntity entity)
     {
-        // A cart removed while dead ends the threat: spawners are removed and enemies retreat. A
-        // cart removed while still alive counts as a mission failure.
+        // A cart removed while dead ends the threat: spawners are removed, enemies retreat and
+        // the subclass reacts. A cart removed while still alive counts as a mission failure.
         if (entity == m_cart)
         {
             if (entity.IsDead)
             {
                 DestroyAllSpawners();
                 m_combatController.ForceAllPlayerEnemiesToRetreat();
+                OnCartDestroyed();
             }
             else
             {
@@ -92,12 +93,12 @@ public abstract class CartMission : ScriptableMission
                 entity.CurrentData.AddStatBonus(StatType.Health, entity.CurrentData.GetStat(StatType.Health) * missionSpec.EasyDifficultyFactor);
                 // Health gains the full factor times itself, while movement gains factor minus
                 // one. For example, health 100 and movement 4 with a factor of 1.5 gain +150 and
-                // +5.
-                entity.CurrentData.AddStatBonus(StatType.Movement, entity.CurrentData.GetStat(StatType.Movement) * missionSpec.EasyDifficultyFactor - 1.0f);
+                // +2.
+                entity.CurrentData.AddStatBonus(StatType.Movement, entity.CurrentData.GetStat(StatType.Movement) * (missionSpec.EasyDifficultyFactor - 1.0f));
                 break;
             case DifficultyLevel.Hard:
                 entity.CurrentData.AddStatBonus(StatType.Health, entity.CurrentData.GetStat(StatType.Health) * missionSpec.HardDifficultyFactor);
-                entity.CurrentData.AddStatBonus(StatType.Movement, entity.CurrentData.GetStat(StatType.Movement) * missionSpec.HardDifficultyFactor - 1.0f);
+                entity.CurrentData.AddStatBonus(StatType.Movement, entity.CurrentData.GetStat(StatType.Movement) * (missionSpec.HardDifficultyFactor - 1.0f));
                 break;
         }
     }
