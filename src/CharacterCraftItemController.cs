@@ -277,12 +277,14 @@ public class CharacterCraftItemController : GridItem
 
         List<StatType> secondaryStats = EquipmentItem.GetSecondaryStats(m_equipment);
         // Extra secondary stats beyond the number of icon slots are dropped; slots past the stat
-        // count are left as they were, not hidden.
-        for (int i = 0; i < secondaryStats.Count; i++)
+        // count are hidden.
+        for (int i = 0; i < m_weaponSecondaryAttributeIcon.Length; i++)
         {
-            if (i >= m_weaponSecondaryAttributeIcon.Length)
+            if (i >= secondaryStats.Count)
             {
-                break;
+                m_weaponSecondaryAttributeIcon[i].gameObject.SetActive(false);
+                m_weaponSecondaryAttributeLabel[i].gameObject.SetActive(false);
+                continue;
             }
 
             m_weaponSecondaryAttributeIcon[i].gameObject.SetActive(true);
