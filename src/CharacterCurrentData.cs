@@ -851,9 +851,8 @@ public class CharacterCurrentData
 			health += m_healthBonus;
 			return (int)(health*m_statsModifier);
 		case StatType.CriticalModifier:
-			// This reads the current equipment, not the items passed in, and it throws if either
-			// slot is null.
-			return levelData.critEffect * (1f + classData.critEffectModifier + m_character.critEffectModifier) + GetPrimaryEquipment().criticalMultiplier + GetSecondaryEquipment().criticalMultiplier;
+			// This reads the items passed in, and an empty slot adds nothing.
+			return levelData.critEffect * (1f + classData.critEffectModifier + m_character.critEffectModifier) + (primaryItem != null ? primaryItem.criticalMultiplier : 0) + (secondaryItem != null ? secondaryItem.criticalMultiplier : 0);
 		case StatType.DPS:
 			return GetStat(StatType.Damage, primaryItem, secondaryItem, classData, levelData) * GetStat(StatType.AttackSpeed, primaryItem, secondaryItem, classData, levelData);
 		case StatType.Defense:
