@@ -115,7 +115,7 @@ public class CharacterStateMachine : StateMachine
 
     public void SetState( eCharacterState state )
     {
-        // Throws for Eating, Training, TrainingWaiting, Panic and Map, which have no entry in the
+        // Throws for Eating, Training, TrainingWaiting and Panic, which have no entry in the
         // goto dictionary.
         m_StateToGoto[state]();
     }
@@ -484,6 +484,7 @@ public class CharacterStateMachine : StateMachine
         m_StateToGoto[ eCharacterState.RoamingIdleRoaming ]  = GotoRoamingIdleRoamingState;
         m_StateToGoto[ eCharacterState.SaluteCamera ]		 = GotoSaluteCameraState;
         m_StateToGoto[ eCharacterState.Captured ]			 = GotoCapturedState;
+        m_StateToGoto[ eCharacterState.Map ]                 = GotoMapState;
     }
     //
     //////////////////////////////
