@@ -67,9 +67,9 @@ public class ColosseumTest : EmptyMission
     public override void OnEntityDestroyed(CombatEntity entity)
     {
         var ally = CombatAlliance.Ally;
-        // Every destroyed entity not in the Ally alliance counts, including props deployed by
-        // roundZero.
-        if (entity.Alliance != ally)
+        // Once a round has been picked, every destroyed entity not in the Ally alliance counts.
+        // Props replaced by roundZero before then do not count.
+        if (colosseumStart && entity.Alliance != ally)
         {
             KillCount++;
         }
