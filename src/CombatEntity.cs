@@ -964,10 +964,16 @@ public class CombatEntity : StateMachine
                 m_specialParticlesActive = value;
                 UpdateSpecialParticles();
             }
-            else if (m_specialEffect != null)
+            else
             {
-                CombatController.GetInstance().DestroyEffect(m_specialEffect);
-                m_specialEffect = null;
+                m_specialParticlesActive = false;
+                m_specialEffectIndex = -1;
+
+                if (m_specialEffect != null)
+                {
+                    CombatController.GetInstance().DestroyEffect(m_specialEffect);
+                    m_specialEffect = null;
+                }
             }
         }
     }
