@@ -414,7 +414,7 @@ public class CombatEntityEffectController : MonoBehaviour
 		// existing one's duration.
 		if (m_combatEffects.ContainsKey(effect.Id))
 		{
-			effect.Reset();
+			(m_combatEffects[effect.Id] as CombatEntityEffect).Reset();
 		}
 		else
 		{
