@@ -163,8 +163,7 @@ public class CombatResultPanel : MonoBehaviour {
 		// 	preset to counter start
 		mfinishCounter = 0;
 		// One pending counter for each nonzero resource, and OnCounterFinished moves on when this
-		// reaches zero. Wood is counted here but has no label or counter listener, so a nonzero
-		// wood total leaves one count that no counter pays off.
+		// reaches zero. Wood has no label or counter listener, so it adds no pending count.
 		if (mTotalSilverCollected > 0) {
 			mfinishCounter++;
 		}
@@ -181,10 +180,6 @@ public class CombatResultPanel : MonoBehaviour {
 			mfinishCounter++;
 		}
 		
-		if (mTotalWoodCollected > 0) {
-			mfinishCounter++;
-		}
-
 		m_collectedPanel.SetActive(true);
 
 		yield return new WaitForSeconds(mCountingDelay);
@@ -196,6 +191,10 @@ public class CombatResultPanel : MonoBehaviour {
 		m_collectedFoodLbl.GetComponent<GUISimpleNumericLabelCounter>().Initialise(0, RewardType.None);
 		
 		// connect delegates
+		m_collectedSilverLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
+		m_collectedAmberLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
+		m_collectedWeaponsLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
+		m_collectedFoodLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
 		m_collectedSilverLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished += OnCounterFinished;
 		m_collectedAmberLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished += OnCounterFinished;
 		m_collectedWeaponsLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished += OnCounterFinished;
@@ -240,6 +239,7 @@ public class CombatResultPanel : MonoBehaviour {
 				m_acquiredXPLbl.GetComponent<GUISimpleNumericLabelCounter>().Initialise(0, RewardType.Special, true);
 
 				// connect delegates
+				m_acquiredXPLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
 				m_acquiredXPLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished += OnCounterFinished;
 			
 				// assign texts
@@ -249,6 +249,7 @@ public class CombatResultPanel : MonoBehaviour {
 				m_dynamicXPLbl.GetComponent<GUISimpleNumericLabelCounter>().Initialise(0, RewardType.Special, true);
 				
 				// connect delegates
+				m_dynamicXPLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished -= OnCounterFinished;
 				m_dynamicXPLbl.GetComponent<GUISimpleNumericLabelCounter>().OnCountFinished += OnCounterFinished;
 				
 				// assign texts
