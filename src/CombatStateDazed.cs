@@ -36,6 +36,7 @@ public class CombatStateDazed : CombatStateBase {
 		
 		CombatStateDazedParams	prm	= args[0] as CombatStateDazedParams;
 		m_dazedTimer	= prm.Duration;
+		m_forceFleeNextState	= default(CombatState);
 
 		m_logic.StopNavigation();
 		if (m_logic.CurrentTarget != null)
