@@ -407,7 +407,7 @@ public class CombatStateFollowPath : CombatStateBase
             if (!m_logic.HasPath && m_hasDestination)//le chemin s'est perdu : recalcul
                 GoToNode(destNode);
 
-            if (m_logic.ArrivedAtDestNoOffset(m_actualDest))
+            if (m_hasDestination && m_logic.ArrivedAtDestNoOffset(m_actualDest))
             {
                 // Cleared first so that a later OnResume idles instead of walking back to the node
                 // just reached.
