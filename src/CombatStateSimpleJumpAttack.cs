@@ -21,6 +21,8 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 
 	private Vector3 m_startPoint;
 
+	private Vector3 m_targetPoint;
+
 	private CombatPath m_path;
 
 	public override void OnEnter(OBROFENState previousState, params object[] args)
@@ -35,6 +37,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 		this.m_logic.SpecialParticles = false;
 		this.m_jumpState = CombatStateSimpleJumpAttack.JumpState.Jump;
 		this.m_startPoint = this.m_logic.transform.position;
+		this.m_targetPoint = this.m_startPoint;
 		CombatController.GetInstance().TriggerRadiusDamage(0, (float)this.m_logic.ActivePower.Data.rangeEffect, 360, this.m_logic.transform.position, this.m_logic.Alliance, this.m_logic, string.Empty, true, 1);
 	}
 
@@ -79,8 +82,12 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 		{
 			float t = Mathf.Min(1f, this.m_timer / 1f);
 			// The target is read every frame, so the leap follows it; a target that becomes null
-			// during the move throws here.
-			this.m_logic.transform.position = Vector3.Lerp(this.m_startPoint, this.m_logic.CurrentTarget.transform.position, t);
+			// during the move leaves the leap heading for its last known position.
+			if (this.m_logic.CurrentTarget != null)
+			{
+				this.m_targetPoint = this.m_logic.CurrentTarget.transform.position;
+			}
+			this.m_logic.transform.position = Vector3.Lerp(this.m_startPoint, this.m_targetPoint, t);
 			if (this.m_timer >= 1f)
 			{
 				this.m_timer = 0f;
