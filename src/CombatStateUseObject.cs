@@ -120,7 +120,7 @@ public class CombatStateUseObject : CombatStateBase
 		{
 			// The entity gives up when someone from a different combat group already holds the
 			// object.
-			if (this.m_useObject.User != null && this.m_useObject.CombatGroup != this.m_logic.CombatGroup)
+			if (this.m_useObject.User != null && this.m_useObject.User.CombatGroup != this.m_logic.CombatGroup)
 			{
 				this.m_logic.Pop();
 				return;
