@@ -367,12 +367,19 @@ public class ConfirmPopup : MonoBehaviour {
 
 
     /// <summary>
-    /// The argument is not used; this always restores whatever popup is on top of the stack, or
-    /// clears the active popup when the stack is empty.
+    /// A popup that is not the active one is only taken off the stack; otherwise this restores
+    /// whatever popup is on top of the stack, or clears the active popup when the stack is empty.
     /// </summary>
     public static void ClosePopup(ConfirmPopup popup) {
-        if (popup != null) {
-
+        if (popup != null && popup != sActivePopup) {
+            ConfirmPopup[] popups = s_openedPopups.ToArray();
+            s_openedPopups.Clear();
+            for (int i = popups.Length - 1; i >= 0; i--) {
+                if (popups[i] != popup) {
+                    s_openedPopups.Push(popups[i]);
+                }
+            }
+            return;
         }
 
         // Reset to a previous popup which was shown
