@@ -107,7 +107,10 @@ public class ConnectionScreenNew : MonoBehaviour
             // These values are saved on every start that finds an account file, even when no dump
             // was converted.
             RaidersServer.instance.SavedFileVersion = 2;
-            RaidersServer.instance.GameDBVersion = Version.Instance.ClientVersion;
+            if (RaidersServer.instance.GameDBVersion < Version.Instance.ClientVersion)
+            {
+                RaidersServer.instance.GameDBVersion = Version.Instance.ClientVersion;
+            }
             RaidersServer.instance.SaveUserID();
 
             // With an empty user id, only a Facebook login type changes the flags; otherwise they
