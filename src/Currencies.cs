@@ -272,16 +272,13 @@ public class Currencies
 
     public Currencies()
     {
-        // Delegates are immutable, so each slot keeps whatever the field held while the
-        // constructor ran. A handler added to a public field later is only reached where that
-        // field is invoked directly, as in the Wood and Stone cases of SpendCurrency and
-        // GainCurrency.
-        m_currenciesChangeCallbacks[(int)Type.Tokens] = OnTokensChanged;
-        m_currenciesChangeCallbacks[(int)Type.Amber] = OnGoldChanged;
-        m_currenciesChangeCallbacks[(int)Type.Silver] = OnSilverChanged;
-        m_currenciesChangeCallbacks[(int)Type.Wood] = OnWoodChanged;
-        m_currenciesChangeCallbacks[(int)Type.Food] = OnFoodChanged;
-        m_currenciesChangeCallbacks[(int)Type.Stone] = OnStoneChanged;
+        // Each slot reads its public field when called, so handlers added later are reached.
+        m_currenciesChangeCallbacks[(int)Type.Tokens] = value => { if (OnTokensChanged != null) OnTokensChanged(value); };
+        m_currenciesChangeCallbacks[(int)Type.Amber] = value => { if (OnGoldChanged != null) OnGoldChanged(value); };
+        m_currenciesChangeCallbacks[(int)Type.Silver] = value => { if (OnSilverChanged != null) OnSilverChanged(value); };
+        m_currenciesChangeCallbacks[(int)Type.Wood] = value => { if (OnWoodChanged != null) OnWoodChanged(value); };
+        m_currenciesChangeCallbacks[(int)Type.Food] = value => { if (OnFoodChanged != null) OnFoodChanged(value); };
+        m_currenciesChangeCallbacks[(int)Type.Stone] = value => { if (OnStoneChanged != null) OnStoneChanged(value); };
 
         m_expenditureChannelPerContext[ExpenditureContext.Cheat] = ExpenditureChannel.Cheat;
         m_expenditureChannelPerContext[ExpenditureContext.FeedCharacter] = ExpenditureChannel.Feeding;
@@ -546,7 +543,6 @@ public class Currencies
         
         if (m_currenciesChangeCallbacks[(int)type] != null)
         {
-            // Only the slot captured at construction is called. See the note in the constructor.
             m_currenciesChangeCallbacks[(int)type](m_currencies[(int)type]);
         }
     }
@@ -676,18 +672,6 @@ public class Currencies
                     }
 
                     break;
-                case Type.Wood:
-                    if (OnWoodChanged != null)
-                    {
-                        OnWoodChanged(m_currencies[(int)Type.Wood]);
-                    }
-                    break;
-                case Type.Stone:
-                    if (OnStoneChanged != null)
-                    {
-                        OnStoneChanged(m_currencies[(int)Type.Stone]);
-                    }
-                    break;
             }
 
             UpdatePurseDisplay();
@@ -752,18 +736,6 @@ public class Currencies
                 case Type.Silver:
                     goldLabelGameObject = GameObject.Find("Label_SilverValue");
                     fxGameObject = m_gainSilverFX;
-                    break;
-                case Type.Wood:
-                    if (OnWoodChanged != null)
-                    {
-                        OnWoodChanged(m_currencies[(int)Type.Wood]);
-                    }
-                    break;
-                case Type.Stone:
-                    if (OnStoneChanged != null)
-                    {
-                        OnStoneChanged(m_currencies[(int)Type.Stone]);
-                    }
                     break;
             }
 
