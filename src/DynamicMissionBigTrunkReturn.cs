@@ -89,8 +89,16 @@ public class DynamicMissionBigTrunkReturn : DestroyObjectsMission
 
 	protected void Update()
 	{
-		// The timers only grow in OnGroupDestroyed. Reaching 10 re-creates that entry spawner and
-		// resets its timer.
+		// The timers start in OnGroupDestroyed and then grow each frame. Reaching 10 re-creates
+		// that entry spawner and resets its timer.
+		if (m_timerAandS01ID > 0f && !Blockade1Dead)
+		{
+			m_timerAandS01ID += MonoSingleton<App>.Instance.GameTimer.GetDeltaTime();
+		}
+		if (m_timerAandS02ID > 0f && !Blockade1Dead)
+		{
+			m_timerAandS02ID += MonoSingleton<App>.Instance.GameTimer.GetDeltaTime();
+		}
 		if (m_timerAandS01ID >= 10f && !Blockade1Dead)
 		{
 			SpawnNum1++;
@@ -141,14 +149,13 @@ public class DynamicMissionBigTrunkReturn : DestroyObjectsMission
 				InitialDelay = 25f
 			});
 		}
-		// Timers only grow while SpawnNum1 is at most 5 and the first barricade stands. After that
+		// Timers only start while SpawnNum1 is at most 5 and the first barricade stands. After that
 		// no more entry spawners are created.
 		if (SpawnNum1 <= 5 && !Blockade1Dead)
 		{
 			if (spawnerID == m_AandS01ID)
 			{
-				// Only one frame's delta is added per destroyed group, not the time since the last
-				// event.
+				// One frame's delta starts the timer; Update advances it from then on.
 				m_timerAandS01ID += MonoSingleton<App>.Instance.GameTimer.GetDeltaTime();
 			}
 			if (spawnerID == m_AandS02ID)
