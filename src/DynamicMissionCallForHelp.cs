@@ -165,6 +165,11 @@ public class DynamicMissionCallForHelp : EmptyMission
 	{
 		if (m_stage == Stage.LastGuy)
 		{
+			if (StartingEnemies.Count == 0)
+			{
+				StartCoroutine(Cutscene01());
+				m_stage = Stage.Fleeing;
+			}
 			foreach (CombatEntity startingEnemy in StartingEnemies)
 			{
 				// Waits until the last guard drops to 20% health or below; the first guard to
