@@ -216,9 +216,9 @@ public class DynamicMissionCollectUnexpectedSurprise : KillEnemiesMission
 			CreateSpawner(new SpawnConfig(){EnemyGroupBaseName = "ArchersWithLeader", 	PathName = "Bush3v",		EnemyNumber = 3, InitialDelay= 8, PathReversed= true});					
 		}
 		
-		// Collecting exactly 6 food starts the cart stage; the equality test relies on Update
-		// running between pickups.
-		if(m_foodCollected == 6 && !m_startCart)
+		// Collecting 6 or more food starts the cart stage; the test holds even when several
+		// pickups land between Updates.
+		if(m_foodCollected >= 6 && !m_startCart)
 		{
 			
 			m_startCart = true;
