@@ -11,8 +11,8 @@ public class DynamicMissionCowardTents : EmptyMission
 {
 	private CombatEntity m_leader;
 	/// <summary>
-	/// Index into Tents of the tent being fled to, or -1 when none. It must be reset before Tents
-	/// shrinks, because removal shifts later indices.
+	/// Index into Tents of the tent being fled to, or -1 when none. It is shifted down when an
+	/// earlier tent is removed, because removal shifts later indices.
 	/// </summary>
 	private int m_currentTent = -1;
 	/// <summary>
@@ -145,6 +145,10 @@ public class DynamicMissionCowardTents : EmptyMission
 				CreateSpawner(spawnConfig2);
 			}
 			Tents.Remove(entity);
+			if (m_currentTent > num)
+			{
+				m_currentTent--;
+			}
 		}
 	}
 
@@ -219,9 +223,8 @@ public class DynamicMissionCowardTents : EmptyMission
 		m_leader.CreateParticleOnCharacterAttach("CombatAlertedMark_2", BodyPart.Face);
 		SetAllPlayerGroupsVisible(visible: true);
 		yield return StartCoroutine(WaitUntilAtTent());
-		// Indexed again after waiting. If Tents shrank meanwhile, this may point at a different
-		// tent.
-		Tents[m_currentTent].CanBeKilled = true;
+		// Uses the tent captured before waiting, so changes to Tents meanwhile do not matter.
+		tent.CanBeKilled = true;
 	}
 
 	private IEnumerator WaitUntilAtTent()
