@@ -340,9 +340,9 @@ public class DynamicMissionReleaseTheHostages : KillEnemiesMission
 				});
 			}
 		}
-		// Checked every frame after the group checks. The mission completes on the first frame
-		// with no active Neutral entities.
-		if (m_combatController.GetActiveEntities(CombatAlliance.Neutral).Count == 0)
+		// Checked every frame after the group checks. The mission completes on the first frame after
+		// every hostage is released with no active Neutral entities.
+		if (m_hostagesReleased >= m_hostagesToRelease && m_combatController.GetActiveEntities(CombatAlliance.Neutral).Count == 0)
 		{
 			TriggerMissionComplete();
 		}
