@@ -265,7 +265,7 @@ m_reachedWaypoint=true;}
 
 		List<CombatGroup> playerGroups = m_combatController.GetPlayerGroups();
 
-		if ( !CompleteWhenOneEnters )
+		if ( CompleteWhenOneEnters )
 		{
 			// Starts at MaxValue so the first outside unit always replaces it; if every unit is
 			// already inside it stays MaxValue and 0 is returned.

@@ -529,7 +529,7 @@ public class QuestMissionCastleChampionsPass03 : EmptyMission
 
         // Unlike the branch below, this branch looks for the nearest outside unit. If every unit
         // is inside, dist stays at MaxValue, which is reported as 0.
-        if (!CompleteWhenOneEnters)
+        if (CompleteWhenOneEnters)
         {
             dist = float.MaxValue;
 

@@ -151,9 +151,9 @@ public class QuestMissionInfestedWaters01 : SurvivalMission
 		float minDistance = 0;
 
 		List<CombatGroup> playerGroups = m_combatController.GetPlayerGroups();
-		// With the all-members rule, report the nearest member still outside; members already
+		// With the one-per-group rule, report the nearest member still outside; members already
 		// inside are skipped.
-		if (!CompleteWhenOneEnters)
+		if (CompleteWhenOneEnters)
 		{
 			// Stays at MaxValue when nobody controllable is outside, which the check below turns
 			// into 0.
@@ -179,7 +179,7 @@ public class QuestMissionInfestedWaters01 : SurvivalMission
 		}
 		else
 		{
-			// With the one-per-group rule, report the farthest member instead; a member inside
+			// With the all-members rule, report the farthest member instead; a member inside
 			// measures 0, so this is 0 only when everyone is inside.
 			minDistance = 0;
 			foreach (CombatGroup group in playerGroups)

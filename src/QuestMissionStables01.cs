@@ -396,9 +396,9 @@ public class QuestMissionStables01 : EmptyMission
         float maxDistanceSqr = 0;
         List<CombatGroup> groups = this.m_combatController.GetPlayerGroups();
 
-        if (!CompleteWhenOneEnters)
+        if (CompleteWhenOneEnters)
         {
-            // Every-unit rule: shows the nearest unit that is still outside; units inside are
+            // One-per-group rule: shows the nearest unit that is still outside; units inside are
             // skipped.
             maxDistanceSqr = float.MaxValue;
 
@@ -423,7 +423,7 @@ public class QuestMissionStables01 : EmptyMission
         }
         else
         {
-            // One-per-group rule: shows the farthest unit, and units inside add 0.
+            // Every-unit rule: shows the farthest unit, and units inside add 0.
             maxDistanceSqr = 0;
 
             foreach (CombatGroup group in groups)
