@@ -23,7 +23,7 @@ public abstract class EntityMenu : MonoBehaviour
 	public object DataObject
 	{
 		get { return mData.DataObject; }
-		set { mData.DataObject = null; }
+		set { mData.DataObject = value; }
 	}
 
     /// <summary>
@@ -549,6 +549,6 @@ public abstract class EntityMenu : MonoBehaviour
 		//And finally play
 		anim.Play(animName);
 		
-		return anim[animName].length/anim[animName].speed;
+		return anim[animName].length/Mathf.Abs(anim[animName].speed);
 	}
 }
