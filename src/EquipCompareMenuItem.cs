@@ -174,8 +174,8 @@ public class EquipCompareMenuItem : GridItem
                 UILabel btnLabel = actionBtn.GetComponentInChildren<UILabel>();
                 if (btnLabel != null)
                 {
-                    // The key is assigned as it stands, without going through StringLocalisation.
-                    btnLabel.text = "STRING_BUYBUTTON";
+                    // The key is passed through StringLocalisation.
+                    btnLabel.text = StringLocalisation.Localise("STRING_BUYBUTTON");
                 }
             }
         }
