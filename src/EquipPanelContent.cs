@@ -271,9 +271,9 @@ public class EquipPanelContent : GridPanelContent
         List<InventoryItem> invItems = App.Instance.PlayerInventory.GetAllItems(itemId);
         foreach (InventoryItem invItem in invItems)
         {
-            if (invItem != itemData)
+            if (invItem != gridItem.Data)
             {
-                gridItem.AddStackItem(itemData);
+                gridItem.AddStackItem(invItem);
             }
         }
         
@@ -401,9 +401,8 @@ public class EquipPanelContent : GridPanelContent
         {
             StorehouseItemController li = foundItem.GetComponent<StorehouseItemController>();
             li.RemoveStackItem(item);
-            // Removes the selected grid entry, which need not be the entry the item was taken
-            // from.
-            m_tabPanel.RemoveItem(m_tabPanel.SelectedItem);
+            // Removes the grid entry the item was taken from.
+            m_tabPanel.RemoveItem(foundItem);
         }
     }
 }
