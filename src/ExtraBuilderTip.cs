@@ -16,6 +16,9 @@ public class ExtraBuilderTip : SpendingTip
     protected override bool CanTrigger(object dataObject)
     {
 
+        if (MonoSingleton<TreeManager>.Instance.BuildingGraph.BuildersYard == null)
+            return false;
+
         // UpgradeLevel is zero based; adding one turns it into the builder count compared below.
         int bybLevel = MonoSingleton<TreeManager>.Instance.BuildingGraph.BuildersYard.Desc.UpgradeLevel + 1;
 
