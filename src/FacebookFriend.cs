@@ -139,10 +139,14 @@ public class FacebookFriend
 
     private void OnSaveDataLoaded(bool success, int status, byte[] data, params object[] args)
     {
-        m_savedFile = new SavedFile();
-        m_savedFile.ReadFromNonEncryptedBuffer(data);
-        // Flags the loaded file as coming from the cloud.
-        m_savedFile.VariableSizeHeader.FromCloud = true;
+        m_savedFile = null;
+        if (success && data != null)
+        {
+            m_savedFile = new SavedFile();
+            m_savedFile.ReadFromNonEncryptedBuffer(data);
+            // Flags the loaded file as coming from the cloud.
+            m_savedFile.VariableSizeHeader.FromCloud = true;
+        }
         if (m_onSavedataLoaded != null)
         {
             m_onSavedataLoaded(this);
