@@ -179,11 +179,11 @@ public class FameLevelUpPopupContent : MonoBehaviour {
     /// </summary>
     private int SortBuildingList(BuildingDescription a, BuildingDescription b) {
 
-        if (a.minFameLevel < MonoSingleton<App>.Instance.LRPlayer.FameLevel) {
+        if (a.minFameLevel < MonoSingleton<App>.Instance.LRPlayer.FameLevel && b.minFameLevel >= MonoSingleton<App>.Instance.LRPlayer.FameLevel) {
             return 1;
         }
-        if (b.minFameLevel < MonoSingleton<App>.Instance.LRPlayer.FameLevel) {
-            return 1;
+        if (b.minFameLevel < MonoSingleton<App>.Instance.LRPlayer.FameLevel && a.minFameLevel >= MonoSingleton<App>.Instance.LRPlayer.FameLevel) {
+            return -1;
         }
         int id = a.Type - b.Type;
         if (id == 0) {
