@@ -88,6 +88,9 @@ public class BakeryItemController : MonoBehaviour
                 m_LabelCraftDisabled.text = StringLocalisation.Localise("STRING_GUI_RADIAL_PREPARE");
         }
 
+        m_LabelTime.text = TimeString.GetFormatedTimeString(data.craftingTime);
+        m_LabelAmont.text = "+" + data.amount.ToString();
+
         // Some formatting to show how crafting time will fade off when something is not available
         if (isCraftable == false)
         {
@@ -99,11 +102,9 @@ public class BakeryItemController : MonoBehaviour
         }
 
         // Format the text nicely
+        m_icon.color = Color.white;
         m_LabelTime.color = Color.white;
         m_LabelAmont.color = Color.white;
-
-        m_LabelTime.text = TimeString.GetFormatedTimeString(data.craftingTime);
-        m_LabelAmont.text = "+" + data.amount.ToString();
     }
 
     public bool IsCraftingButtonSelected
