@@ -36,7 +36,7 @@ public class FoodHouseStats : InfoBoxBuilding
         m_iconsGO.SetActive(true);
         m_timeAmountGO.SetActive(false);
 
-        Show(desc, false);
+        Show(desc, true);
     }
 
     protected override void ShowUpgradeInfo(BuildingDescription desc)
