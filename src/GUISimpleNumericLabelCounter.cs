@@ -181,7 +181,8 @@ public class GUISimpleNumericLabelCounter : MonoBehaviour
 				m_currentValue = Mathf.Min(m_currentValue+diff,m_targetValue);
 				if(m_currentValue == m_targetValue)
 				{
-					// Only rising counts play the end sound; falling ones finish silently.
+					// Rising counts play the end sound; falling ones finish silently unless a
+					// rising loop is still playing.
 					EndSFX();
 
 					mCounterHasFinish = true;
@@ -192,6 +193,11 @@ public class GUISimpleNumericLabelCounter : MonoBehaviour
 				m_currentValue = Mathf.Max(m_currentValue-diff,m_targetValue);
 				if(m_currentValue == m_targetValue)
 				{
+					if(m_loopedAudioSource.loop)
+					{
+						EndSFX();
+					}
+
 					mCounterHasFinish = true;
 				}
 			}
