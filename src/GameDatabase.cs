@@ -1936,7 +1936,8 @@ public class GameDatabase : ScriptableObject
 	public bool IsLastMapLocationBeforeNewRegion(MapLocation mapLocation)
 	{
 		//return true when next map location doesn't belong to the same as this one.
-		return (mapLocation.mapRegion != GetNextMapLocation(mapLocation.id).mapRegion);
+		MapLocation nextMapLocation = GetNextMapLocation(mapLocation.id);
+		return (nextMapLocation != null && mapLocation.mapRegion != nextMapLocation.mapRegion);
 	}
 	
 	public int GetNumQuestMissionsMapLocationToShow(MapLocation mapLocation)
