@@ -761,9 +761,8 @@ public class EquipmentItem : GameItem, System.IComparable<EquipmentItem>
 
 		float difference = thisNewStatValue-thisCurrentStatValue;
 
-		// The slot is chosen with this item's SuggestedCharacter but filled from the other item's
-		// character.
-		if(SuggestedCharacter.CharacterData.IsPrimaryEquipment(other.type))
+		// The slot is chosen and filled with the other item's SuggestedCharacter.
+		if(other.SuggestedCharacter.CharacterData.IsPrimaryEquipment(other.type))
 		{
 			primaryEquipped = other;
 			secondaryEquipped = other.SuggestedCharacter.CharacterData.GetSecondaryEquipment();
