@@ -131,7 +131,7 @@ public class GameTimer: MonoBehaviour, ISavable
     {
         // Time beyond real time under scaling counts as skipped time; at 10x, one real second adds
         // nine. Below 1x this goes negative.
-        m_TotalSkippedTime += TimeSpan.FromSeconds((Time.deltaTime * (m_TimeScale - 1.0f)));
+        m_TotalSkippedTime += TimeSpan.FromSeconds((Time.deltaTime * (1.0f - 1.0f / m_TimeScale)));
 
         if ( m_transitionToRealTimer > 0.0f )
         {
