@@ -26,7 +26,10 @@ public abstract class GoalGridItem<T> : GridItem
 	public void ForceEnableCollect()
 	{
 		m_rewardButton.SetActive(true);
-		m_rewardButtonDisabled.SetActive(false);
+		if (m_rewardButtonDisabled != null)
+		{
+			m_rewardButtonDisabled.SetActive(false);
+		}
 	}
 
 	protected string RewardIconName
