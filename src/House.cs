@@ -320,7 +320,7 @@ public class House : Building
 					float rentRemainder = minsElapsedAfterFirstWait % Desc.TimeToRent;
 					if( rentRemainder > 0.0f )
 					{
-						mRentStartTime.AddMinutes( rentRemainder - Desc.TimeToRent);
+						mRentStartTime = mRentStartTime.AddMinutes( -rentRemainder );
 					}
 				}
 			}
