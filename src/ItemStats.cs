@@ -95,10 +95,13 @@ public class ItemStats : MonoBehaviour
             magicalModName[counter].text = StringLocalisation.Localise(EquipmentItem.GetStatDescription(modType));
             magicalModIcon[counter].spriteName = EquipmentItem.GetStatIconName(modType);
             magicalModValue[counter].text = isLocked ? "???" : EquipmentItem.GetStatValue(modType, item).ToString();
+            magicalModName[counter].gameObject.SetActive(true);
+            magicalModValue[counter].gameObject.SetActive(true);
+            magicalModIcon[counter].gameObject.SetActive(true);
         }
 
-        // Unused rows are hidden but never re-shown, so a reused panel keeps earlier hidden rows
-        // hidden.
+        // Unused rows are hidden; filled rows are shown again above, so a reused panel stays
+        // correct.
         for (int i = counter; i < magicalModName.Length; i++)
         {
             magicalModName[i].gameObject.SetActive(false);
