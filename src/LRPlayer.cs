@@ -426,9 +426,9 @@ public class LRPlayer : MonoBehaviour, ISavable
 
 	public bool IncreaseFamePoints(Transform instigatorTransform)
 	{
-		// The old level is read from the field, but the comparisons below use FameLevel, which
-		// returns the override when one is set.
-		int oldFameLevel = m_fameLevel;
+		// The old level is read through FameLevel, like the comparisons below, so it returns the
+		// override when one is set.
+		int oldFameLevel = FameLevel;
 
 		int pointsEarnt = CalculateFamePoints();
         // Don't show the popups of points if overridden or 0.
