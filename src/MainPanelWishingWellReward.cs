@@ -134,6 +134,9 @@ public class MainPanelWishingWellReward : PanelContent
             m_modifier1Name.text = StringLocalisation.Localise(EquipmentItem.GetStatDescription(secondaryStatTypes[0]));
             m_modifier1Icon.spriteName = EquipmentItem.GetStatIconName(secondaryStatTypes[0]);
             m_modifier1Value.text = EquipmentItem.GetStatValue(secondaryStatTypes[0], m_item).ToString();
+            m_modifier1Name.gameObject.SetActive(true);
+            m_modifier1Icon.gameObject.SetActive(true);
+            m_modifier1Value.gameObject.SetActive(true);
         }
         else
         {
