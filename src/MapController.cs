@@ -508,9 +508,12 @@ public class MapController : MonoBehaviour
     void OnDestroy()
     {
         RaidersServer.OnGameModeConnectionChanged -= OnGameModeConnectionChanged;
-        // This static hook outlives the instance, so it is cleared here to keep a later map from
-        // calling a handler left over from this one.
-        OnInterceptRaidButtonClicked = null;
+        // This static hook outlives the instance, so the shared instance clears it here to keep a
+        // later map from calling a handler left over from this one.
+        if (s_Instance == this)
+        {
+            OnInterceptRaidButtonClicked = null;
+        }
 
         foreach (MapAnimation mapAnimation in mapAnimations)
         {
@@ -522,8 +525,11 @@ public class MapController : MonoBehaviour
 		{
 			MonoSingleton<App>.Instance.CommandManager.RemoveCommandListener(CmdGoToCombat.COMMAND_TYPE, GoToCombat);
         }
-        // Cleared even when this component was a duplicate destroyed in Awake.
-        s_Instance = null;
+        // Cleared only when this component is the shared instance, not a duplicate destroyed in Awake.
+        if (s_Instance == this)
+        {
+            s_Instance = null;
+        }
 
     }
 
