@@ -88,6 +88,11 @@ public class MapMissionInfoPanel : InfoContent
 		missionRewardIcon.gameObject.SetActive(false);
 		missionRewardValue.gameObject.SetActive(false);
 		missionDifficulty.gameObject.SetActive(false);
+		missionRewardTitle.gameObject.SetActive(false);
+		fameBadge.SetActive(false);
+		xpBonus.gameObject.SetActive(false);
+		missionName.enabled = true;
+		fameLevelRestriction.enabled = false;
 		if (raidButton != null)
 		{
 			raidButton.SetActive(false);
