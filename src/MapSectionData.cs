@@ -359,7 +359,10 @@ public class MapSectionData : ISavable
         }
 
         // For weapons the list holds only ids that are not completed, and it may be empty.
-        // Random.Range(0, 0) returns 0, so an empty list makes this indexer throw.
+        // An empty list gives the "None" sentinel.
+        if (possibleRewards.Count == 0) {
+            return "None";
+        }
         return possibleRewards[UnityEngine.Random.Range(0, possibleRewards.Count)];
     }
 
@@ -486,14 +489,14 @@ public class MapSectionData : ISavable
     #endregion
 
     /// <summary>
-    /// WoodDropChance is not part of this sum, although GetLootDropsChances offers wood as a drop.
+    /// WoodDropChance is part of this sum, as GetLootDropsChances offers wood as a drop.
     /// The result is negative when the listed chances add up to more than 1. For example, 0.5 + 0.3
     /// + 0.2 + 0.1 gives -0.1. Because the value is non-zero, a None entry is still added with a
     /// negative chance.
     /// </summary>
     public float NoDropChance
     {
-        get { return (1 - (FoodDropChance + SilverDropChance + GoldDropChance + WeaponDropChance)); }
+        get { return (1 - (FoodDropChance + SilverDropChance + GoldDropChance + WoodDropChance + WeaponDropChance)); }
     }
 
     private void AddRewardAmount(RewardType rType, DifficultyLevel level, int amount)
