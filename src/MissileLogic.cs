@@ -197,7 +197,7 @@ public class MissileLogic : MonoBehaviour
 
         SetSoundBank();
 
-        m_zOffset = Shooter.CurrentData.Data.shootHeightOffset;
+        m_zOffset = (Shooter != null) ? Shooter.CurrentData.Data.shootHeightOffset : 0f;
 
 		SetupGraphics();
 
@@ -319,6 +319,7 @@ public class MissileLogic : MonoBehaviour
 
         m_velocity = Vector3.zero;
         m_blinkTimer = 0f;
+        m_pollEnemiesTimer = 0f;
 
         SetActive(false);
 
@@ -720,7 +721,7 @@ public class MissileLogic : MonoBehaviour
                 // Apply the damage-effect to the AOE of the target
                 if (DamageRadius > 0.0f)
                 {
-                    CombatController.GetInstance().TriggerRadiusDamage(attackHit, DamageRadius, 360, transform.position, Shooter.Alliance, Shooter, string.Empty, m_data.repulseEnemiesOnHit, DamageSurfaceLayer);
+                    CombatController.GetInstance().TriggerRadiusDamage(attackHit, DamageRadius, 360, transform.position, ShooterAlliance, Shooter, string.Empty, m_data.repulseEnemiesOnHit, DamageSurfaceLayer);
                 }
                 else
                 {
@@ -882,9 +883,11 @@ public class MissileLogic : MonoBehaviour
         exSprite sprite = m_missile.GetComponent<exSprite>();
         sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, ( m_spritesOn == true ? 1.0f : 0.2f ) );
 
-        // Assumes m_blastRadius is set, which happens in ShowRangeFinder before any blink timer is
-        // started.
-        m_blastRadius.Rendering = m_spritesOn;
+        // m_blastRadius is only set once ShowRangeFinder has run.
+        if (m_blastRadius != null)
+        {
+            m_blastRadius.Rendering = m_spritesOn;
+        }
 
         m_blinkTimer = CalculateBlinkTime();
     }
