@@ -411,6 +411,7 @@ public class MissionManager : MonoBehaviour, ISavable
     public void CompleteStartedMission()
     {
         Mission temp = LastStartedMission;
+        MissionSlot tempSlot = this.GetMissionSlot(temp);
         if (LastStartedMission.Reward != null)
         {
             LastStartedMission.Reward.MarkAsUsed();
@@ -425,7 +426,7 @@ public class MissionManager : MonoBehaviour, ISavable
         }
         m_wantedLevelSystem.OnMissionFinished(LastStartedMission, true);
         if (MissionManager.OnMissionCompleted != null)
-            MissionManager.OnMissionCompleted(temp, this.GetMissionSlot(temp));
+            MissionManager.OnMissionCompleted(temp, tempSlot);
 
         this.AllowDynamicMissionSpawingAttempt();
     }
