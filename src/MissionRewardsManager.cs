@@ -184,6 +184,10 @@ public class MissionRewardsManager : MonoBehaviour, ISavable
 			}
 		}
 		
+		if (MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission == null)
+		{
+			return;
+		}
 		int missionLocationId = MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MapLocationID.ToInt();
 		// Inside the configured location range, this makes sure a refugee or acorn mission exists
 		// for the first unfinished section that still offers one. It stops after that section.
@@ -659,14 +663,14 @@ public class MissionRewardsManager : MonoBehaviour, ISavable
 		DynamicMissionRCPair dynamicRewardWithBlocker = null; 
 		foreach(DynamicMissionRCPair pair in dynamicRewardsChances.Values)
 		{
-			// The condition needs both a section ID no higher than the current choice and a
-			// strictly lower chance. A blocker from a lower section with a higher chance does not
-			// replace the current choice.
+			// A blocker from a lower section always replaces the current choice. Within the same
+			// section, only a strictly lower chance replaces it.
 			if(pair.isBlocker)
 			{
 				// Take blocker with lowest section id, if several in same section, take the one with lowest percentage
 				if(dynamicRewardWithBlocker == null || 
-					(pair.section.SectionID <= dynamicRewardWithBlocker.section.SectionID 
+					pair.section.SectionID < dynamicRewardWithBlocker.section.SectionID ||
+					(pair.section.SectionID == dynamicRewardWithBlocker.section.SectionID 
 						&& pair.Chance < dynamicRewardWithBlocker.Chance)
 				)
 				{
