@@ -197,6 +197,7 @@ public partial class NotificationManager : MonoBehaviour, ISavable
 
     private void OnApplicationPause(bool pause)
     {
+        OnAppplicationPause(pause);
         if (pause == false)
         {
             m_notificationPlatform.ClearRecievedNotifications();
@@ -252,6 +253,10 @@ public partial class NotificationManager : MonoBehaviour, ISavable
         {
             type = NotificationType.StoneCrafted;
         }
+        else if (item.category == EItemCategory.Research)
+        {
+            type = NotificationType.ResearchComplete;
+        }
         else
             return;
 
@@ -259,8 +264,7 @@ public partial class NotificationManager : MonoBehaviour, ISavable
     }
 
     /// <summary>
-    /// Stone is not matched here, while Research is matched only on completion and never pushed on
-    /// start.
+    /// Stone is not matched here.
     /// </summary>
     private void OnCraftCompleted(CraftBuilding b, GameItem item)
     {
@@ -493,7 +497,7 @@ public partial class NotificationManager : MonoBehaviour, ISavable
             float t = tb.GetCurrentlyCraftingItemRemainingProductionTime();
             // Picks the shortest remaining positive time and names that trainee; zero remaining
             // time is treated as unset, so an idle building can be replaced by a busy one.
-            if(remainingTime < float.Epsilon || remainingTime > t)
+            if(t > 0.0f && (remainingTime < float.Epsilon || remainingTime > t))
             {
                 remainingTime = t;
                 c = tb.Trainee;
