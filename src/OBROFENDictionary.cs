@@ -112,6 +112,8 @@ public class OBROFENDictionary : Dictionary<string,object>, ISerializable, IXmlS
         XmlSerializer valueSerializer = new XmlSerializer(typeof(object));
 
         //Read in our root element
+        reader.MoveToContent();
+        bool emptyRoot = reader.IsEmptyElement;
         reader.ReadStartElement("OBROFENDictionary");
 
         //Continue until we've read our all our elements
@@ -141,7 +143,8 @@ public class OBROFENDictionary : Dictionary<string,object>, ISerializable, IXmlS
         }
 
         //Read in the end of our root element
-        reader.ReadEndElement();
+        if (!emptyRoot)
+            reader.ReadEndElement();
 
         //Read in the end of the enclosing element
         reader.ReadEndElement();
@@ -195,7 +198,7 @@ public class OBROFENDictionary : Dictionary<string,object>, ISerializable, IXmlS
     public TType GetValue<TType>(string key, TType defaultValue)
     {
         string myKey = m_currentKey + "." + key;
-        Type valueType = defaultValue.GetType();
+        Type valueType = typeof(TType);
 
         try
         {
