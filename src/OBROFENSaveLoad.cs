@@ -224,7 +224,7 @@ public class SavedFile
     {
         try
         {
-            using (FileStream fin = new FileStream(filename, FileMode.Open))
+            using (FileStream fin = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (BinaryReader brin = new BinaryReader(fin))
                 {
@@ -346,6 +346,7 @@ public class SavedFile
         }
         catch (Exception)
         {
+            throw;
         }
     }
 
