@@ -45,6 +45,7 @@ public class ObjectiveGridItem : GoalGridItem<Objective>
 			if (i < viewableSteps.Count)
 			{
 				int index = viewableSteps[i];
+				m_steps[i].gameObject.SetActive(true);
 				// Any non-Incomplete step state counts as done, and every step is ticked once the
 				// whole objective is complete.
 				bool isCompleted = objective.IsComplete || (objective.Steps[index].State != ObjectiveStepState.Incomplete);
