@@ -281,7 +281,7 @@ public class ObjectiveManager : MonoBehaviour, ISavable {
 									  && currentMission != null && currentMission.MissionData.MissionID > o.Data.MinimumQuest);
 			if (objectiveUnlocked) {
 				o.SetViewable(true);
-				if (o.SortID < highestPriority.SortID) {
+				if (highestPriority == null || o.SortID < highestPriority.SortID) {
 					highestPriority = o;
 				}
 			}
@@ -418,11 +418,14 @@ public class ObjectiveManager : MonoBehaviour, ISavable {
 			OBROFENSaveData.Dico.Pop();
 		}
 
-		// Saving relies on id order, so indices match the loaded definitions; only the first
-		// m_numObjectives are written, though temporary ones may sort among them.
+		// Saving relies on id order, so indices match the loaded definitions; temporary
+		// objectives are skipped here and saved separately.
 		m_objectives.Sort(SortByID);
-		for (int i = 0; i < m_numObjectives; i++) {
-			m_objectives[i].WriteSaveData(m_objectives[i].Key, i);
+		int slot = 0;
+		for (int i = 0; i < m_objectives.Count && slot < m_numObjectives; i++) {
+			if (m_activeDynamicObjectives.FindIndex(x => (int)x.y == m_objectives[i].ID) < 0) {
+				m_objectives[i].WriteSaveData(m_objectives[i].Key, slot++);
+			}
 		}
 		// The current objective is stored as its position in id order and is -1 if it is missing.
 		OBROFENSaveData.Dico.SetValue("currentObjective", m_objectives.IndexOf(m_currentObjective));
@@ -456,8 +459,11 @@ public class ObjectiveManager : MonoBehaviour, ISavable {
 
 		// Must match the id ordering used when saving so each index maps to the same objective.
 		m_objectives.Sort(SortByID);
-		for (int i = 0; i < m_numObjectives; i++) {
-			m_objectives[i].ReadSaveData(m_objectives[i].Key, i);
+		int slot = 0;
+		for (int i = 0; i < m_objectives.Count && slot < m_numObjectives; i++) {
+			if (m_activeDynamicObjectives.FindIndex(x => (int)x.y == m_objectives[i].ID) < 0) {
+				m_objectives[i].ReadSaveData(m_objectives[i].Key, slot++);
+			}
 		}
 
 		int current = OBROFENSaveData.Dico.GetValue<int>("currentObjective", -1);
