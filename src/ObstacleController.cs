@@ -140,7 +140,7 @@ public class ObstacleController : BaseCharacterController
 			}
 		}
 
-		animationBaseName = string.Empty;
+		playingAnimBaseName = string.Empty;
 	}
 
 	private void PlaySpriteAni(exSpriteAnimation part, exSpriteAnimClip clip)
@@ -263,6 +263,7 @@ public class ObstacleController : BaseCharacterController
             // Keeps the alpha so a fade in progress survives clearing the tint.
             if (sprite != null) {
                 sprite.color = new Color(1, 1, 1, sprite.color.a);
+                sprite.updateFlags |= exPlane.UpdateFlags.Color;
             }
         }
     }
