@@ -67,7 +67,7 @@ public class OptionsCheatObjectives : MonoBehaviour
 		// With 50 objectives, Page2 shows rows 1 to 12 and hides Obj13 to Obj38.
 		if (b - a < this.m_numButtons)
 		{
-			for (int j = b - a + 2; j <= this.m_numButtons; j++)
+			for (int j = Mathf.Max(1, b - a + 2); j <= this.m_numButtons; j++)
 			{
 				base.transform.Find("Obj" + j).gameObject.SetActive(false);
 			}
