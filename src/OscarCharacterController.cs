@@ -502,9 +502,15 @@ public class OscarCharacterController : BaseCharacterController
 	/*	END Control On Idle */
 	public bool IsPlayingContains(string containsString)
 	{
-		if(animation.isPlaying && animation.animation.name.Contains(containsString))
+		if(animation.isPlaying)
 		{
-			return true;
+			foreach (AnimationState state in animation)
+			{
+				if (animation.IsPlaying(state.name) && state.name.Contains(containsString))
+				{
+					return true;
+				}
+			}
 		}
 		
 		return false;
