@@ -193,7 +193,7 @@ public class PathableImplementation
         }
 
         // Repeats the lookup above with the same inputs, so if the list was null it stays null,
-        // and the foreach below then throws.
+        // and is taken as empty below.
         if (listsuitablelocs == null)
         {
             if (NavigationPath.IsHubLocation(referenceloc))
@@ -213,6 +213,11 @@ public class PathableImplementation
                 listsuitablelocs = GetLocationsForHub(hub);
                 liststarts.Add(hub);
             }
+        }
+
+        if (listsuitablelocs == null)
+        {
+            listsuitablelocs = new List<PathLocation>();
         }
 
         // add to the list
@@ -250,7 +255,7 @@ public class PathableImplementation
 
         hub = (NavigationPath.IsHubLocation(referenceloc)) ? referenceloc : m_HubAssociations[referenceloc];
 
-        List<PathLocation> listsuitablelocs = GetLocationsForHub(hub);
+        List<PathLocation> listsuitablelocs = GetLocationsForHub(hub) ?? new List<PathLocation>();
 
         // For CentreHub this yields None, which is skipped. Every other hub contributes its parent
         // as a candidate, alongside its child hubs.
