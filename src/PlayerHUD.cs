@@ -519,6 +519,7 @@ public class PlayerHUD : MonoBehaviour {
 			// added to the selection.
 			if (entity != null)
 			{
+				m_selectedEntities.Clear();
 				m_selectedEntities.Add(entity);
 				
 				// Check that the entity's power is usable
