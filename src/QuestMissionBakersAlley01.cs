@@ -184,7 +184,7 @@ public class QuestMissionBakersAlley01 : ReachWaypointMission
     /// </summary>
     void Update()
     {
-        if (!Alchemisthit && Alchemist.GetHealthNormalised() <= Alchemist.GetOriginalHealth())
+        if (!Alchemisthit && Alchemist.GetHealthNormalised() < 1f && Alchemist.CurrentState == CombatState.FireAtPoint)
         {
             Alchemisthit = true;
             Alchemist.Pop();
