@@ -280,7 +280,7 @@ public class QuestMissionBrightstoneCastle02 : EmptyMission
             }
             // Uses >= rather than ==, but each entity is added only once per destroy event, so
             // this fires when the last captive is freed.
-            if (DestroyedCells.Count >= Stocks.Count + Cells.Count)
+            if (DestroyedCells.Count >= Stocks.Count + Cells.Count && (Cells.Contains(entity) || Stocks.Contains(entity)))
             {
                 StartCoroutine(OutroCutscene());
             }
