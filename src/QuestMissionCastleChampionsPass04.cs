@@ -143,7 +143,8 @@ public class QuestMissionCastleChampionsPass04 : EmptyMission
 				}
 				
 				// Uses >= because the bonus lions can push killCount past the target. m_part2
-				// stays true, so any later kill meets this test again.
+				// stays true, but completion stops this script's destroy events, so no later kill
+				// meets this test again.
 				if (killCount >= killTarget)
 				{
 					SetAllPlayerGroupsVisible( false );
