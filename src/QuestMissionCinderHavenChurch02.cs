@@ -287,6 +287,10 @@ public class QuestMissionCinderHavenChurch02 : KillEnemiesMission
 		if(gate1.GetHealthNormalised() < 1 && !my_check2 && PatrolSpawner01 == -10)
 		{
 			my_check2 = true;
+			if(m_enemyRoad == 1)
+			{
+				StartCoroutine(OutroCutscene());
+			}
 			m_enemyRoad = 0;
 			// Turning off the collider ends the reach phase, so entering it no longer counts.
 			m_collider.gameObject.SetActive(false);
@@ -368,11 +372,15 @@ public class QuestMissionCinderHavenChurch02 : KillEnemiesMission
 			playerSara   = null;
 		}
 
-		// m_enemyRoad is 0 only after the gate phase has started, so the gate dying earlier does
-		// not complete the mission.
+		// m_enemyRoad is 0 only after the gate phase has started, so the gate dying earlier is
+		// recorded and completes the mission once that phase starts.
 		if(gate1 == entity && m_enemyRoad == 0)
 		{
 			StartCoroutine(OutroCutscene());
+		}
+		else if(gate1 == entity)
+		{
+			m_enemyRoad = 1;
 		}
 	}
 }
