@@ -366,9 +366,9 @@ public class QuestMissionCinderHavenChurch03 : KillEnemiesMission
 		{
 			// The && binds tighter than ||, so each hero is tested only while its my_ flag is set.
 			// Only Robin is checked for Attacking; the others are checked for Engaging. Once a
-			// hero is destroyed its flag stays true while its field is nulled, so this line would
-			// dereference null if my_check were still set.
-			if (my_robin && playerRobin.CurrentState == CombatState.Attacking || my_lucius && playerLucius.CurrentState == CombatState.Engaging || my_turk && playerTurk.CurrentState == CombatState.Engaging || my_emelia && playerEmelia.CurrentState == CombatState.Engaging || my_sara && playerSara.CurrentState == CombatState.Engaging)
+			// hero is destroyed its flag stays true while its field is nulled, so each field is
+			// null-checked before its state is read.
+			if (my_robin && playerRobin != null && playerRobin.CurrentState == CombatState.Attacking || my_lucius && playerLucius != null && playerLucius.CurrentState == CombatState.Engaging || my_turk && playerTurk != null && playerTurk.CurrentState == CombatState.Engaging || my_emelia && playerEmelia != null && playerEmelia.CurrentState == CombatState.Engaging || my_sara && playerSara != null && playerSara.CurrentState == CombatState.Engaging)
 			{
 				my_check = false;
 			}
