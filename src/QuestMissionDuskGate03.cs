@@ -344,7 +344,7 @@ public class QuestMissionDuskGate03 : EmptyMission
 				m_EnableCountDown = false;
 			}
 		}
-		if (Input.GetKeyUp("down"))
+		if (!explodeCart && Input.GetKeyUp("down"))
 		{
 			explodeCart = true;
 			StartCoroutine(ExplodeCutscene());
