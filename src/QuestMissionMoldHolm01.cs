@@ -156,7 +156,7 @@ public class QuestMissionMoldHolm01 : ReachWaypointMission
             });
             burrowersReinforcementHard = true;
         }
-        if (m_burrowersID03 == spawnerID && !burrowersReinforcementHard && burrowersSpawn == true && burrowersReinforcement == true)
+        if (m_burrowersID05 == spawnerID && !burrowersReinforcementHard && burrowersSpawn == true && burrowersReinforcement == true)
         {
             CreateSpawner(new SpawnConfig()
             {
