@@ -345,7 +345,10 @@ public class QuestMissionNoonGate01 : EmptyMission
 		// Cart at the checkpoint: the archer walks over to inspect it.
 		if (entity == m_cellCart && m_cartStage == CartStage.ToPos1)
 		{
-			m_sentryCheck01_2.GoAndFollowPath(Page.GetPathByName("_QSentryCheck01"));
+			if (m_sentryCheck01_2 != null)
+			{
+				m_sentryCheck01_2.GoAndFollowPath(Page.GetPathByName("_QSentryCheck01"));
+			}
 			m_cartStage = CartStage.InPos1;
 		}
 		// The archer reaching the cart starts a three-second window in which the sentries must be
