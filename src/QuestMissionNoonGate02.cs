@@ -148,8 +148,8 @@ public class QuestMissionNoonGate02 : EmptyMission
 		sara = m_combatController.GetEntity("Sara", CombatEntityType.Human);
 
 		m_cellCart = DeployEnemy(new EnemyConfig() { CharID = "HayCart", PathName = "_QCart1", Alliance = CombatAlliance.Ally, Behaviour = CombatBehaviour.Basic });
-		// The horse is deployed without the Ally alliance, unlike the cart.
-		m_cellHorse = DeployEnemy(new EnemyConfig() { CharID = "AnimalHorse", PathName = "_QCart1", Behaviour = CombatBehaviour.Basic });
+		// The horse is deployed with the Ally alliance, like the cart.
+		m_cellHorse = DeployEnemy(new EnemyConfig() { CharID = "AnimalHorse", PathName = "_QCart1", Alliance = CombatAlliance.Ally, Behaviour = CombatBehaviour.Basic });
 		AttachEntity(m_cellCart, m_cellHorse, true);
 
 		// Restores the cart health saved at the end of the first page; the stored value is read
@@ -173,7 +173,7 @@ public class QuestMissionNoonGate02 : EmptyMission
 				percentageComplete = 100.0f;
 
 				// The gate is now open, remove it from navmesh
-				if (m_cartStage == CartStage.ToPos1)
+				if (m_cartStage == CartStage.ToPos1 || m_cartStage == CartStage.ToPos2)
 				{
 					// Both carving and the obstacle are turned off so paths can go through the
 					// open gate.
