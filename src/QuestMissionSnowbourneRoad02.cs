@@ -84,9 +84,10 @@ public class QuestMissionSnowbourneRoad02 : KillEnemiesMission
     {
         if (chickenDefenceTeam01IDead && ArcherPatrolDead)
         {
-            // Clearing the flag stops Update from creating a new spawner every frame; it is set
-            // again only when this new spawner's group dies.
+            // Clearing the flags stops Update from creating another spawner; the repeating
+            // spawner created here keeps spawning on its own.
             ArcherPatrolDead = false; 
+            chickenDefenceTeam01IDead = false;
             m_ArcherPatrol = CreateSpawner(new SpawnConfig
             {
                 EnemyGroupName = "ArchersBasic2",
