@@ -191,9 +191,9 @@ public class QuestMissionTribeTown02 : KillEnemiesMission
                     {
                         m_enemiesKilled++;
 
-                        // Uses >= so kills past the target still pass this check; each such kill
-                        // starts another outro.
-                        if (m_enemiesKilled >= NumberOfEnemiesToKill)
+                        // Uses == so only the kill that reaches the target starts the outro; kills
+                        // past the target do not.
+                        if (m_enemiesKilled == NumberOfEnemiesToKill)
                         {
                             StartCoroutine(OutroCutscene());
                         }
