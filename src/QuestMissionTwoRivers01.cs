@@ -84,9 +84,11 @@ public class QuestMissionTwoRivers01 : KillEnemiesMission
 				// Set before anything else; from here on both trigger handlers ignore every
 				// collider, so the fire state is never pushed or popped again.
 				alchemistFlee = true;
-				// Pops whatever state is on top, which assumes an ally in the attack zone pushed
-				// the fire state first.
-				alchemistHero.Pop();
+				// Pops the fire state, which is only on the stack while an ally is in the attack zone.
+				if (triggerContents.Count > 0)
+				{
+					alchemistHero.Pop();
+				}
 				alchemistHero.AllowMovement(true);
 				alchemistHero.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat1"), false, true);
 				SpawnUnit("AttackDogsWithHandler2", 3, "QuestPatrol2");
