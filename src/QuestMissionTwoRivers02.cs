@@ -58,10 +58,11 @@ public class QuestMissionTwoRivers02 : ReachWaypointMission
 
 		if (entity.IsPlayerAlly)
 		{
-			// Any ally entering the first attack zone while in state 0 pushes the fire state
-			// again, since no entry count is kept here.
+			// The first ally entering the first attack zone while in state 0 pushes the fire state
+			// and moves to state 1, so it is pushed only once.
 			if (alchemistState == 0 && collider == "QuestAlchemistAttack1")
 			{
+				alchemistState = 1;
 				alchemistHero.Push(CombatState.FireAtPoint, new CombatStateFireAtPointParams(firePoints1));
 			}
 			else if (alchemistState <= 1)
@@ -91,8 +92,11 @@ public class QuestMissionTwoRivers02 : ReachWaypointMission
 				// must also accept state 2.
 				if (collider == "Quest2RunAway" && (alchemistState == 2 || alchemistState == 3))
 				{
+					if (alchemistState == 3 && triggerContents.Count > 0)
+					{
+						alchemistHero.Pop();
+					}
 					alchemistState = 4;
-					alchemistHero.Pop();
 					alchemistHero.AllowMovement(true);
 					alchemistHero.GoAndFollowPath(Page.GetPathByName("QuestAlchemistRetreat2"), false, true);
 					alchemistGuard.AllowMovement(true);
