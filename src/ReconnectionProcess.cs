@@ -154,7 +154,8 @@ public class ReconnectionProcess : MonoBehaviour
 					}
 					else
 					{
-						throw new Exception("Cannot reconnect. Server doesn't know this user! " + SocialManager.Instance.UserFacebookData.FacebookId);
+						RaidersServer.instance.Logger.SendLog("CheckFacebookUser Failed", "Cannot reconnect. Server doesn't know this user! " + SocialManager.Instance.UserFacebookData.FacebookId);
+						ShowNoConnectionMessage();
 					}
 				}
 				else
@@ -302,9 +303,13 @@ public class ReconnectionProcess : MonoBehaviour
 		m_process.Popup.ShowFrame = true;
 		m_process.Popup.ShowOKButton(true, (popup) =>
 		{
-			// The process is finalised before permissions and friends are fetched, so the later
-			// failure or success of that fetch finalises a process already closed.
-			FinalizeProcess(true);
+			// The popup returns to a loading state while permissions and friends are fetched;
+			// that fetch finalises the process.
+			popup.ShowOKButton(false);
+			popup.ShowCancelButton(false);
+			popup.LoadingAnimActive = true;
+			popup.ShowFrame = false;
+			popup.Message.text = StringLocalisation.Localise("STRING_CONNECTING");
 			if (OnGuestAccountSwitchedToFacebook != null)
 			{
 				OnGuestAccountSwitchedToFacebook();
