@@ -47,6 +47,7 @@ public class ResearchCraftStats : InfoBoxBuilding
                 {
                     var item = researchObjects[0];
                     // There must be at least as many children as shown items, or GetChild throws.
+                    m_rootElement.GetChild(i).gameObject.SetActive(true);
                     m_rootElement.GetChild(i).GetComponent<UISprite>().spriteName = item.hiResPicture;
                     m_rootElement.GetChild(i).GetComponent<UISprite>().color = showNew && item.craftLevel > desc.UpgradeLevel ? new Color(0.0f, 0.0f, 0.0f, 0.27f) : Color.white;
                     m_rootElement.GetChild(i).GetChild(0).gameObject.SetActive(showNew && item.craftLevel == desc.UpgradeLevel);
@@ -65,8 +66,7 @@ public class ResearchCraftStats : InfoBoxBuilding
             }
         }
 
-        // Hides the slots left unused, but slots that were hidden earlier are never set active
-        // again here.
+        // Hides the slots left unused; slots in use are set active again above.
         for (int j = i; j < m_rootElement.childCount; j++)
         {
             m_rootElement.GetChild(j).gameObject.SetActive(false);
