@@ -51,9 +51,8 @@ public class ResearchGridItem : GridItem
 
 		m_image.spriteName = data.hiResPicture;
 		m_imageBG.spriteName = "ui_Research_Lv" + (data.craftLevel + 1);
-		// Silver cost uses the sprite named "amber" and every other currency uses "silver". This
-		// follows the code as written.
-		m_costIcon.spriteName = data.currency == Currencies.Type.Silver ? "ui_map_miss_amber" : "ui_map_miss_silver";
+		// Silver cost uses the sprite named "silver" and every other currency uses "amber".
+		m_costIcon.spriteName = data.currency == Currencies.Type.Silver ? "ui_map_miss_silver" : "ui_map_miss_amber";
 		
 		// A cost of 0 and a time of "-" are shown when the item is at max level or not available.
 		if(!maxReached && available)
