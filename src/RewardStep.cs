@@ -50,7 +50,7 @@ public class RewardStep : ObjectiveStepBase
     {
         // Quest rewards only count when the current quest mission is exactly the one after
         // m_questMission.
-        if (reward.level == DifficultyLevel.Quest && m_questMission + 1 == MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MissionData.MissionID)
+        if (reward.level == DifficultyLevel.Quest && m_questMission > 0 && m_questMission + 1 == MonoSingleton<App>.Instance.MissionManager.CurrentQuestMission.MissionData.MissionID)
         {
             StepFinished();
         }
