@@ -47,14 +47,19 @@ public class SaveProcess : MonoBehaviour
 				{
 					if(flt!=FileTransfertResult.Success)
 					{
-						// A background failure while already offline is dropped without finalising
-						// the process.
+						// A background failure while already offline is dropped silently and the
+						// process finalised.
 						if(RaidersServer.instance.Connected)
 						{
 							// From now on retries show the upload popup even though the process is
 							// a background one.
 							m_forcePopup = true;
 							ShowSaveResult(false);
+						}
+						else
+						{
+							m_process.ClosePopup();
+							m_process.Finalise();
 						}
 					}
 					else
