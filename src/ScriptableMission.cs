@@ -231,6 +231,7 @@ public abstract class ScriptableMission : MonoBehaviour
 
     virtual protected void OnDestroy()
     {
+        StopListeningToEvents();
         m_combatController = null;
         m_currentPage = null;
         m_associateEntityWithSpawn.Clear();
@@ -443,6 +444,7 @@ public abstract class ScriptableMission : MonoBehaviour
     {
         DeployPlayer();
         m_spawningActive = true;
+        OnMissionStart();
         if (OnMissionStarted != null)
         {
             OnMissionStarted();
