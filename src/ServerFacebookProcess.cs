@@ -10,7 +10,10 @@ public class ServerFacebookProcess : ServerProcess
 	/// </summary>
 	public ServerFacebookProcess( ServerProcessType type, System.Action<ServerProcess> function, ConfirmPopup popup, System.Action<bool,ServerFacebookProcess> onFinished ) : base( type, function, false, true )
 	{
-		s_popup = popup;
+		if ( popup != null )
+		{
+			s_popup = popup;
+		}
 		m_onFinished = onFinished;
 	}
 
