@@ -73,9 +73,10 @@ public class SocialBuilding : Building
             if (!senders.ContainsKey(mail.From))
                 senders.Add(mail.From, string.Empty);
 
-        // Assumes at least one mail and that its sender is among the loaded friends; with an empty
-        // list the index throws, and with an unknown sender Find returns null and .Name throws.
-        string firstName = SocialManager.Instance.FacebookFriends.Find(x => (x.UserId == m_mailsToCollect[0].From)).Name;
+        // Assumes at least one mail; with an empty list the index throws. A sender not among the
+        // loaded friends gives an empty name.
+        var firstFriend = SocialManager.Instance.FacebookFriends.Find(x => (x.UserId == m_mailsToCollect[0].From));
+        string firstName = (firstFriend != null) ? firstFriend.Name : string.Empty;
         // "TWOPLUS" receives the count of other senders, e.g. three distinct senders gives the
         // first name plus 2.
         string giftString = (senders.Count == 1) ? string.Format(StringLocalisation.Localise("STRING_GIFT_NOTIFICATION_ONE"), firstName) : string.Format(StringLocalisation.Localise("STRING_GIFT_NOTIFICATION_TWOPLUS"), firstName, senders.Count - 1);
