@@ -639,11 +639,12 @@ public class SpecialPower
 				}
 			} else if ( m_description.powerName == "Throw" )
 			{
-				// Throw ends when its missile is no longer active; nothing here calls Deactivate
-				// or checks whether the callback already ran.
+				// Throw ends when its missile is no longer active; Deactivate leaves discharging so
+				// the callback runs once.
 				if( !m_missileThrown.Active )
 				{
 					m_owner.Controller.ShowBodyPart( BodyPart.PrimaryWeapon, true);
+					Deactivate();
 					m_onPowerFinished();
 				}
 			}
