@@ -42,8 +42,8 @@ public class SquadRow : MonoBehaviour
         m_heroSlot.Clear();
         m_heroSlot.SetCharacterClass(characterClass);
         m_heroSlot.SetupSlot(hasHero ? squadMembers[0] : null, numRequired > 0);
-        // The handler is added on every setup without being removed, so repeated setups add it
-        // more than once.
+        // Any earlier subscription is removed first, so repeated setups add the handler only once.
+        m_heroSlot.OnHeroSwapped -= OnHeroSwapped;
         m_heroSlot.OnHeroSwapped += OnHeroSwapped;
 
         m_lockIcon.SetActive(numRequired > 0);
