@@ -120,7 +120,7 @@ public class StorehouseItemController : EquipmentItemController
 
     public void OnHide()
     {
-        if (Data == null)
+        if (ItemCount == 0 || Data == null)
         {
             return;
         }
@@ -129,7 +129,7 @@ public class StorehouseItemController : EquipmentItemController
 
     public void OnDisplay()
     {
-        if (Data == null)
+        if (ItemCount == 0 || Data == null)
         {
             return;
         }
