@@ -53,7 +53,7 @@ public class TradingPostRewardChance
                     float tempAmountMax = App.Instance.LRPlayer.Currencies.MaxFood;
                     // Stock over max gives a percentage above 1. With a scaling factor of 1 and a
                     // percentage of 0.8, a base chance of 0.5 becomes 0.5 * 0.2 = 0.1. A result
-                    // that turns negative is made positive by Math.Abs in GetChanceFor. A max of 0
+                    // that turns negative is raised to 0 by Math.Max in GetChanceFor. A max of 0
                     // divides by zero.
                     float tempPercentage = tempAmountCurrent / tempAmountMax;
 
@@ -115,6 +115,6 @@ public class TradingPostRewardChance
     /// <returns>The chance for specified reward.</returns>
     public float GetChanceFor(RewardType reward)
     {
-        return Math.Abs(GetChance(reward));
+        return Math.Max(0f, GetChance(reward));
     }  
 }
