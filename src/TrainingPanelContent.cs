@@ -59,9 +59,9 @@ public class TrainingPanelContent : GridPanelContent
         else
         {
             int numItems = MonoSingleton<App>.Instance.CharacterManager.ListCharactersOfClass(tabItem.Data.characterClass, false).Count;
-            // The message treats 3 as the limit, while item setup and the action button allow up
-            // to 3 and block at 4.
-            if (numItems >= 3)
+            // The message matches item setup and the action button, which allow up to 3 and
+            // block at 4.
+            if (numItems >= 4)
             {
                 message = "STRING_ACADEMY_CLASS_TRAINING_LIMIT_REACHED";
             }
