@@ -258,7 +258,15 @@ public class TreeCamera : MonoBehaviour
 	{	
 		// if we cant move - dont
 		if( IsManualControlAllowed==false ) 
+		{
+			// A drag that started before control was blocked still has to end cleanly.
+			if(!isDown && isDragging)
+			{
+				PopLimitMode();
+				isDragging = false;
+			}
 			return;
+		}
 
 		if(isDown)
 		{
@@ -795,6 +803,8 @@ public class TreeCamera : MonoBehaviour
 		// Restrict the movement of the camera.
 		if(limitMode!= LimitMode.None)
 			LimitCamera(newPos);
+		else
+			this.transform.position = newPos;
 		
 		// decelerate camera newVel
 		Vector3 frameDecel = vel.normalized;
