@@ -60,7 +60,7 @@ public class TutorialActionCraftItem : TutorialAction {
 
     private void OnHurryItem() {
         m_slotControl.OnHurryItem -= OnHurryItem;
-        CompleteAction();
+        Complete();
     }
 
     public override void ProcessCommand(Command command) {
