@@ -18,6 +18,17 @@ namespace Tutorial
 		{
 			base.OnExit();
 			CombatController.OnPageMissionStarted -= OnMissionStarted;
+			if(CombatController.GetInstance() != null)
+			{
+				QuestMissionAroundTheRock01 mission = CombatController.GetInstance().CurrentMission as QuestMissionAroundTheRock01;
+				if(mission != null)
+					mission.OnPlayerEnterMiddleArea -= OnPlayerEnterMiddleArea;
+			}
+			if(m_handGO != null)
+			{
+				Object.Destroy(m_handGO);
+				MonoSingleton<App>.Instance.GameTimer.Pause(false);
+			}
 			m_handGO = null;
 		}
 
@@ -36,8 +47,8 @@ namespace Tutorial
 		
 		private void OnPlayerEnterMiddleArea()
 		{
-			// The game timer is paused while the hand prompt shows; it resumes only when the drag
-			// threshold is passed.
+			// The game timer is paused while the hand prompt shows; it resumes when the drag
+			// threshold is passed or the step exits.
 			MonoSingleton<App>.Instance.GameTimer.Pause(true);
 			
 			m_handGO = Object.Instantiate(MonoSingleton<App>.Instance.TutorialManager.m_handUIPrefab) as GameObject;
