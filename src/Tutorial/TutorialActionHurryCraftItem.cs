@@ -18,6 +18,7 @@ public class TutorialActionHurryCraftItem : TutorialAction {
 
     public override void OnExit()
     {
+      UISlotCurrentItem.OnHurryButtonActivated -= OnHurryButtonActivated;
       if (m_highlight != null) {
         // Re-shows the arrow child this step may have hidden, since the highlight object can
         // outlive the step.
