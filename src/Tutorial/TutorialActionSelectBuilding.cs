@@ -37,6 +37,7 @@ public class TutorialActionSelectBuilding : TutorialAction {
 
     public override void Cancel() {
         base.Cancel();
+        Camera.main.GetComponent<TreeCamera>().PopLimitMode();
         MonoSingleton<App>.Instance.TutorialManager.DisableHighlight();
     }
 

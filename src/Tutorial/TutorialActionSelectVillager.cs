@@ -35,6 +35,7 @@ public class TutorialActionSelectVillager : TutorialAction {
     }
 
     public override void Cancel() {
+        Camera.main.GetComponent<TreeCamera>().PopLimitMode();
         MonoSingleton<App>.Instance.TutorialManager.DisableHighlight();
     }
 
