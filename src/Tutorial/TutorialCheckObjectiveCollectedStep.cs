@@ -29,7 +29,7 @@ namespace Tutorial
 
 		void OnPlayerReadyToLeaveTree()
 		{
-			if(MonoSingleton<App>.Instance.ObjectiveManager.CurrentObjective.ID == PreparationObjectiveID)
+			if(MonoSingleton<App>.Instance.ObjectiveManager.CurrentObjective != null && MonoSingleton<App>.Instance.ObjectiveManager.CurrentObjective.ID == PreparationObjectiveID)
 			{
 				// Holds the player in the tree and shows the reminder while the preparation
 				// objective is still current.
