@@ -56,6 +56,10 @@ namespace Tutorial
 		protected override void BeginStep()
 		{
 			base.BeginStep();
+			if( m_arrowGO != null )
+			{
+				Object.Destroy( m_arrowGO );
+			}
 			// Assumes the arrow prefab has a UILabel somewhere in its children.
 			m_arrowGO = Object.Instantiate( MonoSingleton<App>.Instance.TutorialManager.m_arrowUIPrefab ) as GameObject;
 			m_arrowGO.GetComponentInChildren<UILabel>().text = StringLocalisation.Localise("STRING_GUI_RADIAL_HURRY_HEAL");
