@@ -77,7 +77,7 @@ namespace Tutorial
 			{
 				m_arrow = MonoSingleton<App>.Instance.TutorialManager.HighlightUIElement(m_heroSlot.AddButton, new Vector3(0f, 0f, 20f), Vector3.zero, new Vector3(0f, 70f, 0f), Vector3.zero);
 			}
-			else
+			else if(hero != null)
 			{
 				MonoSingleton<App>.Instance.TutorialManager.OnTutorialStepComplete(this);
 			}
