@@ -815,7 +815,8 @@ public class TutorialManager : StateMachine, ISavable
         if (CurrentStep != null) {
             // Boost archery training speed
             var archerTraining = MonoSingleton<App>.Instance.GameDB.QueryTraining("Archer1");
-            m_cacheTrainingTime = archerTraining.craftingTime;
+            if (m_cacheTrainingTime == 0.0f)
+                m_cacheTrainingTime = archerTraining.craftingTime;
             // Archer training is sped up while the guided tutorial runs; OnTutorialEnd restores
             // the cached time.
             archerTraining.craftingTime = 0.09f;
