@@ -142,7 +142,7 @@ public class WantedLevelSystem : ISavable
             int lostWantedLevels = 0;
             if(m_totalSecondsOutsideTheAppDuringCombat > 0)
             {
-                lostWantedLevels = GetNumberOfExpiredWantedPoints(RemainingDecreaseWantedPointsTimerMinutes() - (m_totalSecondsOutsideTheAppDuringCombat / 60f));
+                lostWantedLevels = GetNumberOfExpiredWantedPoints(RemainingDecreaseWantedPointsTimerMinutes());
                 m_totalSecondsOutsideTheAppDuringCombat = 0;
                 if(lostWantedLevels > 0)
                 {
