@@ -80,6 +80,7 @@ public class WeaponCraftItemController : MonoBehaviour
         }
         else
         {
+            m_icon.color = Color.white;
             m_LabelTime.color = Color.white;
             m_LabelCost.color = Color.white;
             m_LabelTime.text = TimeString.GetFormatedTimeString(data.craftingTime);
