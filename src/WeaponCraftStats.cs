@@ -41,6 +41,7 @@ public class WeaponCraftStats : InfoBoxBuilding
                     continue;
 
                 Transform itemSprite = m_rootElement.GetChild(itemCounter);
+                itemSprite.gameObject.SetActive(true);
                 itemSprite.GetComponent<UISprite>().spriteName = item.hiResPicture;
                 // Items above the building's level are drawn as a translucent dark silhouette.
                 itemSprite.GetComponent<UISprite>().color = item.craftLevel > desc.UpgradeLevel ? new Color(0.0f, 0.0f, 0.0f, 0.27f) : Color.white;
@@ -51,7 +52,7 @@ public class WeaponCraftStats : InfoBoxBuilding
             }
         }
 
-        // Leftover slots are hidden, but used slots are never re-activated here.
+        // Leftover slots are hidden; used slots are re-activated above.
         for (int i = itemCounter; i < m_rootElement.childCount; i++)
             m_rootElement.GetChild(i).gameObject.SetActive(false);
     }
