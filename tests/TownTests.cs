@@ -448,6 +448,14 @@ public class TownTests
 		new CmdSelectBuilding { Building = house }.Execute();
 
 		Assert.True(Purse.Silver > silver);
+
+		// The minutes past a credited interval count towards the next: 1.75 and then 0.5
+		// intervals pay two rents.
+		silver = Purse.Silver;
+		PassMinutes(house.Desc.TimeToRent * 1.75f);
+		PassMinutes(house.Desc.TimeToRent * 0.5f);
+		new CmdSelectBuilding { Building = house }.Execute();
+		Assert.Equal(silver + 2 * house.Desc.RentAmount, Purse.Silver);
 	}
 
 	// Job 6: picking up a tree collectable gives its food and takes it off the tree.
