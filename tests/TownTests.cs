@@ -262,6 +262,8 @@ public class TownTests
 		PassMinutes(next.BuildTime);
 		Tap(Graph.BuildersYard);
 		Assert.Same(next, Graph.BuildersYard.Desc);
+		// The builder who upgraded the yard is back with the others.
+		Assert.Equal(Graph.BuildersYard.NumBuilders, Graph.BuildersYard.NumWaiting);
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
