@@ -678,9 +678,9 @@ public class TownTests
 
 		// His default bow went to the store. The storehouse's weapons list it once, beside the
 		// defaults of the heroes in the town (Lucius and Turk share their Hands); its equip button
-		// offers it to the villagers.
-		HousedVillager(app, "Lucius");
-		HousedVillager(app, "Turk");
+		// offers it to the villagers. The heroes' houses stand on spots of their own.
+		Building luciusHouse = HousedVillager(app, "Lucius").GetHouse();
+		Assert.NotEqual(luciusHouse.Location, HousedVillager(app, "Turk").GetHouse().Location);
 		List<string> exceptions = WatchExceptions();
 		Tap(BuildAndOpen("Storehouse_00"));
 		TapRadial("BuildingPrimaryFunction");
