@@ -68,6 +68,14 @@ public class UiTests
 		int waiting = camp.GetNumWaiting();
 		Click(town.Find("ToggleVillager").gameObject);
 		Assert.Equal(waiting + 1, camp.GetNumWaiting());
+		// With the villagers' seats taken and the hero's free, it seats nobody.
+		while (camp.GetNumWaiting() < Campfire.kHeroSeatIndex)
+		{
+			Click(town.Find("ToggleVillager").gameObject);
+		}
+		Click(town.Find("ToggleVillager").gameObject);
+		Assert.Equal(Campfire.kHeroSeatIndex, camp.GetNumWaiting());
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 		int amber = app.LRPlayer.Currencies.Amber;
 		Click(town.Find("Add50Gold").gameObject);
 		Assert.Equal(amber + 5000, app.LRPlayer.Currencies.Amber);
