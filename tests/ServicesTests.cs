@@ -161,6 +161,14 @@ public class ServicesTests
 		Engine.RunFrames(2);
 		UiTests.Click(Object.FindObjectOfType<ToastPanel>().gameObject);
 		Assert.Equal(tokens + app.GameDB.TreeCollectableData.tokenGiftAmount, app.LRPlayer.Currencies.Tokens);
+		// So does the visit mail of a player who is not among the friends.
+		LocalGameServer.Instance.SendMail("FB_Stranger", "FB_" + kPlayerFacebookId, MailType.TreeVisit.ToString(), new Hashtable());
+		app.MailBox.CheckMails();
+		tokens = app.LRPlayer.Currencies.Tokens;
+		new CmdSelectBuilding { Building = tavern }.Execute();
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<ToastPanel>().gameObject);
+		Assert.Equal(tokens + app.GameDB.TreeCollectableData.tokenGiftAmount, app.LRPlayer.Currencies.Tokens);
 
 		// A tap on the tavern and its own radial button invite the player's friends: Facebook's
 		// invite dialog comes up and the radial closes.
