@@ -348,6 +348,37 @@ public class CombatTests
 		Retreat(combat);
 	}
 
+	// Job 30: Turk's ClusterBomb, bought in his powers panel and equipped. In the colosseum he
+	// throws it at a bandit from the HUD's power button and falls to a blow of a bandit (the game's
+	// own damage call) before it lands: it bursts into its sub-bombs, and nothing is thrown.
+	[Fact]
+	public void AClusterBombWhoseThrowerFellLandsWithNoError()
+	{
+		App app = GameFixture.StartNewGameAtQuest("6");
+		MissionTests.JoinTheStorysTroops(app);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		Character turk = TownTests.HousedVillager(app, "Turk");
+		MenuManager.Instance.Exit();
+		BuyAndEquipPower(app, turk, "ClusterBomb");
+		CombatController combat = RaidTheColosseum(app, false);
+		CombatEntity hero = combat.GetHero("Turk");
+		SpecialPower power = hero.GetPower(0);
+		HeroButton(hero).SendMessage("OnClick");
+		CombatEntity bandit = combat.GetActiveEnemies(CombatAlliance.Ally).Find(e => e.IsAlive && e.IsTappable);
+		TapInFight(bandit.transform.position);
+		Assert.True(Engine.RunUntil(() => power.IsActivable, 30f), "the power did not charge");
+		Tap(GameObject.Find("SpecialPower"));
+		Assert.True(power.IsActive, "the power was not used");
+
+		List<string> exceptions = TownTests.WatchExceptions();
+		hero.InflictDamage(hero.CurrentData.CurrentHealth, bandit, false);
+		Assert.True(Engine.RunUntil(() => hero == null, 10f), "Turk did not fall");
+		Engine.RunFor(3f);
+		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
+		Retreat(combat);
+	}
+
 	// The player taps the colosseum's marker on the map, its raid button, then the raid button of
 	// the troop selection (shown from the fifth location on; the first row's hero dropped first
 	// with his X, if asked); then frames run until the first wave's enemies are in.
