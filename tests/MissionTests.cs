@@ -450,6 +450,54 @@ public class MissionTests
 		Assert.True(pagesPlayed > pagesToPlay - 10, pagesPlayed + " of " + pagesToPlay + " pages played");
 	}
 
+	// Job 16: quest 30 raided. On its second page the squad breaks the gate down before the patrol
+	// falls: the page is won once the rest fall. On the third, the hero falls before anyone has
+	// fought, and lies there: no error is logged.
+	[Fact]
+	public void TheChurchQuestGoesOnWithItsGateBrokenEarlyAndItsHeroFallen()
+	{
+		App app = GameFixture.StartNewGameAtQuest("30");
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		app.ArmyManager.AutoFillArmy(quest.MissionData);
+		app.MissionManager.StartMission(quest, false, false);
+		System.Func<string, bool> started = page => Engine.RunUntil(() => TapDialog() || (CurrentScript() != null && CurrentScript().GetType().Name == page && CurrentScript().enabled && CombatController.GetInstance().IsGameInProgress()), kLoadTimeout);
+		Assert.True(started("QuestMissionCinderHavenChurch01"), "the first page did not start");
+		WinPage();
+		Assert.True(started("QuestMissionCinderHavenChurch02"), "the second page did not start");
+		CombatController combat = CombatController.GetInstance();
+		CombatEntity hero = combat.GetActiveEntities(CombatAlliance.Ally).First(e => e.IsHero);
+		Object.FindObjectsOfType<CombatEntity>().First(e => e.CurrentData.CharId == "CemetaryGate").InflictDamage(1000000, hero, false);
+		// The squad strikes down the rest, one a frame as WinPage does, until the page is won.
+		Assert.True(Engine.RunUntil(() =>
+		{
+			TapDialog();
+			if (CurrentScript().GetType().Name != "QuestMissionCinderHavenChurch02")
+			{
+				return true;
+			}
+			CombatEntity enemy = combat.GetActiveEntities(CombatAlliance.Enemy).FirstOrDefault(e => e.IsAlive && !e.IsNeutralObject && !e.TapDisabled && !e.AlwaysVisible);
+			if (enemy != null && !app.GameTimer.IsPaused && combat.GetBattleStage() != BattleStage.CUTSCENE)
+			{
+				enemy.InflictDamage(1000000, hero, false);
+			}
+			return false;
+		}, kLoadTimeout), "the page was not won");
+		Assert.True(started("QuestMissionCinderHavenChurch03"), "the third page did not start");
+		ExceptionCounter counter = ExceptionCounter.Start();
+		try
+		{
+			hero = combat.GetActiveEntities(CombatAlliance.Ally).First(e => e.IsHero);
+			hero.InflictDamage(1000000, null, false);
+			Engine.RunUntil(() => TapDialog(), 15f);
+			Assert.True(counter.Count == 0, counter.First);
+		}
+		finally
+		{
+			counter.Stop();
+		}
+		Retreat();
+	}
+
 	// Job 17: with a storehouse built (the tutorial's first step) and the quest past the second
 	// location, a dynamic mission spawns on its own as game time passes; the villager who brings it
 	// shows a bubble, and the player taps the villager, reads the brief, then picks the mission on
