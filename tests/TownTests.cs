@@ -433,6 +433,9 @@ public class TownTests
 		Assert.Equal(storehouse.Desc.FoodUnitCapacity, Purse.MaxFood);
 		Assert.Equal(storehouse.Desc.FoodUnitCapacity, Purse.Food);
 		Assert.True(bakery.HasResourceOverflow);
+		// With the food the bakery holds back the stock is past the storehouse's room, and the
+		// trading post's customers offer no food.
+		Assert.Equal(0f, app.GameDB.QueryTradingPostRewardChance(DifficultyLevel.Easy, 1).GetChanceFor(RewardType.Food));
 	}
 
 	// Job 5: a house's rent builds up over time and a tap collects it into the silver the
