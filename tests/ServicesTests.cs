@@ -125,6 +125,16 @@ public class ServicesTests
 		Assert.Equal(app.MissionManager.CurrentQuestMission.MissionData.MissionID, LocalGameServer.Instance.GetPlayer("FB_" + kPlayerFacebookId).QuestProgress);
 		Assert.Equal(friendProgress, Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).SelectedFriend.QuestProgress);
 		List<string> exceptions = TownTests.WatchExceptions();
+		// With the server out of reach the friend's town can't be downloaded: the player goes on
+		// offline from the popup and stays home; the next visit reconnects.
+		LocalGameServer.Instance.Online = false;
+		UiTests.Click(Object.FindObjectsOfType<MapFriendMarker>().Single(m => m.SelectedFriend.UserId == kFriendId).gameObject);
+		Engine.RunFrames(2);
+		UiTests.Click(Object.FindObjectOfType<MapFriendInfoPanel>().transform.Find("VisitButton").gameObject);
+		UiTests.Click(ConfirmPopup.ActivePopup.transform.Find("CancelButton").gameObject);
+		LocalGameServer.Instance.Online = true;
+		Assert.Null(ConfirmPopup.ActivePopup);
+		Assert.False(RaidersServer.instance.Connected);
 		app = VisitFriend(app, kFriendId);
 		Assert.Empty(TreeManager.Instance.BuildingGraph.GetBuildingsFromType(Building.eBuildingType.eTavern));
 
@@ -444,6 +454,22 @@ public class ServicesTests
 		GameFixture.Restart();
 		Assert.Equal(userId, RaidersServer.instance.UserID);
 		Assert.Equal(RSLoginType.Guest, RaidersServer.instance.LoginType);
+	}
+
+	// Job 23: a reconnection that finds the signed-in player unknown to the server offers to go on
+	// offline, and its button ends the reconnection.
+	[Fact]
+	public void ReconnectingAPlayerTheServerLostGoesOnOffline()
+	{
+		App app = StartFacebookGame();
+		UiTests.CloseWhatTheStartOpened();
+		RaidersServer.instance.Connected = false;
+		LocalGameServer.Reset();
+		bool? connected = null;
+		app.TriggerReconnectionProcess(true, ok => connected = ok);
+		UiTests.Click(ConfirmPopup.ActivePopup.transform.Find("ConfirmButton").gameObject);
+		Assert.False(connected);
+		Assert.Null(ConfirmPopup.ActivePopup);
 	}
 
 	[Fact]
