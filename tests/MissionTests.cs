@@ -643,6 +643,23 @@ public class MissionTests
 		Assert.True(failures.Count == 0, string.Join("\n", failures));
 	}
 
+	// Job 17: the hostages' mission is still being fought a few seconds into the fight, no hostage
+	// freed yet (no wolves about is not a win).
+	[Fact]
+	public void TheHostagesMissionIsNotWonBeforeItsHostagesAreFreed()
+	{
+		App app = GameFixture.StartNewGame();
+		app.MissionManager.Debug_SetQuestMission(app.GameDB.MissionsGlobal.comingSoonQuestLocationID);
+		MissionData row = app.GameDB.GetAllDynamicMissions().First(r => r.ScriptName == "DynamicMissionReleaseTheHostages");
+		MissionReward reward = new MissionReward(app.MissionManager.CurrentQuestMission.GetMapSection(), RewardType.Wood, DifficultyLevel.Easy, false, 5);
+		Mission mission = new Mission(false, row.LocationIDs.Count > 0 ? row.LocationIDs[0] : "2", app.GameTimer.GetTime(), row.MissionID, reward, -1, true);
+		app.MissionManager.SetDynamicMission(mission, MissionSlot.One);
+		app.ArmyManager.AutoFillArmy(mission.MissionData);
+		Assert.Null(TryPlay(app, row.ScriptName, () => app.MissionManager.StartMission(mission, false, false)));
+		Assert.True(CombatController.GetInstance().IsGameInProgress(), "stage " + CombatController.GetInstance().GetBattleStage());
+		Retreat();
+	}
+
 	// Job 18: the player taps the colosseum's marker on the map, then the raid button of its info
 	// panel; the arena plays its waves in order, each with the script of its row.
 	[Fact]
