@@ -399,7 +399,7 @@ public class ServicesTests
 		Assert.True(scheduled[construction].FireTime <= DateTime.Now.AddMinutes(desc.BuildTime + 1));
 	}
 
-	// Issue 63: the rent reminder, switched on from the options' Notifications page, is scheduled
+	// The rent reminder, switched on from the options' Notifications page, is scheduled
 	// on the next entry into the town for when the homes' rent is full, and nothing is thrown.
 	[Fact]
 	public void TheRentReminderSwitchedOnIsScheduledOnEnteringTheTown()

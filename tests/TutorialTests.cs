@@ -390,7 +390,7 @@ public class TutorialTests
 		Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
 	}
 
-	// Issue 50: the first troop selection opened after the guided steps, quest 4's, plays the
+	// The first troop selection opened after the guided steps, quest 4's, plays the
 	// tutorial's TroopSelection step, which hides the menu's Back button while Wakaba speaks.
 	[Fact]
 	public void TheTroopSelectionStepHidesBack()

@@ -22,9 +22,9 @@ namespace Tutorial
 			// z scale is reset to 1 so the arrow keeps its own x and y size under the new parent.
 			arrow.transform.localScale = new Vector3(arrow.transform.localScale.x,arrow.transform.localScale.y,1);
 			arrow.transform.localPosition = new Vector3(0,120,0);
-			arrow.GetComponentInChildren<UILabel>().text = string.Empty; //need just the arrow, we will have no text (Ticket - LOST-2956)
+			arrow.GetComponentInChildren<UILabel>().text = string.Empty; //need just the arrow, we will have no text
 			base.OnStart();
-			//Locked icon should be invisible (Ticket - LOST-2775)
+			//Locked icon should be invisible
 			MonoSingleton<App>.Instance.TutorialManager.HighlightItem.transform.Find("Anchor").gameObject.SetActive(false);
 		}
 		
