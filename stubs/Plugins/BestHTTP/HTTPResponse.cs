@@ -1,5 +1,5 @@
 // Stand-in for BestHTTP (HTTP client for Unity): only the response that a download hands to its
-// callback. No request goes out from here; see fsrv/fsrvS3Request.cs.
+// callback. No request goes out from here; see fsrvS3Request in fsrv/fsrv.cs.
 using System.Text;
 
 namespace BestHTTP
