@@ -174,8 +174,8 @@ public class EquipmentSuggestionsManager :  ScriptableObject
     }
 
     /// <summary>
-    /// Despite its name this sorts ascending by score difference, where a lower difference means a
-    /// larger gain.
+    /// Sorts by score difference, lowest first: a lower difference means a larger gain, so the
+    /// largest gain comes first.
     /// </summary>
     private int sortByBenefitDescending(Pair<float, Character> a, Pair<float, Character> b)
     {
