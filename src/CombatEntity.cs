@@ -2277,19 +2277,18 @@ public class CombatEntity : StateMachine
 
     private void SendEventInRange(CombatEvent combatEvent, float range, bool includingMyself)
     {
-        // Despite the name, this list holds entities of this entity's own alliance, so only allies
-        // receive the event.
-        List<CombatEntity> enemies = CombatController.GetInstance().GetActiveEntities(m_alliance);
+        // Only entities of this entity's own alliance receive the event.
+        List<CombatEntity> allies = CombatController.GetInstance().GetActiveEntities(m_alliance);
 
-        if (enemies != null)
+        if (allies != null)
         {
-            for (int i = 0; i < enemies.Count; ++i)
+            for (int i = 0; i < allies.Count; ++i)
             {
-                if (includingMyself || enemies[i] != this)
+                if (includingMyself || allies[i] != this)
                 {
-                    if (enemies[i].HasSight && IsWithinRangeFromMyCenter(enemies[i], range))
+                    if (allies[i].HasSight && IsWithinRangeFromMyCenter(allies[i], range))
                     {
-                        enemies[i].ProcessEvent(combatEvent);
+                        allies[i].ProcessEvent(combatEvent);
                     }
                 }
             }
