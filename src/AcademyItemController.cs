@@ -73,10 +73,9 @@ public class AcademyItemController : MonoBehaviour
         classIcon.color = locked ? MonoSingleton<App>.Instance.ArtDB.Colours.LockedItemSiluette : Color.white;
         int numItems = MonoSingleton<App>.Instance.CharacterManager.ListCharactersOfClass(mData.characterClass, false).Count;
 
-        // Despite its name, this is true while training is still allowed, meaning fewer than 4
-        // heroes of the class exist.
-        bool isLimitReached = numItems < 4 ? true : false;
-        lockedMessageLbl.gameObject.SetActive(locked || !isLimitReached);
+        // True while training is still allowed, meaning fewer than 4 heroes of the class exist.
+        bool isBelowLimit = numItems < 4 ? true : false;
+        lockedMessageLbl.gameObject.SetActive(locked || !isBelowLimit);
 
         stackLbl.gameObject.SetActive(!locked);
 
@@ -87,8 +86,8 @@ public class AcademyItemController : MonoBehaviour
             stackLbl.text = numItems.ToString();
 
             // When the class limit is reached, cost and time show as zero.
-            costComponent.Setup(Currencies.Type.Silver, isLimitReached ? data.craftingCost : 0);
-            timeComponent.Setup(isLimitReached ? data.craftingTime : 0f, "-");
+            costComponent.Setup(Currencies.Type.Silver, isBelowLimit ? data.craftingCost : 0);
+            timeComponent.Setup(isBelowLimit ? data.craftingTime : 0f, "-");
 
 
             newOverlay.SetActive(MonoSingleton<App>.Instance.LRPlayer.IsNewClass(mData.characterClass));
