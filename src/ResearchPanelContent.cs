@@ -140,21 +140,21 @@ public class ResearchPanelContent : GridPanelContent
 		
 		string upgradeText = string.Empty;
 		string actionText = "STRING_RADIAL_RESEARCH";
-		// Despite its name, itemAvailable is true when the building cannot yet research this
-		// level, which leads to the upgrade-required text. It is then passed on inverted.
-		bool itemAvailable = !maxReached && !m_researchBuilding.IsResearchAvailable(researchItem.craftLevel);
+		// True when the building cannot yet research this level, which leads to the
+		// upgrade-required text. It is then passed on inverted.
+		bool upgradeRequired = !maxReached && !m_researchBuilding.IsResearchAvailable(researchItem.craftLevel);
 		
 		if(maxReached)
 		{
 			upgradeText = "STRING_RESEARCH_MAX_LEVEL";
 		}
-		else if(itemAvailable)
+		else if(upgradeRequired)
 		{
 			upgradeText = "STRING_RESEARCH_UPGRADE_REQUIRED";
 			actionText = "STRING_GUI_RADIAL_UPGRADE";
 		}
 		
-		researchGridItem.Setup(researchItem, upgradeText, actionText, !itemAvailable, maxReached);
+		researchGridItem.Setup(researchItem, upgradeText, actionText, !upgradeRequired, maxReached);
 	}
 
 	/// <summary>
