@@ -946,11 +946,10 @@ public class MissionManager : MonoBehaviour, ISavable
         if (filteredMissionFrequencies.Count <= chancesIndex)
             chancesIndex = UnityEngine.Random.Range(0, filteredMissionFrequencies.Count);
 
-        // Despite the name, this holds the mission ID, not a list index.
-        int selectedMissionIndex = filteredMissionFrequencies.ElementAt(chancesIndex).missionID;
+        int selectedMissionID = filteredMissionFrequencies.ElementAt(chancesIndex).missionID;
 
         // create the mission instance
-        Mission newMission = new Mission(false, mapLocation, MonoSingleton<App>.Instance.GameTimer.GetTime(), selectedMissionIndex, reward, timeToComplete);
+        Mission newMission = new Mission(false, mapLocation, MonoSingleton<App>.Instance.GameTimer.GetTime(), selectedMissionID, reward, timeToComplete);
 
 
         #region DEBUG_MISSION_HISTORY
