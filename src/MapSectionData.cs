@@ -251,10 +251,9 @@ public class MapSectionData : ISavable
             }
         }
 
-        // Despite its name, this holds the number of ids already used, meaning completed plus
-        // disallowed. Blueprints stay available only while this section offers more ids than that
-        // number.
-        int rewardsLeft = alreadyCompletedIds != null ? alreadyCompletedIds.Count : 0;
+        // The number of ids already used, meaning completed plus disallowed. Blueprints stay
+        // available only while this section offers more ids than that number.
+        int usedIdCount = alreadyCompletedIds != null ? alreadyCompletedIds.Count : 0;
         List<string> blueprints;
         switch (rType)
         {
@@ -279,7 +278,7 @@ public class MapSectionData : ISavable
                 if (blueprints == null || blueprints.Count == 0) {
                     return false;
                 }
-                return blueprints.Count > rewardsLeft;
+                return blueprints.Count > usedIdCount;
             case RewardType.Weapon:
                 return (GetWeaponsAmount(level) > completedData.GetWeaponsAmount(level));
             case RewardType.SpecialPower:
