@@ -2351,27 +2351,27 @@ public class GameDatabase : ScriptableObject
 
 	int ConvertResourceToAmberBase(Currencies.Type resource, int amount)
 	{
-		float mins = 0.0f;
+		float hours = 0.0f;
 		float amberDirectConv = 0.0f;
 
 
 		switch(resource)
 		{
 		case Currencies.Type.Wood:
-			// amount / PerHour gives hours, not minutes; the name is misleading and the call below
-			// multiplies by 60. A PerHour value of 0 divides to infinity.
-			mins = (float)amount / m_prices.WoodPerHour;
+			// amount / PerHour gives hours; the call below multiplies by 60. A PerHour value of 0
+			// divides to infinity.
+			hours = (float)amount / m_prices.WoodPerHour;
 			break;
 		case Currencies.Type.Food:
-			mins = (float)amount / m_prices.FoodPerHour;
+			hours = (float)amount / m_prices.FoodPerHour;
 			break;
 		case Currencies.Type.Stone:
-			mins = (float)amount/ m_prices.StonePerHour;
+			hours = (float)amount/ m_prices.StonePerHour;
 			break;
 		}
 		
 		//1st convert time in minutes to amber
-		amberDirectConv = ConvertMinutesToAmber(mins*60f);// from hours to minutes
+		amberDirectConv = ConvertMinutesToAmber(hours*60f);// from hours to minutes
 
 		return Mathf.Max(1,Mathf.FloorToInt(amberDirectConv));
 	}
