@@ -864,11 +864,11 @@ public class MapController : MonoBehaviour
 			infoPanelOffset = infoPanelHeight;
 		}
 
-		// Despite its name this is a z distance. The camera recentres only when it is more than
-		// 200 units from the marker, offset by infoPanelHeight while a menu is open.
-		float currentZ = Mathf.Abs(cam.transform.position.z - (closest.transform.position.z - infoPanelOffset));
+		// The camera recentres only when it is more than 200 units from the marker in z, offset
+		// by infoPanelHeight while a menu is open.
+		float zDistance = Mathf.Abs(cam.transform.position.z - (closest.transform.position.z - infoPanelOffset));
 
-		if (currentZ > 200.0f)
+		if (zDistance > 200.0f)
 		{
 			CentreCameraOnMarker( closest, true );
 		}
