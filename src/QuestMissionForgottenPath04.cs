@@ -18,9 +18,9 @@ public class QuestMissionForgottenPath04 : KillEnemiesMission
 	private int meatCollected;
 
 	/// <summary>
-	/// Despite the name this is the meat target; only Food loot raises progress toward it.
+	/// The meat target; only Food loot raises progress toward it.
 	/// </summary>
-	private int wolvesToKill = 24;
+	private int meatToCollect = 24;
 
 	private GameObject meatMarker;
 
@@ -56,9 +56,9 @@ public class QuestMissionForgottenPath04 : KillEnemiesMission
 
 	protected override string GetAreaProgress()
 	{
-		if (this.meatCollected < this.wolvesToKill)
+		if (this.meatCollected < this.meatToCollect)
 		{
-			string text = ": " + this.meatCollected + "/" + this.wolvesToKill;
+			string text = ": " + this.meatCollected + "/" + this.meatToCollect;
 			return StringLocalisation.Localise("STRING_QUEST22_PAGE4_OBJECTIVE_01") + text;
 		}
 		// m_bear is set only when the meat is delivered, so null here means the meat still has to
@@ -178,7 +178,7 @@ public class QuestMissionForgottenPath04 : KillEnemiesMission
 	{
 		// Bush packs refill 10 seconds after being wiped out only while meat is still being
 		// gathered and the bear is absent; StopAllSpawners and this guard end the loop.
-		if (this.meatCollected < this.wolvesToKill && this.m_bear == null)
+		if (this.meatCollected < this.meatToCollect && this.m_bear == null)
 		{
 			if (spawnerID == this.m_wolfBush01)
 			{
@@ -229,7 +229,7 @@ public class QuestMissionForgottenPath04 : KillEnemiesMission
 						this.meatCollected++;
 						// meatMarker null keeps the retreat and marker from repeating; break drops
 						// remaining loot in this pick-up.
-						if (this.meatCollected >= this.wolvesToKill && this.meatMarker == null)
+						if (this.meatCollected >= this.meatToCollect && this.meatMarker == null)
 						{
 							this.m_wolvesRetreat = true;
 							this.StopAllSpawners();
@@ -258,7 +258,7 @@ public class QuestMissionForgottenPath04 : KillEnemiesMission
 	{
 		base.OnEntityEntered(entity, collider);
 		// m_bearKilled stops a second bear from being summoned once m_bear's flow has ended.
-		if (entity.IsPlayerAlly && collider == "_QuestDropMeat" && this.meatCollected >= this.wolvesToKill && this.m_bear == null && !this.m_bearKilled)
+		if (entity.IsPlayerAlly && collider == "_QuestDropMeat" && this.meatCollected >= this.meatToCollect && this.m_bear == null && !this.m_bearKilled)
 		{
 			base.RemoveMarker(this.meatMarker);
 			this.m_bear = base.DeployEnemy(new EnemyConfig
