@@ -605,9 +605,8 @@ public class EquipmentSuggestionsManager :  ScriptableObject
         }
     }
 
-    private int SortCharacterByLevelDecending(Character c1, Character c2)
+    private int SortCharacterByLevelAscending(Character c1, Character c2)
     {
-        // Despite its name this gives ascending level order.
         return c1.CharacterData.Level - c2.CharacterData.Level;
     }
 
