@@ -15,8 +15,8 @@ public class QuestMissionMorassGlen03 : DestroyObjectsMission
 
     private int enemyLevel = -1;
 
-    private int m_Swordsman03ID = -1;
-    private int m_Archers03ID = -1;
+    private int m_TribeArchers03ID = -1;
+    private int m_TribeSwordsmen03ID = -1;
 
     private bool spawnersActive;
 
@@ -59,10 +59,9 @@ public class QuestMissionMorassGlen03 : DestroyObjectsMission
         {
             spawnersActive = true;
 
-            // Despite the names, m_Swordsman03ID spawns archers and m_Archers03ID swordsmen; each
-            // is refilled from its own branch below.
-            m_Swordsman03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeArchers3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 3.5f });
-            m_Archers03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeSwordsmen3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 3f });
+            // Each group is refilled from its own branch below.
+            m_TribeArchers03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeArchers3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 3.5f });
+            m_TribeSwordsmen03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeSwordsmen3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 3f });
         }
     }
 
@@ -84,17 +83,17 @@ public class QuestMissionMorassGlen03 : DestroyObjectsMission
         // 12 can be made when both groups fall in the same step.
         if (reinforceNumber <= 10)
         {
-            if (spawnerID == m_Swordsman03ID)
+            if (spawnerID == m_TribeArchers03ID)
             {
                 reinforceNumber++;
                 // Replacement groups wait 10 seconds, against the first pair's 3 to 3.5.
-                m_Swordsman03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeArchers3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 10 });
+                m_TribeArchers03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeArchers3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 10 });
             }
 
-            if (spawnerID == m_Archers03ID)
+            if (spawnerID == m_TribeSwordsmen03ID)
             {
                 reinforceNumber++;
-                m_Archers03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeSwordsmen3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 10 });
+                m_TribeSwordsmen03ID = CreateSpawner(new SpawnConfig { EnemyGroupName = "TribeSwordsmen3", PathName = "Road1", EnemyNumber = 3, Alliance = CombatAlliance.Neutral, InitialDelay = 10 });
             }
         }
     }
