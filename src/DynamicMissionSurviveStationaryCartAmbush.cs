@@ -17,11 +17,11 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 	/// </summary>
 	private int	m_sentryID02 = -1;
 	/// <summary>
-	/// Despite the names, m_Archery02ID tracks the swordsmen opener and m_Archery01ID tracks the
+	/// m_Swordsmen01ID tracks the swordsmen opener and m_Archery01ID tracks the
 	/// archers-with-leader opener of the ambush.
 	/// </summary>
 	private int	m_Archery01ID = -1;
-	private int	m_Archery02ID = -1;
+	private int	m_Swordsmen01ID = -1;
 
 	/// <summary>
 	/// Two chains of follow-ups: odd IDs follow the swordsman line and even IDs follow the archer
@@ -198,7 +198,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 				// Set before spawning so that neither a later Road1 group nor OnEntityEntered
 				// starts a second ambush.
 				m_check = 0;
-				m_Archery02ID = CreateSpawner(new SpawnConfig() {
+				m_Swordsmen01ID = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
 					PathName="Road2",
 					PathReversed=true,
@@ -222,7 +222,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 			// Each step fires when its predecessor's spawner loses a group, and only if its own
 			// slot is still -1. A swordsman chain is ID01 → 03 → 05 → 07 → 09, and the archer
 			// chain is ID02 → 04 → 06 → 08 → 10; after the tenth slot nothing more spawns.
-			if (m_Archery02ID == spawnerID && m_BackupID01 == -1)
+			if (m_Swordsmen01ID == spawnerID && m_BackupID01 == -1)
 			{
 				m_BackupID01 = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
@@ -344,7 +344,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 			// against 0 and 3 on easy).
 			if (m_sentryID02 == spawnerID & m_check == -1){
 				m_check = 0;
-				m_Archery02ID = CreateSpawner(new SpawnConfig() {
+				m_Swordsmen01ID = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
 					PathName="Road2",
 					PathReversed=true,
@@ -363,7 +363,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 				});
 			}
 					
-			if (m_Archery02ID == spawnerID && m_BackupID01 == -1)
+			if (m_Swordsmen01ID == spawnerID && m_BackupID01 == -1)
 			{
 				m_BackupID01 = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
@@ -484,7 +484,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 			// with somewhat smaller archer groups.
 			if (m_sentryID02 == spawnerID & m_check == -1){
 				m_check = 0;
-				m_Archery02ID = CreateSpawner(new SpawnConfig() {
+				m_Swordsmen01ID = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
 					PathName="Road2",
 					PathReversed=true,
@@ -503,7 +503,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 				});
 			}
 			
-			if (m_Archery02ID == spawnerID && m_BackupID01 == -1)
+			if (m_Swordsmen01ID == spawnerID && m_BackupID01 == -1)
 			{
 				m_BackupID01 = CreateSpawner(new SpawnConfig() {
 					EnemyGroupBaseName="SwordsmenBasic",
@@ -629,7 +629,7 @@ public class DynamicMissionSurviveStationaryCartAmbush : SurvivalMission
 		// first starts the ambush.
 		if (entity.IsPlayerControllable && collider == "Middle" && m_check == -1){
 			m_check = 0;
-			m_Archery02ID = CreateSpawner(new SpawnConfig() {
+			m_Swordsmen01ID = CreateSpawner(new SpawnConfig() {
 				EnemyGroupBaseName="SwordsmenBasic",
 				PathName="Road2",
 				PathReversed=true,
