@@ -13,11 +13,11 @@ public class DynamicMissionDestroySupplyCamp : DestroyObjectsMission
     int Swordsmen03ID = -1;
     int Swordsmen04ID = -1;
     /// <summary>
-    /// Despite their names, Archery03ID and Archery04ID hold the IDs of sword and alchemist waves;
-    /// they serve only as once-only flags.
+    /// Swordsmen05ID and Alchemist02ID hold the IDs of a sword and an alchemist wave; they serve
+    /// only as once-only flags.
     /// </summary>
-    int Archery03ID = -1;
-    int Archery04ID = -1;
+    int Swordsmen05ID = -1;
+    int Alchemist02ID = -1;
     int Alchemist01ID = -1;
 
     protected override void OnMissionSetup()
@@ -177,9 +177,9 @@ public class DynamicMissionDestroySupplyCamp : DestroyObjectsMission
                 TotalGroupsToSpawn = 1
             });
         }
-        if (Swordsmen02ID == spawnerID && Archery03ID == -1)
+        if (Swordsmen02ID == spawnerID && Swordsmen05ID == -1)
         {
-            Archery03ID = CreateSpawner(new SpawnConfig
+            Swordsmen05ID = CreateSpawner(new SpawnConfig
             {
                 EnemyGroupBaseName = "SwordsmenWithHeavy",
                 PathName = "Road2",
@@ -187,9 +187,9 @@ public class DynamicMissionDestroySupplyCamp : DestroyObjectsMission
                 TotalGroupsToSpawn = 1
             });
         }
-        if (Swordsmen03ID == spawnerID && Archery04ID == -1)
+        if (Swordsmen03ID == spawnerID && Alchemist02ID == -1)
         {
-            Archery04ID = CreateSpawner(new SpawnConfig
+            Alchemist02ID = CreateSpawner(new SpawnConfig
             {
                 EnemyGroupBaseName = "AlchemistsWithEscort",
                 PathName = "Road2",
