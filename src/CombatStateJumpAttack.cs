@@ -51,7 +51,7 @@ public class CombatStateJumpAttack : CombatStateBase
 		this.m_path = this.m_logic.Path;
 		// The spawner holds five groups of one unit each and releases them only when PopGroup is
 		// called below.
-		int num = currentMission.CreateSpawner(new SpawnConfig
+		int spawnerID = currentMission.CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "BombFrogs",
 			EnemyNumber = 1,
@@ -60,7 +60,7 @@ public class CombatStateJumpAttack : CombatStateBase
 			ManualRelease = true,
 			PathName = this.m_logic.Path.name
 		});
-		this.m_spawner = currentMission.GetSpawner(num);
+		this.m_spawner = currentMission.GetSpawner(spawnerID);
 		// Parented at zero offset so each released unit appears under the boss wherever it is
 		// circling.
 		this.m_spawner.transform.parent = this.m_logic.transform;
@@ -224,11 +224,11 @@ public class CombatStateJumpAttack : CombatStateBase
 	/// </summary>
 	private void CircleAround(float distance, float angular)
 	{
-		float num = App.Instance.GameTimer.GetDeltaTime() * 1.5f;
+		float step = App.Instance.GameTimer.GetDeltaTime() * 1.5f;
 		// The 50 limit is checked after the step, so the first call from zero still moves
 		// outwards.
-		this.m_dist = ((!this.m_outwards) ? (this.m_dist - distance * num) : (this.m_dist + distance * num));
-		this.m_angle = ((!this.m_clockwise) ? (this.m_angle - angular * num) : (this.m_angle + angular * num));
+		this.m_dist = ((!this.m_outwards) ? (this.m_dist - distance * step) : (this.m_dist + distance * step));
+		this.m_angle = ((!this.m_clockwise) ? (this.m_angle - angular * step) : (this.m_angle + angular * step));
 		if (this.m_angle > 360f)
 		{
 			this.m_angle -= 360f;
