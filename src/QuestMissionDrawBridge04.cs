@@ -299,125 +299,125 @@ public class QuestMissionDrawBridge04 : EmptyMission
 
 	private void SpawnEnemyWaves()
 	{
-		float num = 0f;
+		float initialDelay = 0f;
 		// Each wave spawner repeats every 40 seconds, and TotalGroupsToSpawn of 0 is used for
 		// every spawner here, which then run until StopAllSpawners is called.
-		float num2 = 40f;
-		int num3 = 2;
-		int num4 = 0;
+		float spawnDelay = 40f;
+		int enemyNumber = 2;
+		int archerCount = 0;
 		List<CombatEntity> activeEntities = m_combatController.GetActiveEntities(CombatAlliance.Ally);
 		foreach (CombatEntity item in activeEntities)
 		{
 			if (item.CurrentData.GetClass() == ECharacterClass.Archer)
 			{
-				num4++;
+				archerCount++;
 			}
 		}
-		num3 = 2;
+		enemyNumber = 2;
 		// With at most one archer in the player's squad, the focused-aggressive groups spawn one
 		// enemy instead of two.
-		if (num4 <= 1)
+		if (archerCount <= 1)
 		{
-			num3 = 1;
+			enemyNumber = 1;
 		}
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "SwordsmenBasic2",
 			PathName = "Road1",
 			PathReversed = false,
-			EnemyNumber = num3,
-			InitialDelay = num,
+			EnemyNumber = enemyNumber,
+			InitialDelay = initialDelay,
 			IsRunning = true,
 			Behaviour = CombatBehaviour.FocusedAggressive,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
 		// Wave starts are staggered by 5 seconds, so the seven spawners first fire at 0, 5, 10,
 		// 15, 20, 25 and 30 seconds.
-		num += 5f;
+		initialDelay += 5f;
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "SwordsmenWithHeavy2",
 			PathName = "Bush3",
 			PathReversed = true,
 			EnemyNumber = 3,
-			InitialDelay = num,
+			InitialDelay = initialDelay,
 			IsRunning = true,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
-		num += 5f;
+		initialDelay += 5f;
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "SwordsmenBasic2",
 			PathName = "Bush3",
 			PathReversed = false,
 			EnemyNumber = 3,
-			InitialDelay = num,
+			InitialDelay = initialDelay,
 			IsRunning = true,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
-		num += 5f;
+		initialDelay += 5f;
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "HeavySwordsmenBasic2",
 			PathName = "Road1",
 			PathReversed = true,
 			EnemyNumber = 3,
-			InitialDelay = num,
+			InitialDelay = initialDelay,
 			IsRunning = true,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
-		num += 5f;
-		num3 = 2;
-		if (num4 <= 1)
+		initialDelay += 5f;
+		enemyNumber = 2;
+		if (archerCount <= 1)
 		{
-			num3 = 1;
+			enemyNumber = 1;
 		}
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "SwordsmenBasic1",
 			PathName = "Bush1",
 			PathReversed = true,
-			EnemyNumber = num3,
-			InitialDelay = num,
+			EnemyNumber = enemyNumber,
+			InitialDelay = initialDelay,
 			IsRunning = true,
 			Behaviour = CombatBehaviour.FocusedAggressive,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
-		num += 5f;
+		initialDelay += 5f;
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "AttackDogs2",
 			PathName = "Bush3",
 			PathReversed = false,
 			EnemyNumber = 2,
-			InitialDelay = num,
+			InitialDelay = initialDelay,
 			IsRunning = true,
 			Alliance = CombatAlliance.Enemy,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
-		num += 5f;
-		num3 = 2;
-		if (num4 <= 1)
+		initialDelay += 5f;
+		enemyNumber = 2;
+		if (archerCount <= 1)
 		{
-			num3 = 1;
+			enemyNumber = 1;
 		}
 		CreateSpawner(new SpawnConfig
 		{
 			EnemyGroupName = "AttackDogs2",
 			PathName = "Road2",
 			PathReversed = false,
-			EnemyNumber = num3,
-			InitialDelay = num,
+			EnemyNumber = enemyNumber,
+			InitialDelay = initialDelay,
 			IsRunning = true,
 			Alliance = CombatAlliance.Enemy,
 			Behaviour = CombatBehaviour.FocusedAggressive,
-			SpawnDelay = num2,
+			SpawnDelay = spawnDelay,
 			TotalGroupsToSpawn = 0
 		});
 	}
