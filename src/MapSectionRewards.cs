@@ -358,11 +358,11 @@ public class MapSectionRewards : ISavable
     {
         // The section counts as complete only when collected counts match the totals for
         // blueprints, weapons, refugees, acorns and special powers at all three difficulties.
-        bool flag = sData.EBlueprintNames.Count == m_cData.EBlueprintNames.Count && sData.MBlueprintNames.Count == m_cData.MBlueprintNames.Count && sData.HBlueprintNames.Count == m_cData.HBlueprintNames.Count;
-        bool flag2 = sData.EWeapons == m_cData.EWeapons && sData.MWeapons == m_cData.MWeapons && sData.HWeapons == m_cData.HWeapons;
-        bool flag3 = sData.ERefugee == m_cData.ERefugee && sData.MRefugee == m_cData.MRefugee && sData.HRefugee == m_cData.HRefugee;
-        bool flag4 = sData.EAcorn == m_cData.EAcorn && sData.MAcorn == m_cData.MAcorn && sData.HAcorn == m_cData.HAcorn;
-        bool flag5 = sData.ESpecialPowersNames.Count == m_cData.ESpecialPowersNames.Count && sData.MSpecialPowersNames.Count == m_cData.MSpecialPowersNames.Count && sData.HSpecialPowersNames.Count == m_cData.HSpecialPowersNames.Count;
-        return flag && flag2 && flag3 && flag4 && flag5;
+        bool blueprintsMatch = sData.EBlueprintNames.Count == m_cData.EBlueprintNames.Count && sData.MBlueprintNames.Count == m_cData.MBlueprintNames.Count && sData.HBlueprintNames.Count == m_cData.HBlueprintNames.Count;
+        bool weaponsMatch = sData.EWeapons == m_cData.EWeapons && sData.MWeapons == m_cData.MWeapons && sData.HWeapons == m_cData.HWeapons;
+        bool refugeesMatch = sData.ERefugee == m_cData.ERefugee && sData.MRefugee == m_cData.MRefugee && sData.HRefugee == m_cData.HRefugee;
+        bool acornsMatch = sData.EAcorn == m_cData.EAcorn && sData.MAcorn == m_cData.MAcorn && sData.HAcorn == m_cData.HAcorn;
+        bool powersMatch = sData.ESpecialPowersNames.Count == m_cData.ESpecialPowersNames.Count && sData.MSpecialPowersNames.Count == m_cData.MSpecialPowersNames.Count && sData.HSpecialPowersNames.Count == m_cData.HSpecialPowersNames.Count;
+        return blueprintsMatch && weaponsMatch && refugeesMatch && acornsMatch && powersMatch;
     }
 }
