@@ -210,12 +210,12 @@ public class DynamicMissionTribeTownGate : UseObjectMission
 		// The slide distance is 1.5 sprite widths, divided by 100, times the completion value. The
 		// left half moves by the negative amount and the right half by the positive amount, both
 		// measured from the same starting x.
-		float num = this.gate1.GetComponentInChildren<exSprite>().width * -1.5f / 100f;
-		float num2 = num * this.GetCompletionPercentage();
-		this.gate1.transform.position = new Vector3(this.m_xstartGate + num2, this.gate1.transform.position.y, this.gate1.transform.position.z);
-		float num3 = this.gate2.GetComponentInChildren<exSprite>().width * 1.5f / 100f;
-		float num4 = num3 * this.GetCompletionPercentage();
-		this.gate2.transform.position = new Vector3(this.m_xstartGate + num4, this.gate2.transform.position.y, this.gate2.transform.position.z);
+		float gate1Travel = this.gate1.GetComponentInChildren<exSprite>().width * -1.5f / 100f;
+		float gate1Offset = gate1Travel * this.GetCompletionPercentage();
+		this.gate1.transform.position = new Vector3(this.m_xstartGate + gate1Offset, this.gate1.transform.position.y, this.gate1.transform.position.z);
+		float gate2Travel = this.gate2.GetComponentInChildren<exSprite>().width * 1.5f / 100f;
+		float gate2Offset = gate2Travel * this.GetCompletionPercentage();
+		this.gate2.transform.position = new Vector3(this.m_xstartGate + gate2Offset, this.gate2.transform.position.y, this.gate2.transform.position.z);
 		if (this.IsInUse)
 		{
 			this.gate1.Controller.PlayAnimationWithCheck("Open");
