@@ -595,11 +595,11 @@ public class DynamicMissionDeepBurn : KillEnemiesMission
     /// </summary>
     protected int GetCompletionSinglePercentage(CombatEntity entity)
     {
-        float num = 0f;
-        float num2 = 0f;
-        num2 += m_timeUsed[entity];
-        num = num2 / my_Totaltime;
-        int result = Mathf.Clamp((int)(num * 100f), 0, 100);
+        float fraction = 0f;
+        float usedSeconds = 0f;
+        usedSeconds += m_timeUsed[entity];
+        fraction = usedSeconds / my_Totaltime;
+        int result = Mathf.Clamp((int)(fraction * 100f), 0, 100);
         return result;
     }
 
@@ -609,14 +609,14 @@ public class DynamicMissionDeepBurn : KillEnemiesMission
     /// </summary>
     protected int GetCompletionPercentage()
     {
-        float num = 0f;
-        float num2 = 0f;
+        float fraction = 0f;
+        float usedSeconds = 0f;
         foreach (KeyValuePair<CombatEntity, float> item in m_timeUsed)
         {
-            num2 += item.Value;
+            usedSeconds += item.Value;
         }
-        num = num2 / my_Totaltime;
-        int result = Mathf.Clamp((int)(num * 100f), 0, 100);
+        fraction = usedSeconds / my_Totaltime;
+        int result = Mathf.Clamp((int)(fraction * 100f), 0, 100);
         return result;
     }
 }
