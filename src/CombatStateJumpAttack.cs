@@ -55,7 +55,7 @@ public class CombatStateJumpAttack : CombatStateBase
 		{
 			EnemyGroupName = "BombFrogs",
 			EnemyNumber = 1,
-			TotalGroupsToSpawn = 5,
+			TotalGroupsToSpawn = cNumberOfFrogs,
 			Alliance = this.m_logic.Alliance,
 			ManualRelease = true,
 			PathName = this.m_logic.Path.name
@@ -132,9 +132,9 @@ public class CombatStateJumpAttack : CombatStateBase
 		{
 			// Only x is lerped towards zero, and y and z are kept; for example a start at x = 8
 			// reaches x = 4 after half a second.
-			float t = Mathf.Min(1f, this.m_timer / 1f);
+			float t = Mathf.Min(1f, this.m_timer / cMoveCentre);
 			this.m_logic.transform.position = new Vector3(Mathf.Lerp(this.m_startPoint.x, 0f, t), this.m_logic.transform.position.y, this.m_logic.transform.position.z);
-			if (this.m_timer >= 1f)
+			if (this.m_timer >= cMoveCentre)
 			{
 				this.m_timer = 0f;
 				this.m_jumpState = CombatStateJumpAttack.JumpState.Attacking;
@@ -142,7 +142,7 @@ public class CombatStateJumpAttack : CombatStateBase
 				// back to for landing.
 				this.m_startPoint = this.m_logic.transform.position;
 				// The first unit drops 0.8 s after circling starts.
-				this.m_subtimer = 0.8f;
+				this.m_subtimer = cAttackSpeed;
 			}
 			break;
 		}
@@ -150,7 +150,7 @@ public class CombatStateJumpAttack : CombatStateBase
 		// Attacking.
 		case CombatStateJumpAttack.JumpState.Circling:
 			this.CircleAround(50f, 70f);
-			if (this.m_timer >= 0.5f)
+			if (this.m_timer >= cCirclingTime)
 			{
 				this.m_jumpState = CombatStateJumpAttack.JumpState.Attacking;
 				this.m_timer = 0f;
@@ -171,11 +171,11 @@ public class CombatStateJumpAttack : CombatStateBase
 				leader.Push(CombatState.Animation, new CombatEvent(CombatEventType.Params, "Landing"));
 				// Adding rather than assigning keeps the spacing at 0.8 s even when a frame
 				// overshoots below zero.
-				this.m_subtimer += 0.8f;
+				this.m_subtimer += cAttackSpeed;
 			}
 			// The phase ends after five seconds or once all five groups are out, whichever comes
 			// first; with 0.8 s spacing, five drops take about 4 s.
-			if (this.m_timer >= 5f || !this.m_spawner.HasGroupsToPop())
+			if (this.m_timer >= cAttackingTime || !this.m_spawner.HasGroupsToPop())
 			{
 				this.m_jumpState = CombatStateJumpAttack.JumpState.LandingTell;
 				this.m_timer = 0f;
@@ -184,11 +184,11 @@ public class CombatStateJumpAttack : CombatStateBase
 				this.m_logic.RangeFinder.Show = true;
 				// The two-second tween back to the centre matches the two-second landing tell, so
 				// the ring stays fixed on the landing spot.
-				TweenPosition.Begin(this.m_logic.gameObject, 2f, this.m_startPoint);
+				TweenPosition.Begin(this.m_logic.gameObject, cLandingTellTime, this.m_startPoint);
 			}
 			break;
 		case CombatStateJumpAttack.JumpState.LandingTell:
-			if (this.m_timer >= 2f)
+			if (this.m_timer >= cLandingTellTime)
 			{
 				this.m_logic.Controller.FadeOut(1f, false);
 				this.m_logic.Controller.PlayAnimation("Landing");
@@ -224,7 +224,7 @@ public class CombatStateJumpAttack : CombatStateBase
 	/// </summary>
 	private void CircleAround(float distance, float angular)
 	{
-		float step = App.Instance.GameTimer.GetDeltaTime() * 1.5f;
+		float step = App.Instance.GameTimer.GetDeltaTime() * cCirclingSpeed;
 		// The 50 limit is checked after the step, so the first call from zero still moves
 		// outwards.
 		this.m_dist = ((!this.m_outwards) ? (this.m_dist - distance * step) : (this.m_dist + distance * step));

@@ -92,9 +92,9 @@ public class CombatStatePounce : CombatStateBase
 			break;
 		case CombatStatePounce.JumpState.Jump:
 		{
-			float t = Mathf.Min(1f, this.m_timer / 0.5f);
+			float t = Mathf.Min(1f, this.m_timer / cMoveTarget);
 			this.m_logic.transform.position = Vector3.Lerp(this.m_startPoint, this.m_pounceDestination, t);
-			if (this.m_timer >= 0.5f)
+			if (this.m_timer >= cMoveTarget)
 			{
 				this.m_timer = 0f;
 				this.m_logic.SetupNavigation(this.m_path, false);

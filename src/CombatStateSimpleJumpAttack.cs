@@ -80,7 +80,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 			break;
 		case CombatStateSimpleJumpAttack.JumpState.MoveTarget:
 		{
-			float t = Mathf.Min(1f, this.m_timer / 1f);
+			float t = Mathf.Min(1f, this.m_timer / cMoveTarget);
 			// The target is read every frame, so the leap follows it; a target that becomes null
 			// during the move leaves the leap heading for its last known position.
 			if (this.m_logic.CurrentTarget != null)
@@ -88,7 +88,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 				this.m_targetPoint = this.m_logic.CurrentTarget.transform.position;
 			}
 			this.m_logic.transform.position = Vector3.Lerp(this.m_startPoint, this.m_targetPoint, t);
-			if (this.m_timer >= 1f)
+			if (this.m_timer >= cMoveTarget)
 			{
 				this.m_timer = 0f;
 				this.m_jumpState = CombatStateSimpleJumpAttack.JumpState.LandingTell;
@@ -101,7 +101,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 			break;
 		}
 		case CombatStateSimpleJumpAttack.JumpState.LandingTell:
-			if (this.m_timer >= 2f)
+			if (this.m_timer >= cLandingTellTime)
 			{
 				this.m_logic.Controller.FadeOut(1f, false);
 				this.m_logic.Controller.PlayAnimation("Landing");
