@@ -65,7 +65,7 @@ public class AreaDamage : MonoBehaviour
 					if (current.IsWithinRangeFromMyCenter(base.transform.position, this.m_radius) && current.CanReactToGrenade)
 					{
 						// Enemies inside the radius flee for a random 2 to 3 seconds.
-						current.ProcessEvent(new CombatEventBombSpotted(new CombatStateEscapeParams(base.transform.position, FGRandom.GetRandomFloat(2f, 3f), 0f)));
+						current.ProcessEvent(new CombatEventBombSpotted(new CombatStateEscapeParams(base.transform.position, FGRandom.GetRandomFloat(cMinRunawayTime, cMaxRunawayTime), 0f)));
 					}
 				}
 			}
