@@ -76,7 +76,7 @@ public class CombatStateJumpAttack : CombatStateBase
 		this.m_jumpState = CombatStateJumpAttack.JumpState.Jump;
 		// Zero damage over the power's effect range, so nearby units feel the take-off without
 		// losing health.
-		CombatController.GetInstance().TriggerRadiusDamage(0, (float)this.m_logic.ActivePower.Data.rangeEffect, 360, this.m_logic.transform.position, this.m_logic.Alliance, this.m_logic, string.Empty, true, 1);
+		CombatController.GetInstance().TriggerRadiusDamage(0, this.m_logic.ActivePower.Data.rangeEffect, 360, this.m_logic.transform.position, this.m_logic.Alliance, this.m_logic, string.Empty, true, 1);
 		this.m_startPoint = this.m_logic.transform.position;
 		this.m_dist = (this.m_angle = 0f);
 		this.m_timer = (this.m_subtimer = 0f);
@@ -180,7 +180,7 @@ public class CombatStateJumpAttack : CombatStateBase
 				this.m_jumpState = CombatStateJumpAttack.JumpState.LandingTell;
 				this.m_timer = 0f;
 				this.m_logic.RangeFinder.Colour = App.Instance.GameDB.Combat.EnemyGrenadeRangeColour;
-				this.m_logic.RangeFinder.Radius = (float)this.m_logic.ActivePower.Data.rangeEffect;
+				this.m_logic.RangeFinder.Radius = this.m_logic.ActivePower.Data.rangeEffect;
 				this.m_logic.RangeFinder.Show = true;
 				// The two-second tween back to the centre matches the two-second landing tell, so
 				// the ring stays fixed on the landing spot.

@@ -38,7 +38,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 		this.m_jumpState = CombatStateSimpleJumpAttack.JumpState.Jump;
 		this.m_startPoint = this.m_logic.transform.position;
 		this.m_targetPoint = this.m_startPoint;
-		CombatController.GetInstance().TriggerRadiusDamage(0, (float)this.m_logic.ActivePower.Data.rangeEffect, 360, this.m_logic.transform.position, this.m_logic.Alliance, this.m_logic, string.Empty, true, 1);
+		CombatController.GetInstance().TriggerRadiusDamage(0, this.m_logic.ActivePower.Data.rangeEffect, 360, this.m_logic.transform.position, this.m_logic.Alliance, this.m_logic, string.Empty, true, 1);
 	}
 
 	public override void OnExit(OBROFENState nextState)
@@ -93,7 +93,7 @@ public class CombatStateSimpleJumpAttack : CombatStateBase
 				this.m_timer = 0f;
 				this.m_jumpState = CombatStateSimpleJumpAttack.JumpState.LandingTell;
 				this.m_logic.RangeFinder.Colour = App.Instance.GameDB.Combat.EnemyGrenadeRangeColour;
-				this.m_logic.RangeFinder.Radius = (float)this.m_logic.ActivePower.Data.rangeEffect;
+				this.m_logic.RangeFinder.Radius = this.m_logic.ActivePower.Data.rangeEffect;
 				// The ring is shown at the entity's position, which by now is the target's
 				// position at the end of the move.
 				this.m_logic.RangeFinder.Show = true;
