@@ -502,7 +502,7 @@ public class DynamicMissionTreasureChest : KillEnemiesMission
 		}
 
 		result = completionTime / my_Totaltime;
-		int returnresult = Mathf.Clamp((int)(result * (float)100), 0, 100);
+		int returnresult = Mathf.Clamp((int)(result * 100f), 0, 100);
 		return returnresult;
 	}
 	
@@ -523,7 +523,7 @@ public class DynamicMissionTreasureChest : KillEnemiesMission
 		result = completionTime / my_Totaltime;
 		
 
-		int returnresult = Mathf.Clamp((int)(result * (float)100), 0, 100);
+		int returnresult = Mathf.Clamp((int)(result * 100f), 0, 100);
 		return returnresult;
 	}
 }
