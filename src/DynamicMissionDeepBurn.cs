@@ -599,8 +599,7 @@ public class DynamicMissionDeepBurn : KillEnemiesMission
         float usedSeconds = 0f;
         usedSeconds += m_timeUsed[entity];
         fraction = usedSeconds / my_Totaltime;
-        int result = Mathf.Clamp((int)(fraction * 100f), 0, 100);
-        return result;
+        return Mathf.Clamp((int)(fraction * 100f), 0, 100);
     }
 
     /// <summary>
@@ -616,7 +615,6 @@ public class DynamicMissionDeepBurn : KillEnemiesMission
             usedSeconds += item.Value;
         }
         fraction = usedSeconds / my_Totaltime;
-        int result = Mathf.Clamp((int)(fraction * 100f), 0, 100);
-        return result;
+        return Mathf.Clamp((int)(fraction * 100f), 0, 100);
     }
 }

@@ -502,8 +502,7 @@ public class DynamicMissionTreasureChest : KillEnemiesMission
 		}
 
 		result = completionTime / my_Totaltime;
-		int returnresult = Mathf.Clamp((int)(result * 100f), 0, 100);
-		return returnresult;
+		return Mathf.Clamp((int)(result * 100f), 0, 100);
 	}
 	
 	/// <summary>
@@ -523,7 +522,6 @@ public class DynamicMissionTreasureChest : KillEnemiesMission
 		result = completionTime / my_Totaltime;
 		
 
-		int returnresult = Mathf.Clamp((int)(result * 100f), 0, 100);
-		return returnresult;
+		return Mathf.Clamp((int)(result * 100f), 0, 100);
 	}
 }

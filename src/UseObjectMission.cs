@@ -97,9 +97,7 @@ public abstract class UseObjectMission : SurvivalMission
 
         // Clamped to 0..100 so overshoot still reads exactly 100, which is the completion check in
         // OnEntityUsed.
-        int ipct = Mathf.Clamp((int)(pct * 100.0f), 0, 100);
-
-        return ipct;
+        return Mathf.Clamp((int)(pct * 100.0f), 0, 100);
     }
 
     protected CombatEntity CreateUseObject(EnemyConfig config)
