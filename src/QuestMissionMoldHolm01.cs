@@ -156,17 +156,6 @@ public class QuestMissionMoldHolm01 : ReachWaypointMission
             });
             burrowersReinforcementHard = true;
         }
-        if (m_burrowersID05 == spawnerID && !burrowersReinforcementHard && burrowersSpawn == true && burrowersReinforcement == true)
-        {
-            CreateSpawner(new SpawnConfig()
-            {
-                EnemyGroupName = "Burrowers1",
-                PathName = "_questBurrowersPatrol2",
-                EnemyNumber = 3,
-                TotalGroupsToSpawn = 1,
-            });
-            burrowersReinforcementHard = true;
-        }
         #endregion
     }
 
