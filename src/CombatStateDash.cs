@@ -45,10 +45,12 @@ public class CombatStateDash : CombatStateBase {
 	}
 	
 	private	void	FinaliseDash() {
-		// The final animation is swapped in with Num 1, which makes it non-interruptable; DashEnd
-		// plays either way.
+		// The final animation is swapped in with Num 1, which makes it non-interruptable; with no
+		// final animation the dash state is left. DashEnd plays either way.
 		if (m_logic.ActivePower.Data.finalAni != string.Empty) {
 			m_logic.Swap(CombatState.Animation, new CombatEvent(CombatEventType.Params, m_logic.ActivePower.Data.finalAni, 1));
+		} else {
+			m_logic.Pop();
 		}
 		m_logic.PlaySFX(ESFXEvent.DashEnd);
 	}
