@@ -51,8 +51,6 @@ public abstract class CraftBuilding : Building {
 	
 	public CraftBuilding( BuildingDescription desc, string strName) : base( desc, strName )
 	{ 
-		// Capacity is fixed from kMaxNumSlots while it still holds its default of 5, before the
-		// database value is read, so CanCraftNewItem uses this capacity rather than maxSlots.
 		m_craftQueue = new List<CraftQueueItem>(GetTotalProductionSlots());
 		
 		CraftBuildingInfo craftBuildingInfo = MonoSingleton<App>.Instance.GameDB.QueryCraftBuildingInfo(Desc.Type);
@@ -251,7 +249,7 @@ public abstract class CraftBuilding : Building {
 	public virtual bool CanCraftNewItem()
 	{
 		// For example, capacity 5 with 2 locked slots allows at most 3 queued items.
-		return m_craftQueue.Count < m_craftQueue.Capacity - lockedProductionSlots;
+		return m_craftQueue.Count < kMaxNumSlots - lockedProductionSlots;
 	}
 
 	public List<CraftQueueItem> GetItemsInProduction()
