@@ -71,8 +71,8 @@ public class TradingPostPanelContent : PanelContent
 	
 	void OnSendRequestButtonPressed(TradingPostItemController itemController)
 	{
-		// Only one send is processed at a time; the flag is cleared only after a successful
-		// submit, so a failed submit leaves further sends blocked.
+		// Only one send is processed at a time; the flag is cleared once the trading post has
+		// accepted or rejected the submit.
 		if(m_processingSendRequest == false)
 		{
 			m_processingSendRequest = true;
@@ -128,8 +128,8 @@ public class TradingPostPanelContent : PanelContent
 				App.Instance.LRPlayer.Currencies.GainCurrency(rewardType, tradeRequest.RewardAmount, Currencies.IncomeContext.ObjectiveReward, tradeRequest.reward.ToString());
 			
 			RefreshView();
-			m_processingSendRequest = false;
 		}
+		m_processingSendRequest = false;
 	}
 
     private void RefreshView()
