@@ -209,7 +209,9 @@ public class OBROFENDictionary : Dictionary<string,object>, ISerializable, IXmlS
         }
         catch (InvalidCastException)
         {
+            // A value read back from JSON is a long or a double: convert it to the type asked for.
             Type thisType = this[myKey].GetType();
+            return (TType)Convert.ChangeType(this[myKey], valueType);
         }
         return defaultValue;
     }
