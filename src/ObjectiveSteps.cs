@@ -437,9 +437,7 @@ public class ResearchItemCollectedStep : ObjectiveStepBase {
 
     public override void SerialiseIn(OBROFENDictionary dict, int index) {
         base.SerialiseIn(dict, index);
-        // Reads "itemID" while SerialiseOut writes "stat", so the stat written out is not what is
-        // read back and the default 8 applies unless "itemID" is present.
-        m_stat = (EResearchStats)dict.GetValue<int>("itemID", 8);
+        m_stat = (EResearchStats)dict.GetValue<int>("stat", 8);
         m_levelReq = dict.GetValue<int>("levelReq", 0);
     }
 }
