@@ -106,10 +106,25 @@ public class QuestMissionTwoRivers01 : KillEnemiesMission
 
 				if (triggerContents.Count == 0)
 				{
-					// Pairs with the push made on first entry; an ally destroyed inside the zone
-					// is never removed here, so the count can stay above zero.
+					// Pairs with the push made on first entry.
 					alchemistHero.Pop();
 				}
+			}
+		}
+	}
+
+	public override void OnEntityDestroyed(CombatEntity entity)
+	{
+		base.OnEntityDestroyed(entity);
+		// A destroyed ally never raises an exit event, so it is removed here to let the count
+		// reach zero.
+		if (entity.IsPlayerAlly && !alchemistFlee && triggerContents.Contains(entity))
+		{
+			triggerContents.Remove(entity);
+
+			if (triggerContents.Count == 0)
+			{
+				alchemistHero.Pop();
 			}
 		}
 	}
