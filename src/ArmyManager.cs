@@ -290,8 +290,8 @@ public class ArmyManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Fully healed characters come first, otherwise higher level first; equal levels return 1 both
-    /// ways, so the order among them is not stable.
+    /// Fully healed characters come first, otherwise higher level first; equal levels compare
+    /// equal.
     /// </summary>
     public static int SortChars(Character a, Character b) {
         if (a == null && b != null)
@@ -311,15 +311,17 @@ public class ArmyManager : MonoBehaviour {
             else {
                 if (a.CharacterData.Level > b.CharacterData.Level)
                     return -1;
-                else
+                else if (a.CharacterData.Level < b.CharacterData.Level)
                     return 1;
+                else
+                    return 0;
             }
         }
     }
 
     /// <summary>
-    /// Class order is Archer, Swordsman, Alchemist, Guardian; two heroes of the same listed class
-    /// are both ranked first, so their order is unstable.
+    /// Class order is Archer, Swordsman, Alchemist, Guardian; two heroes of the same class compare
+    /// equal.
     /// </summary>
     public static int SortHeroes(Character a, Character b) {
         if (a == null && b != null)
@@ -332,7 +334,9 @@ public class ArmyManager : MonoBehaviour {
             ECharacterClass aClass = a.GetCharacterClassType();
             ECharacterClass bClass = b.GetCharacterClassType();
 
-            if (aClass == ECharacterClass.Archer)
+            if (aClass == bClass)
+                return 0;
+            else if (aClass == ECharacterClass.Archer)
                 return -1;
             else if (bClass == ECharacterClass.Archer)
                 return 1;
