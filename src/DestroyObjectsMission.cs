@@ -148,6 +148,7 @@ public abstract class DestroyObjectsMission : ScriptableMission
 
         // A threshold above 1 keeps the health bar visible even at full health.
         destroyableObject.Controller.alwaysShowHealthUnder = 1.1f;
+        AddMarker(destroyableObject, markerText, Vector3.zero, type);
 
         m_objectsToDestroy.Add(destroyableObject);
 
