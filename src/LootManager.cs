@@ -269,7 +269,7 @@ public class LootManager : MonoBehaviour
 						missionReward = GenerateMoneyLootRewards((int)((float)Random.Range(data.silverMin, data.silverMax) * deadGuy.CurrentData.LevelStatsData.silverModifier), mapSection, RewardType.Silver);
 						break;
 					case RewardType.Amber:
-						num4 = data.gold;
+						num4 = (int)((float)data.gold * deadGuy.CurrentData.LevelStatsData.goldModifier);
 						// Amber gets its icon appended as the only entry, so index 0 picks it as
 						// rewardID.
 						list6.Add(MonoSingleton<App>.Instance.GameDB.TweakableParameters.lootTweakables.GetIcon(reward == RewardType.Amber, num4));
