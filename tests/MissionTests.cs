@@ -498,6 +498,42 @@ public class MissionTests
 		Retreat();
 	}
 
+	// Job 16: quest 7 raided with Robin and a trained archer. The squad walks into the alchemist's
+	// range and he throws at it; the archer falls there, Robin walks back out, and the alchemist
+	// stops throwing while the fight goes on.
+	[Fact]
+	public void TheAlchemistStopsThrowingOnceTheSquadHasLeftHisRangeWhereOneFell()
+	{
+		App app = ReturningPlayer.StartAtQuest("7");
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Silver, 10000);
+		app.LRPlayer.Currencies.SetCurrency(Currencies.Type.Wood, 10000);
+		TownTests.BuildAndOpen("ArcheryTraining_00");
+		TownTests.TrainedVillager(app, ECharacterClass.Archer);
+		Mission quest = app.MissionManager.CurrentQuestMission;
+		app.ArmyManager.AutoFillArmy(quest.MissionData);
+		app.MissionManager.StartMission(quest, false, false);
+		CombatController combat = null;
+		Assert.True(Engine.RunUntil(() =>
+		{
+			TapDialog();
+			combat = CombatController.GetInstance();
+			return combat != null && CurrentScript() != null && combat.IsGameInProgress() && combat.InputEnabled;
+		}, kLoadTimeout), "the fight did not begin");
+		CombatEntity alchemist = UiTests.Field<CombatEntity>(CurrentScript(), "alchemistHero");
+		CombatEntity hero = combat.GetHero(0);
+		CombatEntity archer = hero.CombatGroup.GetMembers().First(e => !e.IsHero);
+		Bounds range = CurrentScript().Page.transform.Find("QuestAlchemistAttack").GetComponent<Collider>().bounds;
+		Vector3 start = hero.transform.position;
+		CombatTests.HeroButton(hero).SendMessage("OnClick");
+		CombatTests.TapInFight(range.center);
+		Assert.True(Engine.RunUntil(() => alchemist.CurrentState == CombatState.FireAtPoint && range.Contains(archer.transform.position), 30f), "the alchemist did not throw, the squad is at " + hero.transform.position);
+		archer.InflictDamage(1000000, null, false);
+		CombatTests.TapInFight(start);
+		Engine.RunUntil(() => alchemist.CurrentState != CombatState.FireAtPoint || combat.IsGameOver(), 30f);
+		Assert.True(combat.IsGameInProgress(), "the alchemist threw until the fight ended, stage " + combat.GetBattleStage());
+		Retreat();
+	}
+
 	// Job 17: with a storehouse built (the tutorial's first step) and the quest past the second
 	// location, a dynamic mission spawns on its own as game time passes; the villager who brings it
 	// shows a bubble, and the player taps the villager, reads the brief, then picks the mission on
@@ -942,6 +978,12 @@ public class MissionTests
 			if (counter.Count > 0 || !running)
 			{
 				return "stage " + CombatController.GetInstance().GetBattleStage() + (counter.Count > 0 ? ", " + counter.First : "");
+			}
+			// Each target still standing is marked for the player.
+			DestroyObjectsMission destroy = CurrentScript() as DestroyObjectsMission;
+			if (destroy != null && UiTests.Field<List<CombatEntity>>(destroy, "m_objectsToDestroy").Any(o => o.IsAlive && o.Marker == null))
+			{
+				return "a target to destroy has no marker";
 			}
 			Engine.RunUntil(() => TapDialog() || counter.Count > 0, kPlaySeconds);
 			return counter.Count > 0 ? "while playing: " + counter.First : null;
