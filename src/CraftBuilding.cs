@@ -248,7 +248,7 @@ public abstract class CraftBuilding : Building {
 	
 	public virtual bool CanCraftNewItem()
 	{
-		// For example, capacity 5 with 2 locked slots allows at most 3 queued items.
+		// For example, 5 slots with 2 locked allow at most 3 queued items.
 		return m_craftQueue.Count < kMaxNumSlots - lockedProductionSlots;
 	}
 
